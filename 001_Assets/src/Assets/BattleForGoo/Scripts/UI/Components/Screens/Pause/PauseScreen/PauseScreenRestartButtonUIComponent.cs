@@ -1,0 +1,21 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+
+namespace Our.UI
+{
+    public class PauseScreenRestartButtonUIComponent : MonoBehaviour
+      , IPointerClickHandler
+    {
+        // ATTRIBUTES ------------------------
+        private const string TAG = "PauseScreenRestartButtonUIComponent: ";
+        // ATTRIBUTES ......................
+
+        // Operations ------------------------
+        public void OnPointerClick(PointerEventData data)
+        {
+            App.Get().RestartLevel();
+        }
+        // OPERATIONS ......................
+    } // class PauseScreenRestartButtonUIComponent
+} // namespace Our.UI

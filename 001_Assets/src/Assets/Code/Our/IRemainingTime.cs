@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Our{
+	public interface IRemainingTime
+	{
+		bool IsTimerRunning ();
+		float GetRemainingTimeSecons ();
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace Our{
+	public interface IRotateBeginEventHandler : IEventSystemHandler
+	{
+		void OnRotateBegin (RotateEventData rotateEventData);
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Our{
+	public interface IUnitCreationSlot{
+		Transform transform { get; }
+		int SlotIndex { get; }
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace Our{
+	public interface IZoomEndEventHandler : IEventSystemHandler
+	{
+		void OnZoomEnd (ZoomEventData zoomEventData);
+	}
+}

@@ -1,0 +1,11 @@
+namespace Our{
+	public enum NotificationType
+	{
+		AllSoldiersHealed,
+		AllCoverConstructionsFinished,
+		BuildingUpgradeOrConstructionCompleted,
+		ScrapYardMissionCompleted,
+		ScrapYardResourceIsFull,
+		PlayerDidntPlayForSomeTime
+	}
+}

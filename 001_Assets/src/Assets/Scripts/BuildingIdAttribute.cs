@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+namespace Our
+{
+    [AttributeUsageAttribute(AttributeTargets.Field)]
+    public class BuildingIdAttribute: PropertyAttribute
+    {
+        private const string TAG = "BuildingIdAttribute: ";
+    }
+}

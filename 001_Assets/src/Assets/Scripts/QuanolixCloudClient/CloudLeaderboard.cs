@@ -1,0 +1,10 @@
+using UnityEngine;
+using DalviVex;
+using Newtonsoft.Json.Linq;
+
+namespace Our
+{
+	public class CloudLeaderboard
+	{
+	}
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+using Our;
+
+namespace Our
+{
+	public class TutorialActionAddPlayerResources : TutorialActionBase
+	{
+		private const string TAG = "TutorialActionAddPlayerResources: ";
+		 
+		protected int _SoftCurrency;
+		protected int _HardCurrency;
+		protected int _Resources;
+
+		private void Start()
+		{
+			GameData.Get().PlayerDataHandler.AddCoins(_SoftCurrency);
+			GameData.Get().PlayerDataHandler.AddHardCurrency(_HardCurrency);
+			GameData.Get().PlayerDataHandler.AddResources(_Resources);
+			
+			SetState(ActionState.Succeeded);
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Our
+{
+	public class TutorialActionEnd : TutorialActionBase
+	{
+		private const string TAG =  "TutorialActionEnd: ";
+	}
+}

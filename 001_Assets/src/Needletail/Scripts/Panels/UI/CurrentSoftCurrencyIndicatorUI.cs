@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Our.UI
+{
+	public class CurrentSoftCurrencyIndicatorUI : PlayerStatusBarSoftCurrencyIndicatorBase
+	{
+		private const string TAG = "CurrentSoftCurrencyIndicatorUI: ";
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace Our
+{
+	public interface IScrollBeginEventHandler : IEventSystemHandler
+	{
+		void OnScrollBegin(ScrollEventData scrollEventData);
+    }
+}

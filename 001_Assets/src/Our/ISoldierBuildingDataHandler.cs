@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Our
+{
+    public interface ISoldierBuildingDataHandler
+    {
+        SoldierDataHandlerBase SoldierDataHandler { get; }
+        ContentLockDataHandler SkillTreeLockDataHandler { get; }
+    }
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+namespace Our {
+    public delegate void OnCellUnlockDelegate ( MonoBehaviour instigator, GridCell cell );
+}

@@ -1,0 +1,5 @@
+using DalviVex;
+
+namespace Our {
+    public delegate void OnDeserializeSaveDataDelegate ( GCRetCode result );
+}

@@ -1,0 +1,3 @@
+namespace Our {
+    public delegate void OnExperienceSourceChangedDelegate ( IExperienceSource experienceSource );
+}

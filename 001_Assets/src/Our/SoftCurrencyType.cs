@@ -1,0 +1,6 @@
+namespace Our {
+    public enum SoftCurrencyType {
+        Coins = 0,
+        Resources = 1
+    }
+}

@@ -1,0 +1,4 @@
+namespace Our.UI
+{
+	public delegate void UiClosedDelegate();
+}

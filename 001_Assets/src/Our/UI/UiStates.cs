@@ -1,0 +1,9 @@
+namespace Our.UI{
+	public enum ScreenState
+	{
+		Closed,
+		Opened,
+		Closing,
+		Opening
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Our
+{
+	public class SettingsScreenPageLinkDevice : MonoBehaviour
+	{
+		const string TAG = "SettingsScreenPageLinkDevice: ";
+	}
+}

@@ -1,0 +1,7 @@
+namespace Our
+{
+	public class CannoneerBrain : ShootingSoldierBrain
+	{
+		private const string TAG = "CannoneerBrain: ";
+	}
+}

@@ -1,0 +1,7 @@
+namespace Our
+{
+	public class EngineerBrain : ShootingSoldierBrain
+	{
+		private const string TAG = "EngineerBrain: ";
+	}
+}

@@ -1,0 +1,7 @@
+namespace Our
+{
+	public class MachinegunnerBrain : ShootingSoldierBrain
+	{		
+		private const string TAG = "MachinegunnerBrain: ";
+	}
+}

@@ -1,0 +1,7 @@
+namespace Our
+{
+	public class ShotgunnerBrain : ShootingSoldierBrain
+	{		
+		private const string TAG = "ShotgunnerBrain: ";
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Our
+{
+    public class SpecialAbilityBazooka
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace Our
+{
+    public class WeaponHealingItem : Weapon
+    {
+        protected override string TAG()
+        {
+            return "WeaponHealingItem: ";
+        }
+    }
+}

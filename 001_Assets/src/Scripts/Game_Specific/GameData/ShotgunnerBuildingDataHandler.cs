@@ -1,0 +1,54 @@
+namespace Our
+{
+	using UnityEngine;
+	using System;
+	using System.Collections.Generic;
+	using Newtonsoft.Json;
+	
+	[JsonObject(MemberSerialization.OptIn)]
+	public class ShotgunnerBuildingDataHandler : BuildingDataHandlerBase, ISoldierBuildingDataHandler
+	{
+		private const string TAG = "ShotgunnerBuildingDataHandler: ";
+		private const string _SkillTreeLockSaveKey = "RifflemanBuilding/SkillTreeLock";
+		
+		[JsonProperty]
+		[SerializeField]
+		public List<BuildingLevelData> _BuildingLevelData = new List<BuildingLevelData>();
+		[SerializeField] protected	ContentLockData	_SkillTreeLockData = new ContentLockData();
+		public ContentLockDataHandler SkillTreeLockDataHandler { get; private set; }
+
+		public override string GameDataTypeID { get { return "ShotgunnerBuilding"; } }
+		public override int MaxBuildingLevel  { get { return _BuildingLevelData.Count;  } set { _BuildingLevelData.SetSize( value ); } }
+			
+		public string SoldierGameDataTypeID { get { return SoldierDataHandler.GameDataTypeID; } }
+		public SoldierDataHandlerBase SoldierDataHandler { get { return GameData.Get().ShotgunnerDataHandler; } }
+
+		public override string BuildingName { get { return Localisation.Get().GetString( "SHOTGUNNER_BUILDING_NAME" ); } }
+		public override string BuildingLevelSaveKey { get { return SoldierBuildingDataHandlerUtils.GetSoldierBuildingLevelSaveKey( SoldierGameDataTypeID ); } }
+		protected override string BuildingTimerSaveKey { get { return SoldierBuildingDataHandlerUtils.GetSoldierBuildingUpgradeTimerSaveKey( SoldierGameDataTypeID ); } }
+	
+		public override void Initialize()
+		{
+			base.Initialize();
+			SkillTreeLockDataHandler = new ContentLockDataHandler();
+			SkillTreeLockDataHandler.Initialize( _SkillTreeLockData, this, SoldierDataHandler.SkillTree.GetMinUnlockLevel(), _SkillTreeLockSaveKey );
+			
+			SoldierDataHandler.InitializeAfterBuilding();
+		}
+		
+		public override BuildingLevelDataBase GetBuildingLevelDataBase( int level )
+		{
+			return GetBuildingLevelData( level );
+		}
+
+		public BuildingLevelData GetBuildingLevelData( int level )
+		{
+			return _BuildingLevelData[ level-1 ];
+		}
+
+		[Serializable]
+		public class BuildingLevelData : BuildingLevelDataBase
+		{
+		}
+	}
+}

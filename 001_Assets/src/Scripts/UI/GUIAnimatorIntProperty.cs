@@ -1,0 +1,53 @@
+using System;
+using UnityEngine;
+using Debug = UnityEngine.Debug;
+
+namespace Our.UI
+{
+	[Serializable]
+	public class GUIAnimatorIntProperty : GUIAnimatorPropertyBase
+	{
+		private const string TAG = "GUIAnimatorIntProperty: ";
+		
+		[Tooltip("Trigger which should be activated when value is updated. You can leave it empty if you don't want to activate specific trigger.")]
+		[SerializeField]
+		private string _TriggerOnValueChange = string.Empty;
+
+		private int _TriggerOnValueChangeHash;
+
+		private int _LastValue;
+
+
+		public GUIAnimatorIntProperty(string defaultPropertyName) : base(defaultPropertyName) {}
+		
+		public void SetValue(int value) {
+			_LastValue = value;
+
+			if (BeforeAnimatorUpdate()) {
+				if (!this.IsPropertyEmpty()) {
+					_AnimatorConfiguration.Animator.SetInteger(_PropertyNameHash, value);
+				}
+				
+				if (!IsPropertyEmpty(_TriggerOnValueChange)) {
+					_AnimatorConfiguration.Animator.SetTrigger(_TriggerOnValueChangeHash);
+				}
+				
+				OnValueChanged();
+
+				AfterAnimatorUpdate();
+			}
+		}
+		public override void UseLastValue()
+		{
+			SetValue(_LastValue);
+		}
+
+
+		protected override void UpdatePropertiesHashes()
+		{
+			base.UpdatePropertiesHashes();
+			
+			_TriggerOnValueChangeHash = Animator.StringToHash(_TriggerOnValueChange);
+		}
+	}
+}

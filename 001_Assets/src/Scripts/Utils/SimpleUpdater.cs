@@ -1,0 +1,16 @@
+using UnityEngine;
+using System;
+
+namespace Our {
+	public class SimpleUpdater : MonoBehaviour {
+		const string TAG = "SimpleUpdater: ";
+
+		public Action _OnUpdate;
+
+		protected void Update() {
+			if(_OnUpdate != null) {
+				_OnUpdate(); 
+			}
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace Our
+{
+	public class RiflemanBrain : ShootingSoldierBrain
+	{
+		private const string TAG = "RiflemanBrain: ";
+	}
+}

@@ -1,0 +1,70 @@
+namespace takecover
+{
+	public static class GPGSIDs
+	{
+		public const string achievement_defender_level_3 = "YOUR_ACHIEVEMENT_ID_defender_level_3";
+		public const string achievement_marco_polo_level_1 = "YOUR_ACHIEVEMENT_ID_marco_polo_level_1";
+		public const string achievement_scrap_collector_level_1 = "YOUR_ACHIEVEMENT_ID_scrap_collector_level_1";
+		public const string achievement_scrap_collector_level_2 = "YOUR_ACHIEVEMENT_ID_scrap_collector_level_2";
+		public const string achievement_power_outage_level_1 = "YOUR_ACHIEVEMENT_ID_power_outage_level_1";
+		public const string achievement_power_outage_level_2 = "YOUR_ACHIEVEMENT_ID_power_outage_level_2";
+		public const string achievement_power_outage_level_3 = "YOUR_ACHIEVEMENT_ID_power_outage_level_3";
+		public const string achievement_loot_hoarder_level_1 = "YOUR_ACHIEVEMENT_ID_loot_hoarder_level_1";
+		public const string achievement_treasure_keeper_level_1 = "YOUR_ACHIEVEMENT_ID_treasure_keeper_level_1";
+		public const string achievement_treasure_keeper_level_2 = "YOUR_ACHIEVEMENT_ID_treasure_keeper_level_2";
+		public const string achievement_treasure_keeper_level_3 = "YOUR_ACHIEVEMENT_ID_treasure_keeper_level_3";
+		public const string achievement_junkyard_driver_level_2 = "YOUR_ACHIEVEMENT_ID_junkyard_driver_level_2";
+		public const string achievement_junkyard_driver_level_3 = "YOUR_ACHIEVEMENT_ID_junkyard_driver_level_3";
+		public const string achievement_penny_picker_level_1 = "YOUR_ACHIEVEMENT_ID_penny_picker_level_1";
+		public const string achievement_penny_picker_level_2 = "YOUR_ACHIEVEMENT_ID_penny_picker_level_2";
+		public const string achievement_penny_picker_level_3 = "YOUR_ACHIEVEMENT_ID_penny_picker_level_3";
+		public const string achievement_defender_level_1 = "YOUR_ACHIEVEMENT_ID_defender_level_1";
+		public const string achievement_defender_level_2 = "YOUR_ACHIEVEMENT_ID_defender_level_2";
+		public const string achievement_emp_level_1 = "YOUR_ACHIEVEMENT_ID_emp_level_1";
+		public const string achievement_no_time_to_waste_level_1 = "YOUR_ACHIEVEMENT_ID_no_time_to_waste_level_1";
+		public const string achievement_no_time_to_waste_level_2 = "YOUR_ACHIEVEMENT_ID_no_time_to_waste_level_2";
+		public const string achievement_no_time_to_waste_level_3 = "YOUR_ACHIEVEMENT_ID_no_time_to_waste_level_3";
+		public const string achievement_demolition_derby_level_1 = "YOUR_ACHIEVEMENT_ID_demolition_derby_level_1";
+		public const string achievement_operation_conqueror_level_1 = "YOUR_ACHIEVEMENT_ID_operation_conqueror_level_1";
+		public const string achievement_operation_conqueror_level_2 = "YOUR_ACHIEVEMENT_ID_operation_conqueror_level_2";
+		public const string achievement_operation_conqueror_level_3 = "YOUR_ACHIEVEMENT_ID_operation_conqueror_level_3";
+		public const string achievement_demolition_derby_level_2 = "YOUR_ACHIEVEMENT_ID_demolition_derby_level_2";
+		public const string achievement_demolition_derby_level_3 = "YOUR_ACHIEVEMENT_ID_demolition_derby_level_3";
+		public const string achievement_loot_hoarder_level_2 = "YOUR_ACHIEVEMENT_ID_loot_hoarder_level_2";
+		public const string achievement_loot_hoarder_level_3 = "YOUR_ACHIEVEMENT_ID_loot_hoarder_level_3";
+		public const string achievement_explorer_level_3 = "YOUR_ACHIEVEMENT_ID_explorer_level_3";
+		public const string achievement_explorer_level_1 = "YOUR_ACHIEVEMENT_ID_explorer_level_1";
+		public const string achievement_explorer_level_2 = "YOUR_ACHIEVEMENT_ID_explorer_level_2";
+		public const string achievement_scrap_collector_level_3 = "YOUR_ACHIEVEMENT_ID_scrap_collector_level_3";
+		public const string package_name = "com.bribetix.takecover";
+		public const string achievement_junior_mechanic_level_1 = "YOUR_ACHIEVEMENT_ID_junior_mechanic_level_1";
+		public const string achievement_junior_mechanic_level_2 = "YOUR_ACHIEVEMENT_ID_junior_mechanic_level_2";
+		public const string achievement_junior_mechanic_level_3 = "YOUR_ACHIEVEMENT_ID_junior_mechanic_level_3";
+		public const string achievement_marco_polo_level_2 = "YOUR_ACHIEVEMENT_ID_marco_polo_level_2";
+		public const string achievement_master_of_arms_level_1 = "YOUR_ACHIEVEMENT_ID_master_of_arms_level_1";
+		public const string achievement_master_of_arms_level_2 = "YOUR_ACHIEVEMENT_ID_master_of_arms_level_2";
+		public const string achievement_master_of_arms_level_3 = "YOUR_ACHIEVEMENT_ID_master_of_arms_level_3";
+		public const string achievement_master_engineer_level_1 = "YOUR_ACHIEVEMENT_ID_master_engineer_level_1";
+		public const string achievement_master_engineer_level_2 = "YOUR_ACHIEVEMENT_ID_master_engineer_level_2";
+		public const string achievement_master_engineer_level_3 = "YOUR_ACHIEVEMENT_ID_master_engineer_level_3";
+		public const string achievement_junkyard_driver_level_1 = "YOUR_ACHIEVEMENT_ID_junkyard_driver_level_1";
+		public const string achievement_warmonger_level_1 = "YOUR_ACHIEVEMENT_ID_warmonger_level_1";
+		public const string achievement_warmonger_level_2 = "YOUR_ACHIEVEMENT_ID_warmonger_level_2";
+		public const string achievement_warmonger_level_3 = "YOUR_ACHIEVEMENT_ID_warmonger_level_3";
+		public const string achievement_marco_polo_level_3 = "YOUR_ACHIEVEMENT_ID_marco_polo_level_3";
+		public const string achievement_total_annihilation_level_1 = "YOUR_ACHIEVEMENT_ID_total_annihilation_level_1";
+		public const string achievement_field_medic_level_1 = "YOUR_ACHIEVEMENT_ID_field_medic_level_1";
+		public const string achievement_field_medic_level_2 = "YOUR_ACHIEVEMENT_ID_field_medic_level_2";
+		public const string achievement_domination_level_1 = "YOUR_ACHIEVEMENT_ID_domination_level_1";
+		public const string achievement_domination_level_2 = "YOUR_ACHIEVEMENT_ID_domination_level_2";
+		public const string achievement_domination_level_3 = "YOUR_ACHIEVEMENT_ID_domination_level_3";
+		public const string achievement_field_medic_level_3 = "YOUR_ACHIEVEMENT_ID_field_medic_level_3";
+		public const string achievement_emp_level_2 = "YOUR_ACHIEVEMENT_ID_emp_level_2";
+		public const string achievement_emp_level_3 = "YOUR_ACHIEVEMENT_ID_emp_level_3";
+		public const string achievement_rescue_operation_level_1 = "YOUR_ACHIEVEMENT_ID_rescue_operation_level_1";
+		public const string achievement_rescue_operation_level_2 = "YOUR_ACHIEVEMENT_ID_rescue_operation_level_2";
+		public const string achievement_rescue_operation_level_3 = "YOUR_ACHIEVEMENT_ID_rescue_operation_level_3";
+		public const string achievement_total_annihilation_level_2 = "YOUR_ACHIEVEMENT_ID_total_annihilation_level_2";
+		public const string achievement_total_annihilation_level_3 = "YOUR_ACHIEVEMENT_ID_total_annihilation_level_3";
+	}
+}

@@ -1,0 +1,9 @@
+namespace Our
+{
+    using UnityEngine;
+
+    public class UnityAdsServiceProvider : MonoBehaviour
+    {
+        private const string TAG = "UnityAdsServiceProvider: ";
+    }
+}

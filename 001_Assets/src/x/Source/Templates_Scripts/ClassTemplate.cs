@@ -1,0 +1,9 @@
+namespace Our
+{
+    using UnityEngine;
+
+    public class ClassTemplate
+    {
+        private const string TAG = "ClassTemplate: ";
+    }    
+}
