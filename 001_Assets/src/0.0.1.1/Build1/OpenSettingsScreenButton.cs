@@ -1,5 +1,4 @@
 using UnityEngine;
-using com.ootii.Messages;
 using UnityEngine.UI;
 
 namespace Our.UI

@@ -1,6 +1,4 @@
 using UnityEngine;
-using com.ootii.Messages;
-using RTLService;
 using UnityEngine.UI;
 
 namespace Our.UI

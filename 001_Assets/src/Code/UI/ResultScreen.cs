@@ -1,6 +1,5 @@
 using System;
 using DalviVex;
-using DalviVex.DomainObjects;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 
 namespace Our.UI
 {
-    using FoundationEngine;
     
     public class BuildingScreenCoverCapacityIndicator: ScreenComponentBase
     {

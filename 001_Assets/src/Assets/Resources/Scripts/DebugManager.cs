@@ -1,10 +1,8 @@
 using UnityEngine;
 using System;
 
-using Quanolix.Internationalisation;
 using Quanolix.Utility;
 
-using Quanolix.CloudService;
 
 namespace Our
 {

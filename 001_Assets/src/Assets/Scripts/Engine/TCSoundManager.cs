@@ -1,7 +1,6 @@
 using UnityEngine;
 using Quanolix;
 using Quanolix.Utility;
-using Quanolix.LevelGeneration;
 
 namespace Our
 {

@@ -1,5 +1,4 @@
 using System.Collections;
-using Quanolix.LevelGeneration;
 using UnityEngine;
 
 namespace Our

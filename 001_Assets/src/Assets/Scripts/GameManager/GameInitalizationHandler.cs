@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Threading;
 
 using Our.UI;
-using DalviVex = QuanolixCloudClientAPI.API;
 using Newtonsoft.Json.Linq;
 
 namespace Our
@@ -1620,7 +1619,7 @@ public class GameInitalizationHandler : MonoBehaviour
 
         bool _ShowErrorDialog = false;
 
-        QuanolixCloudClientAPI.API.GCRetCode _Result = QuanolixCloudClientAPI.API.GCRetCode.FATAL;
+        DalviVex.GCRetCode _Result = DalviVex.GCRetCode.FATAL;
 
         public override bool IsFinished()
         {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Diagnostics;
-using Debug = UnityEngine.Debug;
 
 public class IfBenchmark : MonoBehaviour
 {

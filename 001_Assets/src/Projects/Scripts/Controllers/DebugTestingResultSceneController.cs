@@ -2,7 +2,6 @@ using System.Collections;
 
 using UnityEngine;
 
-using Our.UI.ResultScreen;
 
 namespace Our
 {

@@ -1,4 +1,3 @@
-using Quanolix.Graph.Algorithm;
 using UnityEngine;
 
 namespace Our

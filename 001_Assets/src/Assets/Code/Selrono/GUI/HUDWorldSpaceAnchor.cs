@@ -1,5 +1,4 @@
 using UnityEngine;
-using RemoteDeviceAPI;
 
 namespace Our.UI
 {

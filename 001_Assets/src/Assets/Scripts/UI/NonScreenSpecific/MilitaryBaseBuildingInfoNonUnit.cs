@@ -2,10 +2,10 @@ using UnityEngine;
 using System.Collections.Generic;
 using JetBrains.Annotations;
 
-using UI = UnityEngine.UI;
 
 namespace Our.UI
 {
+	using UI = UnityEngine.UI;
 	/// <summary>
 	/// Info component for military base buildings that are not soldiers, covers or similar.
 	/// </summary>

@@ -1,11 +1,10 @@
 using UnityEngine;
 using System.Collections.Generic;
-using PolyAndCode.UI;
 
-using UI = UnityEngine.UI;
 
 namespace Our.UI
 {
+	using UI = UnityEngine.UI;
 	/// <summary>
 	/// Shows information about a selected building when opened.
 	/// </summary>

@@ -1,10 +1,10 @@
 using UnityEngine;
 using JetBrains.Annotations;
 
-using UI = UnityEngine.UI;
 
 namespace Our.UI
 {
+	using UI = UnityEngine.UI;
 	/// <summary>
 	/// Info component for military base buildings that are soldiers.
 	/// </summary>

@@ -1,10 +1,10 @@
 using UnityEngine;
 using JetBrains.Annotations;
 
-using UI = UnityEngine.UI;
 
 namespace Our.UI
 {
+	using UI = UnityEngine.UI;
 	/// <summary>
 	/// GUI for indicating a property/information about a military base building.
 	/// Used in component MilitaryBaseBuildingInfoNonUnit.

@@ -1,10 +1,10 @@
 using UnityEngine;
 using JetBrains.Annotations;
 
-using UI = UnityEngine.UI;
 
 namespace Our.UI
 {
+	using UI = UnityEngine.UI;
 	/// <summary>
 	/// GUI used for each upgrade property indicator of a building upgrade choice GUI.
 	/// </summary>

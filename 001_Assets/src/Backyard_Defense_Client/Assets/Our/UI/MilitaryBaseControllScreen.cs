@@ -1,4 +1,3 @@
-using Our.SampleClassLibrary;
 using System;
 using UnityEngine;
 using UnityEngine.Events;

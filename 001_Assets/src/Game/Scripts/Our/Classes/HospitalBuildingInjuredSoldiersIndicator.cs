@@ -1,5 +1,4 @@
 using UnityEngine;
-using Multicast;
 
 namespace Our
 {

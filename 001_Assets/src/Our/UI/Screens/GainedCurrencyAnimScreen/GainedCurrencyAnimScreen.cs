@@ -1,4 +1,3 @@
-using Our.GameStateMachine;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

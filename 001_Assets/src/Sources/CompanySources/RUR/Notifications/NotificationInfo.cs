@@ -1,5 +1,4 @@
 using UnityEngine;
-using UT;
 using System.Collections.Generic;
 
 namespace Our

@@ -3,7 +3,6 @@ namespace Our.UI
 	using System;
 	using UnityEngine;
 	using UnityEngine.UI;
-	using GUIEffects.UI;
 
 	[RequireComponent( typeof( NewRequiredComponentsWithID ) )]
 	public class LoadingScreen : BaseUnityUIScreen

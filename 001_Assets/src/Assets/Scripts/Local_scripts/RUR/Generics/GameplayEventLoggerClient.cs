@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using QuanoLix_Analytics;
 
 namespace Our
 {

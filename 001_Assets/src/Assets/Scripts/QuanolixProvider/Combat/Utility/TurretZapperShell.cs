@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Quanolix.Utility;
-using Visuals.Text;
 
 namespace Our
 {

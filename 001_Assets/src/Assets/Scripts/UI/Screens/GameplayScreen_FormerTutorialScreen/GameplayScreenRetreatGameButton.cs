@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Quanolix.GUI;
 using Quanolix.Utility;
 
 namespace Our

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Quanolix.Utility;
-using Quanolix.GUI;
 using Our.UI;
 
 namespace Our.UI

@@ -1,5 +1,4 @@
 using UnityEngine.EventSystems;
-using Multicast;
 
 namespace Our.UI
 {

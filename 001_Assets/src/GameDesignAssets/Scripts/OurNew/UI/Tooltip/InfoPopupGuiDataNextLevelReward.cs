@@ -3,10 +3,6 @@ using UnityEngine.Serialization;
 using UnityEngine.UI;
 
 using Our.UI;
-using Our.UI.Notifications;
-using Shared.Services.EventNotification;
-using HeavyMetalMachines.Utils;
-using GooglePlayGames.BasicApi.Events;
 
 namespace Our.UI
 {

@@ -6,7 +6,6 @@ using UnityEngine.Serialization;
 using UnityEngine.UI;
 
 using Our.UI;
-using HeavyMetalMachines.Utils;
 
 namespace Our.UI
 {

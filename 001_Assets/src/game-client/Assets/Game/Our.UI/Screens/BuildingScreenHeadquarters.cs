@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Messages = GameBalance.DataMessages;
-using GameBalance;
 using Object = UnityEngine.Object;
 using Our.UI;
 using UnityEngine.UI;

@@ -5,7 +5,6 @@ using UnityEngine.Serialization;
 using UnityEngine.UI;
 
 using Our.UI;
-using HeavyMetalMachines.Utils;
 
 namespace Our.UI
 {

@@ -5,10 +5,6 @@ using UnityEngine.Serialization;
 using UnityEngine.UI;
 
 using Our.UI;
-using Our.UI.Notifications;
-using Shared.Services.EventNotification;
-using HeavyMetalMachines.Utils;
-using GooglePlayGames.BasicApi.Events;
 
 namespace Our.UI
 {

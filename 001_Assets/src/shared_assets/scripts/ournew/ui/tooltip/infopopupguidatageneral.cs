@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using Our.UI;
-using HeavyMetalMachines.Utils;
 
 namespace Our.UI
 {

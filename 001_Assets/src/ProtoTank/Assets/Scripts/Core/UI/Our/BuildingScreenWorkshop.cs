@@ -1,8 +1,6 @@
 using UnityEngine;
 
-using Protocol.Data;
 
-using Our.ProtocolExtensions;
 
 namespace Our.UI
 {

@@ -4,8 +4,6 @@ using UnityEngine.UI;
 using UnityEngine.Serialization;
 using System;
 
-using Protocol.Data;
-using Our.UI.Icons;
 
 namespace Our.UI
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using RTLNamespace;
 
 namespace Our.UI
 {

@@ -1,0 +1,48 @@
+// Stand-in for Unity's EventSystems.RaycastResult: what a raycaster found under a pointer.
+namespace UnityEngine.EventSystems
+{
+    public struct RaycastResult
+    {
+        GameObject m_GameObject;
+
+        public GameObject gameObject
+        {
+            get { return m_GameObject; }
+            set { m_GameObject = value; }
+        }
+
+        public BaseRaycaster module;
+        public float distance;
+        public float index;
+        public int depth;
+        public int sortingLayer;
+        public int sortingOrder;
+        public Vector3 worldPosition;
+        public Vector3 worldNormal;
+        public Vector2 screenPosition;
+
+        public bool isValid { get { return module != null && gameObject != null; } }
+
+        public void Clear()
+        {
+            gameObject = null;
+            module = null;
+            distance = 0f;
+            index = 0f;
+            depth = 0;
+            sortingLayer = 0;
+            sortingOrder = 0;
+            worldNormal = Vector3.up;
+            worldPosition = Vector3.zero;
+            screenPosition = Vector2.zero;
+        }
+
+        public override string ToString()
+        {
+            if (!isValid) return "";
+            return "Name: " + gameObject + "\nmodule: " + module + "\ndistance: " + distance + "\nindex: " + index + "\ndepth: " + depth
+                + "\nworldNormal: " + worldNormal + "\nworldPosition: " + worldPosition + "\nscreenPosition: " + screenPosition
+                + "\nsortingLayer: " + sortingLayer + "\nsortingOrder: " + sortingOrder;
+        }
+    }
+}

@@ -1,0 +1,28 @@
+// Stand-in for Unity's EventSystems.UIBehaviour: a MonoBehaviour whose life-cycle messages are protected virtuals.
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        protected UIBehaviour() { }
+
+        protected virtual void Awake() { }
+        protected virtual void OnEnable() { }
+        protected virtual void Start() { }
+        protected virtual void OnDisable() { }
+        protected virtual void OnDestroy() { }
+
+        public virtual bool IsActive() { return isActiveAndEnabled; }
+        public bool IsDestroyed() { return this == null; }
+
+        protected virtual void OnRectTransformDimensionsChange() { }
+        protected virtual void OnBeforeTransformParentChanged() { }
+        protected virtual void OnTransformParentChanged() { }
+        protected virtual void OnDidApplyAnimationProperties() { }
+        protected virtual void OnCanvasGroupChanged() { }
+        protected virtual void OnCanvasHierarchyChanged() { }
+
+        // Lets the stand-in's own code send the messages that the engine would.
+        internal void SendCanvasGroupChanged() { OnCanvasGroupChanged(); }
+        internal void SendRectTransformDimensionsChange() { OnRectTransformDimensionsChange(); }
+    }
+}
