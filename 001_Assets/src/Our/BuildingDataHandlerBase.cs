@@ -8,6 +8,7 @@ using Our.UI;
 
 namespace Our
 {
+	using Action = System.Action;
 	[JsonObject(MemberSerialization.OptIn)]
 	public abstract class BuildingDataHandlerBase : GameDataHandlerBase, IExperienceSource
 	{

@@ -4,6 +4,7 @@ using System.Threading;
 
 namespace DalviVex
 {
+using Action = System.Action;
 public class ProducerConsumerQueue
 {
     public ProducerConsumerQueue()

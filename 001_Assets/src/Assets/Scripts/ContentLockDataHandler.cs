@@ -3,6 +3,7 @@ using UnityEngine;
 
 namespace Our
 {
+    using Action = System.Action;
     public class ContentLockDataHandler
     {
         private const string TAG = "ContentLockDataHandler: ";

@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 
 namespace Our {
+	using Action = System.Action;
 	public class SimpleUpdater : MonoBehaviour {
 		const string TAG = "SimpleUpdater: ";
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System;
 
 namespace Our {
+	using Action = System.Action;
 	public class StateMachine {
 		const string TAG = "StateMachine: ";
 

@@ -6,6 +6,7 @@ using UnityEngine;
 
 namespace Our
 {
+	using Action = System.Action;
 	public class CloudGameMessageQueue : MonoBehaviour
 	{
 		private const string TAG = "CloudGameMessageQueue: ";

@@ -4,6 +4,7 @@ using UnityEngine.UI;
 
 namespace Our.UI
 {
+	using Action = System.Action;
 	[RequireComponent(typeof(NewRequiredComponentsWithID))]
 	public class WaitingPopupScreen : BaseUnityUIScreen
 	{

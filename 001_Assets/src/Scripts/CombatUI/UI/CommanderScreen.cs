@@ -4,6 +4,7 @@ using System;
 
 namespace Our.UI
 {
+    using Action = System.Action;
     [RequireComponent(typeof(NewRequiredComponentsWithID))]
     public class CommanderScreen : BaseUnityUIScreen, IRestrictiveScreen
     {

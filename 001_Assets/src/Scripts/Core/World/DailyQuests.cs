@@ -4,6 +4,7 @@ using Our.UI;
 
 namespace Our
 {
+	using Action = System.Action;
 	public class DailyQuests : MonoBehaviour
 	{
 		private const string TAG = "DailyQuests: ";

@@ -9,6 +9,7 @@ using System.Linq;
 
 namespace Our
 {
+	using Action = System.Action;
 	[JsonObject(MemberSerialization.OptIn)]
 	public class CoverInstituteBuildingDataHandler : BuildingDataHandlerBase, IGameDataWithSlots
 	{	

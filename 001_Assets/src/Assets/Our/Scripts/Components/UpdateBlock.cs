@@ -6,6 +6,7 @@ using UnityEngine;
 
 namespace Our
 {
+    using Action = System.Action;
     public class UpdateBlock : MonoBehaviour
     {
 #region Consts

@@ -5,6 +5,7 @@ using UnityEngine.UI;
 
 namespace Our.UI
 {
+	using Action = System.Action;
 	[RequireComponent(typeof(ScrapyardScoutMissionDataGui))]
 	public class BuildingScreenScrapyardSelectedMissionIndicator : ScreenComponentBase
 	{

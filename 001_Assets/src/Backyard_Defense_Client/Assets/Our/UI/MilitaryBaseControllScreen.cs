@@ -7,6 +7,7 @@ using Image = UnityEngine.UI.Image;
 
 namespace Our.UI
 {
+	using Action = System.Action;
 	[RequireComponent(typeof(NewRequiredComponentsWithID))]
 	public class MilitaryBaseControllScreen : BaseUnityUIScreen
 	{

@@ -3,6 +3,7 @@ using UnityEngine;
 
 namespace Our
 {
+	using Action = System.Action;
 	[ExecuteInEditMode]
 	public class RectScreenTransitionWithTargetTransforms : ScreenTransitionBase
 	{

@@ -6,6 +6,7 @@ using Our.UI;
 
 namespace Our.UI
 {
+    using Action = System.Action;
     [RequireComponent( typeof( NewRequiredComponentsWithID ) )]
     public class GameplayTimeProgressIndicator: MonoBehaviour
     {

@@ -1,5 +1,6 @@
 namespace Our
 {
+    using Action = System.Action;
     using System;
     using UnityEngine;
 
