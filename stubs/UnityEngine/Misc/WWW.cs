@@ -1,5 +1,5 @@
 // Stand-in for Unity's WWW: downloads a url in the background (file: read from disk, http(s) through HttpClient);
-// a coroutine yielding it resumes once isDone (a file at once, http when the answer has come). A host or test may answer urls itself through WWW.Responder.
+// a coroutine yielding it resumes once isDone (a file at once, http when the answer has come).
 using System;
 using System.IO;
 using System.Net.Http;
@@ -12,9 +12,6 @@ namespace UnityEngine
     {
         static readonly HttpClient s_Http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
-        /// <summary>Host/test API: when set and it returns non-null bytes for a url, that is the answer (no network or disk).</summary>
-        public static Func<string, byte[]> Responder;
-
         readonly Task<byte[]> m_Task;
         string m_Error;
 
@@ -23,9 +20,7 @@ namespace UnityEngine
         public WWW(string url, byte[] postData)
         {
             this.url = url;
-            byte[] canned = Responder?.Invoke(url);
-            if (canned != null) m_Task = Task.FromResult(canned);
-            else if (url.StartsWith("file:", StringComparison.OrdinalIgnoreCase)) m_Task = ReadFile(url);
+            if (url.StartsWith("file:", StringComparison.OrdinalIgnoreCase)) m_Task = ReadFile(url);
             else m_Task = Task.Run(() => Fetch(url, postData));
         }
 
