@@ -78,6 +78,7 @@ namespace UnityEngine
             RunInvokes();
             RunRoutines(false);
             foreach (MonoBehaviour b in RunningBehaviours()) Send(b, "LateUpdate");
+            foreach (MonoBehaviour b in RunningBehaviours()) Send(b, "OnGUI");
             RunRoutines(true);
             RunDestroys();
         }
