@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 
 namespace Our {
-	[AttributeUsage(AttributeTargets.Property)]
+	[AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
 	public class RangeLimitsAttribute : PropertyAttribute {
 		const string TAG = "RangeLimitsAttribute: ";
 		public float MinValue { get; private set; }

@@ -9,7 +9,7 @@ public class LinearAnimation : LinearAnimationBase
 {
 public delegate void OnProgressFunc(float progress);
 
-public LinearAnimation(bool useRealTime) : base(useRealTime)
+public LinearAnimation(bool useUnscaledTimer) : base(useUnscaledTimer)
 {
 }
 

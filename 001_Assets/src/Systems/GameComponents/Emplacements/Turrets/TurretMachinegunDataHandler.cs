@@ -103,7 +103,7 @@ namespace Our
             {
                 base.GetPropertyValues(values);
 
-                values[(int)MyDataStatEffectID.TurretMG_TargetSpeedModifier] = _TargetSpeedModificator;
+                values[(int)PropertyType.SpeedModificator] = _TargetSpeedModificator;
             }
         }
 

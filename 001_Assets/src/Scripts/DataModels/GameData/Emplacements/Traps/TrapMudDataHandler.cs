@@ -148,8 +148,8 @@ namespace Our
             {
                 base.GetPropertyValues(values);
 
-                values[(int)MyDataStatEffectID.TrapMud_SpeedModificator] = _SpeedModificator;
-                values[(int)MyDataStatEffectID.TrapMud_Duration] = _Duration;
+                values[(int)PropertyType.SpeedModificator] = _SpeedModificator;
+                values[(int)PropertyType.Duration] = _Duration;
             }
         }
 

@@ -133,7 +133,7 @@ namespace Our
             {
                 base.GetPropertyValues(values);
 
-                values[(int)MyDataStatEffectID.TurretACIDLOBBER_ProjectileSpeed] = _ProjectileTravelSpeed;
+                values[(int)PropertyType.ProjectileTravelSpeed] = _ProjectileTravelSpeed;
             }
         }
 

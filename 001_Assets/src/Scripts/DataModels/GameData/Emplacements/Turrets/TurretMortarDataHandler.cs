@@ -140,8 +140,8 @@ namespace Our
             public override void GetPropertyValues(List<float> values)
             {
                 base.GetPropertyValues(values);
-                values[(int)MyDataStatEffectID.Mortar_ProjectileSpeed] = _ProjectileTravelSpeed;
-                values[(int)MyDataStatEffectID.Mortar_SplashDamageCoefficient] = _SplashDamageCoefficient;
+                values[(int)PropertyType.ProjectileTravelSpeed] = _ProjectileTravelSpeed;
+                values[(int)PropertyType.SplashDamageCoefficient] = _SplashDamageCoefficient;
 
             }
         }
