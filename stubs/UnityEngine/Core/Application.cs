@@ -30,6 +30,8 @@ namespace UnityEngine
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; }
+        /// <summary>Reachable unless a test sets it otherwise.</summary>
+        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static bool isQuitRequested { get; private set; }
         public static string lastOpenedURL { get; private set; }
 
@@ -63,6 +65,8 @@ namespace UnityEngine
             logMessageReceived?.Invoke(condition, stackTrace, type);
         }
     }
+
+    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
 
     public enum SystemLanguage
     {

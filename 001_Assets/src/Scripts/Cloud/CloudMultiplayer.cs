@@ -29,7 +29,8 @@ namespace Our
 		public enum Result
 		{
 			Win,
-			Loss
+			Loss,
+			Lost = Loss
 		}
 
 		public CloudMultiplayer()

@@ -31,6 +31,16 @@ public class CloudGameMessage {
 		LinkSaveData,
 		ClearDefenseHistory,
 		EventBatch,
+
+		// Names the game's callers use for the same messages.
+		ReadGameState = GetSaveData,
+		WriteGameState = SetSaveData,
+		MergeGameState = LinkSaveData,
+		StartMatchmaking = Matchmaking,
+		MatchData = Battle,
+		ClearMatchHistory = ClearDefenseHistory,
+		POST_AUTH = GetPostAuthInfo,
+		PURCHASER = Ping,
     }
 
 	// -------------------------------------------------------------

@@ -13,6 +13,8 @@ namespace Our
 		{
 			Apple = 0,
 			Google,
+			AppStore = Apple,
+			GooglePlay = Google,
 		}
 
 		[JsonProperty] 
