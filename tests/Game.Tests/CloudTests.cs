@@ -1,0 +1,222 @@
+using System;
+using System.Diagnostics;
+using System.Threading;
+using DalviVex;
+using Newtonsoft.Json.Linq;
+using Our;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The cloud client and the game's cloud layer against the server stand-in on a free loopback port.</summary>
+    public class CloudTests : EngineTest
+    {
+        private const GCRetCode None = (GCRetCode)1;
+        private readonly CloudServer.Server _Server = new CloudServer.Server();
+
+        public CloudTests()
+        {
+            _Server.Start();
+            Environment.SetEnvironmentVariable(QuanolixCloud.ServerSetting, _Server.Address);
+            GCRetCode init = GCRetCode.ERROR;
+            Create<Cloud>().Initalise(code => init = code);
+            Assert.True(Wait(() => init == GCRetCode.INITIALISED));
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            _Server.Dispose();
+        }
+
+        // Steps frames while the worker thread talks to the server.
+        private static bool Wait(Func<bool> condition)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition() && watch.ElapsedMilliseconds < 10000)
+            {
+                EngineLoop.Step();
+                Thread.Sleep(1);
+            }
+            return condition();
+        }
+
+        private static GCRetCode SignIn(string device)
+        {
+            GCRetCode result = None;
+            CloudUserRequest.CreateOrAuthenticate(GCLogInType.DEVICEID, device, null, code => result = code);
+            Assert.True(Wait(() => result != None));
+            return result;
+        }
+
+        private static object Send(CloudGameMessage.Type type, object data, out GCRetCode code)
+        {
+            object reply = null;
+            GCRetCode result = None;
+            new CloudGameMessage(type, data, (t, c, d) => { result = c; reply = d; }).Send();
+            Assert.True(Wait(() => result != None));
+            code = result;
+            return reply;
+        }
+
+        // D58: the account client creates and signs in a user, keeps a session and stores the user name.
+        [Fact]
+        public void UserModuleSignsInAndKeepsUserName()
+        {
+            UserModule users = QuanolixCloud.GetUserModule();
+            string name = null, auth = null;
+            GCRetCode last = GCRetCode.ERROR;
+            users.CreateOrAuthenticate(GCLogInType.GCLogInType_Email, "ann@example.com", null, json => auth = json, (c, m) => last = c);
+            Assert.True(Wait(() => users.IsLoggedIn() && last == GCRetCode.OK));
+            Assert.Contains("\"sess\"", auth);
+
+            users.SetUserName("Ann", (c, m) => users.GetUserName((key, value) => name = value));
+            Assert.True(Wait(() => name != null));
+            Assert.Equal("Ann", name);
+
+            last = GCRetCode.ERROR;
+            users.CheckSession((c, m) => last = c);
+            Assert.True(Wait(() => last == GCRetCode.OK));
+        }
+
+        // C49: create-or-sign-in, log out, then sign in again to the same user.
+        [Fact]
+        public void CloudUserRequestSignsInLogsOutAndSignsInAgain()
+        {
+            bool authenticated = false;
+            Cloud.Get().OnUserAuthenticated += () => authenticated = true;
+            Assert.Equal(GCRetCode.OK, SignIn("device-1"));
+            Assert.True(authenticated && Cloud.Get().IsAuthenticated());
+            string uid = Cloud.Get().AuthenticatedUser.UserID;
+
+            GCRetCode logout = GCRetCode.ERROR;
+            CloudUserRequest.LogOut(code => logout = code);
+            Assert.True(Wait(() => logout == GCRetCode.OK));
+            Assert.False(Cloud.Get().IsAuthenticated());
+
+            GCRetCode auth = GCRetCode.ERROR;
+            CloudUserRequest.Authenticate(GCLogInType.DEVICEID, "device-1", null, code => auth = code);
+            Assert.True(Wait(() => auth == GCRetCode.OK));
+            Assert.Equal(uid, Cloud.Get().AuthenticatedUser.UserID);
+        }
+
+        // Error path: signing in while already signed in is refused.
+        [Fact]
+        public void SigningInTwiceIsAConflict()
+        {
+            Assert.Equal(GCRetCode.OK, SignIn("device-2"));
+            Assert.Equal(GCRetCode.CONFLICT, SignIn("device-2"));
+        }
+
+        // Error path: an expired session found by the session check raises the game's session-expired event.
+        [Fact]
+        public void ExpiredSessionRaisesSessionExpired()
+        {
+            bool expired = false;
+            Cloud.Get().OnSessionExpired += () => expired = true;
+            SignIn("device-3");
+            _Server.SessionLifetime = TimeSpan.Zero;
+            Thread.Sleep(20);
+            QuanolixCloud.GetUserModule().CheckSession((code, message) => Cloud.Get().GlobalEventHandler(code, false));
+            Assert.True(Wait(() => expired));
+        }
+
+        // A51: a game message goes to the server and its reply comes back; no network short-circuits.
+        [Fact]
+        public void GameMessageRoundTripAndNoNetwork()
+        {
+            SignIn("device-4");
+            GCRetCode code;
+            object reply = Send(CloudGameMessage.Type.Test, new JObject(new JProperty("hello", 7)), out code);
+            Assert.Equal(GCRetCode.OK, code);
+            Assert.Equal(7, (int)JObject.Parse((string)reply)["hello"]);
+
+            Application.internetReachability = NetworkReachability.NotReachable;
+            try
+            {
+                Send(CloudGameMessage.Type.Ping, null, out code);
+                Assert.Equal(GCRetCode.NoInternetConnection, code);
+            }
+            finally
+            {
+                Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            }
+        }
+
+        // B45: queued messages go in one batch; each gets its own reply, in order.
+        [Fact]
+        public void QueueSendsBatchWithPerMessageReplies()
+        {
+            SignIn("device-5");
+            Create<CloudGameMessageQueue>();
+            JToken saved = null;
+            bool written = false, finished = false;
+            JObject save = new JObject(new JProperty("Data", new JObject(new JProperty("CommanderLevel", 4))));
+            new CloudGameMessage(CloudGameMessage.Type.WriteGameState, save, (t, c, d) => written = c == GCRetCode.OK).Enqueue();
+            new CloudGameMessage(CloudGameMessage.Type.ReadGameState, (t, c, d) => saved = (JToken)d).Enqueue();
+            CloudGameMessageQueue.Dispatch(() => finished = true);
+
+            Assert.True(Wait(() => finished && saved != null));
+            Assert.True(written);
+            Assert.Equal(4, (int)saved["Data"]["CommanderLevel"]);
+        }
+
+        // B46: user data set then read back; a key never set answers no data.
+        [Fact]
+        public void DataRequestSetsAndGetsUserData()
+        {
+            SignIn("device-6");
+            GCRetCode set = GCRetCode.ERROR;
+            CloudDataRequest.SetUserData("rank", "major", (key, code) => set = code);
+            Assert.True(Wait(() => set == GCRetCode.OK));
+
+            string value = null;
+            GCRetCode missing = GCRetCode.ERROR;
+            CloudDataRequest.GetUserData("rank", (code, key, data) => value = data);
+            CloudDataRequest.GetUserData("medals", (code, key, data) => missing = code);
+            Assert.True(Wait(() => value != null && missing != GCRetCode.ERROR));
+            Assert.Equal("major", value);
+            Assert.Equal(GCRetCode.NO_DATA, missing);
+        }
+
+        // B47: the server's clock, read through the game's request.
+        [Fact]
+        public void ServerTimeRequestReturnsServerClock()
+        {
+            GCRetCode result = GCRetCode.ERROR;
+            DateTime time = DateTime.MinValue;
+            CloudGetServerTimeRequest.Get((code, utc) => { result = code; time = utc; });
+            Assert.True(Wait(() => result == GCRetCode.OK));
+            Assert.InRange((time - DateTime.UtcNow).TotalSeconds, -5, 5);
+        }
+
+        // B48: an opponent from the matchmaking JSON; one without a defense grid is skipped.
+        [Fact]
+        public void MatchmakingPlayerFromJson()
+        {
+            JObject json = JObject.Parse("{\"id\":1001,\"name\":\"\",\"score\":12,\"coins\":300,\"grid\":\"g1\",\"levels\":{\"turret\":3}}");
+            CloudMatchmakingPlayer player = CloudMatchmakingPlayer.CreateFromJSON(json);
+            Assert.Equal("COMMANDER", player.PlayerName);
+            Assert.Equal(12, player.VictoryPoints);
+            Assert.Equal(300, player.GainedCoins);
+            Assert.Equal(3, player.EmplacementLevels["turret"]);
+            Assert.Null(CloudMatchmakingPlayer.CreateFromJSON(JObject.Parse("{\"id\":1002}")));
+        }
+
+        // B49: the receipt payload the server checks; an unpaid purchase is not valid until the store marks it paid.
+        [Fact]
+        public void ReceiptPayloadIsCheckedByServer()
+        {
+            SignIn("device-7");
+            CloudIAPReceiptData receipt = CloudIAPReceiptData.FromJson(
+                new CloudIAPReceiptData(CloudIAPReceiptData.IAPStore.GooglePlay, "u", "gems", "order-1", "r").ToJson().ToString());
+            Assert.True(receipt.IsValid());
+
+            GCRetCode code;
+            Assert.Contains("\"_Valid\":false", (string)Send(CloudGameMessage.Type.ProcessPurchaseGoogle, receipt.ToJson(), out code));
+            _Server.MarkPurchasePaid("order-1");
+            Assert.Contains("\"_Valid\":true", (string)Send(CloudGameMessage.Type.ProcessPurchaseGoogle, receipt.ToJson(), out code));
+        }
+    }
+}
