@@ -393,6 +393,23 @@ namespace Our
 			transform.position = transform.position + posOffset;
 		}
 
+		// Bounds (x, z) of where the corners of the camera view meet the map plane
+		private void GetWorldFrustumBoundsOnMapPlane(out Vector2 viewMaxBounds, out Vector2 viewMinBounds)
+		{
+			Plane mapPlane = new Plane(Vector3.up, Vector3.zero);
+			viewMaxBounds = new Vector2(float.MinValue, float.MinValue);
+			viewMinBounds = new Vector2(float.MaxValue, float.MaxValue);
+			for(int corner = 0; corner < 4; corner++)
+			{
+				Ray ray = GetComponent<Camera>().ViewportPointToRay(new Vector3(corner % 2, corner / 2, 0));
+				float enter;
+				mapPlane.Raycast(ray, out enter);
+				Vector3 point = ray.GetPoint(enter);
+				viewMaxBounds = new Vector2(Mathf.Max(viewMaxBounds.x, point.x), Mathf.Max(viewMaxBounds.y, point.z));
+				viewMinBounds = new Vector2(Mathf.Min(viewMinBounds.x, point.x), Mathf.Min(viewMinBounds.y, point.z));
+			}
+		}
+
 		void OnDrawGizmosSelected()
 		{
 			if(_MilitaryBaseBounds.Count == 0)

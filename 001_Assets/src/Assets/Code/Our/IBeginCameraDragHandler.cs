@@ -1,0 +1,8 @@
+using UnityEngine.EventSystems;
+
+namespace Our{
+	public interface IBeginCameraDragHandler : IEventSystemHandler
+	{
+		void OnBeginCameraDrag (PointerEventData eventData);
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine.EventSystems;
+
+namespace Our{
+	public interface ICameraDragHandler : IEventSystemHandler
+	{
+		void OnCameraDrag (PointerEventData eventData);
+	}
+}
