@@ -164,7 +164,7 @@ namespace Our
 				UpdateEventData();
 				ExecuteEvents.Execute(_CameraDragHandler, _CachedPointerEventData, CameraDragEvents.cameraDragHandler);
 			}
-			else if (ShouldStartDrag(_PressPosition, _CurrentPosition, base.eventSystem.pixelDragThreshold))
+			else if (ShouldStartDrag(_PressPosition, touch.position, base.eventSystem.pixelDragThreshold))
 			{
 				_DragState = CanStartDragOnComponent(base.eventSystem.currentSelectedGameObject) ? CameraDragState.Dragging : CameraDragState.Canceled;
 
