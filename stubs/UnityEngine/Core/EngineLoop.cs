@@ -99,6 +99,9 @@ namespace UnityEngine
             return condition();
         }
 
+        /// <summary>Raised by Reset, so the stand-ins of outside services forget their state too.</summary>
+        public static event Action Resetting;
+
         /// <summary>Destroys every object and forgets queued work: a fresh engine for the next test.</summary>
         public static void Reset()
         {
@@ -116,6 +119,8 @@ namespace UnityEngine
             CurrentSceneHandle = ActiveSceneHandle = 0;
             Time.ResetClock();
             Input.ResetAll();
+            Social.Active = null;
+            Resetting?.Invoke();
         }
 
         /// <summary>Sends OnApplicationPause / OnApplicationFocus as the device would on leaving or entering the app.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Social: a sign-in service that is never available, so the local user stays unauthenticated and every request reports false.
+// Stand-in for Unity's Social: by default a sign-in service that is never available (the local user stays unauthenticated, every request reports false); a plugin set as Active serves the local user instead.
 using System;
 using UnityEngine.SocialPlatforms;
 
@@ -23,7 +23,10 @@ namespace UnityEngine
 
         static readonly ILocalUser s_LocalUser = new OfflineUser();
 
-        public static ILocalUser localUser { get { return s_LocalUser; } }
+        /// <summary>The platform behind the API (a plugin sets itself here); null means none.</summary>
+        public static ISocialPlatform Active { get; set; }
+
+        public static ILocalUser localUser { get { return Active != null ? Active.localUser : s_LocalUser; } }
 
         public static void ReportScore(long score, string board, Action<bool> callback) { callback?.Invoke(false); }
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback) { callback?.Invoke(false); }

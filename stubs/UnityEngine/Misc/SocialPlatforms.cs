@@ -23,4 +23,9 @@ namespace UnityEngine.SocialPlatforms
         bool authenticated { get; }
         bool underage { get; }
     }
+
+    public interface ISocialPlatform
+    {
+        ILocalUser localUser { get; }
+    }
 }

@@ -180,7 +180,7 @@ public class IAPManager : MonoBehaviour
 
 	static void PingCloudAndExecutePurchase(string sku,IAPClientInterface.PurchaseResult result)
 	{
-		CloudGameMessage gameMessage = new CloudGameMessage(CloudGameMessage.Type.PURCHASER, delegate(CloudGameMessage.Type type, DalviVex.GCRetCode retCode, object data) {
+		CloudGameMessage gameMessage = new CloudGameMessage(CloudGameMessage.Type.Ping, delegate(CloudGameMessage.Type type, DalviVex.GCRetCode retCode, object data) {
 			
 			if(retCode == DalviVex.GCRetCode.SUCCESS)
 			{

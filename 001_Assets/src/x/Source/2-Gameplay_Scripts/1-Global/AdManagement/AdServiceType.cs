@@ -1,0 +1,7 @@
+namespace Our
+{
+    public enum AdServiceType
+    {
+        SUPERSONIC = 0
+    }
+}
