@@ -8,7 +8,7 @@ using System;
 /// for easiest choosing and instead of writing the number of collider (for instance), one can write something like "second_box_collider",
 /// which may be more readable, if setting for each action choice in game would be set manually.
 /// </summary>
-public class RequiredComponentIDAttribute : PropertyAttribute
+public class RequiredComponentIDAttribute : ComponentIDAttribute
 {
     // Type of component that was chosen with this attribute - one of the types that this generated string represents
     public Type _RequiredType;
@@ -21,9 +21,18 @@ public class RequiredComponentIDAttribute : PropertyAttribute
         _AllowEditing = false;
     }
 
-    public RequiredComponentIDAttribute(Type requiredType, bool allowInspectorEditing)
+    public RequiredComponentIDAttribute(Type requiredType, bool allowInspectorEditing = false, bool canBeNull = false, bool isOptional = false, bool isReadOnly = false, bool allowedInChildrenOnly = false)
     {
         _RequiredType = requiredType;
         _AllowEditing = allowInspectorEditing;
+        if (canBeNull || isOptional) _Options |= Options.OptionOptional;
+        if (isReadOnly) _Options |= Options.OptionReadOnly;
+        if (allowedInChildrenOnly) _Options |= Options.OptionChildrenOnly;
+    }
+
+    public RequiredComponentIDAttribute(Type requiredType, Options options)
+    {
+        _RequiredType = requiredType;
+        _Options = options;
     }
 }

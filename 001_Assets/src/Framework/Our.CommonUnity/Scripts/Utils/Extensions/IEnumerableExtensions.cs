@@ -52,5 +52,26 @@ namespace Our
 
 			return found;
         }
+
+		//------------------------------------------
+		public static int CalculateCount<T>(this IEnumerable<T> collection, System.Predicate<T> match)
+		{
+			int count = 0;
+
+			foreach (T item in collection)
+			{
+				if (match(item))
+					count++;
+			}
+
+			return count;
+		}
+
+		//------------------------------------------
+		public static void ForEach<T>(this IEnumerable<T> collection, System.Action<T> action)
+		{
+			foreach (T item in collection)
+				action(item);
+		}
     }
 }

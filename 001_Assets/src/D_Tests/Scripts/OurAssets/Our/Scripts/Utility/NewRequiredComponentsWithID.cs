@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 namespace Our
@@ -128,6 +129,11 @@ namespace Our
 
         private ComponentIDInfo FindStoredComponent(string componentID)
         {
+            if(!_Initialized)
+            {
+                RegisterRequiredComponents();
+            }
+
             for(var q = 0; q < _ComponentsWithID.Count; q++)
             {
                 if((_ComponentsWithID[q]._ID.Length == componentID.Length) && (_ComponentsWithID[q]._ID == componentID))
@@ -137,6 +143,44 @@ namespace Our
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// Registers the components named by the [RequiredComponentID] string fields of the behaviours on this object,
+        /// as the editor did before the scene was saved.
+        /// </summary>
+        private void RegisterRequiredComponents()
+        {
+            _Initialized = true;
+            foreach(var behaviour in GetComponents<MonoBehaviour>())
+            {
+                for(var type = behaviour.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+                {
+                    foreach(var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        var attribute = (RequiredComponentIDAttribute)Attribute.GetCustomAttribute(field, typeof(RequiredComponentIDAttribute));
+                        var ID = attribute != null ? field.GetValue(behaviour) as string : null;
+                        if(string.IsNullOrEmpty(ID) || FindStoredComponent(ID) != null)
+                        {
+                            continue;
+                        }
+
+                        var components = UnityGuiUtils.GetComponentsWithID(gameObject, ID, attribute._RequiredType, attribute.AllowedInChildrenOnly);
+                        if(components.Count <= 0)
+                        {
+                            if(!attribute.IsOptional)
+                            {
+                                Debug.LogError(TAG + "Required " + attribute._RequiredType.Name + " with ID: " + ID + " (" + type.Name + "." + field.Name + ") not found on object: " + gameObject.name + "!");
+                            }
+                            continue;
+                        }
+
+                        var componentWithIDInfo = new ComponentIDInfo(attribute._RequiredType, ID, components[0]);
+                        componentWithIDInfo._Components = components;
+                        _ComponentsWithID.Add(componentWithIDInfo);
+                    }
+                }
+            }
         }
     }
 }

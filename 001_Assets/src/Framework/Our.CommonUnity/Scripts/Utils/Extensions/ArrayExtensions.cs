@@ -1,0 +1,40 @@
+namespace Our
+{
+	public static class ArrayExtensions
+	{
+		private const string TAG = "ArrayExtensions: ";
+
+
+		//******************************************
+		public static bool IsEmptyOrNull<T>(this T[] array)
+		{
+			return array == null || array.Length == 0;
+		}
+		//------------------------------------------
+		public static int IndexOf<T>(this T[] array, T item)
+		{
+			return System.Array.IndexOf(array, item);
+		}
+		//------------------------------------------
+		/// <summary>An index found by IndexOf and the like: not -1 (nor any negative).</summary>
+		public static bool IsValidIndex(this int index)
+		{
+			return index >= 0;
+		}
+		//------------------------------------------
+		public static string[] GetTypeNameList<T>(this T[] objectList) where T : class
+		{
+			string[] stringArray = null;
+
+			if (objectList != null && objectList.Length > 0)
+			{
+				stringArray = new string[objectList.Length];
+
+				for (int ii = 0; ii < objectList.Length; ++ii)
+					stringArray[ii] = objectList[ii].GetType().Name;
+			}
+
+			return stringArray;
+		}
+	}
+}
