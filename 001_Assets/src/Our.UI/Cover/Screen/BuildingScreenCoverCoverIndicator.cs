@@ -7,7 +7,7 @@ using UnityEngine.Events;
 
 namespace Our.UI
 {
-    [RequireComponent(typeof(Our.UI.NewRequiredComponentsWithID))]
+    [RequireComponent(typeof(Our.NewRequiredComponentsWithID))]
     public class BuildingScreenCoverCoverIndicator : GuiDataComponentBase
     {
         [Serializable]
