@@ -118,6 +118,40 @@ namespace Our
 			return parent.InverseTransformPoint(transform.position);
 		}
 		//------------------------------------------
+		public static void DrawSprite(Sprite sprite)
+		{
+			DrawSprite(sprite, sprite.rect.width, sprite.rect.height);
+		}
+		//------------------------------------------
+		public static void DrawSprite(Sprite sprite, float width, float height)
+		{
+			DrawSubTexture(sprite.texture, width, height, sprite.CalcTexCoords(), true);
+		}
+		//------------------------------------------
+		public static void DrawSubTexture(Texture2D texture, float width, float height, Rect texCoords, bool fixAspectRatio)
+		{
+			DrawSubTexture(texture, GUILayoutUtility.GetRect(width, height), texCoords, fixAspectRatio);
+		}
+		//------------------------------------------
+		public static void DrawSubTexture(Texture2D texture, Rect rect, Rect texCoords, bool fixAspectRatio)
+		{
+			if (fixAspectRatio)
+				rect = rect.FixAspectRatio(texture.CalcRectFromTexCoords(texCoords), false);
+
+			GUI.DrawTextureWithTexCoords(rect, texture, texCoords);
+		}
+		//------------------------------------------
+		/// <summary>A search field with a clear button; returns the edited search string.</summary>
+		public static string DrawSearchBar(string searchString)
+		{
+			GUILayout.BeginHorizontal();
+			searchString = GUI.TextField(GUILayoutUtility.GetRect(200.0f, 18.0f), searchString);
+			if (GUILayout.Button("x", GUILayout.Width(20.0f)))
+				searchString = string.Empty;
+			GUILayout.EndHorizontal();
+			return searchString;
+		}
+		//------------------------------------------
 		public static string GetFormattedTimeString(int seconds)
 		{
 			return TimeUtils.FormatDynamicTime(seconds);

@@ -31,6 +31,18 @@ namespace Our
 		}
 
 
+		//------------------------------------------
+		/// <summary>The positions of the path's children, in their order.</summary>
+		public static Vector2[] GetWayPointsFromPath(this Transform path)
+		{
+			Vector2[] wayPoints = new Vector2[path.childCount];
+			for (int ii = 0; ii < wayPoints.Length; ++ii)
+				wayPoints[ii] = path.GetChild(ii).position;
+
+			return wayPoints;
+		}
+
+
 		//******************************************
 		/// <summary>Sets the hide flags of the game objects below the transform (and of its own if includeSelf); filter, when given, picks which.</summary>
 		public static void SetHideFlagsRecursively(this Transform transform, HideFlags hideFlags, bool includeSelf, System.Predicate<Transform> filter)

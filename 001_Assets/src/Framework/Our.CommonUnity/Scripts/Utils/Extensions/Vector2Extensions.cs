@@ -24,5 +24,10 @@ namespace Our
 		{
 			return Mathf.Approximately(lhs.x, rhs.x) && Mathf.Approximately(lhs.y, rhs.y);
 		}
+		//------------------------------------------
+		public static bool IsIn(this Vector2 position, Rect area)
+		{
+			return area.Contains(position);
+		}
 	}
 }
