@@ -56,7 +56,7 @@ namespace Our
 
 
 		//******************************************
-		public static void BindButton(Component screen, string buttonID, System.Action onClicked)
+		public static void BindButton(this Component screen, string buttonID, System.Action onClicked)
 		{
 			Button button = screen.GetComponent<NewRequiredComponentsWithID>().GetRegisteredComponent<Button>(buttonID);
 			if (button != null)
@@ -66,7 +66,7 @@ namespace Our
 			}
 		}
 		//------------------------------------------
-		public static void UnBindButton(Component screen, string buttonID)
+		public static void UnBindButton(this Component screen, string buttonID)
 		{
 			Button button = screen.GetComponent<NewRequiredComponentsWithID>().GetRegisteredComponent<Button>(buttonID);
 			if (button != null)
@@ -113,7 +113,7 @@ namespace Our
 		}
 		//------------------------------------------
 		/// <summary>Position of the transform expressed in the local space of the parent.</summary>
-		public static Vector3 TransformWorldPosToParentRelativePos(Transform transform, Transform parent)
+		public static Vector3 TransformWorldPosToParentRelativePos(this Transform transform, Transform parent)
 		{
 			return parent.InverseTransformPoint(transform.position);
 		}

@@ -16,10 +16,9 @@ namespace Our
 			return System.Array.IndexOf(array, item);
 		}
 		//------------------------------------------
-		/// <summary>An index found by IndexOf and the like: not -1 (nor any negative).</summary>
-		public static bool IsValidIndex(this int index)
+		public static bool IsValidIndex<T>(this T[] array, int index)
 		{
-			return index >= 0;
+			return array != null && index >= 0 && index < array.Length;
 		}
 		//------------------------------------------
 		public static string[] GetTypeNameList<T>(this T[] objectList) where T : class

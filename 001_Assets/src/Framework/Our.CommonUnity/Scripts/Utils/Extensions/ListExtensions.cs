@@ -14,6 +14,11 @@ namespace Our
 			return collection == null || collection.Count == 0;
 		}
 		//------------------------------------------
+		public static bool IsValidIndex<T>(this List<T> list, int index)
+		{
+			return list != null && index >= 0 && index < list.Count;
+		}
+		//------------------------------------------
 		/// <summary>Adds the item unless the list already holds it; returns true when added.</summary>
 		public static bool AddWithoutDuplicate<T>(this List<T> list, T item)
 		{
