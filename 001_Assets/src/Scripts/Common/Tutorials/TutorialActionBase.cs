@@ -123,6 +123,14 @@ namespace Our
         {
         }
 
+        /// <summary>
+        /// Sets the state, as the actions that report through SetState expect.
+        /// </summary>
+        protected virtual void SetState(ActionState state)
+        {
+            CurrentState = state;
+        }
+
 		#endregion
 	}
 }
