@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace Our
 {
-    public class GameSaveController : MonoBehaviour, ICloudGameSave
+    public class GameSaveController : MonoBehaviour, ICloudGameSave, IGameSave
     {
         private const string TAG = "GameSaveController: ";// Used for debug logging.
 
@@ -177,6 +177,11 @@ namespace Our
         }
 
         #region IGameSave
+
+        public void SetValue<T>(string key, T value)
+        {
+            _CurrentGameSave.SetValue(key, value);
+        }
 
         public void SetString(string key, string val)
         {

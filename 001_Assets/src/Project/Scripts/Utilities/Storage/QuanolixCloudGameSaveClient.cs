@@ -4,7 +4,7 @@ using System.Collections.Generic;
 	
 namespace Our
 {
-	public class QuanolixCloudGameSaveClient : MonoBehaviour, ICloudGameSave
+	public class QuanolixCloudGameSaveClient : MonoBehaviour, ICloudGameSave, IGameSave
     {
         private const string TAG = "QuanolixCloudGameSaveClient: ";// Used for debug logging.
 
@@ -45,6 +45,12 @@ namespace Our
         {
             string localStorageDirPath =  GetLocalSaveDirectory();
 		    FileUtils.Get().DeleteAllFilesInDirectory(localStorageDirPath, false);
+        }
+
+        public void SetValue<T>(string key, T value)
+        {
+            _PlayerData.SetValue(key, value);
+            _PlayerDataToSend.SetValue(key, value);
         }
 
 		public void SetString(string key, string val)

@@ -20,6 +20,19 @@ namespace Our
             _Records.Clear();
         }
 
+        public void SetValue<T>(string key, T value)
+        {
+            object val = value;
+            if (val is int || val is long)
+                SetInt(key, System.Convert.ToInt64(val));
+            else if (val is float)
+                SetFloat(key, (float)val);
+            else if (val is double)
+                SetDouble(key, (double)val);
+            else
+                SetString(key, System.Convert.ToString(val));
+        }
+
         public void SetString(string key, string val)
         {
             CacheValue(key, val);
