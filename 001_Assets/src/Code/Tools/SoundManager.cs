@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.Audio;
 
 using System.Collections.Generic;
+using Quanolix.Utility;
 
 namespace Our
 {

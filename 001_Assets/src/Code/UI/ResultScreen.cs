@@ -3,6 +3,7 @@ using DalviVex;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
+using Quanolix.Utility;
 
 namespace Our.UI
 {

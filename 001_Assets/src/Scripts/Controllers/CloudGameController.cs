@@ -3,6 +3,7 @@ using UnityEngine;
 using DalviVex;
 using Our;
 using Our.UI;
+using Quanolix.Utility;
 
 
 namespace Our

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems; //required when using Event data.
+using Quanolix.Utility;
 
 namespace Our
 {

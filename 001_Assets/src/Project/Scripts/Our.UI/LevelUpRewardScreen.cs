@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
+using Quanolix.Utility;
 
 namespace Our.UI
 {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Our.UI;
+using Quanolix.Utility;
 
 namespace Our
 {

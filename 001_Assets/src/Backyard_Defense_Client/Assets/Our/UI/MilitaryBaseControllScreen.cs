@@ -4,6 +4,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 
 using Image = UnityEngine.UI.Image;
+using Quanolix.Utility;
 
 namespace Our.UI
 {

@@ -6,6 +6,7 @@ using System.Linq;
 using Our;
 using Maths;
 using Our.UI;
+using Quanolix.Utility;
 
 namespace Our.UI
 {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Quanolix.Utility;
 
 namespace Our
 {

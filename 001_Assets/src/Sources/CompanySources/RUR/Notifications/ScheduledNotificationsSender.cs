@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using Quanolix.Utility;
 
 namespace Our
 {

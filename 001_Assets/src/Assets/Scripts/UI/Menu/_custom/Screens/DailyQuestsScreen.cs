@@ -1,3 +1,5 @@
+using Quanolix.Utility;
+
 namespace Our.UI
 {
     using System;

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Quanolix.Utility;
 
 namespace Our.UI
 {
