@@ -88,10 +88,10 @@ public class AnimBehaviourBase : StateMachineBehaviour
     {
         if (action is MissionEndAction)
         {
-            if (((MissionEndAction)action).Result.EndState == MissionEndState.Win)
+            if (((MissionEndAction)action).Result.EndState == EndGameResult.EndGameState.PlayerWon)
                 Controller.Owner.AudioHandler.PlayVictory();
 
-            return (((MissionEndAction)action).Result.EndState == MissionEndState.Win) ? "TriggerWin" : "TriggerLose";
+            return (((MissionEndAction)action).Result.EndState == EndGameResult.EndGameState.PlayerWon) ? "TriggerWin" : "TriggerLose";
         }
 
         return (Controller.Owner.Outer.GetCurrentCover() == null) ? "TriggerDeathNormal" : "TriggerDeathCover";

@@ -1,0 +1,8 @@
+namespace Our
+{
+	public enum SoldierType
+	{
+		None,
+		Machinegunner
+	}
+}

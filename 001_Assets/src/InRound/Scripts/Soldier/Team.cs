@@ -1,0 +1,9 @@
+public enum Team
+{
+	None,
+	Friendly,
+	Enemy,
+	Both,
+	Neutral = None,
+	Undefined = None
+}

@@ -1,0 +1,8 @@
+namespace Our
+{
+    public enum EffectType
+    {
+        Particles,
+        Shooting
+    }
+}

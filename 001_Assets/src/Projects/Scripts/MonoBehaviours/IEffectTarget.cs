@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Our
+{
+    public interface IEffectTarget
+    {
+        Transform GetEffectTargetTransform(EffectType effectType);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Our
+{
+    public enum ExplosionFalloffType
+    {
+        PointDamage,
+        Linear,
+        LinearSquare
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Our
+{
+    public interface IDamager
+    {
+        float GetDamageOverDistance(MonoBehaviour target);
+        float GetDamageOverDistance(int distance);
+    }
+}
