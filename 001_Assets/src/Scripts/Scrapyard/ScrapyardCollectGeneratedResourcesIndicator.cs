@@ -60,8 +60,8 @@ namespace Our
 			{
 				List<Transform> currencyIndicatorParents = new List<Transform>();
 				currencyIndicatorParents.SetSize(SoftCurrency.Count);
-				currencyIndicatorParents[(int)SoftCurrency.Type.Coins] = _CoinsIndicatorParent;
-				currencyIndicatorParents[(int)SoftCurrency.Type.Resources] = _ResourcesIndicatorParent;
+				currencyIndicatorParents[(int)SoftCurrencyType.Coins] = _CoinsIndicatorParent;
+				currencyIndicatorParents[(int)SoftCurrencyType.Resources] = _ResourcesIndicatorParent;
 			
 				_ScrapyardBuildingDataHandler.CollectGeneratedResources(currencyIndicatorParents);
 			}

@@ -137,7 +137,7 @@ namespace Our
             {
                 base.GetPropertyValues(values);
 
-                values[(int)EmplacementPropertyIndexValues.PropertyIdx_Damage]              = _Damage;
+                values[(int)PropertyType.Damage]              = _Damage;
             }
         }
 

@@ -178,10 +178,10 @@ namespace Our
             {
                 base.GetPropertyValues(values);
 
-                values[(int)EmplacementPropertyIndexValues.PropertyIdx_Damage]                    = _Damage;
-                values[(int)EmplacementPropertyIndexValues.PropertyIdx_Cost_RequiredPowerLevel]   = _RequiredPowerLevel;
-                values[(int)EmplacementPropertyIndexValues.PropertyIdx_Distance_MaxRange]         = MaxRange;
-                values[(int)EmplacementPropertyIndexValues.PropertyIdx_Distance_RetargetInterval] = _RetargetingIntervalSeconds;
+                values[(int)PropertyType.Damage]                    = _Damage;
+                values[(int)PropertyType.Power]   = _RequiredPowerLevel;
+                values[(int)PropertyType.Range]         = MaxRange;
+                values[(int)PropertyType.RetargetingIntervalSeconds] = _RetargetingIntervalSeconds;
             }
 
             public float CalcDamageOverDistance(int distance)

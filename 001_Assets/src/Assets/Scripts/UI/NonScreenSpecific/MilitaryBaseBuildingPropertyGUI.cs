@@ -60,8 +60,8 @@ namespace Our.UI
 			if(Data != null)
 			{
 				// Initialize UI components visuals with the data
-				_PropertyNameText.text = BuildingGUIProperty._Config._Name;
-				_PropertyIconImage.sprite = BuildingGUIProperty._Config._Icon;
+				_PropertyNameText.text = BuildingGUIProperty._Configuration._Name;
+				_PropertyIconImage.sprite = BuildingGUIProperty._Configuration._Icon;
 				_PropertyValueText.text = BuildingGUIProperty.FormatValue();
 			}
 		}
