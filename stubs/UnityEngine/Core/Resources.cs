@@ -21,6 +21,7 @@ namespace UnityEngine
         public static readonly Dictionary<Type, Func<string, Type, Object>> Loaders = new Dictionary<Type, Func<string, Type, Object>>
         {
             { typeof(TextAsset), (file, type) => new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) } },
+            { typeof(ScriptableObject), ScriptableObjectAsset.Load },
         };
 
         static IEnumerable<string> Candidates(string path)

@@ -85,7 +85,7 @@ namespace Our
 
         public string PowerGeneratorName
 		{
-			get { return base.EmplacementName; }
+			get { return EmplacementName; }
 		}
 			
         // ----------------------------------------------------------------------------------------
@@ -99,7 +99,7 @@ namespace Our
 
 		public int MaxPowerGeneratorLevel
 		{
-			get { return base.MaxEmplacementLevel; }
+			get { return MaxEmplacementLevel; }
 		}
 
         // ========================================================================================

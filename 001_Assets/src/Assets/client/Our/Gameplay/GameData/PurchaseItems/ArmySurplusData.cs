@@ -213,7 +213,7 @@ namespace Our
             int currentDay = 0;
             if (IsRunning())
             {
-                long currentTime = GameDataTimer.GetServerTimestamp();
+                long currentTime = (long)GameDataTimer.GetServerTimestamp();
                 currentDay = (int)((currentTime - _CurrentStartTime) / 86400) + 1;
 
                 if (currentDay > DaysToCollect)
@@ -302,7 +302,7 @@ namespace Our
             if (success)
             {
                 // First we fetch the current time.
-                long currentTime = GameDataTimer.GetServerTimestamp();
+                long currentTime = (long)GameDataTimer.GetServerTimestamp();
 
                 // Then we calculate todays cooldown time by fetching the start of todays human day and adding the time for new reward.
                 long cooldownTime = TimeUtils.CalcUTCMiddnight(currentTime) + _ArmySurplusData._TimeForNewReward;
