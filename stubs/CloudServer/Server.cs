@@ -103,7 +103,20 @@ namespace CloudServer
                 {
                     return;
                 }
-                ThreadPool.QueueUserWorkItem(_ => Answer(context));
+                ThreadPool.QueueUserWorkItem(_ => AnswerOrDrop(context));
+            }
+        }
+
+        // A client that hangs up (a timeout, a shutdown) leaves nothing to answer.
+        private void AnswerOrDrop(HttpListenerContext context)
+        {
+            try
+            {
+                Answer(context);
+            }
+            catch (Exception e) when (e is HttpListenerException || e is IOException || e is ObjectDisposedException)
+            {
+                context.Response.Abort();
             }
         }
 
