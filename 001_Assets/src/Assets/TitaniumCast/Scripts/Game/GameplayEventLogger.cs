@@ -596,13 +596,13 @@ namespace Our
             {
                 switch(nextUnit._UnitType)
                 {
-                    case GameplayScreen.ArmyItemType.SOLDIER:
+                    case (int)SelectedUnitTypeHelper.UnitType.eSoldier:
                         SendSoldierSelectedForCombat(nextUnit._UnitName, currentMissionName);
                         break;
-                    case GameplayScreen.ArmyItemType.COVER:
+                    case (int)SelectedUnitTypeHelper.UnitType.eCover:
                         SendCoverSelectedForCombat(nextUnit._UnitName, currentMissionName);
                         break;
-                    case GameplayScreen.ArmyItemType.COMMANDER_ABILITY:
+                    case (int)SelectedUnitTypeHelper.UnitType.eCommanderAbility:
                         SendCommanderAbilitySelectedForCombat(nextUnit._UnitName, currentMissionName);
                         break;
                 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using ScreenTransitionDirection = Our.ScreenTransitionBase.AnimationDirection;
 
 namespace Our.UI
 {

@@ -161,7 +161,7 @@ namespace Our.UI
 
 			foreach (var spawnedButton in _SpawnedButtons)
 			{
-				if (spawnedButton._Type == UnitType.UNIT_TYPE_SOLDIER &&
+				if (spawnedButton._Type == SelectedUnitTypeHelper.UnitType.eSoldier &&
 				    spawnedButton._CommandPointsCost < cheapest)
 					cheapest = spawnedButton._CommandPointsCost;
 			}
