@@ -126,8 +126,8 @@ namespace Our.UI
                 _MessageStyles.ForEach((style) => { style._Instances.ForEach(msg => msg.gameObject.SetActive(false)); });
 
                 int filterFlags = 0;
-                filterFlags |= (_NewsFilterToggle.isOn ? (1 << (int)WebMessageType.NEWS) : 0);
-                filterFlags |= (_SocialFilterToggle.isOn ? (1 << (int)WebMessageType.SOCIAL) : 0);
+                filterFlags |= (_NewsFilterToggle.isOn ? (1 << (int)WebMessageType.News) : 0);
+                filterFlags |= (_SocialFilterToggle.isOn ? (1 << (int)WebMessageType.Social) : 0);
 
                 _NoMessagesNoticeParent.gameObject.SetActive(true);
 

@@ -90,7 +90,7 @@ namespace Our.UI
 
 			_NextMessage = messageConfig;
 
-			if (this.CurrentScreenState == ScreenState.CLOSED)
+			if (this.CurrentScreenState == ScreenState.Closed)
 			{
 				this.OpenNextMessage();
 			}
