@@ -28,7 +28,7 @@ namespace Our.UI
             // Nothing so far
         }
 
-        protected void Awake()
+        protected virtual void Awake()
         {
             base.Awake();
 
