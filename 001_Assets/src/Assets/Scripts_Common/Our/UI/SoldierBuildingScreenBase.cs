@@ -52,8 +52,8 @@ namespace Our.UI
 			get
 			{
 				return this.SoldierData.SkillTree.EliteStatusUnlocked 
-					? BuildingScreenBase.BuildingInfoDataEliteStatus.UNLOCKED 
-					: BuildingScreenBase.BuildingInfoDataEliteStatus.PURCHASABLE;
+					? BuildingScreenBase.BuildingInfoDataEliteStatus.Elite 
+					: BuildingScreenBase.BuildingInfoDataEliteStatus.Standard;
 			}
 		}
 

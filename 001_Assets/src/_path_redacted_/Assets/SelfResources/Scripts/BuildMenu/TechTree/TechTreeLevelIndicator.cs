@@ -23,8 +23,6 @@ namespace Our.UI
 
 		private List<TechTreeItemBase> _Items = new List<TechTreeItemBase>();
 
-		public int Level { get; private set; }
-
 		private NewRequiredComponentsWithID NewComponentsWithID
 		{
 			get { return gameObject.GetOrAddComponent<NewRequiredComponentsWithID>(); }
@@ -32,7 +30,6 @@ namespace Our.UI
 
 		public void Initialize(int level)
 		{
-			Level = level;
 			NewComponentsWithID.GetRegisteredComponent<Text>(_LevelLabelComponentID).text = level.ToString();
 		}
 
