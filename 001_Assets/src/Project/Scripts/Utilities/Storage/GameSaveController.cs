@@ -3,7 +3,7 @@ using Quanolix.Utility;
 
 namespace Our
 {
-    public class GameSaveController : MonoBehaviour, ICloudGameSave
+    public class GameSaveController : MonoBehaviour, ICloudGameSave, IGameSave
     {
         private const string TAG = "GameSaveController: ";// Used for debug logging.
 
@@ -178,6 +178,11 @@ namespace Our
         }
 
         #region IGameSave
+
+        public void SetValue<T>(string key, T value)
+        {
+            _CurrentGameSave.SetValue(key, value);
+        }
 
         public void SetString(string key, string val)
         {
