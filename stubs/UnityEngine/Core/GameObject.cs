@@ -87,11 +87,7 @@ namespace UnityEngine
         // ---- components ----
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
-<<<<<<< HEAD
-        static readonly List<Type> s_Adding = new List<Type>(); // types whose requirements are being added (two may require each other)
-=======
         readonly System.Collections.Generic.HashSet<Type> m_Adding = new System.Collections.Generic.HashSet<Type>(); // two types may require each other
->>>>>>> basescreens
 
         public Component AddComponent(Type componentType)
         {
@@ -100,26 +96,15 @@ namespace UnityEngine
                 if (!(m_Transform is RectTransform)) ReplaceTransform((Transform)Activator.CreateInstance(componentType, true));
                 return m_Transform;
             }
-<<<<<<< HEAD
-            s_Adding.Add(componentType);
-=======
             m_Adding.Add(componentType);
->>>>>>> basescreens
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 foreach (Type needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                 {
-<<<<<<< HEAD
-                    if (needed != null && GetComponent(needed) == null && !s_Adding.Contains(needed)) AddComponent(needed);
-                }
-            }
-            s_Adding.Remove(componentType);
-=======
                     if (needed != null && !m_Adding.Contains(needed) && GetComponent(needed) == null) AddComponent(needed);
                 }
             }
             m_Adding.Remove(componentType);
->>>>>>> basescreens
             var c = (Component)Activator.CreateInstance(componentType, true);
             AttachComponent(c);
             if (activeInHierarchy) EngineLoop.AwakeAndEnable(c);
