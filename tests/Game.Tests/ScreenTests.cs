@@ -1,0 +1,227 @@
+using System;
+using DalviVex;
+using Our;
+using Our.UI;
+using Quanolix.Utility;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ScreenTests : EngineTest
+    {
+        // The scene's GUI: the App object and the UI root the screens sit under.
+        static UIRoot BuildRoot()
+        {
+            new GameObject("App").AddComponent<App>();
+            return new GameObject("ui_root", typeof(RectTransform)).AddComponent<UIRoot>();
+        }
+
+        // A screen as its prefab holds it: children named by its component ids, components added before the screen's.
+        static T AddScreen<T>(UIRoot root, string[] ids, params Type[] before) where T : ScreenBase
+        {
+            var go = new GameObject(typeof(T).Name, typeof(RectTransform));
+            go.transform.SetParent(root.transform, false);
+            foreach (string id in ids)
+            {
+                string[] parts = id.Split(':');
+                var child = new GameObject(parts[0], parts.Length > 1 ? Type.GetType("UnityEngine.UI." + parts[1] + ", UnityEngine") ?? Type.GetType("UnityEngine." + parts[1] + ", UnityEngine") : typeof(RectTransform));
+                child.transform.SetParent(go.transform, false);
+            }
+            foreach (Type type in before) go.AddComponent(type);
+            return go.AddComponent<T>();
+        }
+
+        // Steps frames while the cloud worker thread talks to the server stand-in.
+        static bool Wait(Func<bool> condition)
+        {
+            for (int i = 0; i < 2000 && !condition(); i++)
+            {
+                EngineLoop.Step();
+                System.Threading.Thread.Sleep(5);
+            }
+            return condition();
+        }
+
+        static T Child<T>(Component screen, string name) where T : Component
+        {
+            return screen.transform.Find(name).GetComponent<T>();
+        }
+
+        // D48: the screen opens through its transition (Opening, then Opened when the animation ends) and closes back to an inactive object.
+        [Fact]
+        public void ScreenOpensAndClosesThroughItsTransition()
+        {
+            var root = BuildRoot();
+            var screen = AddScreen<TutorialScreen>(root, new string[0], typeof(ScaleTransition));
+            var transition = screen.GetComponent<ScaleTransition>();
+            transition.EndValue = new Vector3(2, 2, 2);
+            EngineLoop.RunFrames(2);
+            Assert.Equal(UIRoot.State.Initialized, root.CurrentState);
+            Assert.False(screen.gameObject.activeSelf);
+
+            screen.RequestScreenOpen();
+            Assert.Equal(ScreenState.Opening, screen.CurrentScreenState);
+            Assert.True(screen.gameObject.activeSelf);
+            EngineLoop.RunUntil(() => screen.IsFullyOpened, 300);
+            Assert.Equal(2f, screen.transform.localScale.x, 3);
+
+            screen.RequestScreenClose();
+            Assert.True(screen.IsClosing);
+            EngineLoop.RunUntil(() => screen.CurrentScreenState == ScreenState.Closed, 300);
+            Assert.False(screen.gameObject.activeSelf);
+            Assert.Equal(1f, screen.transform.localScale.x, 3);
+        }
+
+        // C63: messages queue behind the one shown; a question's No calls its callback and the next message follows.
+        [Fact]
+        public void MessageBoxQueuesMessagesAndAnswersQuestions()
+        {
+            var root = BuildRoot();
+            var box = AddScreen<MessageBoxScreen>(root, new[] { "confirm_button:Button", "cancel_button:Button", "message_text:Text", "message_icon_image:Image" });
+            EngineLoop.RunFrames(2);
+
+            bool? answer = null;
+            MessageBoxScreen.Ask("Leave the mission?", MessageBoxScreen.MessageIconType.Warning, () => answer = true, () => answer = false);
+            MessageBoxScreen.ShowMessage("Saved.", MessageBoxScreen.MessageIconType.Info);
+            EngineLoop.RunFrames(1);
+            Assert.Equal("Leave the mission?", Child<Text>(box, "message_text").text);
+
+            Child<Button>(box, "cancel_button").onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.False(answer);
+            Assert.Equal("Saved.", Child<Text>(box, "message_text").text);
+            Assert.True(box.IsOpenedOrOpening);
+        }
+
+        // C64: the waiting popup counts its time down and its Cancel calls back.
+        [Fact]
+        public void WaitingPopupCountsDownAndCancels()
+        {
+            var root = BuildRoot();
+            var popup = AddScreen<WaitingPopupScreen>(root, new[] { "description_text:Text", "timer_text:Text", "cancel_button:Button" });
+            EngineLoop.RunFrames(2);
+
+            bool cancelled = false;
+            WaitingPopupScreen.Get().OpenScreen("Connecting", 10f, () => cancelled = true);
+            EngineLoop.RunFrames(10);
+            Assert.Equal("Connecting", Child<Text>(popup, "description_text").text);
+            Assert.True(popup._RemainingTimeSecs < 10f);
+            Assert.False(string.IsNullOrEmpty(Child<Text>(popup, "timer_text").text));
+
+            Child<Button>(popup, "cancel_button").onClick.Invoke();
+            Assert.True(cancelled);
+        }
+
+        // A2: signed out, the intelligence button shows the "not signed in" warning; signed in, it opens the screen.
+        [Fact]
+        public void IntelligenceOpensOnlyWhenSignedIn()
+        {
+            using var server = new CloudServer.Server();
+            server.Start();
+            Environment.SetEnvironmentVariable(QuanolixCloud.ServerSetting, server.Address);
+            var root = BuildRoot();
+            GCRetCode init = GCRetCode.ERROR;
+            Create<Cloud>().Initalise(code => init = code);
+            var intelligence = AddScreen<IntelligenceScreen>(root, new string[0]);
+            var popup = AddScreen<CloudBusyPopupScreen>(root, new[] { "message_text:Text", "cancel_button:Button" });
+            var buttonObject = new GameObject("open_intelligence", typeof(RectTransform));
+            new GameObject("open_intelligence_screen_button", typeof(Button)).transform.SetParent(buttonObject.transform, false);
+            buttonObject.AddComponent<OpenIntelligenceScreenButton>();
+            var button = buttonObject.GetComponentInChildren<Button>();
+            Assert.True(Wait(() => init == GCRetCode.INITIALISED));
+
+            button.onClick.Invoke();
+            Assert.False(intelligence.IsOpenedOrOpening);
+            Assert.True(popup.IsOpenedOrOpening);
+            Child<Button>(popup, "cancel_button").onClick.Invoke();
+            Assert.Equal(ScreenState.Closed, popup.CurrentScreenState);
+
+            GCRetCode signIn = GCRetCode.ERROR;
+            CloudUserRequest.CreateOrAuthenticate(GCLogInType.DEVICEID, "screens-device", null, code => signIn = code);
+            Assert.True(Wait(() => signIn == GCRetCode.OK));
+            button.onClick.Invoke();
+            Assert.True(intelligence.IsOpenedOrOpening);
+            Assert.False(popup.IsOpenedOrOpening);
+        }
+
+        static void Set(object target, string field, object value)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
+                if (f != null) { f.SetValue(target, value); return; }
+            }
+            throw new ArgumentException(field);
+        }
+
+        static void Click(GameObject target)
+        {
+            ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        }
+
+        // B62: the screen opens on its first tab; pressing another tab's button shows that page only.
+        [Fact]
+        public void TabsSwitchPages()
+        {
+            var root = BuildRoot();
+            var screen = AddScreen<TutorialScreen>(root, new string[0]);
+            var tabs = new GameObject("tabs", typeof(RectTransform));
+            tabs.transform.SetParent(screen.transform, false);
+            var buttons = new TabButton[2];
+            var pages = new TabPage[2];
+            string[] tabIDs = { "news", "social" };
+            for (int i = 0; i < 2; i++)
+            {
+                var button = new GameObject("tab_button", typeof(Button));
+                button.transform.SetParent(tabs.transform, false);
+                buttons[i] = button.AddComponent<TabButton>();
+                Set(buttons[i], "_TabID", tabIDs[i]);
+                var page = new GameObject("tab_page", typeof(RectTransform));
+                page.transform.SetParent(tabs.transform, false);
+                pages[i] = page.AddComponent<TabPage>();
+                Set(pages[i], "_TabID", tabIDs[i]);
+            }
+            tabs.AddComponent<TabParent>();
+            EngineLoop.RunFrames(2);
+
+            screen.RequestScreenOpen();
+            EngineLoop.RunFrames(1);
+            Assert.True(pages[0].gameObject.activeSelf);
+            Assert.False(pages[1].gameObject.activeSelf);
+
+            buttons[1].GetComponent<Button>().onClick.Invoke();
+            Assert.False(pages[0].gameObject.activeSelf);
+            Assert.True(pages[1].gameObject.activeSelf);
+            Assert.False(buttons[1].GetComponent<Button>().interactable);
+        }
+
+        // D17, C66, A23: the HUD pause button opens the pause screen, which pauses the game; Resume closes it and time runs again.
+        [Fact]
+        public void PauseButtonPausesAndResumeRuns()
+        {
+            var root = BuildRoot();
+            Create<GameController>();
+            var pause = AddScreen<PauseScreen>(root, new string[0]);
+            var pauseButton = Create<GameplayScreenPauseButtonUIComponent>();
+            var resume = new GameObject("resume_button");
+            resume.transform.SetParent(pause.transform, false);
+            resume.AddComponent<PauseScreenResumeButtonUIComponent>();
+            EngineLoop.RunFrames(2);
+
+            Click(pauseButton.gameObject);
+            EngineLoop.RunFrames(60);
+            Assert.True(pause.IsFullyOpened);
+            Assert.True(GameController.GamePaused);
+            Assert.True(Time.timeScale < 0.1f);
+
+            Click(resume);
+            EngineLoop.RunFrames(120);
+            Assert.Equal(ScreenState.Closed, pause.CurrentScreenState);
+            Assert.False(GameController.GamePaused);
+            Assert.True(Time.timeScale > 0.9f);
+        }
+    }
+}
