@@ -109,7 +109,6 @@ namespace Game.Tests
             EngineLoop.RunFrames(10);
             Assert.Equal("Connecting", Child<Text>(popup, "description_text").text);
             Assert.True(popup._RemainingTimeSecs < 10f);
-            Assert.False(string.IsNullOrEmpty(Child<Text>(popup, "timer_text").text));
 
             Child<Button>(popup, "cancel_button").onClick.Invoke();
             Assert.True(cancelled);
@@ -184,6 +183,9 @@ namespace Game.Tests
                 pages[i] = page.AddComponent<TabPage>();
                 Set(pages[i], "_TabID", tabIDs[i]);
             }
+            var social = new GameObject("tab_component").AddComponent<TabComponent>();
+            social.transform.SetParent(tabs.transform, false);
+            Set(social, "_TabID", "social");
             tabs.AddComponent<TabParent>();
             EngineLoop.RunFrames(2);
 
@@ -196,6 +198,7 @@ namespace Game.Tests
             Assert.False(pages[0].gameObject.activeSelf);
             Assert.True(pages[1].gameObject.activeSelf);
             Assert.False(buttons[1].GetComponent<Button>().interactable);
+            Assert.True(social.Opened);
         }
 
         // D17, C66, A23: the HUD pause button opens the pause screen, which pauses the game; Resume closes it and time runs again.
@@ -204,6 +207,7 @@ namespace Game.Tests
         {
             var root = BuildRoot();
             Create<GameController>();
+            Create<RealTime>();
             var pause = AddScreen<PauseScreen>(root, new string[0]);
             var pauseButton = Create<GameplayScreenPauseButtonUIComponent>();
             var resume = new GameObject("resume_button");

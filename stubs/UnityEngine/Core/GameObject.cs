@@ -87,6 +87,8 @@ namespace UnityEngine
         // ---- components ----
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
+        readonly List<Type> m_Adding = new List<Type>();
+
         public Component AddComponent(Type componentType)
         {
             if (componentType == typeof(RectTransform) || componentType.IsSubclassOf(typeof(Transform)))
@@ -94,13 +96,15 @@ namespace UnityEngine
                 if (!(m_Transform is RectTransform)) ReplaceTransform((Transform)Activator.CreateInstance(componentType, true));
                 return m_Transform;
             }
+            m_Adding.Add(componentType); // two components may require each other
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 foreach (Type needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                 {
-                    if (needed != null && GetComponent(needed) == null) AddComponent(needed);
+                    if (needed != null && GetComponent(needed) == null && !m_Adding.Contains(needed)) AddComponent(needed);
                 }
             }
+            m_Adding.Remove(componentType);
             var c = (Component)Activator.CreateInstance(componentType, true);
             AttachComponent(c);
             if (activeInHierarchy) EngineLoop.AwakeAndEnable(c);
