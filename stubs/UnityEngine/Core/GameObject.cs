@@ -87,7 +87,7 @@ namespace UnityEngine
         // ---- components ----
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
-        readonly List<Type> m_Adding = new List<Type>();
+        static readonly List<Type> s_Adding = new List<Type>(); // types whose requirements are being added (two may require each other)
 
         public Component AddComponent(Type componentType)
         {
@@ -96,15 +96,15 @@ namespace UnityEngine
                 if (!(m_Transform is RectTransform)) ReplaceTransform((Transform)Activator.CreateInstance(componentType, true));
                 return m_Transform;
             }
-            m_Adding.Add(componentType); // two components may require each other
+            s_Adding.Add(componentType);
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 foreach (Type needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                 {
-                    if (needed != null && GetComponent(needed) == null && !m_Adding.Contains(needed)) AddComponent(needed);
+                    if (needed != null && GetComponent(needed) == null && !s_Adding.Contains(needed)) AddComponent(needed);
                 }
             }
-            m_Adding.Remove(componentType);
+            s_Adding.Remove(componentType);
             var c = (Component)Activator.CreateInstance(componentType, true);
             AttachComponent(c);
             if (activeInHierarchy) EngineLoop.AwakeAndEnable(c);
