@@ -13,7 +13,7 @@ namespace Our
 
         #region Member Variables
         [SerializeField]
-        public ResultData _DebugResultScreenData = new ResultData();
+        public Our.UI.ResultScreen.ResultData _DebugResultScreenData = new Our.UI.ResultScreen.ResultData();
 
         private float _WaitTimeBeforeOpenResultScreen = 1.0f;
         #endregion

@@ -122,7 +122,7 @@ namespace Our
 			transform.position = center;
 			transform.localScale = new Vector3(1,1,length);
 			
-			Quanolix.Utility.GameCamera gameCamera = CombatCameraController.Get().Camera;
+			Camera gameCamera = CombatCameraController.Get().Camera;
 			transform.rotation = Quaternion.LookRotation(diff, -gameCamera.transform.forward);
 			
 			
