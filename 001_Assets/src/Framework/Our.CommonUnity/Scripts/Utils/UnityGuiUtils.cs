@@ -16,7 +16,7 @@ namespace Our
 		/// Finds the component with the given ID under the root (root included): the component a <see cref="ComponentWithID"/>
 		/// names with this ID, else the component of type T on a game object named by the ID.
 		/// </summary>
-		public static T GetComponentWithID<T>(GameObject root, string ID) where T : Component
+		public static T GetComponentWithID<T>(this GameObject root, string ID) where T : Component
 		{
 			List<Component> components = GetComponentsWithID(root, ID, typeof(T), false);
 			return components.Count > 0 ? (T)components[0] : null;
