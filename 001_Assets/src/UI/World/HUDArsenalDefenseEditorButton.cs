@@ -136,7 +136,7 @@ namespace Our.UI
 		{
 			_IsPickedUp = true;
 
-			ParticleEffect pickupFX = EffectsManager.Get().SpawnParticleEffect<ParticleEffect>(DefenseEditorController.Get().EmplacementPickupParticles);
+			ParticleEffect pickupFX = EffectsManager.Get().SpawnParticleEffect<ParticleEffect>(DefenseEditorController.Get().EmplacementPickupParticles, _CachedEmplacementObject.gameObject);
 			VisualRoot root = _CachedEmplacementObject.GetComponentInChildren<VisualRoot>();
 			if (root != null)
 			{
@@ -252,7 +252,7 @@ namespace Our.UI
 			int gridRange = GetEmplacementMaxGridRange();
 
 			_RangeVisual.SetMeshVisibility(1.0f);
-			_RangeVisual.RebuildGridRangeMesh(_CurrentCell, gridRange, gridRange);
+			_RangeVisual.RebuildGridRangeMesh(_CurrentCell, gridRange, gridRange, null);
 		}
 
 		public void OnArsenalButtonClicked(PointerEventData data)

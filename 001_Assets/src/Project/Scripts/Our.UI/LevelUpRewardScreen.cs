@@ -209,7 +209,7 @@ namespace Our.UI
             bool pendingRestrictions = 
                 GainedCurrencyAnimScreen.Get().IsOpenedOrOpening || 
                 RestrictiveScreensWatcher.Get().IsRestrictiveScreenOpened || 
-                MilitaryBaseController.Get().BaseMode != MilitaryBaseController.MilitaryBaseMode.Normal ||
+                MilitaryBaseController.Get().BaseMode != MilitaryBaseController.MilitaryBaseMode.MilitaryBase ||
                 FadeScreen.IsFading ||
                 App.IsShuttingDown ||
                 TutorialFlowController.TutorialRunning;

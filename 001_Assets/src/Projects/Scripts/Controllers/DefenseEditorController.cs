@@ -54,7 +54,7 @@ namespace Our
         #region Private Functions
         private void OnBaseModeChanged(MilitaryBaseController.MilitaryBaseMode newMode)
         {
-            if (newMode == MilitaryBaseController.MilitaryBaseMode.Simulation)
+            if (newMode == MilitaryBaseController.MilitaryBaseMode.MilitaryBase)
             {
                 IncreaseCommandPoints(MaximumCommandPoints);
             }

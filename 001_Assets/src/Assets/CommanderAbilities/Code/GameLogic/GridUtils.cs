@@ -167,7 +167,7 @@ namespace Our
 			// check if this area can accept cover
 			result &= sceneController.ActiveGrid.CheckPlacement( cover, worldPosition, cover.GridSizeX, cover.GridSizeY );
 			
-			for( int i = 0; i < cover.CoverPoints.Count && result; ++i)
+			for( int i = 0; i < cover.CoverPoints.Length && result; ++i)
 			{
 				CoverPoint point = cover.CoverPoints[i];
 				result &= sceneController.ActiveGrid.CheckPlacement( point, point.transform.position, 1, 1);

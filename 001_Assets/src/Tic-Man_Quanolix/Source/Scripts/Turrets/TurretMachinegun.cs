@@ -189,7 +189,7 @@ public class TurretMachinegun : TurretBase, TurretTurnAction.ITurnActionInstigat
 		
 		if (actionCentral != null)
 		{
-			actionCentral.DoAction(SoldierOverrideMovementSpeedAction.Create(this, actionCentral, 0.25f, CachedTurretMachinegunProperties._TargetSpeedModificator));
+			actionCentral.DoAction(SoldierOverrideMovementSpeedAction.Create(this, actionCentral, 0.25f, CachedTurretMachinegunProperties._TargetSpeedModificator, SoldierOverrideMovementSpeedAction.MovementOverrideType.Default));
 			DamageAction damageAction = actionCentral.GetActiveAction<DamageAction>();
 			
 			if (damageAction == null || damageAction.Creator != this)
@@ -201,7 +201,7 @@ public class TurretMachinegun : TurretBase, TurretTurnAction.ITurnActionInstigat
 					return;
 				}
 				
-				damageAction = DamageAction.WeaponFire(this, damageReceiver, action, GetDamageOverDistance(action.Target));
+				damageAction = DamageAction.WeaponFire(this, damageReceiver, action, GetDamageOverDistance(action.Target), DamageAction.EDoDamage.Ignore);
 				actionCentral.DoAction(damageAction);
 			}
 			

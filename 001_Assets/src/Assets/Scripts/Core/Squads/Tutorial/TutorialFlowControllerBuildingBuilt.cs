@@ -50,7 +50,7 @@ namespace Our
 				}
 				
 				if (MilitaryBaseController.Get() != null &&
-				    MilitaryBaseController.Get().BaseMode != MilitaryBaseController.MilitaryBaseMode.Idle)
+				    MilitaryBaseController.Get().BaseMode != MilitaryBaseController.MilitaryBaseMode.MilitaryBase)
 				{
 					return false;
 				}

@@ -96,13 +96,13 @@ namespace Our
 			else
 			{
 				_CurrentSourcePosition = startVisual._Visual.GetEndPosition();
-				StartVisualization(null, to, sourceOffset, targetOffset, duration);
+				StartVisualization((Transform)null, to, sourceOffset, targetOffset, duration);
 			}
 		}
 		public void StartVisualization(Vector3 startPos, Transform to, Vector3 sourceOffset, Vector3 targetOffset, float duration)
 		{
 			_CurrentSourcePosition = startPos;
-			StartVisualization(null, to, sourceOffset, targetOffset, duration);
+			StartVisualization((Transform)null, to, sourceOffset, targetOffset, duration);
 		}
 		private void UpdateTransform()
 		{
