@@ -32,6 +32,31 @@ namespace Our
 
 
 		//------------------------------------------
+		/// <summary>Puts the transform back at its parent's origin: zero local position, no rotation, unit scale.</summary>
+		public static void Reset(this Transform transform)
+		{
+			transform.localPosition = Vector3.zero;
+			transform.localRotation = Quaternion.identity;
+			transform.localScale = Vector3.one;
+		}
+		//------------------------------------------
+		/// <summary>Takes the other transform's place: its layout when both are rect transforms, its position, rotation and scale otherwise.</summary>
+		public static void CopyTransformFrom(this Transform transform, Transform other)
+		{
+			RectTransform rect = transform as RectTransform;
+			RectTransform otherRect = other as RectTransform;
+			if (rect != null && otherRect != null)
+			{
+				rect.anchorMin = otherRect.anchorMin;
+				rect.anchorMax = otherRect.anchorMax;
+				rect.pivot = otherRect.pivot;
+				rect.sizeDelta = otherRect.sizeDelta;
+			}
+			transform.position = other.position;
+			transform.rotation = other.rotation;
+			transform.localScale = other.localScale;
+		}
+		//------------------------------------------
 		/// <summary>The positions of the path's children, in their order.</summary>
 		public static Vector2[] GetWayPointsFromPath(this Transform path)
 		{
