@@ -115,7 +115,7 @@ namespace Our
 					break;
 
 				var lastCell = grid.GetCell(lastCellIndexX, lastCellIndexY);
-				if (!lastCell.DisabledByActors && lastCell.CheckPlacement())
+				if (!lastCell.DisabledByActors && GridCell.DefaultCheckPlacement(lastCell))
 					targetGridCell = lastCell;
 				else if (IsMovementStoppingCell(lastCell))
 					break;

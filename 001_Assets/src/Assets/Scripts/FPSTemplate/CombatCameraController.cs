@@ -294,6 +294,18 @@ namespace Our
             leftMostCamPos = zoomedOutPos + (worldLeftPoint - zoomedOutCenter);
             rightMostCamPos = zoomedOutPos + (worldRightPoint - zoomedOutCenter);
         }
+
+        // The left side plane of the view when the camera is panned fully left, and the right one when fully right:
+        // whatever lies beyond them is never on screen.
+        public void CalcLeftRightMostVisiblePlanes(out Plane leftMostPlane, out Plane rightMostPlane)
+        {
+            Vector3 leftMostCamPos, rightMostCamPos;
+            CalcLeftRightMostCameraPosition(out leftMostCamPos, out rightMostCamPos);
+
+            Plane[] planes = GeometryUtility.CalculateFrustumPlanes(Camera);
+            leftMostPlane = new Plane(planes[0].normal, leftMostCamPos);
+            rightMostPlane = new Plane(planes[1].normal, rightMostCamPos);
+        }
     }
 
 }

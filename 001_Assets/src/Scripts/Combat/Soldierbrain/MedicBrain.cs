@@ -46,7 +46,7 @@ namespace Our
       }
       if (action as SoldierHealAction != null)
       {
-        if (this._SoldierBody.ActionCentral.GetActiveAction<Action>((Action a) =>
+        if (this._SoldierBody.ActionCentral.GetActiveAction((Action a) =>
         {
           if (a is EffectOverTimeSuppressed)
           {

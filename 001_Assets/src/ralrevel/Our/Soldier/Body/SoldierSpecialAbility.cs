@@ -206,7 +206,7 @@ namespace Our
 		
 		public void CancelTargetSelection()
 		{
-			if (_CombatSceneController.ActiveSpecialAbility == this)
+			if (_CombatSceneController.ActiveSpecialAbility == (MonoBehaviour)this)
 				ResetAbilitySelection();
 		}
 		
@@ -214,7 +214,7 @@ namespace Our
 		{
 			if (IsReady)
 			{
-				if (_CombatSceneController.ActiveSpecialAbility == this)
+				if (_CombatSceneController.ActiveSpecialAbility == (MonoBehaviour)this)
 				{
 					ResetAbilitySelection();
 				}
@@ -225,7 +225,7 @@ namespace Our
 		{
 			Log.PrintAndLog(TAG + Soldier.SoldierType + " used an ability " + SpecialAbility.name + "; target: " + target.transform.gameObject.name, "Combat");
 			
-			if (_CombatSceneController.ActiveSpecialAbility == this)
+			if (_CombatSceneController.ActiveSpecialAbility == (MonoBehaviour)this)
 				ResetAbilitySelection();
 			
 			if (SpecialAbility.IsTargetValid(target, Soldier))
