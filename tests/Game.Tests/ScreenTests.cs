@@ -227,5 +227,43 @@ namespace Game.Tests
             Assert.False(GameController.GamePaused);
             Assert.True(Time.timeScale > 0.9f);
         }
+
+        // A3, C54: the settings button opens the settings screen on its main page; the close button closes it.
+        [Fact]
+        public void SettingsButtonOpensMainPage()
+        {
+            var root = BuildRoot();
+            // The prefab comes in inactive: the screen and its page wake together when it is activated.
+            var settingsObject = new GameObject("settings", typeof(RectTransform));
+            settingsObject.SetActive(false);
+            settingsObject.transform.SetParent(root.transform, false);
+            foreach (string id in new[] { "title_text:Text", "close_button:Button", "okay_button:Button", "back_button:Button", "general_buttons_parent" })
+            {
+                string[] parts = id.Split(':');
+                var child = parts.Length > 1 ? new GameObject(parts[0], parts[1] == "Text" ? typeof(Text) : typeof(Button)) : new GameObject(parts[0], typeof(RectTransform));
+                child.transform.SetParent(settingsObject.transform, false);
+            }
+            var pageObject = new GameObject("settings_page", typeof(RectTransform));
+            foreach (string id in new[] { "term_of_use_button", "accounts_button", "credits_button", "help_button" })
+                new GameObject(id, typeof(Button)).transform.SetParent(pageObject.transform, false);
+            pageObject.transform.SetParent(settingsObject.transform, false);
+            var mainPage = pageObject.AddComponent<SettingsScreenPageMain>();
+            var settings = settingsObject.AddComponent<SettingsScreen>();
+            settingsObject.SetActive(true);
+            var buttonObject = new GameObject("open_settings", typeof(RectTransform));
+            new GameObject("open_settings_screen_button", typeof(Button)).transform.SetParent(buttonObject.transform, false);
+            buttonObject.AddComponent<OpenSettingsScreenButton>();
+            EngineLoop.RunFrames(2);
+
+            buttonObject.GetComponentInChildren<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.True(settings.IsOpenedOrOpening);
+            Assert.True(mainPage.IsOpened);
+            Assert.False(Child<Button>(settings, "back_button").gameObject.activeSelf);
+
+            Child<Button>(settings, "close_button").onClick.Invoke();
+            Assert.Equal(ScreenState.Closed, settings.CurrentScreenState);
+            Assert.False(mainPage.IsOpened);
+        }
     }
 }
