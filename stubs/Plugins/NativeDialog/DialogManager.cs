@@ -48,6 +48,8 @@ public class DialogManager : MonoBehaviour
         _CloseLabel = close;
     }
 
+    public int ShowSelectDialog(string msg, Action<bool> del) { return Show(string.Empty, msg, del, true); }
+
     public int ShowSelectDialog(string title, string msg, Action<bool> del) { return Show(title, msg, del, true); }
 
     public int ShowSubmitDialog(string title, string msg, Action<bool> del) { return Show(title, msg, del, false); }

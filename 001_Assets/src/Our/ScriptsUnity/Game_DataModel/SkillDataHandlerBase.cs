@@ -22,7 +22,7 @@ namespace Our
 		[SerializeField]
 		[JsonProperty]
 		[Tooltip("Level of the soldier/cover on which the skill pair unlocks.")]
-		public int _UnlockLevel = 1;
+		public int _MinLevelToUnlock = 1;
 
 		[SerializeField]
 		[JsonProperty]
@@ -74,7 +74,7 @@ namespace Our
 
 		public bool IsLocked()
 		{
-			return ParentGameData == null || ParentGameData.CurrentLevel < _UnlockLevel;
+			return ParentGameData == null || ParentGameData.CurrentLevel < _MinLevelToUnlock;
 		}
 
 		public bool IsPairedSkillActivated()
@@ -90,7 +90,7 @@ namespace Our
 		public bool CanActivateSkill()
 		{
 			return !IsLocked() && !IsActivated && !IsActivatingInProgress()
-				&& _ActivateCostConfig._SoftCurrencyCost.IsLessOrEqual(GameData.Get().PlayerDataHandler.SoftCurrency);
+				&& _ActivateCostConfig._SoftCurrencyCost.IsLessOrEqual(GameData.Get().PlayerDataHandler.CurrentSoftCurrency);
 		}
 
 		public void ActivateSkill()

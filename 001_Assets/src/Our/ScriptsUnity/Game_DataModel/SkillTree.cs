@@ -52,7 +52,7 @@ namespace Our
 			_LevelSkillList.Clear();
 			gameData.OnRegisterSkillLists();
 
-			foreach (IGrouping<int, SkillDataHandlerBase> levelSkills in _RegisteredSkills.GroupBy(s => s._UnlockLevel).OrderBy(g => g.Key))
+			foreach (IGrouping<int, SkillDataHandlerBase> levelSkills in _RegisteredSkills.GroupBy(s => s._MinLevelToUnlock).OrderBy(g => g.Key))
 			{
 				LevelData levelData = new LevelData();
 				levelData.Level = levelSkills.Key;

@@ -2,6 +2,8 @@ using System.Collections;
 
 using UnityEngine;
 
+using Our.UI;
+
 
 namespace Our
 {

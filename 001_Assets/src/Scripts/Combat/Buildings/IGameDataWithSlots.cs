@@ -10,6 +10,8 @@ namespace Our
 
 		int MaxLevel { get; }
 
+		string BuildingName { get; }
+
 		GamePurchaseManager.PurchaseForHardCurrencyConfiguration PurchasePremiumSlotConfiguration { get; }
 
 		int GetNumberOfSlotsForLevel(int level);

@@ -40,7 +40,7 @@ namespace Our
 
 		[Tooltip("If not default (NONE) this action will end with forced success state allowing the tutorial to go deterministically to the forced success action.")]
 		[SerializeField]
-		private TutorialActionBase _EnforcedOnSucceededAction;
+		protected TutorialActionBase _EnforcedOnSucceededAction;
 		
 		[Tooltip("If not default (NONE) this action will end with forced failed state allowing the tutorial to go deterministically to the forced failed action.")]
 		[SerializeField]

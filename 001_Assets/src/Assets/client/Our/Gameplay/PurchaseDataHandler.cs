@@ -155,7 +155,7 @@ namespace Our
 
                     ShopItemImmediateResourceBase immediateResourceShopItem = shopItem as ShopItemImmediateResourceBase;
 
-                    if (immediateResourceShopItem != null && immediateResourceShopItem.RewardType == ResourceRewardType.HardCurrency)
+                    if (immediateResourceShopItem != null && immediateResourceShopItem.RewardType == ShopItemImmediateResourceBase.ResourceRewardType.HardCurrency)
                     {
                         int gainedHardCurrency = (int)immediateResourceShopItem.Reward;
 

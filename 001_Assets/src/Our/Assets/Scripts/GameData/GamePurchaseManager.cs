@@ -477,7 +477,7 @@ namespace Our
             config._Message = Localisation.Get().GetString(this._CurrentGeneralMessageConfig._MessageLocKey);
             config._Icon = this._CurrentGeneralMessageConfig._Icon;
             config._PurchaseButtonLabel = this._CurrentGeneralMessageConfig.ButtonLabelText.IsEmptyOrNull() == false ? this._CurrentGeneralMessageConfig.ButtonLabelText : null;
-            config._Type = displayCurrency ? GamePurchaseMessageBoxScreen.MessageType.GeneralCurrency : GamePurchaseMessageBoxScreen.MessageType.General;
+            config._Type = displayCurrency ? GamePurchaseMessageBoxScreen.MessageType.GeneralMessageWithCurrency : GamePurchaseMessageBoxScreen.MessageType.GeneralMessage;
             config._MissingCurrency = new CurrencyValues();
             config._MissingCurrency._SoftCurrency = this._CurrentGeneralMessageConfig._SoftCurrency;
             config._OnPurchaseButtonClicked = ConfirmGeneralMessage;

@@ -95,7 +95,7 @@ public class MessageBoxScreen : BaseUnityUIScreen
 	}
 
 	
-	public static void Ask (string question, MessageIconType iconType, OnButtonPressedDelegate onYes, OnButtonPressedDelegate onNo)
+	public static void Ask (string question, MessageIconType iconType, OnButtonPressedDelegate onYes, OnButtonPressedDelegate onNo = null)
 	{
 		MessageData messageData = new MessageData();
 		messageData._MessageIconType = iconType;

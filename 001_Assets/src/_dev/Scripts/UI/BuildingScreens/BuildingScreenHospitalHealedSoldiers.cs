@@ -35,7 +35,7 @@ namespace Our.UI
 			}
 		}
 
-		override public BuildingDataHandlerBase BuildingDataBase
+		public BuildingDataHandlerBase BuildingDataBase
 		{
 			get
 			{
@@ -43,7 +43,7 @@ namespace Our.UI
 			}
 		}
 
-		override public MilitaryBaseBuilding MilitaryBaseBuilding
+		public MilitaryBaseBuilding MilitaryBaseBuilding
 		{
 			get
 			{

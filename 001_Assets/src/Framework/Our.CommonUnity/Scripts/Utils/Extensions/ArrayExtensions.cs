@@ -16,6 +16,11 @@ namespace Our
 			return System.Array.IndexOf(array, item);
 		}
 		//------------------------------------------
+		public static int FindIndex<T>(this T[] array, System.Predicate<T> match)
+		{
+			return System.Array.FindIndex(array, match);
+		}
+		//------------------------------------------
 		public static bool IsValidIndex<T>(this T[] array, int index)
 		{
 			return array != null && index >= 0 && index < array.Length;

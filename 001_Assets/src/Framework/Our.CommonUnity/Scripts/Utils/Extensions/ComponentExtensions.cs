@@ -10,6 +10,28 @@ namespace Our
 
 
 		//******************************************
+		public static List<T> GetRegisteredComponents<T>(this Component component, string ID) where T : Component
+		{
+			return NewRequiredComponentsWithID.GetRegisteredComponents<T>(component, ID);
+		}
+		//------------------------------------------
+		public static void SetText(this Component component, string ID, string text)
+		{
+			UnityEngine.UI.Text textField = NewRequiredComponentsWithID.GetRegisteredComponent<UnityEngine.UI.Text>(component, ID);
+			if (textField != null)
+				textField.text = text;
+		}
+		//------------------------------------------
+		public static void SetText(this Component component, string ID, string text, Color color)
+		{
+			UnityEngine.UI.Text textField = NewRequiredComponentsWithID.GetRegisteredComponent<UnityEngine.UI.Text>(component, ID);
+			if (textField != null)
+			{
+				textField.text = text;
+				textField.color = color;
+			}
+		}
+		//------------------------------------------
 		public static T GetComponentInParents<T>(this Component component) where T : Component
         {
 			Transform parent = component.transform.parent;

@@ -29,14 +29,14 @@ namespace Our
 			return true;
 		}
 		//------------------------------------------
-		/// <summary>Cuts the list to the size, or grows it with new items.</summary>
-		public static void SetSize<T>(this List<T> list, int size) where T : new()
+		/// <summary>Cuts the list to the size, or grows it with default items.</summary>
+		public static void SetSize<T>(this List<T> list, int size)
 		{
 			if (list.Count > size)
 				list.RemoveRange(size, list.Count - size);
 
 			while (list.Count < size)
-				list.Add(new T());
+				list.Add(default(T));
 		}
 
 

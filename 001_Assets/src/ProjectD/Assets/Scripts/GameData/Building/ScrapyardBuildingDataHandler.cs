@@ -494,10 +494,10 @@ namespace Our {
 			_OngoingScoutMissions.Clear();
 
 			_OngoingMisionsSlotDataHandler.Initialize(
-				gameData: this,
+				gameDataWithSlots: this,
 				premiumSlotData: _OngoingMissionsPremiumSlotData,
-				saveKey: _OngoingMissionsSlotDataHandlerSaveKey,
-				_OnUnlockedPremiumSlotsChangedDelegate: UpdateLevelBasedValues
+				saveKeyBase: _OngoingMissionsSlotDataHandlerSaveKey,
+				onUnlockedPremiumSlotsChanged: UpdateLevelBasedValues
 			);
 		}
 
@@ -1033,10 +1033,10 @@ namespace Our {
 		public override IEnumerable<BuildingUpgradeGUIProperty> GetUpgradeGUIProperties (int level) {
 			BuildingUpgradeGUIProperty upgradeProperty = new BuildingUpgradeGUIProperty();
 
-			SoftCurrency prevGeneratedSC = level == BuildingDataHandlerBase._MinLevel ? SoftCurrency._Zero : CalcGeneratedResourcesPerHour(level - 1);
+			SoftCurrency prevGeneratedSC = level == BuildingDataHandlerBase._MinBuildingLevel ? SoftCurrency._Zero : CalcGeneratedResourcesPerHour(level - 1);
 			SoftCurrency currGeneratedSC = CalcGeneratedResourcesPerHour(level);
 			SoftCurrency maxGeneratedSC = CalcGeneratedResourcesPerHour(MaxBuildingLevel);
-			BuildingLevelData prevLevelData = level == BuildingDataHandlerBase._MinLevel ? new BuildingLevelData() : GetBuildingLevelData(level - 1);
+			BuildingLevelData prevLevelData = level == BuildingDataHandlerBase._MinBuildingLevel ? new BuildingLevelData() : GetBuildingLevelData(level - 1);
 			BuildingLevelData currLevelData = GetBuildingLevelData(level);
 			BuildingLevelData maxLevelData = GetBuildingLevelData(MaxBuildingLevel);
 			
@@ -1059,7 +1059,7 @@ namespace Our {
 			yield return upgradeProperty;
 
 			upgradeProperty._Configuration = _GUIPropertiesConfig._UpgradeMissionSlotsCount;
-			upgradeProperty._PreviousLevelBaseValue = (level==_MinLevel) ? 0 : (_OngoingMisionsSlotDataHandler.GetSlotsCountForLevel(level - 1));
+			upgradeProperty._PreviousLevelBaseValue = (level==_MinBuildingLevel) ? 0 : (_OngoingMisionsSlotDataHandler.GetSlotsCountForLevel(level - 1));
 			upgradeProperty._CurrentLevelBaseValue = _OngoingMisionsSlotDataHandler.GetSlotsCountForLevel(level);
 			upgradeProperty._MaxLevelBaseValue = _OngoingMisionsSlotDataHandler.GetSlotsCountForLevel(MaxBuildingLevel);
 			yield return upgradeProperty;
