@@ -9,7 +9,7 @@ namespace Our
 
 		private int _MaxRange;
 		private int _HealingPerTick;
-		private int _HealingTickDelaySecs;
+		private float _HealingTickDelaySecs;
 
 		private MedicVfxParticles _ParticlePrefabs;
 		private ParticleEffect _InstigatorParticles;

@@ -33,7 +33,7 @@ namespace Our {
 				if(Brain.IdleAction == null || Brain.IdleAction.Finished) {
 					if(Brain.MoveAction == null || Brain.MoveAction.Finished) {
 						if(destinationCell != null) {
-							Brain.EnqueueAction(SoldierMoveAction.Create(Brain._Soldier, destinationCell));
+							Brain.EnqueueAction(SoldierMoveAction.Create(Brain._Soldier, destinationCell, null));
 						} else {
 							Brain.EnqueueAction(SoldierIdleAction.Create(Brain._Soldier));
 						}

@@ -25,7 +25,7 @@ namespace Our {
 		bool StopAtCurrentCell() {
 			Grid grid = CombatSceneController.Get().ActiveGrid;
 			GridCell cell = grid.GetClosestCell(Soldier.transform.position);
-			if(Brain.MoveAction.DestinationCell != cell && GridUtils.CheckSoldierPlacement(Soldier, cell.GetWorldPos())) {
+			if(Brain.MoveAction.DestinationCell != cell && GridUtils.CheckSoldierPlacement(Soldier, cell.GetWorldPos(), false)) {
 				Brain.MoveAction.Finish(this);
 				SoldierMoveAction soldierMoveAction = SoldierMoveAction.Create(Soldier, cell, delegate(SoldierMoveAction a) {
 					// Nothing to do here.

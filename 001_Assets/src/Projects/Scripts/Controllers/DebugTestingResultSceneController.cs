@@ -1,6 +1,7 @@
 using System.Collections;
 
 using UnityEngine;
+using Our.UI;
 
 
 namespace Our
@@ -13,7 +14,7 @@ namespace Our
 
         #region Member Variables
         [SerializeField]
-        public Our.UI.ResultScreen.ResultData _DebugResultScreenData = new Our.UI.ResultScreen.ResultData();
+        public ResultScreen.ResultData _DebugResultScreenData = new ResultScreen.ResultData();
 
         private float _WaitTimeBeforeOpenResultScreen = 1.0f;
         #endregion
