@@ -20,6 +20,7 @@ namespace UnityEngine
         /// <summary>How a file becomes an asset of a type; TextAsset is built in, other loaders may be added by the host.</summary>
         public static readonly Dictionary<Type, Func<string, Type, Object>> Loaders = new Dictionary<Type, Func<string, Type, Object>>
         {
+            { typeof(Material), (file, type) => Path.GetExtension(file) != ".mat" ? null : new Material(Shader.Find(File.ReadAllLines(file).Select(l => l.Split(':')).Where(kv => kv[0].Trim() == "shader").Select(kv => kv[1].Trim()).FirstOrDefault())) { name = Path.GetFileNameWithoutExtension(file) } },
             { typeof(TextAsset), (file, type) => new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) } },
             { typeof(ScriptableObject), ScriptableObjectAsset.Load },
         };
