@@ -27,7 +27,7 @@ namespace Our
 
 		public void DisableVisuals()
 		{
-			List< SpriteVisualLevel > list = this.GetRegisteredComponents<SpriteVisualLevel>(_VisualLevelID);
+			List< SpriteVisualLevel > list = NewRequiredComponentsWithID.GetRegisteredComponents<SpriteVisualLevel>(this, _VisualLevelID);
 			foreach( SpriteVisualLevel svl in list )
 			{
 				svl.DisableVisual();
@@ -36,7 +36,7 @@ namespace Our
 	
 		public SpriteRenderer EnableVisual(int level)
 		{
-			List< SpriteVisualLevel > list = this.GetRegisteredComponents<SpriteVisualLevel>(_VisualLevelID);
+			List< SpriteVisualLevel > list = NewRequiredComponentsWithID.GetRegisteredComponents<SpriteVisualLevel>(this, _VisualLevelID);
 			SpriteVisualLevel matched = null;
 			int currentDifference = int.MaxValue;
 			foreach( SpriteVisualLevel svl in list )
