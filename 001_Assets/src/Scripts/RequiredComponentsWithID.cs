@@ -38,7 +38,7 @@ namespace Our {
 
 
 		public void RegisterComponent<ComponentType>(string ID) where ComponentType : Component {
-			if(!Application.isPlaying) {
+			if(!Application.isPlaying || !_Initialized) {
 				ComponentType c = UnityGuiUtils.GetComponentWithID<ComponentType>(gameObject, ID);
 				ComponentIDInfo obj = new ComponentIDInfo(typeof(ComponentType), ID, c);
 				_ComponentsWithID.Add(obj);
@@ -80,6 +80,7 @@ namespace Our {
 
 
 		private ComponentIDInfo FindStoredComponent(string componentID) {	
+			if (!_Initialized) { RegisterComponents(this); _Initialized = true; } // what the editor stored in the prefab
 			for (int i = 0; i < _ComponentsWithID.Count; i++) {
 				if (_ComponentsWithID[i]._ID.Length == componentID.Length) {
 					if (_ComponentsWithID[i]._ID == componentID) {
