@@ -7,7 +7,7 @@ namespace Game.Tests
     public class GridTests : EngineTest
     {
         // A battle grid of sizeX x sizeY unit cells at the origin (cells run to -x and +z), in a combat scene.
-        static Our.Grid MakeGrid(int sizeX, int sizeY)
+        internal static Our.Grid MakeGrid(int sizeX, int sizeY, bool visualize = true)
         {
             Create<CombatSceneController>();
             var go = new GameObject("grid");
@@ -17,7 +17,7 @@ namespace Game.Tests
             grid.GridSizeX = sizeX;
             grid.GridSizeY = sizeY;
             grid.ProgressiveGrid = false;
-            grid.VisualizeGrid = true;
+            grid.VisualizeGrid = visualize;
             go.SetActive(true);
             return grid;
         }
@@ -72,6 +72,34 @@ namespace Game.Tests
             Block(2, 2);
             Assert.False(grid.GridNavigation.FindPath(null, grid.Cells[4, 0], grid.Cells[0, 0], out path));
             Assert.Null(path);
+        }
+
+        // A16: a soldier placed, moved and removed through GridUtils holds one cell at a time and raises the grid
+        // events; it works with the preview mesh off too.
+        [Fact]
+        public void SoldierPlacedMovedAndRemovedOnTheGrid()
+        {
+            Create<CombatSceneDelegates>();
+            var grid = MakeGrid(4, 3, false);
+            var go = new GameObject("soldier");
+            go.SetActive(false);
+            var soldier = go.AddComponent<Soldier>();
+            var events = new System.Collections.Generic.List<string>();
+            CombatSceneDelegates.Get().GridOnSoldierAdded += s => events.Add("added");
+            CombatSceneDelegates.Get().GridOnSoldierWillMove += s => events.Add("move");
+            CombatSceneDelegates.Get().GridOnSoldierRemoved += s => events.Add("removed");
+
+            GridUtils.PlaceSoldier(soldier, grid.Cells[1, 1].GetWorldPos());
+            Assert.True(grid.Cells[1, 1].HasSoldier());
+            Assert.False(GridUtils.CheckSoldierPlacement(soldier, grid.Cells[1, 1].GetWorldPos(), false));
+
+            GridUtils.MoveSoldier(soldier, grid.Cells[2, 2]);
+            Assert.True(grid.Cells[1, 1].IsEmpty());
+            Assert.Same(grid.Cells[2, 2], soldier.LockedGridCell);
+
+            GridUtils.RemoveSoldier(soldier);
+            Assert.True(grid.Cells[2, 2].IsEmpty());
+            Assert.Equal(new[] { "added", "move", "removed" }, events);
         }
     }
 }

@@ -144,6 +144,7 @@ namespace Our
 			OnCellUnlock += DummyOnCellUnlock;
 			OnCellDisabled += DummyOnCellDisabled;
 			OnCellEnabled += DummyOnCellEnabled;
+			ReBuildGridPreviewObjects();
 			HandleGridVisualizationUpdates();
 		}
 
