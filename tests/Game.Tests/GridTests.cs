@@ -9,7 +9,10 @@ namespace Game.Tests
         // A battle grid of sizeX x sizeY unit cells at the origin (cells run to -x and +z), in a combat scene.
         internal static Our.Grid MakeGrid(int sizeX, int sizeY, bool visualize = true)
         {
-            Create<CombatSceneController>();
+            if (CombatSceneController.Get() == null)
+            {
+                Create<CombatSceneController>();
+            }
             var go = new GameObject("grid");
             go.SetActive(false);
             var grid = go.AddComponent<Our.Grid>();
