@@ -64,6 +64,7 @@ namespace Game.Tests
             grid.GridSizeX = 6;
             grid.GridSizeY = 4;
             grid.ProgressiveGrid = false;
+            grid.VisualizeGrid = true;
             go.SetActive(true);
             return grid;
         }
@@ -92,8 +93,8 @@ namespace Game.Tests
             return spawned;
         }
 
-        // B13: damage is cut by armor and by the cover's armor, raised while moving; at zero health the soldier dies
-        // once and counts as killed.
+        // B13: damage is cut by the soldier's armor; at zero health the soldier dies
+        // once, counts as killed and as one more injured soldier of its type.
         [Fact]
         public void SoldierDamageFollowsArmorAndDeathCountsOnce()
         {
@@ -109,6 +110,39 @@ namespace Game.Tests
             soldier.TakeDamage(200f);
             Assert.Equal(1, CombatSceneController.Get()._SoldiersKilled);
             Assert.Equal(1, GameData.Get().RiflemanDataHandler.InjuredSoldiers);
+        }
+
+        // D6: weapon fire deals the attacker's damage over the grid distance, cut by the target's armor; out of range, none.
+        [Fact]
+        public void WeaponFireFollowsDistanceAndRange()
+        {
+            Battle();
+            Soldier shooter = Spawn(Team.Friendly, 0, 1);
+            Soldier near = Spawn(Team.Enemy, 3, 1);
+            Soldier far = Spawn(Team.Enemy, 5, 1);
+
+            near.ActionCentral.DoAction(DamageAction.WeaponFire(shooter, near, shooter.GetDamageOverDistance(near), DamageAction.EDoDamage.WhenActivated));
+            Assert.Equal(96f, near.Health.Value, 3);
+
+            DamageAction.WeaponFire(shooter, far).DoDamage();
+            Assert.Equal(100f, far.Health.Value, 3);
+        }
+
+        // D7: an explosion hurts the soldiers in its grid radius, less the further off centre; none beyond it.
+        [Fact]
+        public void ExplosionFallsOffOverItsRadius()
+        {
+            Battle();
+            Soldier centre = Spawn(Team.Enemy, 2, 1);
+            Soldier next = Spawn(Team.Enemy, 3, 1);
+            Soldier away = Spawn(Team.Enemy, 5, 1);
+
+            foreach (DamageAction hit in DamageAction.Explosion(centre, centre.transform.position, 1, 50f, ExplosionFalloffType.Linear, true))
+                hit.GetTarget().GetComponent<ActionCentral>().DoAction(hit);
+
+            Assert.Equal(60f, centre.Health.Value, 3);
+            Assert.Equal(80f, next.Health.Value, 3);
+            Assert.Equal(100f, away.Health.Value, 3);
         }
     }
 }
