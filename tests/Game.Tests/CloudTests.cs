@@ -1,10 +1,14 @@
 using System;
 using System.Diagnostics;
+using System.Reflection;
 using System.Threading;
 using DalviVex;
 using Newtonsoft.Json.Linq;
 using Our;
+using Our.UI;
+using Quanolix.Utility;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -58,6 +62,34 @@ namespace Game.Tests
             Assert.True(Wait(() => result != None));
             code = result;
             return reply;
+        }
+
+        // The cloud save as the boot scene holds it: the App, the message queue, the busy popup under the UI root,
+        // and the save controller set to the cloud.
+        private static GameSaveController CloudSave()
+        {
+            Create<App>();
+            Create<CloudGameMessageQueue>();
+            UIRoot root = new GameObject("ui_root", typeof(RectTransform)).AddComponent<UIRoot>();
+            GameObject popup = new GameObject("cloud_busy_popup", typeof(RectTransform));
+            popup.transform.SetParent(root.transform, false);
+            new GameObject("message_text", typeof(Text)).transform.SetParent(popup.transform, false);
+            new GameObject("cancel_button", typeof(Button)).transform.SetParent(popup.transform, false);
+            popup.AddComponent<CloudBusyPopupScreen>();
+            GameObject go = new GameObject("GameSaveController");
+            go.SetActive(false);
+            GameSaveController saves = go.AddComponent<GameSaveController>();
+            typeof(GameSaveController).GetField("_UseOfflineSave", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(saves, false);
+            go.SetActive(true);
+            return saves;
+        }
+
+        private static JsonSaveData ReadSave(GameSaveController saves)
+        {
+            JsonSaveData read = null;
+            saves.ReadFromCloudStorage((code, data) => read = data);
+            Assert.True(Wait(() => read != null));
+            return read;
         }
 
         // D58: the account client creates and signs in a user, keeps a session and stores the user name.
@@ -217,6 +249,30 @@ namespace Game.Tests
             Assert.Contains("\"_Valid\":false", (string)Send(CloudGameMessage.Type.ProcessPurchaseGoogle, receipt.ToJson(), out code));
             _Server.MarkPurchasePaid("order-1");
             Assert.Contains("\"_Valid\":true", (string)Send(CloudGameMessage.Type.ProcessPurchaseGoogle, receipt.ToJson(), out code));
+        }
+
+        // C50: values set through the save controller go to the cloud when the app goes to the background; read back
+        // and resolved, they are the save a fresh start plays with.
+        [Fact]
+        public void CloudSaveWritesOnBackgroundAndReadsBack()
+        {
+            SignIn("device-8");
+            GameSaveController saves = CloudSave();
+            saves.SetInt("CommanderLevel", 6);
+            saves.SetWriteToCloudStorageEnabled(true);
+            EngineLoop.Step();
+            EngineLoop.SetApplicationPaused(true);
+            Assert.True(CloudBusyPopupScreen.Get().IsOpenedOrOpening);
+            Assert.True(Wait(() => !CloudBusyPopupScreen.Get().IsOpenedOrOpening));
+
+            JsonSaveData read = ReadSave(saves);
+            Assert.Equal(JsonSaveData.Location.Cloud, read.StorageLocation);
+            saves.ResetSavedValuesToDefault();
+            GCRetCode resolved = None;
+            saves.Deserialize(read, code => resolved = code);
+            Assert.Equal(GCRetCode.OK, resolved);
+            Assert.True(saves.IsGameSaveReady);
+            Assert.Equal(6, saves.GetInt("CommanderLevel", 1));
         }
     }
 }
