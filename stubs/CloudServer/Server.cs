@@ -336,7 +336,7 @@ namespace CloudServer
                 case 0: // Test
                     return data == null ? new JsonObject() : data.DeepClone();
                 case 1: // GetSaveData
-                    return user.Save == null ? new JsonObject { ["MetaData"] = new JsonObject { ["SaveCounter"] = 0 }, ["Data"] = new JsonObject() } : user.Save.DeepClone();
+                    return user.Save == null ? new JsonObject { ["_MetaData"] = new JsonObject { ["SaveCounter"] = 0 }, ["_Data"] = new JsonObject() } : user.Save.DeepClone();
                 case 2: // SetSaveData: the changed keys, merged into the stored save
                     if (user.Save == null)
                         user.Save = new JsonObject();
@@ -397,7 +397,7 @@ namespace CloudServer
 
         private static JsonNode SaveValue(User user, string key)
         {
-            return user.Save != null && user.Save["Data"] is JsonObject ? user.Save["Data"][key] : null;
+            return user.Save != null && user.Save["_Data"] is JsonObject ? user.Save["_Data"][key] : null;
         }
 
         private static string GridOf(User user)

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Reflection;
 using System.Threading;
 using DalviVex;
@@ -184,14 +186,14 @@ namespace Game.Tests
             Create<CloudGameMessageQueue>();
             JToken saved = null;
             bool written = false, finished = false;
-            JObject save = new JObject(new JProperty("Data", new JObject(new JProperty("CommanderLevel", 4))));
+            JObject save = new JObject(new JProperty("_Data", new JObject(new JProperty("CommanderLevel", 4))));
             new CloudGameMessage(CloudGameMessage.Type.WriteGameState, save, (t, c, d) => written = c == GCRetCode.OK).Enqueue();
             new CloudGameMessage(CloudGameMessage.Type.ReadGameState, (t, c, d) => saved = (JToken)d).Enqueue();
             CloudGameMessageQueue.Dispatch(() => finished = true);
 
             Assert.True(Wait(() => finished && saved != null));
             Assert.True(written);
-            Assert.Equal(4, (int)saved["Data"]["CommanderLevel"]);
+            Assert.Equal(4, (int)saved["_Data"]["CommanderLevel"]);
         }
 
         // B46: user data set then read back; a key never set answers no data.
@@ -273,6 +275,65 @@ namespace Game.Tests
             Assert.Equal(GCRetCode.OK, resolved);
             Assert.True(saves.IsGameSaveReady);
             Assert.Equal(6, saves.GetInt("CommanderLevel", 1));
+        }
+
+        // D57: progress saved on the device and a save in the cloud: the player picks the device's (by commander level)
+        // and confirms; it goes to the cloud and the device's copy is removed.
+        [Fact]
+        public void ResolverUploadsTheDeviceSaveThePlayerPicks()
+        {
+            SignIn("device-9");
+            GameSaveController saves = CloudSave();
+            saves.SetInt("CommanderLevel", 3);
+            saves.SetWriteToCloudStorageEnabled(true);
+            GCRetCode written = None;
+            saves.SerializeToCloudStorage(code => written = code);
+            Assert.True(Wait(() => written == GCRetCode.OK));
+            saves.SetInt("CommanderLevel", 9);
+            Assert.True(saves.SaveGameSaveDump("sd"));
+
+            GCRetCode resolved = None;
+            saves.Deserialize(ReadSave(saves), code => resolved = code);
+            DialogManager dialogs = DialogManager.Instance;
+            dialogs.Press(dialogs.OpenDialogs[0].Id, false);
+            dialogs.Press(dialogs.OpenDialogs[0].Id, true);
+            Assert.True(Wait(() => resolved == GCRetCode.OK));
+            Assert.Empty(dialogs.OpenDialogs);
+            Assert.Equal(9, saves.GetInt("CommanderLevel", 1));
+            Assert.Equal(9, (int)JObject.Parse(ReadSave(saves).Json)["_Data"]["CommanderLevel"]);
+            Assert.False(File.Exists(saves.GetComponent<QuanolixCloudGameSaveClient>().GetLocalSavePath(false)));
+        }
+
+        // C53: another commander's saved defense is found by matchmaking; a won match against it brings its coins
+        // and the victory points.
+        [Fact]
+        public void MatchmakingFindsOpponentAndEndsWonMatch()
+        {
+            SignIn("defender");
+            GameSaveController saves = CloudSave();
+            saves.SetString("DEFENSE_GRID_EMPLACEMENTS", "grid-1");
+            saves.SetInt("PlayerData/SoftCurrency", 500);
+            saves.SetWriteToCloudStorageEnabled(true);
+            GCRetCode written = None, logout = None, started = None;
+            saves.SerializeToCloudStorage(code => written = code);
+            Assert.True(Wait(() => written == GCRetCode.OK));
+            CloudUserRequest.LogOut(code => logout = code);
+            Assert.True(Wait(() => logout == GCRetCode.OK));
+            SignIn("attacker");
+
+            List<CloudMatchmakingPlayer> found = null;
+            CloudMultiplayer.Get().FindOpponents((code, players) => found = players);
+            Assert.True(Wait(() => found != null));
+            CloudMatchmakingPlayer opponent = Assert.Single(found);
+            Assert.Equal("grid-1", opponent.DefenseGrid);
+            CloudMultiplayer.Get().StartGame(opponent, code => started = code);
+            Assert.True(Wait(() => started == GCRetCode.OK));
+            JObject result = null;
+            CloudMultiplayer.Get().EndGame(CloudMultiplayer.Result.Win, null, (code, data) => result = (JObject)data);
+            Assert.True(Wait(() => result != null));
+            CloudMultiplayer.BattleResult battle = CloudMultiplayer.BattleResult.CreateFromJSON(result);
+            Assert.Equal(500, battle.coins);
+            Assert.Equal(2, battle.vpoints);
         }
     }
 }

@@ -203,6 +203,12 @@ namespace Our {
 
 		private JsonSaveData TryLoadingLocalSaveData()
 		{
+			byte[] bson;
+			string json;
+			if (FileUtils.Get().ReadFile(_SaveClient.GetLocalSavePath(true), out bson))
+				return new JsonSaveData(bson, JsonSaveData.Location.Local);
+			if (FileUtils.Get().ReadFile(_SaveClient.GetLocalSavePath(false), out json))
+				return new JsonSaveData(json, JsonSaveData.Location.Local);
 			return null;
 		}
 
