@@ -10,6 +10,7 @@ using Our;
 using Our.UI;
 using Quanolix.Utility;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -26,6 +27,7 @@ namespace Game.Tests
             _Server.Start();
             Environment.SetEnvironmentVariable(QuanolixCloud.ServerSetting, _Server.Address);
             GCRetCode init = GCRetCode.ERROR;
+            Create<App>();
             Create<Cloud>().Initalise(code => init = code);
             Assert.True(Wait(() => init == GCRetCode.INITIALISED));
         }
@@ -66,12 +68,11 @@ namespace Game.Tests
             return reply;
         }
 
-        // The cloud save as the boot scene holds it: the App, the message queue, the busy popup under the UI root,
+        // The cloud save as the boot scene holds it: the message queue beside the cloud front, the busy popup under the UI root,
         // and the save controller set to the cloud.
         private static GameSaveController CloudSave()
         {
-            Create<App>();
-            Create<CloudGameMessageQueue>();
+            Cloud.Get().gameObject.AddComponent<CloudGameMessageQueue>();
             UIRoot root = new GameObject("ui_root", typeof(RectTransform)).AddComponent<UIRoot>();
             GameObject popup = new GameObject("cloud_busy_popup", typeof(RectTransform));
             popup.transform.SetParent(root.transform, false);
@@ -334,6 +335,45 @@ namespace Game.Tests
             CloudMultiplayer.BattleResult battle = CloudMultiplayer.BattleResult.CreateFromJSON(result);
             Assert.Equal(500, battle.coins);
             Assert.Equal(2, battle.vpoints);
+        }
+
+        // C52: the session expires while playing on the base: the next save's error brings up the reload dialog,
+        // which pauses the game; pressing reload goes back to the splash screen, which signs in again.
+        [Fact]
+        public void ExpiredSessionOnBaseReloadsToSplashScreen()
+        {
+            SignIn("device-10");
+            EngineLoop.RegisterScene(0, "splash_screen", () => { });
+            EngineLoop.RegisterScene(1, "military_base", () => { });
+            Create<AdsManager>();
+            Create<CloudGameController>();
+            SceneManager.LoadScene(1);
+            EngineLoop.Step();
+            GameSaveController saves = CloudSave();
+            Create<GameController>();
+
+            _Server.SessionLifetime = TimeSpan.Zero;
+            Thread.Sleep(20);
+            saves.SetInt("CommanderLevel", 2);
+            saves.SetWriteToCloudStorageEnabled(true);
+            saves.SerializeToCloudStorage(code => { });
+            DialogManager dialogs = DialogManager.Instance;
+            Assert.True(Wait(() => dialogs.OpenDialogs.Count == 1));
+            Assert.True(GameController.GamePaused);
+
+            dialogs.Press(dialogs.OpenDialogs[0].Id, true);
+            Assert.True(Wait(() => App.ActiveSceneName == "splash_screen"));
+            Assert.False(GameController.GamePaused);
+            Assert.Equal(SplashScreen.Mode.OnlyLogo, SplashScreen._Mode);
+        }
+
+        // Error path: a match that was never started cannot be ended.
+        [Fact]
+        public void EndingAMatchNeverStartedIsRefused()
+        {
+            GCRetCode result = None;
+            CloudMultiplayer.Get().EndGame(CloudMultiplayer.Result.Lost, null, (code, data) => result = code);
+            Assert.Equal(GCRetCode.ERROR, result);
         }
     }
 }

@@ -63,6 +63,7 @@ namespace Our
                 Destroy(_Instance);
             }
             _Instance = this;
+            DontDestroyOnLoad(gameObject);
         }
 
         protected void OnDestroy()
