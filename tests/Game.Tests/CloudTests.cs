@@ -1,10 +1,17 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
+using System.Reflection;
 using System.Threading;
 using DalviVex;
 using Newtonsoft.Json.Linq;
 using Our;
+using Our.UI;
+using Quanolix.Utility;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -20,6 +27,7 @@ namespace Game.Tests
             _Server.Start();
             Environment.SetEnvironmentVariable(QuanolixCloud.ServerSetting, _Server.Address);
             GCRetCode init = GCRetCode.ERROR;
+            Create<App>();
             Create<Cloud>().Initalise(code => init = code);
             Assert.True(Wait(() => init == GCRetCode.INITIALISED));
         }
@@ -58,6 +66,33 @@ namespace Game.Tests
             Assert.True(Wait(() => result != None));
             code = result;
             return reply;
+        }
+
+        // The cloud save as the boot scene holds it: the message queue beside the cloud front, the busy popup under the UI root,
+        // and the save controller set to the cloud.
+        private static GameSaveController CloudSave()
+        {
+            Cloud.Get().gameObject.AddComponent<CloudGameMessageQueue>();
+            UIRoot root = new GameObject("ui_root", typeof(RectTransform)).AddComponent<UIRoot>();
+            GameObject popup = new GameObject("cloud_busy_popup", typeof(RectTransform));
+            popup.transform.SetParent(root.transform, false);
+            new GameObject("message_text", typeof(Text)).transform.SetParent(popup.transform, false);
+            new GameObject("cancel_button", typeof(Button)).transform.SetParent(popup.transform, false);
+            popup.AddComponent<CloudBusyPopupScreen>();
+            GameObject go = new GameObject("GameSaveController");
+            go.SetActive(false);
+            GameSaveController saves = go.AddComponent<GameSaveController>();
+            typeof(GameSaveController).GetField("_UseOfflineSave", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(saves, false);
+            go.SetActive(true);
+            return saves;
+        }
+
+        private static JsonSaveData ReadSave(GameSaveController saves)
+        {
+            JsonSaveData read = null;
+            saves.ReadFromCloudStorage((code, data) => read = data);
+            Assert.True(Wait(() => read != null));
+            return read;
         }
 
         // D58: the account client creates and signs in a user, keeps a session and stores the user name.
@@ -152,14 +187,14 @@ namespace Game.Tests
             Create<CloudGameMessageQueue>();
             JToken saved = null;
             bool written = false, finished = false;
-            JObject save = new JObject(new JProperty("Data", new JObject(new JProperty("CommanderLevel", 4))));
+            JObject save = new JObject(new JProperty("_Data", new JObject(new JProperty("CommanderLevel", 4))));
             new CloudGameMessage(CloudGameMessage.Type.WriteGameState, save, (t, c, d) => written = c == GCRetCode.OK).Enqueue();
             new CloudGameMessage(CloudGameMessage.Type.ReadGameState, (t, c, d) => saved = (JToken)d).Enqueue();
             CloudGameMessageQueue.Dispatch(() => finished = true);
 
             Assert.True(Wait(() => finished && saved != null));
             Assert.True(written);
-            Assert.Equal(4, (int)saved["Data"]["CommanderLevel"]);
+            Assert.Equal(4, (int)saved["_Data"]["CommanderLevel"]);
         }
 
         // B46: user data set then read back; a key never set answers no data.
@@ -217,6 +252,128 @@ namespace Game.Tests
             Assert.Contains("\"_Valid\":false", (string)Send(CloudGameMessage.Type.ProcessPurchaseGoogle, receipt.ToJson(), out code));
             _Server.MarkPurchasePaid("order-1");
             Assert.Contains("\"_Valid\":true", (string)Send(CloudGameMessage.Type.ProcessPurchaseGoogle, receipt.ToJson(), out code));
+        }
+
+        // C50: values set through the save controller go to the cloud when the app goes to the background; read back
+        // and resolved, they are the save a fresh start plays with.
+        [Fact]
+        public void CloudSaveWritesOnBackgroundAndReadsBack()
+        {
+            SignIn("device-8");
+            GameSaveController saves = CloudSave();
+            saves.SetInt("CommanderLevel", 6);
+            saves.SetWriteToCloudStorageEnabled(true);
+            EngineLoop.Step();
+            EngineLoop.SetApplicationPaused(true);
+            Assert.True(CloudBusyPopupScreen.Get().IsOpenedOrOpening);
+            Assert.True(Wait(() => !CloudBusyPopupScreen.Get().IsOpenedOrOpening));
+
+            JsonSaveData read = ReadSave(saves);
+            Assert.Equal(JsonSaveData.Location.Cloud, read.StorageLocation);
+            saves.ResetSavedValuesToDefault();
+            GCRetCode resolved = None;
+            saves.Deserialize(read, code => resolved = code);
+            Assert.Equal(GCRetCode.OK, resolved);
+            Assert.True(saves.IsGameSaveReady);
+            Assert.Equal(6, saves.GetInt("CommanderLevel", 1));
+        }
+
+        // D57: progress saved on the device and a save in the cloud: the player picks the device's (by commander level)
+        // and confirms; it goes to the cloud and the device's copy is removed.
+        [Fact]
+        public void ResolverUploadsTheDeviceSaveThePlayerPicks()
+        {
+            SignIn("device-9");
+            GameSaveController saves = CloudSave();
+            saves.SetInt("CommanderLevel", 3);
+            saves.SetWriteToCloudStorageEnabled(true);
+            GCRetCode written = None;
+            saves.SerializeToCloudStorage(code => written = code);
+            Assert.True(Wait(() => written == GCRetCode.OK));
+            saves.SetInt("CommanderLevel", 9);
+            Assert.True(saves.SaveGameSaveDump("sd"));
+
+            GCRetCode resolved = None;
+            saves.Deserialize(ReadSave(saves), code => resolved = code);
+            DialogManager dialogs = DialogManager.Instance;
+            dialogs.Press(dialogs.OpenDialogs[0].Id, false);
+            dialogs.Press(dialogs.OpenDialogs[0].Id, true);
+            Assert.True(Wait(() => resolved == GCRetCode.OK));
+            Assert.Empty(dialogs.OpenDialogs);
+            Assert.Equal(9, saves.GetInt("CommanderLevel", 1));
+            Assert.Equal(9, (int)JObject.Parse(ReadSave(saves).Json)["_Data"]["CommanderLevel"]);
+            Assert.False(File.Exists(saves.GetComponent<QuanolixCloudGameSaveClient>().GetLocalSavePath(false)));
+        }
+
+        // C53: another commander's saved defense is found by matchmaking; a won match against it brings its coins
+        // and the victory points.
+        [Fact]
+        public void MatchmakingFindsOpponentAndEndsWonMatch()
+        {
+            SignIn("defender");
+            GameSaveController saves = CloudSave();
+            saves.SetString("DEFENSE_GRID_EMPLACEMENTS", "grid-1");
+            saves.SetInt("PlayerData/SoftCurrency", 500);
+            saves.SetWriteToCloudStorageEnabled(true);
+            GCRetCode written = None, logout = None, started = None;
+            saves.SerializeToCloudStorage(code => written = code);
+            Assert.True(Wait(() => written == GCRetCode.OK));
+            CloudUserRequest.LogOut(code => logout = code);
+            Assert.True(Wait(() => logout == GCRetCode.OK));
+            SignIn("attacker");
+
+            List<CloudMatchmakingPlayer> found = null;
+            CloudMultiplayer.Get().FindOpponents((code, players) => found = players);
+            Assert.True(Wait(() => found != null));
+            CloudMatchmakingPlayer opponent = Assert.Single(found);
+            Assert.Equal("grid-1", opponent.DefenseGrid);
+            CloudMultiplayer.Get().StartGame(opponent, code => started = code);
+            Assert.True(Wait(() => started == GCRetCode.OK));
+            JObject result = null;
+            CloudMultiplayer.Get().EndGame(CloudMultiplayer.Result.Win, null, (code, data) => result = (JObject)data);
+            Assert.True(Wait(() => result != null));
+            CloudMultiplayer.BattleResult battle = CloudMultiplayer.BattleResult.CreateFromJSON(result);
+            Assert.Equal(500, battle.coins);
+            Assert.Equal(2, battle.vpoints);
+        }
+
+        // C52: the session expires while playing on the base: the next save's error brings up the reload dialog,
+        // which pauses the game; pressing reload goes back to the splash screen, which signs in again.
+        [Fact]
+        public void ExpiredSessionOnBaseReloadsToSplashScreen()
+        {
+            SignIn("device-10");
+            EngineLoop.RegisterScene(0, "splash_screen", () => { });
+            EngineLoop.RegisterScene(1, "military_base", () => { });
+            Create<AdsManager>();
+            Create<CloudGameController>();
+            SceneManager.LoadScene(1);
+            EngineLoop.Step();
+            GameSaveController saves = CloudSave();
+            Create<GameController>();
+
+            _Server.SessionLifetime = TimeSpan.Zero;
+            Thread.Sleep(20);
+            saves.SetInt("CommanderLevel", 2);
+            saves.SetWriteToCloudStorageEnabled(true);
+            saves.SerializeToCloudStorage(code => { });
+            DialogManager dialogs = DialogManager.Instance;
+            Assert.True(Wait(() => dialogs.OpenDialogs.Count == 1));
+            Assert.True(GameController.GamePaused);
+
+            dialogs.Press(dialogs.OpenDialogs[0].Id, true);
+            Assert.True(Wait(() => App.ActiveSceneName == "splash_screen"));
+            Assert.False(GameController.GamePaused);
+            Assert.Equal(SplashScreen.Mode.OnlyLogo, SplashScreen._Mode);
+        }
+
+        // Error path: a match that was never started cannot be ended.
+        [Fact]
+        public void EndingAMatchNeverStartedIsRefused()
+        {
+            GCRetCode result = None;
+            CloudMultiplayer.Get().EndGame(CloudMultiplayer.Result.Lost, null, (code, data) => result = code);
+            Assert.Equal(GCRetCode.ERROR, result);
         }
     }
 }
