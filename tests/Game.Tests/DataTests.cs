@@ -1,0 +1,193 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Our;
+using Our.UI;
+using Quanolix.Utility;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class DataTests : EngineTest
+    {
+        const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+
+        static void Set(object target, string field, object value)
+        {
+            for (Type t = target as Type ?? target.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(field, Any | BindingFlags.DeclaredOnly);
+                if (f != null) { f.SetValue(target is Type ? null : target, value); return; }
+            }
+            throw new MissingFieldException(field);
+        }
+
+        static T Handler<T>(Action<T> fill = null) where T : ScriptableObject
+        {
+            var handler = ScriptableObject.CreateInstance<T>();
+            fill?.Invoke(handler);
+            return handler;
+        }
+
+        static SoftCurrency Sc(int coins, int resources) { return new SoftCurrency { _Coins = coins, _Resources = resources }; }
+
+        // A line from 0 to `max` input mapped onto 0 to `out` output: the time/soft currency to hard currency price.
+        static CurrencyConversionData Price(int max, int output)
+        {
+            var data = new CurrencyConversionData();
+            Set(data, "_Plateaus", new List<CurrencyConversionData.Plateau> { new CurrencyConversionData.Plateau(max, output) });
+            return data;
+        }
+
+        static HeadquartersBuildingDataHandler.BuildingLevelData HqLevel(int buildTime, int coins, int storage)
+        {
+            return new HeadquartersBuildingDataHandler.BuildingLevelData
+            {
+                _BuildTime = buildTime, _ProvidedExperience = 10, _SoftCurrencyStorage = Sc(storage, storage), _CommandPoints = 10,
+                _StandardUpgradeCostConfig = new BuildingDataHandlerBase.SoftCurrencyPurchaseCostConfiguration(Sc(coins, 0))
+            };
+        }
+
+        // A screen as its prefab holds it, under the UI root: children named by its component ids.
+        static T Screen<T>(params string[] ids) where T : Component
+        {
+            UIRoot root = UIRoot.Get();
+            if (root == null) root = new GameObject("ui_root", typeof(RectTransform)).AddComponent<UIRoot>();
+            var go = new GameObject(typeof(T).Name, typeof(RectTransform));
+            go.transform.SetParent(root.transform, false);
+            foreach (string id in ids)
+            {
+                string[] parts = id.Split(':');
+                var child = new GameObject(parts[0], Type.GetType("UnityEngine.UI." + parts[1] + ", UnityEngine") ?? Type.GetType("UnityEngine." + parts[1] + ", UnityEngine"));
+                child.transform.SetParent(go.transform, false);
+            }
+            return go.AddComponent<T>();
+        }
+
+        // The arsenal with its three commander abilities, two levels each (the first unlocked with arsenal level 1).
+        static ArsenalBuildingDataHandler Arsenal()
+        {
+            return Handler<ArsenalBuildingDataHandler>(a =>
+            {
+                a._BuildingLevelData = new List<ArsenalBuildingDataHandler.BuildingLevelData> { new ArsenalBuildingDataHandler.BuildingLevelData() };
+                var handlers = new List<CommanderAbilityDataHandler>();
+                foreach (FieldInfo field in typeof(ArsenalBuildingDataHandler.CommanderAbilitiesData).GetFields())
+                {
+                    var ability = (CommanderAbilityDataBase)Activator.CreateInstance(field.FieldType);
+                    var levels = (System.Collections.IList)field.FieldType.GetField("_AbilityLevelData").GetValue(ability);
+                    for (int level = 1; level <= 2; level++)
+                    {
+                        var levelData = (CommanderAbilityDataBase.AbilityLevelDataBase)Activator.CreateInstance(levels.GetType().GetGenericArguments()[0]);
+                        levelData._RequiredArsenalBuildingLevel = 1;
+                        levelData._UpgradeTime = 600;
+                        levelData._ProvidedExperience = 5;
+                        levelData._StandardUpgradeCostConfig._SoftCurrencyCost = Sc(100, 0);
+                        levels.Add(levelData);
+                    }
+                    field.SetValue(a._CommanderAbilitiesData, ability);
+                    handlers.Add(new CommanderAbilityDataHandler(ability.GameDataID));
+                }
+                object wrapper = typeof(ArsenalBuildingDataHandler).GetField("_CommanderAbilityDataHandlers", Any).GetValue(a);
+                Set(wrapper, "_Data", handlers.ToArray());
+            });
+        }
+
+        // The game data asset as the game loads it (its handlers set, then OnEnable), the save on the App's object.
+        static GameData Boot(int coins, int hardCurrency, params ScriptableObject[] extra)
+        {
+            Set(typeof(GameDataBase), "_Instance", null);
+            var data = ScriptableObject.CreateInstance<GameData>();
+            var player = Handler<PlayerDataHandler>(p =>
+            {
+                p._StartValues = new PlayerDataHandler.StartValues { _HardCurrency = hardCurrency, _SoftCurrency = Sc(coins, coins) };
+                p._LevelData = new List<PlayerDataHandler.LevelData>
+                {
+                    new PlayerDataHandler.LevelData(), new PlayerDataHandler.LevelData { _RequiredExperiences = 20, _LevelUpReward = new PlayerDataHandler.LevelUpReward { _HardCurrency = 5 } }
+                };
+                p._PlayerRenameCostData = new List<int> { 0, 50 };
+                Set(p, "_TimeToHardCurrencyTradeConfig", Price(3600, 60));
+                object trade = Activator.CreateInstance(typeof(PlayerDataHandler).GetField("_SoftCurrencyToHardCurrencyTradeConfig", Any).FieldType, true);
+                Set(trade, "_Coins", Price(1000, 10));
+                Set(trade, "_Resources", Price(1000, 10));
+                Set(p, "_SoftCurrencyToHardCurrencyTradeConfig", trade);
+            });
+            var handlers = new List<ScriptableObject>
+            {
+                player,
+                Handler<HeadquartersBuildingDataHandler>(h => h._BuildingLevelData = new List<HeadquartersBuildingDataHandler.BuildingLevelData> { HqLevel(0, 0, 1000), HqLevel(600, 300, 2000) }),
+                Handler<VaultBuildingDataHandler>(),
+                Arsenal(),
+            };
+            handlers.AddRange(extra);
+            foreach (ScriptableObject handler in handlers)
+            {
+                FieldInfo field = typeof(GameData).GetFields(Any).First(f => f.FieldType == handler.GetType());
+                field.SetValue(data, handler);
+            }
+            typeof(GameData).GetMethod("OnEnable", Any).Invoke(data, null);
+
+            var app = new GameObject("App");
+            app.AddComponent<App>();
+            app.AddComponent<Cloud>();
+            PlayerPrefs.SetString("Headquarters/BuildingLevel", "1");
+            PlayerPrefs.SetString("Arsenal/BuildingLevel", "1");
+            app.AddComponent<GameSaveController>();
+            app.AddComponent<PlayerDataController>();
+            new GameObject("GamePurchaseManager").AddComponent<GamePurchaseManager>();
+            Screen<GamePurchaseMessageBoxScreen>("animator:Animator", "header_label:Text", "message_label:Text", "item_icon:Image",
+                "purchase_button:Button", "purchase_button_label:Text", "close_button:Button");
+            return data;
+        }
+
+        // A43: the player's coins and resources start from the save, are capped by the HQ storage and spent only when enough.
+        [Fact]
+        public void PlayerEconomyIsCappedByHeadquartersAndRefusesOverspending()
+        {
+            GameData data = Boot(1500, 10);
+            PlayerDataHandler player = data.PlayerDataHandler;
+            Assert.Equal(1000, player.Coins);
+            Assert.Equal(1000, player.MaxCoins);
+            Assert.False(player.SpendSoftCurrency(Sc(1200, 0)));
+            Assert.True(player.SpendSoftCurrency(Sc(400, 100)));
+            Assert.Equal((600, 900), (player.Coins, player.Resources));
+            Assert.Equal("600", PlayerPrefs.GetString(PlayerDataHandler._CoinsSaveKey));
+        }
+
+        // C4: a soft-currency purchase short of coins offers the missing coins for hard currency; confirming buys them and pays.
+        [Fact]
+        public void MissingSoftCurrencyIsOfferedForHardCurrency()
+        {
+            GameData data = Boot(100, 50);
+            bool? result = null;
+            GamePurchaseManager.Get().PurchaseForSoftCurrency(Sc(400, 0), r => result = r);
+            var box = GamePurchaseMessageBoxScreen.Get();
+            EngineLoop.RunFrames(30);
+            Assert.True(box.IsOpenedOrOpening);
+            Assert.Null(result);
+            box.transform.Find("purchase_button").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Assert.True(result);
+            Assert.Equal(0, data.PlayerDataHandler.Coins);
+            Assert.Equal(47, data.PlayerDataHandler.HardCurrency);
+        }
+
+        // C13: a commander ability upgrades for coins on a timer, finishes at once for hard currency and gains its level.
+        [Fact]
+        public void CommanderAbilityUpgradesOnTimerAndFinishesForHardCurrency()
+        {
+            GameData data = Boot(500, 50);
+            CommanderAbilityDataHandler ability = data.ArsenalBuildingDataHandler.GetCommanderAbilityHandler(0);
+            Assert.Equal(1, ability.CurrentLevel);
+            ability.Upgrade();
+            Assert.True(ability.IsUpgrading());
+            Assert.Equal(400, data.PlayerDataHandler.Coins);
+            Assert.False(data.ArsenalBuildingDataHandler.GetCommanderAbilityHandler(1).CanUpgradeNow());
+            ability.InstantFinishUpgrade();
+            EngineLoop.Step();
+            Assert.Equal(2, ability.CurrentLevel);
+            Assert.Equal(40, data.PlayerDataHandler.HardCurrency);
+            Assert.Equal(30, data.PlayerDataHandler.Experience);
+        }
+    }
+}
