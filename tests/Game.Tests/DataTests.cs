@@ -189,5 +189,36 @@ namespace Game.Tests
             Assert.Equal(40, data.PlayerDataHandler.HardCurrency);
             Assert.Equal(30, data.PlayerDataHandler.Experience);
         }
+    
+
+        // B27: the first two missions are open, the next unlocks once the one before has a star; stars by time, reward split per star.
+        [Fact]
+        public void MissionUnlockChainAndStarRewards()
+        {
+            var missions = new List<MissionConfiguration>();
+            for (int i = 1; i <= 4; i++)
+            {
+                var mission = new MissionConfiguration();
+                Set(mission, "_MissionID", "m" + i);
+                mission.RewardPool._Coins = 1000;
+                missions.Add(mission);
+            }
+            var database = Handler<MissionDatabaseHandler>(d => d._MissionSets = new List<MissionConfigurationSet> { new MissionConfigurationSet { _MissionConfigurationList = missions } });
+            GameData data = Boot(0, 0, database);
+
+            Assert.Equal(new[] { false, false, true, true }, missions.Select(m => m.IsLocked));
+            Assert.Equal(3, missions[1].CalcStarCountForTime(25));
+            Assert.Equal(2, missions[1].CalcStarCountForTime(60));
+            Assert.Equal(550, missions[1].CalculateRewardForNewStarsCount(2)._Coins);
+            missions[1].SetPlayerStarResult(2);
+            missions[1].SetPlayerStarResult(1);
+            Assert.Equal(2, missions[1].GetPlayerStarResult());
+            Assert.Equal(450, missions[1].CalculateRewardForNewStarsCount(3)._Coins);
+            Assert.Equal(new[] { false, false, false, true }, missions.Select(m => m.IsLocked));
+            missions[2].Open();
+            Assert.True(data.MissionDatabaseHandler.IsMissionOpened(missions[2]));
+            missions[3].Open();
+            Assert.False(missions[3].IsOpened());
+        }
     }
 }
