@@ -95,7 +95,7 @@ namespace Game.Tests
         }
 
         // The game data asset as the game loads it (its handlers set, then OnEnable), the save on the App's object.
-        static GameData Boot(int coins, int hardCurrency, params ScriptableObject[] extra)
+        internal static GameData Boot(int coins, int hardCurrency, params ScriptableObject[] extra)
         {
             Set(typeof(GameDataBase), "_Instance", null);
             var data = ScriptableObject.CreateInstance<GameData>();
@@ -107,6 +107,7 @@ namespace Game.Tests
                     new PlayerDataHandler.LevelData(), new PlayerDataHandler.LevelData { _RequiredExperiences = 20, _LevelUpReward = new PlayerDataHandler.LevelUpReward { _HardCurrency = 5 } }
                 };
                 p._PlayerRenameCostData = new List<int> { 0, 50 };
+                Set(p, "_MissionRewards", new PlayerDataHandler.MissionRewards { _EndlessXpPerHpKilledCoeficient = 2, _EndlessScPerHpKilledCoeficient = 3 });
                 Set(p, "_TimeToHardCurrencyTradeConfig", Price(3600, 60));
                 object trade = Activator.CreateInstance(typeof(PlayerDataHandler).GetField("_SoftCurrencyToHardCurrencyTradeConfig", Any).FieldType, true);
                 Set(trade, "_Coins", Price(1000, 10));
@@ -219,6 +220,26 @@ namespace Game.Tests
             Assert.True(data.MissionDatabaseHandler.IsMissionOpened(missions[2]));
             missions[3].Open();
             Assert.False(missions[3].IsOpened());
+        }
+    
+
+        // D20: a won mission pays its pass share once, the time star in full when within the limit, the CP star by the reward curve.
+        [Fact]
+        public void MissionRewardPaysEachStarShareOnce()
+        {
+            Boot(0, 0);
+            var mission = ScriptableObject.CreateInstance<MissionData>();
+            mission._MissionTimeLimit = 60;
+            mission._MissionCpLimit = 10;
+            Set(mission, "_TotalMissionRewards", new MissionData.MissionRewards { _XP = 100, _SC = 1000, _Score = 500 });
+            var stats = new MissionStats();
+
+            var reward = new MissionReward(true, 60, 20, mission, stats);
+            Assert.Equal((850, 85, 425), (reward.SC, reward.XP, reward.Score));
+            Assert.Equal(425, stats._HighScore);
+            var again = new MissionReward(true, 60, 20, mission, stats);
+            Assert.Equal((0, 0, 425), (again.SC, again.XP, again.Score));
+            Assert.Equal(0, new MissionReward(false, 10, 1, mission, stats).Score);
         }
     }
 }

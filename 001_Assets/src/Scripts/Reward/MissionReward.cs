@@ -103,7 +103,7 @@ namespace Our
 					updateMissionStats = true;
 				}
 
-				updateMissionStats = updateMissionStats || missionStats.UpdateHighScore(_Score);
+				updateMissionStats = missionStats.UpdateHighScore(_Score) || updateMissionStats;
 				missionStats.Save();
 
 				UpdateTotalScore();

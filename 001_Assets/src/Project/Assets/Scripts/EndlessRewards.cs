@@ -22,7 +22,7 @@ namespace Our
                     endlessStats._CurrentDistanceReached = 0;
                 }
 
-                float XP = enemyHpKilled * GameData.Get().PlayerDataHandler.GetMissionRewards._EndlessScorePerHpKilledCoeficient;
+                float XP = enemyHpKilled * GameData.Get().PlayerDataHandler.GetMissionRewards._EndlessXpPerHpKilledCoeficient;
                 float SC = enemyHpKilled * GameData.Get().PlayerDataHandler.GetMissionRewards._EndlessScPerHpKilledCoeficient;
                 float Score = enemyHpKilled * GameData.Get().PlayerDataHandler.GetMissionRewards._EndlessScorePerHpKilledCoeficient;
 
