@@ -241,5 +241,29 @@ namespace Game.Tests
             Assert.Equal((0, 0, 425), (again.SC, again.XP, again.Score));
             Assert.Equal(0, new MissionReward(false, 10, 1, mission, stats).Score);
         }
+    
+
+        // C51: the offline save restores a JSON dump from SaveData/ into the save and writes the loaded values back out as a dump.
+        [Fact]
+        public void OfflineSaveLoadsAndWritesDumps()
+        {
+            Boot(0, 0);
+            var dump = new GameSaveJSONSerializer();
+            dump.SetValue(PlayerDataHandler._CoinsSaveKey, 700);
+            dump.SetValue(PlayerDataHandler._PlayerNameSaveKey, "Rook");
+            string dir = System.IO.Path.Combine(Application.persistentDataPath, "SaveData");
+            System.IO.Directory.CreateDirectory(dir);
+            System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "start.json"), dump.ToJson());
+
+            GameSaveController save = GameSaveController.Get();
+            Assert.True(save.LoadGameSaveDump("start"));
+            Assert.Equal(700, save.GetInt(PlayerDataHandler._CoinsSaveKey, 0));
+            Assert.Equal("Rook", save.GetString(PlayerDataHandler._PlayerNameSaveKey, ""));
+            Assert.True(save.SaveGameSaveDump("copy"));
+            var copy = new GameSaveJSONSerializer();
+            Assert.True(copy.FromJson(System.IO.File.ReadAllText(System.IO.Path.Combine(dir, "copy.json"))));
+            Assert.Equal("Rook", copy.GetString(PlayerDataHandler._PlayerNameSaveKey, ""));
+            Assert.False(save.LoadGameSaveDump("missing"));
+        }
     }
 }
