@@ -1,0 +1,269 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Our;
+using Our.UI;
+using Quanolix.Utility;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class DataTests : EngineTest
+    {
+        const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+
+        static void Set(object target, string field, object value)
+        {
+            for (Type t = target as Type ?? target.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(field, Any | BindingFlags.DeclaredOnly);
+                if (f != null) { f.SetValue(target is Type ? null : target, value); return; }
+            }
+            throw new MissingFieldException(field);
+        }
+
+        static T Handler<T>(Action<T> fill = null) where T : ScriptableObject
+        {
+            var handler = ScriptableObject.CreateInstance<T>();
+            fill?.Invoke(handler);
+            return handler;
+        }
+
+        static SoftCurrency Sc(int coins, int resources) { return new SoftCurrency { _Coins = coins, _Resources = resources }; }
+
+        // A line from 0 to `max` input mapped onto 0 to `out` output: the time/soft currency to hard currency price.
+        static CurrencyConversionData Price(int max, int output)
+        {
+            var data = new CurrencyConversionData();
+            Set(data, "_Plateaus", new List<CurrencyConversionData.Plateau> { new CurrencyConversionData.Plateau(max, output) });
+            return data;
+        }
+
+        static HeadquartersBuildingDataHandler.BuildingLevelData HqLevel(int buildTime, int coins, int storage)
+        {
+            return new HeadquartersBuildingDataHandler.BuildingLevelData
+            {
+                _BuildTime = buildTime, _ProvidedExperience = 10, _SoftCurrencyStorage = Sc(storage, storage), _CommandPoints = 10,
+                _StandardUpgradeCostConfig = new BuildingDataHandlerBase.SoftCurrencyPurchaseCostConfiguration(Sc(coins, 0))
+            };
+        }
+
+        // A screen as its prefab holds it, under the UI root: children named by its component ids.
+        static T Screen<T>(params string[] ids) where T : Component
+        {
+            UIRoot root = UIRoot.Get();
+            if (root == null) root = new GameObject("ui_root", typeof(RectTransform)).AddComponent<UIRoot>();
+            var go = new GameObject(typeof(T).Name, typeof(RectTransform));
+            go.transform.SetParent(root.transform, false);
+            foreach (string id in ids)
+            {
+                string[] parts = id.Split(':');
+                var child = new GameObject(parts[0], Type.GetType("UnityEngine.UI." + parts[1] + ", UnityEngine") ?? Type.GetType("UnityEngine." + parts[1] + ", UnityEngine"));
+                child.transform.SetParent(go.transform, false);
+            }
+            return go.AddComponent<T>();
+        }
+
+        // The arsenal with its three commander abilities, two levels each (the first unlocked with arsenal level 1).
+        static ArsenalBuildingDataHandler Arsenal()
+        {
+            return Handler<ArsenalBuildingDataHandler>(a =>
+            {
+                a._BuildingLevelData = new List<ArsenalBuildingDataHandler.BuildingLevelData> { new ArsenalBuildingDataHandler.BuildingLevelData() };
+                var handlers = new List<CommanderAbilityDataHandler>();
+                foreach (FieldInfo field in typeof(ArsenalBuildingDataHandler.CommanderAbilitiesData).GetFields())
+                {
+                    var ability = (CommanderAbilityDataBase)Activator.CreateInstance(field.FieldType);
+                    var levels = (System.Collections.IList)field.FieldType.GetField("_AbilityLevelData").GetValue(ability);
+                    for (int level = 1; level <= 2; level++)
+                    {
+                        var levelData = (CommanderAbilityDataBase.AbilityLevelDataBase)Activator.CreateInstance(levels.GetType().GetGenericArguments()[0]);
+                        levelData._RequiredArsenalBuildingLevel = 1;
+                        levelData._UpgradeTime = 600;
+                        levelData._ProvidedExperience = 5;
+                        levelData._StandardUpgradeCostConfig._SoftCurrencyCost = Sc(100, 0);
+                        levels.Add(levelData);
+                    }
+                    field.SetValue(a._CommanderAbilitiesData, ability);
+                    handlers.Add(new CommanderAbilityDataHandler(ability.GameDataID));
+                }
+                object wrapper = typeof(ArsenalBuildingDataHandler).GetField("_CommanderAbilityDataHandlers", Any).GetValue(a);
+                Set(wrapper, "_Data", handlers.ToArray());
+            });
+        }
+
+        // The game data asset as the game loads it (its handlers set, then OnEnable), the save on the App's object.
+        internal static GameData Boot(int coins, int hardCurrency, params ScriptableObject[] extra)
+        {
+            Set(typeof(GameDataBase), "_Instance", null);
+            var data = ScriptableObject.CreateInstance<GameData>();
+            var player = Handler<PlayerDataHandler>(p =>
+            {
+                p._StartValues = new PlayerDataHandler.StartValues { _HardCurrency = hardCurrency, _SoftCurrency = Sc(coins, coins) };
+                p._LevelData = new List<PlayerDataHandler.LevelData>
+                {
+                    new PlayerDataHandler.LevelData(), new PlayerDataHandler.LevelData { _RequiredExperiences = 20, _LevelUpReward = new PlayerDataHandler.LevelUpReward { _HardCurrency = 5 } }
+                };
+                p._PlayerRenameCostData = new List<int> { 0, 50 };
+                Set(p, "_MissionRewards", new PlayerDataHandler.MissionRewards { _EndlessXpPerHpKilledCoeficient = 2, _EndlessScPerHpKilledCoeficient = 3 });
+                Set(p, "_TimeToHardCurrencyTradeConfig", Price(3600, 60));
+                object trade = Activator.CreateInstance(typeof(PlayerDataHandler).GetField("_SoftCurrencyToHardCurrencyTradeConfig", Any).FieldType, true);
+                Set(trade, "_Coins", Price(1000, 10));
+                Set(trade, "_Resources", Price(1000, 10));
+                Set(p, "_SoftCurrencyToHardCurrencyTradeConfig", trade);
+            });
+            var handlers = new List<ScriptableObject>
+            {
+                player,
+                Handler<HeadquartersBuildingDataHandler>(h => h._BuildingLevelData = new List<HeadquartersBuildingDataHandler.BuildingLevelData> { HqLevel(0, 0, 1000), HqLevel(600, 300, 2000) }),
+                Handler<VaultBuildingDataHandler>(),
+                Arsenal(),
+            };
+            handlers.AddRange(extra);
+            foreach (ScriptableObject handler in handlers)
+            {
+                FieldInfo field = typeof(GameData).GetFields(Any).First(f => f.FieldType == handler.GetType());
+                field.SetValue(data, handler);
+            }
+            typeof(GameData).GetMethod("OnEnable", Any).Invoke(data, null);
+
+            var app = new GameObject("App");
+            app.AddComponent<App>();
+            app.AddComponent<Cloud>();
+            PlayerPrefs.SetString("Headquarters/BuildingLevel", "1");
+            PlayerPrefs.SetString("Arsenal/BuildingLevel", "1");
+            app.AddComponent<GameSaveController>();
+            app.AddComponent<PlayerDataController>();
+            new GameObject("GamePurchaseManager").AddComponent<GamePurchaseManager>();
+            Screen<GamePurchaseMessageBoxScreen>("animator:Animator", "header_label:Text", "message_label:Text", "item_icon:Image",
+                "purchase_button:Button", "purchase_button_label:Text", "close_button:Button");
+            return data;
+        }
+
+        // A43: the player's coins and resources start from the save, are capped by the HQ storage and spent only when enough.
+        [Fact]
+        public void PlayerEconomyIsCappedByHeadquartersAndRefusesOverspending()
+        {
+            GameData data = Boot(1500, 10);
+            PlayerDataHandler player = data.PlayerDataHandler;
+            Assert.Equal(1000, player.Coins);
+            Assert.Equal(1000, player.MaxCoins);
+            Assert.False(player.SpendSoftCurrency(Sc(1200, 0)));
+            Assert.True(player.SpendSoftCurrency(Sc(400, 100)));
+            Assert.Equal((600, 900), (player.Coins, player.Resources));
+            Assert.Equal("600", PlayerPrefs.GetString(PlayerDataHandler._CoinsSaveKey));
+        }
+
+        // C4: a soft-currency purchase short of coins offers the missing coins for hard currency; confirming buys them and pays.
+        [Fact]
+        public void MissingSoftCurrencyIsOfferedForHardCurrency()
+        {
+            GameData data = Boot(100, 50);
+            bool? result = null;
+            GamePurchaseManager.Get().PurchaseForSoftCurrency(Sc(400, 0), r => result = r);
+            var box = GamePurchaseMessageBoxScreen.Get();
+            EngineLoop.RunFrames(30);
+            Assert.True(box.IsOpenedOrOpening);
+            Assert.Null(result);
+            box.transform.Find("purchase_button").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Assert.True(result);
+            Assert.Equal(0, data.PlayerDataHandler.Coins);
+            Assert.Equal(47, data.PlayerDataHandler.HardCurrency);
+        }
+
+        // C13: a commander ability upgrades for coins on a timer, finishes at once for hard currency and gains its level.
+        [Fact]
+        public void CommanderAbilityUpgradesOnTimerAndFinishesForHardCurrency()
+        {
+            GameData data = Boot(500, 50);
+            CommanderAbilityDataHandler ability = data.ArsenalBuildingDataHandler.GetCommanderAbilityHandler(0);
+            Assert.Equal(1, ability.CurrentLevel);
+            ability.Upgrade();
+            Assert.True(ability.IsUpgrading());
+            Assert.Equal(400, data.PlayerDataHandler.Coins);
+            Assert.False(data.ArsenalBuildingDataHandler.GetCommanderAbilityHandler(1).CanUpgradeNow());
+            ability.InstantFinishUpgrade();
+            EngineLoop.Step();
+            Assert.Equal(2, ability.CurrentLevel);
+            Assert.Equal(40, data.PlayerDataHandler.HardCurrency);
+            Assert.Equal(30, data.PlayerDataHandler.Experience);
+        }
+    
+
+        // B27: the first two missions are open, the next unlocks once the one before has a star; stars by time, reward split per star.
+        [Fact]
+        public void MissionUnlockChainAndStarRewards()
+        {
+            var missions = new List<MissionConfiguration>();
+            for (int i = 1; i <= 4; i++)
+            {
+                var mission = new MissionConfiguration();
+                Set(mission, "_MissionID", "m" + i);
+                mission.RewardPool._Coins = 1000;
+                missions.Add(mission);
+            }
+            var database = Handler<MissionDatabaseHandler>(d => d._MissionSets = new List<MissionConfigurationSet> { new MissionConfigurationSet { _MissionConfigurationList = missions } });
+            GameData data = Boot(0, 0, database);
+
+            Assert.Equal(new[] { false, false, true, true }, missions.Select(m => m.IsLocked));
+            Assert.Equal(3, missions[1].CalcStarCountForTime(25));
+            Assert.Equal(2, missions[1].CalcStarCountForTime(60));
+            Assert.Equal(550, missions[1].CalculateRewardForNewStarsCount(2)._Coins);
+            missions[1].SetPlayerStarResult(2);
+            missions[1].SetPlayerStarResult(1);
+            Assert.Equal(2, missions[1].GetPlayerStarResult());
+            Assert.Equal(450, missions[1].CalculateRewardForNewStarsCount(3)._Coins);
+            Assert.Equal(new[] { false, false, false, true }, missions.Select(m => m.IsLocked));
+            missions[2].Open();
+            Assert.True(data.MissionDatabaseHandler.IsMissionOpened(missions[2]));
+            missions[3].Open();
+            Assert.False(missions[3].IsOpened());
+        }
+    
+
+        // D20: a won mission pays its pass share once, the time star in full when within the limit, the CP star by the reward curve.
+        [Fact]
+        public void MissionRewardPaysEachStarShareOnce()
+        {
+            Boot(0, 0);
+            var mission = ScriptableObject.CreateInstance<MissionData>();
+            mission._MissionTimeLimit = 60;
+            mission._MissionCpLimit = 10;
+            Set(mission, "_TotalMissionRewards", new MissionData.MissionRewards { _XP = 100, _SC = 1000, _Score = 500 });
+            var stats = new MissionStats();
+
+            var reward = new MissionReward(true, 60, 20, mission, stats);
+            Assert.Equal((850, 85, 425), (reward.SC, reward.XP, reward.Score));
+            Assert.Equal(425, stats._HighScore);
+            var again = new MissionReward(true, 60, 20, mission, stats);
+            Assert.Equal((0, 0, 425), (again.SC, again.XP, again.Score));
+            Assert.Equal(0, new MissionReward(false, 10, 1, mission, stats).Score);
+        }
+    
+
+        // C51: the offline save restores a JSON dump from SaveData/ into the save and writes the loaded values back out as a dump.
+        [Fact]
+        public void OfflineSaveLoadsAndWritesDumps()
+        {
+            Boot(0, 0);
+            var dump = new GameSaveJSONSerializer();
+            dump.SetValue(PlayerDataHandler._CoinsSaveKey, 700);
+            dump.SetValue(PlayerDataHandler._PlayerNameSaveKey, "Rook");
+            string dir = System.IO.Path.Combine(Application.persistentDataPath, "SaveData");
+            System.IO.Directory.CreateDirectory(dir);
+            System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "start.json"), dump.ToJson());
+
+            GameSaveController save = GameSaveController.Get();
+            Assert.True(save.LoadGameSaveDump("start"));
+            Assert.Equal(700, save.GetInt(PlayerDataHandler._CoinsSaveKey, 0));
+            Assert.Equal("Rook", save.GetString(PlayerDataHandler._PlayerNameSaveKey, ""));
+            Assert.True(save.SaveGameSaveDump("copy"));
+            var copy = new GameSaveJSONSerializer();
+            Assert.True(copy.FromJson(System.IO.File.ReadAllText(System.IO.Path.Combine(dir, "copy.json"))));
+            Assert.Equal("Rook", copy.GetString(PlayerDataHandler._PlayerNameSaveKey, ""));
+            Assert.False(save.LoadGameSaveDump("missing"));
+        }
+    }
+}
