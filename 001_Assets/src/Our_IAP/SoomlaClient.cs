@@ -125,7 +125,7 @@ public class SoomlaClient : IAPClientInterface
 		Debug.Log("GoogelOrderInfo: productId:"+ orderInfo.productId);
 		Debug.Log("GoogelOrderInfo: purchaseToken:"+ orderInfo.purchaseToken);
 
-		IAPClientInterface.SKUInfo skuInfo = _SKUMapping.Find (x => x._SkuGameCode == orderInfo.productId);
+		IAPClientInterface.SKUInfo skuInfo = _SKUMapping.Find (x => x._SkuAndroidID == orderInfo.productId);
 
 		if(skuInfo == null)
 		{
