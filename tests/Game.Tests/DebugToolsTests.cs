@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Our;
 using UnityEngine;
 using Xunit;
 
@@ -6,6 +7,17 @@ namespace Game.Tests
 {
     public class DebugToolsTests : EngineTest
     {
+        // The developer menu object of the first scene: the debug manager with its config, and the menu.
+        internal static DebugMenu CreateDebugMenu()
+        {
+            var go = new GameObject("DebugMenu");
+            go.SetActive(false);
+            PlatformTests.Set(go.AddComponent<Our.DebugManager>(), "_DebugConfig", ScriptableObject.CreateInstance<Our.DebugConfig>());
+            var menu = go.AddComponent<DebugMenu>();
+            go.SetActive(true);
+            return menu;
+        }
+
         // B61: the game's Debug wrapper passes messages on to Unity's log and to the developer console.
         [Fact]
         public void DebugWrapperFeedsUnityLogAndDeveloperConsole()

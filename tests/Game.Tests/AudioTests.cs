@@ -1,0 +1,112 @@
+using System.Collections.Generic;
+using Our;
+using Our.UI;
+using Quanolix.Utility;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class AudioTests : EngineTest
+    {
+        // The sound manager of the game's first scene, over a master mixer; the scene's audio settings hold one bank with "shot".
+        private static T CreateSoundManager<T>() where T : SoundManager
+        {
+            new GameObject("App").AddComponent<App>();
+            DebugToolsTests.CreateDebugMenu();
+            var go = new GameObject("SoundManager");
+            go.SetActive(false);
+            T manager = go.AddComponent<T>();
+            PlatformTests.Set(manager, "_MasterMixer", new AudioMixer());
+            PlatformTests.Set(manager, "_MaxSpcificSoundLimit", 1);
+            go.SetActive(true);
+
+            var prefab = new GameObject("shot_prefab");
+            prefab.AddComponent<AudioSource>().clip = AudioClip.Create("shot", 0.5f);
+            prefab.AddComponent<Sound>();
+            var bank = ScriptableObject.CreateInstance<Soundbank>();
+            bank.Sounds.Add("shot", prefab);
+            var settings = new GameObject("SceneAudioSettings");
+            settings.SetActive(false);
+            PlatformTests.Set(settings.AddComponent<SceneAudioSettings>(), "_Soundbanks", new List<Soundbank> { bank });
+            settings.SetActive(true);
+            EngineLoop.Step();
+            return manager;
+        }
+
+        private static int PlayingShots()
+        {
+            int playing = 0;
+            foreach (Sound sound in SoundManager.Get().SceneAudio.GetComponentsInChildren<Sound>())
+            {
+                playing += sound.IsPlaying ? 1 : 0;
+            }
+            return playing;
+        }
+
+        // B60: a sound plays from the pool by id; while it plays another instance is made, up to the per-id cap,
+        // and a finished one is played again instead of a new one.
+        [Fact]
+        public void PooledSoundsByIdUpToTheCap()
+        {
+            SoundManager manager = CreateSoundManager<SoundManager>();
+
+            manager.Play("shot", Vector3.zero);
+            manager.Play("shot", Vector3.zero);
+            manager.Play("shot", Vector3.zero);
+            Assert.Equal(2, PlayingShots());
+            Assert.Equal(2, manager.SceneAudio.GetComponentsInChildren<Sound>().Length);
+
+            EngineLoop.RunFrames(60);
+            Assert.Equal(0, PlayingShots());
+            manager.Play("shot", Vector3.zero);
+            Assert.Equal(1, PlayingShots());
+            Assert.Equal(2, manager.SceneAudio.GetComponentsInChildren<Sound>().Length);
+        }
+
+        // B60 error path: an unknown sound id is answered with a warning and plays nothing.
+        [Fact]
+        public void UnknownSoundIdIsRefused()
+        {
+            SoundManager manager = CreateSoundManager<SoundManager>();
+            var warnings = new List<string>();
+            Application.logMessageReceived += (message, stack, type) => { if (type == LogType.Warning) warnings.Add(message); };
+
+            manager.Play("no_such_sound");
+
+            Assert.Contains("SoundManager: Failed to create sound - ID not found: no_such_sound", warnings);
+            Assert.Empty(manager.SceneAudio.GetComponentsInChildren<Sound>());
+        }
+
+        // A56/B39: the saved settings are read at start; the settings toggles switch music and sounds and save them.
+        [Fact]
+        public void SoundTogglesAreKeptInPlayerPrefs()
+        {
+            PlayerPrefs.SetInt(TCSoundManager._MusicEnabledID, 0);
+            TCSoundManager manager = CreateSoundManager<TCSoundManager>();
+            Assert.False(manager.GetMusicEnabled());
+            Assert.Equal(0f, manager.GetMusicVolume());
+
+            var widget = new GameObject("SoundSettingsWidget");
+            new GameObject("music_toggle", typeof(Toggle)).transform.SetParent(widget.transform, false);
+            new GameObject("audio_toggle", typeof(Toggle)).transform.SetParent(widget.transform, false);
+            widget.AddComponent<SoundSettingsWidget>();
+            EngineLoop.Step();
+            Toggle music = widget.transform.Find("music_toggle").GetComponent<Toggle>();
+            Toggle audio = widget.transform.Find("audio_toggle").GetComponent<Toggle>();
+            Assert.False(music.isOn);
+            Assert.True(audio.isOn);
+
+            music.isOn = true;
+            audio.isOn = false;
+
+            Assert.Equal(1, PlayerPrefs.GetInt(TCSoundManager._MusicEnabledID));
+            Assert.Equal(0, PlayerPrefs.GetInt(TCSoundManager._TCSoundsEnabledID));
+            Assert.Equal(1f, manager.GetMusicVolume());
+            Assert.Equal(0f, manager.GetEffectsVolume());
+            Assert.Equal(0f, manager.GetGuiVolume());
+        }
+    }
+}
