@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Reflection;
 using Our;
 using Our.UI;
 using UnityEngine;
@@ -29,9 +31,81 @@ namespace Game.Tests
             return go.AddComponent<T>();
         }
 
+        // Stands where the camera takes the zoom events: records them.
+        class ZoomRecorder : MonoBehaviour, IZoomEventsHandler
+        {
+            public readonly List<string> Events = new List<string>();
+            public void OnZoomBegin(ZoomEventData data) { Events.Add("begin"); }
+            public void OnZoomUpdate(ZoomEventData data) { Events.Add("zoom " + data._Zoom.ToString("0.0")); }
+            public void OnZoomEnd(ZoomEventData data) { Events.Add("end"); }
+        }
+
+        private static readonly FieldInfo CurrentTouchSource = typeof(TouchSource).GetField("_CurrentTouchSource", BindingFlags.Static | BindingFlags.NonPublic);
+
+        // The event system with the multitouch module and its zoom module, the touch source picked afresh for this device.
+        private static ZoomRecorder ZoomScene(bool touchDevice)
+        {
+            Input.touchSupported = touchDevice;
+            CurrentTouchSource.SetValue(null, null);
+            new GameObject("App").AddComponent<Quanolix.Utility.App>();
+            var recorder = Create<ZoomRecorder>();
+            var go = new GameObject("EventSystem");
+            go.SetActive(false);
+            go.AddComponent<MultitouchInputModule>();
+            go.AddComponent<MultitouchEventModuleZoom>();
+            typeof(MultitouchEventModuleBase).GetField("_EventHandlers", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(go.GetComponent<MultitouchEventModuleZoom>(), new List<GameObject> { recorder.gameObject });
+            go.SetActive(true);
+            EngineLoop.Step();
+            return recorder;
+        }
+
+        // B58/C69/D46: on a touch device one finger stays a single touch; two fingers pinching apart zoom, lifting one ends it.
+        [Fact]
+        public void TwoFingerPinchZooms()
+        {
+            ZoomRecorder camera = ZoomScene(true);
+            Assert.IsType<NativeTouchSource>(TouchSource.CurrentTouchSource);
+            var module = EventSystem.current.GetComponent<MultitouchInputModule>();
+
+            Input.TouchDown(0, new Vector2(500, 300));
+            EngineLoop.Step();
+            Assert.Equal(MultitouchInputModule.Mode.Singletouch, module.CurrentMode);
+
+            Input.TouchDown(1, new Vector2(700, 300));
+            EngineLoop.Step();
+            Input.TouchMove(0, new Vector2(400, 300));
+            Input.TouchMove(1, new Vector2(800, 300));
+            EngineLoop.Step();
+            Assert.Equal(MultitouchInputModule.Mode.Multitouch, module.CurrentMode);
+            Input.TouchUp(1);
+            EngineLoop.RunFrames(2);
+
+            float expected = -1f * Quanolix.Utility.App.Get().AproximatedScreenSize;
+            Assert.Equal(new[] { "begin", "zoom 0.0", "zoom " + expected.ToString("0.0") }, camera.Events.GetRange(0, 3));
+            Assert.Equal("end", camera.Events[camera.Events.Count - 1]);
+            Assert.Equal(MultitouchInputModule.Mode.AfterMultitouch, module.CurrentMode);
+        }
+
+        // C69/D46: without touch the mouse is the touch source and the wheel zooms.
+        [Fact]
+        public void MouseWheelZooms()
+        {
+            ZoomRecorder camera = ZoomScene(false);
+            Assert.IsType<MouseTouchSource>(TouchSource.CurrentTouchSource);
+
+            Input.Scroll(new Vector2(0, 0.5f));
+            EngineLoop.Step();
+            Input.Scroll(new Vector2(0, 0.5f));
+            EngineLoop.Step();
+            EngineLoop.Step();
+
+            Assert.Equal(new[] { "begin", "zoom 1.0", "end" }, camera.Events);
+        }
+
         public override void Dispose()
         {
             Input.touchSupported = false;
+            CurrentTouchSource.SetValue(null, null);
             base.Dispose();
         }
 
