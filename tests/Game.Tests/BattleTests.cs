@@ -144,5 +144,25 @@ namespace Game.Tests
             Assert.Equal(80f, next.Health.Value, 3);
             Assert.Equal(100f, away.Health.Value, 3);
         }
+
+        // D8: a deployed soldier takes the commander's priority target when its weapon reaches it over the grid, else none.
+        [Fact]
+        public void SoldierTakesPriorityTargetInItsRange()
+        {
+            Battle();
+            Soldier shooter = Spawn(Team.Friendly, 0, 1);
+            Soldier near = Spawn(Team.Enemy, 2, 1);
+            Soldier far = Spawn(Team.Enemy, 5, 1);
+            EngineLoop.Step();
+
+            TargetSelector.PriorityTarget = far;
+            Assert.Null(TargetSelector.FindTarget(shooter));
+
+            TargetSelector.PriorityTarget = near;
+            TargetSelector.TargetInfo target = TargetSelector.FindTarget(shooter);
+            Assert.Same(near, target._Target);
+            Assert.Equal(2, target._Distance);
+            TargetSelector.PriorityTarget = null;
+        }
     }
 }

@@ -32,7 +32,7 @@ namespace Our {
 					}
 				}
 			} else {
-				CombatSceneDelegates.Get().GridOnSoldierAdded(Soldier);
+				GridUtils.PlaceSoldier(Soldier, Soldier.transform.position);
 			}
 		}
 

@@ -164,6 +164,10 @@ namespace Our
                 // Soldier is flying so always update to closest grid cell
                 CurrentGridCell = Grid.GetActiveGrid().GetClosestCell(transform.position);
             }
+            else if (LockedGridCell != null)
+            {
+                CurrentGridCell = LockedGridCell;
+            }
         }
 
         public float GetRelativeHealth()
