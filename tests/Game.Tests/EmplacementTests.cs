@@ -160,5 +160,82 @@ namespace Game.Tests
             EngineLoop.RunFrames(1);
             Assert.Empty(TrapManager.Get().AllTraps);
         }
+        // A cannon prefab (data id, level visuals, action central, audio) and its data: one level, needing power 5.
+        static TurretCannonDataHandler CannonData()
+        {
+            var cannon = ScriptableObject.CreateInstance<TurretCannonDataHandler>();
+            var level = new TurretCannonDataHandler.TurretLevelData { _Damage = 30, _Health = 80, _CommandPointsCost = 2 };
+            Set(cannon, "_TurretLevelData", new List<TurretCannonDataHandler.TurretLevelData> { level });
+            Set(cannon, "_TurretBaseProperties", new TurretDataHandlerBase.TurretBasePropertiesData { _RequiredPowerLevel = 5 });
+            GameObject prefab = Prefab("cannon");
+            prefab.AddComponent<LevelBasedVisualBuilder>();
+            prefab.AddComponent<ActionCentral>();
+            prefab.AddComponent<AudioHandler>();
+            prefab.AddComponent<Animator>();
+            Set(prefab.AddComponent<TurretCannon>(), "_TurretDataHandlerID", "TurretCannon");
+            Set(cannon, "_SpawnPrefab", prefab);
+            Set(cannon, "_LevelIcons", new LevelSprites());
+            Set(cannon, "_LevelBigImages", new LevelSprites());
+            return cannon;
+        }
+
+        // A generator prefab and its data: one level giving power 5 over a 3x3 range.
+        static BasicGeneratorDataHandler GeneratorData()
+        {
+            var generator = ScriptableObject.CreateInstance<BasicGeneratorDataHandler>();
+            var level = new PowerGeneratorDataHandlerBase.PowerGeneratorLevelDataBase { _Power = 5, _RangeX = 3, _RangeY = 3, _Health = 50, _CommandPointsCost = 1 };
+            Set(generator, "_PowerGeneratorLevelData", new List<PowerGeneratorDataHandlerBase.PowerGeneratorLevelDataBase> { level });
+            GameObject prefab = Prefab("generator");
+            prefab.AddComponent<SpriteVisualLevelController>();
+            var visual = new GameObject("SpriteVisualLevel");
+            visual.transform.SetParent(prefab.transform);
+            visual.AddComponent<SpriteVisualLevel>();
+            visual.AddComponent<SpriteRenderer>();
+            Set(prefab.AddComponent<PowerGeneratorBase>(), "_PowerGeneratorDataID", "BasicGenerator");
+            Set(generator, "_SpawnPrefab", prefab);
+            Set(generator, "_LevelIcons", new LevelSprites());
+            Set(generator, "_LevelBigImages", new LevelSprites());
+            return generator;
+        }
+
+        // D1, B19, B20: a turret spawned from its data registers and takes its cell and stays idle unpowered; a
+        // generator in range powers it into idle; the generator removed in the editor leaves it in its no-power state.
+        [Fact]
+        public void TurretRegistersAndRunsOnGeneratorPower()
+        {
+            var cannonData = CannonData();
+            var generatorData = GeneratorData();
+            Data(cannonData, generatorData);
+            Create<MilitaryBaseController>();
+            Create<DefenseEditorController>();
+            Create<TurretManager>();
+            Create<PowerGeneratorManager>();
+            var grid = Scene(5, 3);
+
+            var cannon = TurretManager.SpawnTurret(cannonData, grid.Cells[1, 1].GetWorldPos() + new Vector3(0.2f, 0f, 0.2f), Quaternion.identity, 1);
+            EngineLoop.RunFrames(2);
+            Assert.Contains(cannon, TurretManager.Get().AllTurrets);
+            Assert.Equal(grid.Cells[1, 1].GetWorldPos(), cannon.transform.position);
+            Assert.False(grid.Cells[1, 1].IsEmpty());
+            Assert.Equal(80f, cannon.Health);
+            Assert.False(cannon.HasPower());
+            Assert.Null(cannon.ActionCentral.GetActiveAction<TurretIdleAction>());
+
+            var generator = PowerGeneratorManager.SpawnPowerGenerator(generatorData, grid.Cells[2, 1].GetWorldPos(), Quaternion.identity, 1);
+            EngineLoop.RunFrames(2);
+            Assert.Contains(generator, PowerGeneratorManager.Get().AllPowerGenerators);
+            Assert.True(cannon.HasPower());
+            Assert.True(cannon.IsPoweredBy(generator));
+            Assert.NotNull(cannon.ActionCentral.GetActiveAction<TurretIdleAction>());
+            Assert.True(cannon.GetComponent<Animator>().GetBool("TriggerIdle"));
+            cannon.SendMessage("OnScriptStateEnter", 1); // the animator's idle state notifies the turret
+
+            Object.Destroy(generator.gameObject);
+            EngineLoop.RunFrames(2);
+            Assert.Empty(PowerGeneratorManager.Get().AllPowerGenerators);
+            Assert.False(cannon.HasPower());
+            Assert.NotNull(cannon.ActionCentral.GetActiveAction<TurretNoPowerAction>());
+            Assert.True(cannon.GetComponent<Animator>().GetBool("TriggerNoPower"));
+        }
     }
 }
