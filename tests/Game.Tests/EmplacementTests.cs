@@ -237,5 +237,26 @@ namespace Game.Tests
             Assert.NotNull(cannon.ActionCentral.GetActiveAction<TurretNoPowerAction>());
             Assert.True(cannon.GetComponent<Animator>().GetBool("TriggerNoPower"));
         }
+
+        // A8: a mud trap spawned from its data takes its cell as a trap and registers, the cell then holding it.
+        [Fact]
+        public void MudTrapOccupiesItsCell()
+        {
+            var mud = ScriptableObject.CreateInstance<TrapMudDataHandler>();
+            Set(mud, "_TrapLevelData", new List<TrapMudDataHandler.TrapMudLevelData> { new TrapMudDataHandler.TrapMudLevelData { _CommandPointsCost = 1 } });
+            GameObject prefab = Prefab("mud");
+            prefab.AddComponent<TrapMud>();
+            Set(mud, "_SpawnPrefab", prefab);
+            Set(mud, "_LevelIcons", new LevelSprites());
+            Set(mud, "_LevelBigImages", new LevelSprites());
+            Data(mud);
+            var grid = Scene(4, 3);
+
+            var trap = TrapManager.SpawnTrap(mud, grid.Cells[1, 2].GetWorldPos(), Quaternion.identity, 1);
+            EngineLoop.RunFrames(3);
+            Assert.True(grid.Cells[1, 2].HasTrap());
+            Assert.Contains(trap, TrapManager.Get().AllTraps);
+            Assert.IsType<TrapMudDataHandler.TrapMudProperties>(trap.CachedTrapProperties);
+        }
     }
 }
