@@ -156,6 +156,16 @@ namespace Game.Tests
             throw new ArgumentException(field);
         }
 
+        static object Get(object target, string field)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
+                if (f != null) return f.GetValue(target);
+            }
+            throw new ArgumentException(field);
+        }
+
         static void Click(GameObject target)
         {
             ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
@@ -264,6 +274,75 @@ namespace Game.Tests
             Child<Button>(settings, "close_button").onClick.Invoke();
             Assert.Equal(ScreenState.Closed, settings.CurrentScreenState);
             Assert.False(mainPage.IsOpened);
+        }
+
+        // The game data asset as Resources holds it: the player's handler, made current as loading the asset does.
+        internal static PlayerDataHandler BuildPlayerData(int hardCurrency)
+        {
+            var data = Resources.Load<GameData>("GameData/game_data");
+            var player = ScriptableObject.CreateInstance<PlayerDataHandler>();
+            player._StartValues._HardCurrency = hardCurrency;
+            Set(data, "_PlayerDataHandler", player);
+            Set(data, "_VaultBuildingDataHandler", ScriptableObject.CreateInstance<VaultBuildingDataHandler>());
+            var arsenal = ScriptableObject.CreateInstance<ArsenalBuildingDataHandler>();
+            Set(Get(arsenal, "_CommanderAbilityDataHandlers"), "_Data", new CommanderAbilityDataHandler[0]);
+            arsenal._CommanderAbilitiesData = new ArsenalBuildingDataHandler.CommanderAbilitiesData { _ExplosiveBarrage = new CommanderAbilityDataExplosiveBarrage(), _Sabotage = new CommanderAbilityDataSabotage(), _FieldRepairs = new CommanderAbilityDataFieldRepairs() };
+            Set(data, "_ArsenalBuildingDataHandler", arsenal);
+            typeof(GameDataBase).GetField("_Instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+            typeof(GameData).GetMethod("OnEnable", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(data, null);
+            return player;
+        }
+
+        // The meta scene's services: the offline save (which initialises the game data) and the purchase manager with its prompt.
+        internal static UIRoot BuildMetaScene(int hardCurrency, out PlayerDataHandler player)
+        {
+            player = BuildPlayerData(hardCurrency);
+            var root = BuildRoot();
+            Create<GameSaveController>();
+            Create<GamePurchaseManager>();
+            AddScreen<GamePurchaseMessageBoxScreen>(root, new string[0]);
+            return root;
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            typeof(GameDataBase).GetField("_Instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+        }
+
+        // C58: renaming costs HC; an empty name is refused with a warning, a real one is saved and the screen closes.
+        [Fact]
+        public void CommanderRenamesForHardCurrencyAndRefusesEmptyName()
+        {
+            using var server = new CloudServer.Server();
+            server.Start();
+            Environment.SetEnvironmentVariable(QuanolixCloud.ServerSetting, server.Address);
+            var root = BuildMetaScene(20, out PlayerDataHandler player);
+            player._PlayerRenameCostData.Add(5);
+            GCRetCode init = GCRetCode.ERROR;
+            Create<Cloud>().Initalise(code => init = code);
+            Assert.True(Wait(() => init == GCRetCode.INITIALISED));
+            var commander = AddScreen<CommanderScreen>(root, new[] { "player_avatar_icon:Image", "player_avatar_frame:Image", "close_button:Button", "close_area_button:Button", "rename_button:Button",
+                "player_name:Text", "player_level:Text", "rename_cost:Text", "rename_cost_info_root", "player_account_id:Text", "player_level_progress:Text", "avatar_scrollrect:ScrollRect", "avatar_scrollrect_items_root" });
+            var rename = AddScreen<WriteYourNameScreen>(root, new[] { "name_input:InputField", "ok_button:Button", "warning_text:Text" });
+            EngineLoop.RunFrames(2);
+
+            Child<Button>(commander, "rename_button").onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.Equal(15, player.HardCurrency);
+            Assert.True(rename.IsOpenedOrOpening);
+            Assert.Equal("Commander", Child<InputField>(rename, "name_input").text);
+
+            Child<InputField>(rename, "name_input").text = "   ";
+            Child<Button>(rename, "ok_button").onClick.Invoke();
+            Assert.NotEqual(string.Empty, Child<Text>(rename, "warning_text").text);
+            Assert.True(rename.IsOpenedOrOpening);
+
+            Child<InputField>(rename, "name_input").text = "Rex";
+            Child<Button>(rename, "ok_button").onClick.Invoke();
+            Assert.Equal("Rex", player.GetUserName());
+            Assert.Equal(1, player.GetUserNameChangeCount());
+            Assert.False(rename.IsOpenedOrOpening);
         }
     }
 }
