@@ -13,14 +13,14 @@ namespace Game.Tests
     public class ScreenTests : EngineTest
     {
         // The scene's GUI: the App object and the UI root the screens sit under.
-        static UIRoot BuildRoot()
+        internal static UIRoot BuildRoot()
         {
             new GameObject("App").AddComponent<App>();
             return new GameObject("ui_root", typeof(RectTransform)).AddComponent<UIRoot>();
         }
 
         // A screen as its prefab holds it: children named by its component ids, components added before the screen's.
-        static T AddScreen<T>(UIRoot root, string[] ids, params Type[] before) where T : ScreenBase
+        internal static T AddScreen<T>(UIRoot root, string[] ids, params Type[] before) where T : ScreenBase
         {
             var go = new GameObject(typeof(T).Name, typeof(RectTransform));
             go.transform.SetParent(root.transform, false);
@@ -35,7 +35,7 @@ namespace Game.Tests
         }
 
         // Steps frames while the cloud worker thread talks to the server stand-in.
-        static bool Wait(Func<bool> condition)
+        internal static bool Wait(Func<bool> condition)
         {
             for (int i = 0; i < 2000 && !condition(); i++)
             {
@@ -45,7 +45,7 @@ namespace Game.Tests
             return condition();
         }
 
-        static T Child<T>(Component screen, string name) where T : Component
+        internal static T Child<T>(Component screen, string name) where T : Component
         {
             return screen.transform.Find(name).GetComponent<T>();
         }
@@ -146,7 +146,7 @@ namespace Game.Tests
             Assert.False(popup.IsOpenedOrOpening);
         }
 
-        static void Set(object target, string field, object value)
+        internal static void Set(object target, string field, object value)
         {
             for (Type t = target.GetType(); t != null; t = t.BaseType)
             {
@@ -156,7 +156,7 @@ namespace Game.Tests
             throw new ArgumentException(field);
         }
 
-        static object Get(object target, string field)
+        internal static object Get(object target, string field)
         {
             for (Type t = target.GetType(); t != null; t = t.BaseType)
             {
@@ -288,6 +288,7 @@ namespace Game.Tests
             Set(Get(arsenal, "_CommanderAbilityDataHandlers"), "_Data", new CommanderAbilityDataHandler[0]);
             arsenal._CommanderAbilitiesData = new ArsenalBuildingDataHandler.CommanderAbilitiesData { _ExplosiveBarrage = new CommanderAbilityDataExplosiveBarrage(), _Sabotage = new CommanderAbilityDataSabotage(), _FieldRepairs = new CommanderAbilityDataFieldRepairs() };
             Set(data, "_ArsenalBuildingDataHandler", arsenal);
+            Set(data, "_PurchaseDataHandler", ScriptableObject.CreateInstance<PurchaseDataHandler>());
             typeof(GameDataBase).GetField("_Instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
             typeof(GameData).GetMethod("OnEnable", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(data, null);
             return player;
@@ -307,6 +308,11 @@ namespace Game.Tests
         public override void Dispose()
         {
             base.Dispose();
+            ClearGameData();
+        }
+
+        internal static void ClearGameData()
+        {
             typeof(GameDataBase).GetField("_Instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
         }
 
