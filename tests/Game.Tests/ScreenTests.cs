@@ -350,5 +350,44 @@ namespace Game.Tests
             Assert.Equal(1, player.GetUserNameChangeCount());
             Assert.False(rename.IsOpenedOrOpening);
         }
+
+        // A1, B35: with no quests from the server the button and its badge hide; pressing it opens the screen counting a day down, final rewards locked.
+        [Fact]
+        public void DailyQuestsButtonOpensScreenWithCountdown()
+        {
+            var root = BuildRoot();
+            Create<DailyQuests>();
+            var screenObject = new GameObject("daily_quests", typeof(RectTransform));
+            screenObject.transform.SetParent(root.transform, false);
+            foreach (var id in new[] { ("close_button", typeof(Button)), ("animator", typeof(Animator)), ("double_reward_button", typeof(Button)), ("remaining_time_to_reset", typeof(Text)) })
+                new GameObject(id.Item1, id.Item2).transform.SetParent(screenObject.transform, false);
+            var box = new GameObject("reward_box", typeof(RectTransform));
+            foreach (var id in new[] { ("reward_text", typeof(Text)), ("claim_button", typeof(Button)), ("claimed_marker", typeof(RectTransform)) })
+                new GameObject(id.Item1, id.Item2).transform.SetParent(box.transform, false);
+            box.AddComponent<DailyQuestsRewardBoxGUI>();
+            box.transform.SetParent(screenObject.transform, false);
+            var screen = screenObject.AddComponent<DailyQuestsScreen>();
+            Set(screen, "_RemainingTimeFormatter", new TimeFormatter("{m}m", "{h}h {m}m", "{d}d {h}h"));
+            var buttonObject = new GameObject("open_daily_quests", typeof(RectTransform));
+            foreach (var id in new[] { ("open_daily_quests_screen_button", typeof(Button)), ("available_rewards_count_text", typeof(Text)), ("enable_on_available_rewards", typeof(RectTransform)) })
+                new GameObject(id.Item1, id.Item2).transform.SetParent(buttonObject.transform, false);
+            buttonObject.AddComponent<OpenDailyQuestsScreenButton>();
+            EngineLoop.RunFrames(2);
+            Assert.Equal("0", buttonObject.transform.Find("available_rewards_count_text").GetComponent<Text>().text);
+            Assert.False(buttonObject.transform.Find("enable_on_available_rewards").gameObject.activeSelf);
+
+            var button = buttonObject.transform.Find("open_daily_quests_screen_button");
+            Assert.False(button.gameObject.activeSelf);
+
+            button.GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(2);
+            Assert.True(screen.IsOpenedOrOpening);
+            Assert.Equal("1d 0h", Child<Text>(screen, "remaining_time_to_reset").text);
+            Assert.Equal(2, screenObject.GetComponentsInChildren<DailyQuestsRewardBoxGUI>().Length);
+            Assert.False(box.transform.Find("claim_button").GetComponent<Button>().interactable);
+
+            Child<Button>(screen, "close_button").onClick.Invoke();
+            Assert.False(screen.IsOpenedOrOpening);
+        }
     }
 }
