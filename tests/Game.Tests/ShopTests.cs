@@ -64,5 +64,53 @@ namespace Game.Tests
             Assert.Equal(0, player.Coins);
             Assert.Equal(2, player.HardCurrency);
         }
+
+        static GameObject Node(Transform parent, string name, params System.Type[] types)
+        {
+            var go = new GameObject(name, types.Length > 0 ? types : new[] { typeof(RectTransform) });
+            go.transform.SetParent(parent, false);
+            return go;
+        }
+
+        // C65: the coins info button opens the popup over itself, showing the storage and the HC price of a full refill.
+        [Fact]
+        public void CurrencyInfoPopupOpensAtItsButton()
+        {
+            var player = Shop(20, out _, out _);
+            var popupObject = new GameObject("info_popup", typeof(RectTransform));
+            popupObject.SetActive(false);
+            popupObject.transform.SetParent(Object.FindObjectOfType<UIRoot>().transform, false);
+            ((RectTransform)popupObject.transform).sizeDelta = new Vector2(800, 600);
+            Node(popupObject.transform, "close_button", typeof(Button));
+            Node(popupObject.transform, "indicator_target");
+            var data = Node(popupObject.transform, "data_component");
+            foreach (string id in new[] { "header_label", "description_label", "storage_capacity_label", "protected_by_vault_label", "refill_hc_cost" }) Node(data.transform, id, typeof(Text));
+            Node(data.transform, "highlight_image", typeof(Image));
+            Node(data.transform, "refill_button", typeof(Button));
+            Node(data.transform, "refill_disabled_root");
+            data.AddComponent<InfoPopupGuiDataCurrency>();
+            var popup = popupObject.AddComponent<InfoPopup>();
+            popupObject.SetActive(true);
+            var buttonObject = new GameObject("coins_info", typeof(RectTransform));
+            buttonObject.transform.SetParent(popupObject.transform.parent, false);
+            Node(buttonObject.transform, "info_popup_button", typeof(Button));
+            var target = (RectTransform)Node(buttonObject.transform, "info_popup_target_transform").transform;
+            target.sizeDelta = new Vector2(40, 20);
+            target.anchoredPosition = new Vector2(100, 50);
+            var info = buttonObject.AddComponent<InfoPopupButtonCurrency>();
+            var popupData = (InfoPopupGuiDataCurrency.CurrencyData)Get(info, "_InfoPopupData");
+            popupData._Header = new LocalisedString("COINS");
+            popupData._Description = new LocalisedString("COINS_INFO");
+            EngineLoop.RunFrames(2);
+
+            buttonObject.transform.Find("info_popup_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.True(popup.IsOpenedOrOpening);
+            var indicator = (RectTransform)popupObject.transform.Find("indicator_target");
+            Assert.Equal(new Vector2(40, 20), indicator.sizeDelta);
+            Assert.Equal(new Vector2(100, 50), indicator.anchoredPosition);
+            Assert.Equal("1 000", data.transform.Find("storage_capacity_label").GetComponent<Text>().text);
+            Assert.Equal("10", data.transform.Find("refill_hc_cost").GetComponent<Text>().text);
+        }
     }
 }
