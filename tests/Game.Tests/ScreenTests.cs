@@ -301,7 +301,7 @@ namespace Game.Tests
             var root = BuildRoot();
             Create<GameSaveController>();
             Create<GamePurchaseManager>();
-            AddScreen<GamePurchaseMessageBoxScreen>(root, new string[0]);
+            AddScreen<GamePurchaseMessageBoxScreen>(root, new[] { "animator:Animator", "header_label:Text", "message_label:Text", "item_icon:Image", "purchase_button:Button", "purchase_button_label:Text", "close_button:Button" });
             return root;
         }
 

@@ -112,5 +112,27 @@ namespace Game.Tests
             Assert.Equal("1 000", data.transform.Find("storage_capacity_label").GetComponent<Text>().text);
             Assert.Equal("10", data.transform.Find("refill_hc_cost").GetComponent<Text>().text);
         }
+
+        // B32: a build short of coins prompts to buy the missing coins for HC; Purchase buys them, pays the build and closes the prompt.
+        [Fact]
+        public void PurchasePromptBuysMissingCoinsForHardCurrency()
+        {
+            var player = Shop(20, out _, out _);
+            var prompt = GamePurchaseMessageBoxScreen.Get();
+            bool? paid = null;
+
+            GamePurchaseManager.Get().PurchaseForSoftCurrency(new SoftCurrency { _Coins = 300 }, result => paid = result);
+            EngineLoop.RunFrames(1);
+            Assert.True(prompt.IsOpenedOrOpening);
+            Assert.Equal("3", Child<Text>(prompt, "purchase_button_label").text);
+            Assert.Null(paid);
+
+            Child<Button>(prompt, "purchase_button").onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.True(paid);
+            Assert.Equal(17, player.HardCurrency);
+            Assert.Equal(0, player.Coins);
+            Assert.False(prompt.IsOpenedOrOpening);
+        }
     }
 }
