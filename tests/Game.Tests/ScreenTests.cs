@@ -238,7 +238,7 @@ namespace Game.Tests
             Assert.True(Time.timeScale > 0.9f);
         }
 
-        // A3, C54: the settings button opens the settings screen on its main page; the close button closes it.
+        // A3, C54, B37: the settings button opens the settings screen on its main page; the close button closes it.
         [Fact]
         public void SettingsButtonOpensMainPage()
         {
@@ -270,6 +270,11 @@ namespace Game.Tests
             Assert.True(settings.IsOpenedOrOpening);
             Assert.True(mainPage.IsOpened);
             Assert.False(Child<Button>(settings, "back_button").gameObject.activeSelf);
+
+            // B37: Terms of use opens its page in the browser.
+            Set(mainPage, "_TermOfUseUrl", "https://example.org/terms");
+            Child<Button>(mainPage, "term_of_use_button").onClick.Invoke();
+            Assert.Equal("https://example.org/terms", Application.lastOpenedURL);
 
             Child<Button>(settings, "close_button").onClick.Invoke();
             Assert.Equal(ScreenState.Closed, settings.CurrentScreenState);
