@@ -13,14 +13,14 @@ namespace Game.Tests
     public class ScreenTests : EngineTest
     {
         // The scene's GUI: the App object and the UI root the screens sit under.
-        static UIRoot BuildRoot()
+        internal static UIRoot BuildRoot()
         {
             new GameObject("App").AddComponent<App>();
             return new GameObject("ui_root", typeof(RectTransform)).AddComponent<UIRoot>();
         }
 
         // A screen as its prefab holds it: children named by its component ids, components added before the screen's.
-        static T AddScreen<T>(UIRoot root, string[] ids, params Type[] before) where T : ScreenBase
+        internal static T AddScreen<T>(UIRoot root, string[] ids, params Type[] before) where T : ScreenBase
         {
             var go = new GameObject(typeof(T).Name, typeof(RectTransform));
             go.transform.SetParent(root.transform, false);
@@ -35,7 +35,7 @@ namespace Game.Tests
         }
 
         // Steps frames while the cloud worker thread talks to the server stand-in.
-        static bool Wait(Func<bool> condition)
+        internal static bool Wait(Func<bool> condition)
         {
             for (int i = 0; i < 2000 && !condition(); i++)
             {
@@ -45,7 +45,7 @@ namespace Game.Tests
             return condition();
         }
 
-        static T Child<T>(Component screen, string name) where T : Component
+        internal static T Child<T>(Component screen, string name) where T : Component
         {
             return screen.transform.Find(name).GetComponent<T>();
         }
@@ -146,12 +146,22 @@ namespace Game.Tests
             Assert.False(popup.IsOpenedOrOpening);
         }
 
-        static void Set(object target, string field, object value)
+        internal static void Set(object target, string field, object value)
         {
             for (Type t = target.GetType(); t != null; t = t.BaseType)
             {
                 var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
                 if (f != null) { f.SetValue(target, value); return; }
+            }
+            throw new ArgumentException(field);
+        }
+
+        internal static object Get(object target, string field)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
+                if (f != null) return f.GetValue(target);
             }
             throw new ArgumentException(field);
         }
@@ -228,7 +238,7 @@ namespace Game.Tests
             Assert.True(Time.timeScale > 0.9f);
         }
 
-        // A3, C54: the settings button opens the settings screen on its main page; the close button closes it.
+        // A3, C54, B37: the settings button opens the settings screen on its main page; the close button closes it.
         [Fact]
         public void SettingsButtonOpensMainPage()
         {
@@ -261,9 +271,128 @@ namespace Game.Tests
             Assert.True(mainPage.IsOpened);
             Assert.False(Child<Button>(settings, "back_button").gameObject.activeSelf);
 
+            // B37: Terms of use opens its page in the browser.
+            Set(mainPage, "_TermOfUseUrl", "https://example.org/terms");
+            Child<Button>(mainPage, "term_of_use_button").onClick.Invoke();
+            Assert.Equal("https://example.org/terms", Application.lastOpenedURL);
+
             Child<Button>(settings, "close_button").onClick.Invoke();
             Assert.Equal(ScreenState.Closed, settings.CurrentScreenState);
             Assert.False(mainPage.IsOpened);
+        }
+
+        // The game data asset as Resources holds it: the player's handler, made current as loading the asset does.
+        internal static PlayerDataHandler BuildPlayerData(int hardCurrency)
+        {
+            var data = Resources.Load<GameData>("GameData/game_data");
+            var player = ScriptableObject.CreateInstance<PlayerDataHandler>();
+            player._StartValues._HardCurrency = hardCurrency;
+            Set(data, "_PlayerDataHandler", player);
+            Set(data, "_VaultBuildingDataHandler", ScriptableObject.CreateInstance<VaultBuildingDataHandler>());
+            var arsenal = ScriptableObject.CreateInstance<ArsenalBuildingDataHandler>();
+            Set(Get(arsenal, "_CommanderAbilityDataHandlers"), "_Data", new CommanderAbilityDataHandler[0]);
+            arsenal._CommanderAbilitiesData = new ArsenalBuildingDataHandler.CommanderAbilitiesData { _ExplosiveBarrage = new CommanderAbilityDataExplosiveBarrage(), _Sabotage = new CommanderAbilityDataSabotage(), _FieldRepairs = new CommanderAbilityDataFieldRepairs() };
+            Set(data, "_ArsenalBuildingDataHandler", arsenal);
+            Set(data, "_PurchaseDataHandler", ScriptableObject.CreateInstance<PurchaseDataHandler>());
+            typeof(GameDataBase).GetField("_Instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+            typeof(GameData).GetMethod("OnEnable", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(data, null);
+            return player;
+        }
+
+        // The meta scene's services: the offline save (which initialises the game data) and the purchase manager with its prompt.
+        internal static UIRoot BuildMetaScene(int hardCurrency, out PlayerDataHandler player)
+        {
+            player = BuildPlayerData(hardCurrency);
+            var root = BuildRoot();
+            Create<GameSaveController>();
+            Create<GamePurchaseManager>();
+            AddScreen<GamePurchaseMessageBoxScreen>(root, new[] { "animator:Animator", "header_label:Text", "message_label:Text", "item_icon:Image", "purchase_button:Button", "purchase_button_label:Text", "close_button:Button" });
+            return root;
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            ClearGameData();
+        }
+
+        internal static void ClearGameData()
+        {
+            typeof(GameDataBase).GetField("_Instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+        }
+
+        // C58: renaming costs HC; an empty name is refused with a warning, a real one is saved and the screen closes.
+        [Fact]
+        public void CommanderRenamesForHardCurrencyAndRefusesEmptyName()
+        {
+            using var server = new CloudServer.Server();
+            server.Start();
+            Environment.SetEnvironmentVariable(QuanolixCloud.ServerSetting, server.Address);
+            var root = BuildMetaScene(20, out PlayerDataHandler player);
+            player._PlayerRenameCostData.Add(5);
+            GCRetCode init = GCRetCode.ERROR;
+            Create<Cloud>().Initalise(code => init = code);
+            Assert.True(Wait(() => init == GCRetCode.INITIALISED));
+            var commander = AddScreen<CommanderScreen>(root, new[] { "player_avatar_icon:Image", "player_avatar_frame:Image", "close_button:Button", "close_area_button:Button", "rename_button:Button",
+                "player_name:Text", "player_level:Text", "rename_cost:Text", "rename_cost_info_root", "player_account_id:Text", "player_level_progress:Text", "avatar_scrollrect:ScrollRect", "avatar_scrollrect_items_root" });
+            var rename = AddScreen<WriteYourNameScreen>(root, new[] { "name_input:InputField", "ok_button:Button", "warning_text:Text" });
+            EngineLoop.RunFrames(2);
+
+            Child<Button>(commander, "rename_button").onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.Equal(15, player.HardCurrency);
+            Assert.True(rename.IsOpenedOrOpening);
+            Assert.Equal("Commander", Child<InputField>(rename, "name_input").text);
+
+            Child<InputField>(rename, "name_input").text = "   ";
+            Child<Button>(rename, "ok_button").onClick.Invoke();
+            Assert.NotEqual(string.Empty, Child<Text>(rename, "warning_text").text);
+            Assert.True(rename.IsOpenedOrOpening);
+
+            Child<InputField>(rename, "name_input").text = "Rex";
+            Child<Button>(rename, "ok_button").onClick.Invoke();
+            Assert.Equal("Rex", player.GetUserName());
+            Assert.Equal(1, player.GetUserNameChangeCount());
+            Assert.False(rename.IsOpenedOrOpening);
+        }
+
+        // A1, B35: with no quests from the server the button and its badge hide; pressing it opens the screen counting a day down, final rewards locked.
+        [Fact]
+        public void DailyQuestsButtonOpensScreenWithCountdown()
+        {
+            var root = BuildRoot();
+            Create<DailyQuests>();
+            var screenObject = new GameObject("daily_quests", typeof(RectTransform));
+            screenObject.transform.SetParent(root.transform, false);
+            foreach (var id in new[] { ("close_button", typeof(Button)), ("animator", typeof(Animator)), ("double_reward_button", typeof(Button)), ("remaining_time_to_reset", typeof(Text)) })
+                new GameObject(id.Item1, id.Item2).transform.SetParent(screenObject.transform, false);
+            var box = new GameObject("reward_box", typeof(RectTransform));
+            foreach (var id in new[] { ("reward_text", typeof(Text)), ("claim_button", typeof(Button)), ("claimed_marker", typeof(RectTransform)) })
+                new GameObject(id.Item1, id.Item2).transform.SetParent(box.transform, false);
+            box.AddComponent<DailyQuestsRewardBoxGUI>();
+            box.transform.SetParent(screenObject.transform, false);
+            var screen = screenObject.AddComponent<DailyQuestsScreen>();
+            Set(screen, "_RemainingTimeFormatter", new TimeFormatter("{m}m", "{h}h {m}m", "{d}d {h}h"));
+            var buttonObject = new GameObject("open_daily_quests", typeof(RectTransform));
+            foreach (var id in new[] { ("open_daily_quests_screen_button", typeof(Button)), ("available_rewards_count_text", typeof(Text)), ("enable_on_available_rewards", typeof(RectTransform)) })
+                new GameObject(id.Item1, id.Item2).transform.SetParent(buttonObject.transform, false);
+            buttonObject.AddComponent<OpenDailyQuestsScreenButton>();
+            EngineLoop.RunFrames(2);
+            Assert.Equal("0", buttonObject.transform.Find("available_rewards_count_text").GetComponent<Text>().text);
+            Assert.False(buttonObject.transform.Find("enable_on_available_rewards").gameObject.activeSelf);
+
+            var button = buttonObject.transform.Find("open_daily_quests_screen_button");
+            Assert.False(button.gameObject.activeSelf);
+
+            button.GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(2);
+            Assert.True(screen.IsOpenedOrOpening);
+            Assert.Equal("1d 0h", Child<Text>(screen, "remaining_time_to_reset").text);
+            Assert.Equal(2, screenObject.GetComponentsInChildren<DailyQuestsRewardBoxGUI>().Length);
+            Assert.False(box.transform.Find("claim_button").GetComponent<Button>().interactable);
+
+            Child<Button>(screen, "close_button").onClick.Invoke();
+            Assert.False(screen.IsOpenedOrOpening);
         }
     }
 }

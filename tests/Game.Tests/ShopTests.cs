@@ -1,0 +1,138 @@
+using System.Collections.Generic;
+using Our;
+using Our.UI;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Game.Tests.ScreenTests;
+
+namespace Game.Tests
+{
+    public class ShopTests : EngineTest
+    {
+        public override void Dispose()
+        {
+            base.Dispose();
+            ClearGameData();
+        }
+
+        // The meta scene with the confirm box and the warning popup; coins trade for HC at 100 to 1.
+        static PlayerDataHandler Shop(int hardCurrency, out MessageBoxScreen box, out SimpleMessagePopup popup)
+        {
+            var root = BuildMetaScene(hardCurrency, out PlayerDataHandler player);
+            var coins = new CurrencyConversionData();
+            Set(coins, "_Plateaus", new List<CurrencyConversionData.Plateau> { new CurrencyConversionData.Plateau(100000, 1000) });
+            object trade = Get(player, "_SoftCurrencyToHardCurrencyTradeConfig");
+            Set(trade, "_Coins", coins);
+            Set(trade, "_Resources", coins);
+            box = AddScreen<MessageBoxScreen>(root, new[] { "confirm_button:Button", "cancel_button:Button", "message_text:Text", "message_icon_image:Image" });
+            popup = AddScreen<SimpleMessagePopup>(root, new[] { "message_text:Text" });
+            EngineLoop.RunFrames(2);
+            return player;
+        }
+
+        // B29, B30: a coin pack sized to half the storage asks first, then adds the coins and spends its HC price.
+        [Fact]
+        public void CoinPackIsBoughtForHardCurrencyAfterConfirm()
+        {
+            var player = Shop(20, out MessageBoxScreen box, out SimpleMessagePopup popup);
+            var pack = new ShopItemRelativeSCForHC(0.5f, SoftCurrencyType.Coins);
+            Assert.Equal(500, (int)pack.Reward);
+            Assert.Equal(5, (int)pack.ItemCost);
+
+            GameData.Get().PurchaseDataHandler.MakePurchase(pack);
+            EngineLoop.RunFrames(1);
+            Assert.True(box.IsOpenedOrOpening);
+            Assert.Equal(20, player.HardCurrency);
+
+            Child<Button>(box, "confirm_button").onClick.Invoke();
+            Assert.Equal(500, player.Coins);
+            Assert.Equal(15, player.HardCurrency);
+            Assert.False(popup.IsOpenedOrOpening);
+        }
+
+        // B29: without enough HC the purchase is refused with a warning; nothing is asked or spent.
+        [Fact]
+        public void PurchaseWithoutEnoughHardCurrencyIsRefused()
+        {
+            var player = Shop(2, out MessageBoxScreen box, out SimpleMessagePopup popup);
+
+            GameData.Get().PurchaseDataHandler.MakePurchase(new ShopItemRelativeSCForHC(0.5f, SoftCurrencyType.Coins));
+            EngineLoop.RunFrames(1);
+            Assert.True(popup.IsOpenedOrOpening);
+            Assert.False(box.IsOpenedOrOpening);
+            Assert.Equal(0, player.Coins);
+            Assert.Equal(2, player.HardCurrency);
+        }
+
+        static GameObject Node(Transform parent, string name, params System.Type[] types)
+        {
+            var go = new GameObject(name, types.Length > 0 ? types : new[] { typeof(RectTransform) });
+            go.transform.SetParent(parent, false);
+            return go;
+        }
+
+        // C65: the coins info button opens the popup over itself, showing the storage and the HC price of a full refill.
+        [Fact]
+        public void CurrencyInfoPopupOpensAtItsButton()
+        {
+            var player = Shop(20, out _, out _);
+            var popupObject = new GameObject("info_popup", typeof(RectTransform));
+            popupObject.SetActive(false);
+            popupObject.transform.SetParent(Object.FindObjectOfType<UIRoot>().transform, false);
+            ((RectTransform)popupObject.transform).sizeDelta = new Vector2(800, 600);
+            Node(popupObject.transform, "close_button", typeof(Button));
+            Node(popupObject.transform, "indicator_target");
+            var data = Node(popupObject.transform, "data_component");
+            foreach (string id in new[] { "header_label", "description_label", "storage_capacity_label", "protected_by_vault_label", "refill_hc_cost" }) Node(data.transform, id, typeof(Text));
+            Node(data.transform, "highlight_image", typeof(Image));
+            Node(data.transform, "refill_button", typeof(Button));
+            Node(data.transform, "refill_disabled_root");
+            data.AddComponent<InfoPopupGuiDataCurrency>();
+            var popup = popupObject.AddComponent<InfoPopup>();
+            popupObject.SetActive(true);
+            var buttonObject = new GameObject("coins_info", typeof(RectTransform));
+            buttonObject.transform.SetParent(popupObject.transform.parent, false);
+            Node(buttonObject.transform, "info_popup_button", typeof(Button));
+            var target = (RectTransform)Node(buttonObject.transform, "info_popup_target_transform").transform;
+            target.sizeDelta = new Vector2(40, 20);
+            target.anchoredPosition = new Vector2(100, 50);
+            var info = buttonObject.AddComponent<InfoPopupButtonCurrency>();
+            var popupData = (InfoPopupGuiDataCurrency.CurrencyData)Get(info, "_InfoPopupData");
+            popupData._Header = new LocalisedString("COINS");
+            popupData._Description = new LocalisedString("COINS_INFO");
+            EngineLoop.RunFrames(2);
+
+            buttonObject.transform.Find("info_popup_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.True(popup.IsOpenedOrOpening);
+            var indicator = (RectTransform)popupObject.transform.Find("indicator_target");
+            Assert.Equal(new Vector2(40, 20), indicator.sizeDelta);
+            Assert.Equal(new Vector2(100, 50), indicator.anchoredPosition);
+            Assert.Equal("1 000", data.transform.Find("storage_capacity_label").GetComponent<Text>().text);
+            Assert.Equal("10", data.transform.Find("refill_hc_cost").GetComponent<Text>().text);
+        }
+
+        // B32: a build short of coins prompts to buy the missing coins for HC; Purchase buys them, pays the build and closes the prompt.
+        [Fact]
+        public void PurchasePromptBuysMissingCoinsForHardCurrency()
+        {
+            var player = Shop(20, out _, out _);
+            var prompt = GamePurchaseMessageBoxScreen.Get();
+            bool? paid = null;
+
+            GamePurchaseManager.Get().PurchaseForSoftCurrency(new SoftCurrency { _Coins = 300 }, result => paid = result);
+            EngineLoop.RunFrames(1);
+            Assert.True(prompt.IsOpenedOrOpening);
+            Assert.Equal("3", Child<Text>(prompt, "purchase_button_label").text);
+            Assert.Null(paid);
+
+            Child<Button>(prompt, "purchase_button").onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.True(paid);
+            Assert.Equal(17, player.HardCurrency);
+            Assert.Equal(0, player.Coins);
+            Assert.False(prompt.IsOpenedOrOpening);
+        }
+    }
+}
