@@ -160,9 +160,12 @@ namespace UnityEngine
         }
 
         // ---- life cycle ----
+        // While a scene's builder runs, Awake and OnEnable wait until the whole scene stands, as at a scene load.
+        static bool s_BuildingScene;
+
         internal static void Activate(GameObject go)
         {
-            if (go.m_Destroyed || !go.activeInHierarchy) return;
+            if (s_BuildingScene || go.m_Destroyed || !go.activeInHierarchy) return;
             foreach (Component c in go.m_Components.ToArray()) AwakeAndEnable(c);
             foreach (Transform child in go.transform.m_Children.ToArray())
             {
@@ -172,7 +175,7 @@ namespace UnityEngine
 
         internal static void AwakeAndEnable(Component c)
         {
-            if (!(c is MonoBehaviour b) || b.m_Destroyed) return;
+            if (s_BuildingScene || !(c is MonoBehaviour b) || b.m_Destroyed) return;
             if (!b.m_Awoken)
             {
                 b.m_Awoken = true;
@@ -205,7 +208,7 @@ namespace UnityEngine
 
         internal static void EnabledChanged(Behaviour behaviour, bool enabled)
         {
-            if (!(behaviour is MonoBehaviour b)) return;
+            if (s_BuildingScene || !(behaviour is MonoBehaviour b)) return;
             if (enabled)
             {
                 if (!b.m_Awoken)
@@ -260,7 +263,14 @@ namespace UnityEngine
 
         internal static void BroadcastToAll(string message, object arg)
         {
-            foreach (MonoBehaviour b in RunningBehaviours()) CallMethod(b, message, arg);
+            foreach (GameObject go in s_Objects.ToArray())
+            {
+                if (go.m_Destroyed || !go.activeInHierarchy) continue;
+                foreach (Component c in go.m_Components.ToArray())
+                {
+                    if (c is MonoBehaviour b && b.m_Awoken && b.m_Enabled && !b.m_Destroyed) CallMethod(b, message, arg);
+                }
+            }
         }
 
         static void Send(MonoBehaviour b, string message)
@@ -501,12 +511,15 @@ namespace UnityEngine
             Time.LevelLoaded();
             try
             {
+                s_BuildingScene = true;
                 Guard(entry.Build);
             }
             finally
             {
+                s_BuildingScene = false;
                 CurrentSceneHandle = ActiveSceneHandle;
             }
+            foreach (GameObject root in RootsOf(handle)) Activate(root);
             var scene = new Scene(handle);
             SceneManager.RaiseSceneLoaded(scene, mode);
             BroadcastToAll("OnLevelWasLoaded", entry.BuildIndex);
