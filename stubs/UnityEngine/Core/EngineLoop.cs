@@ -183,6 +183,8 @@ namespace UnityEngine
 
         static void EnableNow(MonoBehaviour b)
         {
+            if (b.m_EnableSent) return; // a child activated while its parent activates is enabled once
+            b.m_EnableSent = true;
             Send(b, "OnEnable");
             if (!b.m_Started) b.m_StartPending = true;
         }
@@ -197,7 +199,7 @@ namespace UnityEngine
             {
                 if (c is MonoBehaviour b && b.m_Awoken)
                 {
-                    if (b.m_Enabled) Send(b, "OnDisable");
+                    DisableNow(b);
                     StopAllCoroutines(b);
                 }
             }
@@ -217,14 +219,21 @@ namespace UnityEngine
             }
             else
             {
-                Send(b, "OnDisable");
+                DisableNow(b);
             }
+        }
+
+        static void DisableNow(MonoBehaviour b)
+        {
+            if (!b.m_EnableSent) return;
+            b.m_EnableSent = false;
+            Send(b, "OnDisable");
         }
 
         internal static void DestroyComponent(Component c)
         {
             if (!(c is MonoBehaviour b)) return;
-            if (b.m_Awoken && b.m_Enabled && b.gameObject != null && b.gameObject.activeInHierarchy) Send(b, "OnDisable");
+            DisableNow(b);
             if (b.m_Awoken) Send(b, "OnDestroy");
             StopAllCoroutines(b);
             CancelInvoke(b, null);

@@ -8,6 +8,7 @@ namespace UnityEngine
         internal bool m_Awoken;
         internal bool m_Started;
         internal bool m_StartPending;
+        internal bool m_EnableSent;
 
         public bool useGUILayout { get; set; } = true;
 
