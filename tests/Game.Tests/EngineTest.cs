@@ -20,6 +20,11 @@ namespace Game.Tests
         {
             EngineLoop.Reset();
             PlayerPrefs.DeleteAll();
+            // The loaded game data is an asset that outlives scenes; a fresh engine starts without it.
+            foreach (string field in new[] { "_Instance", "_DataResourcesRequest" })
+            {
+                typeof(Our.GameDataBase).GetField(field, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+            }
         }
 
         public virtual void Dispose()
