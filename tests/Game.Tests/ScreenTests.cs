@@ -394,5 +394,31 @@ namespace Game.Tests
             Child<Button>(screen, "close_button").onClick.Invoke();
             Assert.False(screen.IsOpenedOrOpening);
         }
+    
+
+        // B42: the app status shows the client version and "offline"; signed in, it shows the cloud user ID when shown again.
+        [Fact]
+        public void AppStatusShowsVersionAndUserID()
+        {
+            using var server = new CloudServer.Server();
+            server.Start();
+            Environment.SetEnvironmentVariable(QuanolixCloud.ServerSetting, server.Address);
+            Localisation.Get().LoadLanguage(SystemLanguage.English);
+            GCRetCode init = GCRetCode.ERROR;
+            Create<Cloud>().Initalise(code => init = code);
+            var widget = new GameObject("app_status", typeof(RectTransform));
+            new GameObject("app_stat_text", typeof(Text)).transform.SetParent(widget.transform, false);
+            widget.AddComponent<AppStatusWidget>();
+            Assert.True(Wait(() => init == GCRetCode.INITIALISED));
+            var text = widget.transform.Find("app_stat_text").GetComponent<Text>();
+            Assert.Equal("Version " + Cloud.ClientVersion + ", ID offline", text.text);
+
+            GCRetCode signIn = GCRetCode.ERROR;
+            CloudUserRequest.CreateOrAuthenticate(GCLogInType.DEVICEID, "status-device", null, code => signIn = code);
+            Assert.True(Wait(() => signIn == GCRetCode.OK));
+            widget.SetActive(false);
+            widget.SetActive(true);
+            Assert.Equal("Version " + Cloud.ClientVersion + ", ID " + Cloud.Get().AuthenticatedUser.UserID, text.text);
+        }
     }
 }
