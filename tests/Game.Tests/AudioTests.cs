@@ -46,6 +46,28 @@ namespace Game.Tests
             return playing;
         }
 
+        // A14: a unit's audio handler plays its shot clip on the unit's shared audio source; an animation event
+        // of the unit plays its sound through the game's sound manager, attached to the unit.
+        [Fact]
+        public void UnitSoundClipsAndAnimationEventSounds()
+        {
+            CreateSoundManager<TCSoundManager>();
+            SceneAudioSettings.Get().Soundbanks[0].Clips.Add("shot", AudioClip.Create("shot", 0.5f));
+            var unit = new GameObject("unit", typeof(AudioSource), typeof(SharedAudioSource));
+            unit.SetActive(false);
+            AudioHandler handler = unit.AddComponent<AudioHandler>();
+            PlatformTests.Set(handler, "_ShotSoundIDs", new[] { "shot" });
+            PlatformTests.Set(unit.AddComponent<AnimationEventHandler>(), "_Events", new List<AnimationEventHandler.Event> { new AnimationEventHandler.Event { EventName = "fire", SoundId = "shot" } });
+            unit.SetActive(true);
+
+            handler.PlayShot();
+            Assert.Equal("shot", unit.GetComponent<AudioSource>().lastOneShot.name);
+
+            unit.SendMessage("AnimEvent", new AnimationEvent { stringParameter = "fire" });
+            Sound sound = unit.GetComponentInChildren<Sound>();
+            Assert.True(sound.IsPlaying);
+        }
+
         // B60: a sound plays from the pool by id; while it plays another instance is made, up to the per-id cap,
         // and a finished one is played again instead of a new one.
         [Fact]
