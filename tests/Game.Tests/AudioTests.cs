@@ -68,6 +68,24 @@ namespace Game.Tests
             Assert.True(sound.IsPlaying);
         }
 
+        // B63: the camera shakes about its place while shake time is left, then settles back where it was.
+        [Fact]
+        public void CameraShakesThenSettles()
+        {
+            var cameraObject = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
+            cameraObject.transform.localPosition = new Vector3(0, 0, -10);
+            CameraShake shake = cameraObject.AddComponent<CameraShake>();
+            shake.shake = 0.2f;
+
+            EngineLoop.Step();
+            Assert.NotEqual(new Vector3(0, 0, -10), cameraObject.transform.localPosition);
+            Assert.True(Vector3.Distance(new Vector3(0, 0, -10), cameraObject.transform.localPosition) <= shake.shakeAmount + 0.001f);
+
+            EngineLoop.RunFrames(30);
+            Assert.True(shake.shake <= 0f);
+            Assert.True(Vector3.Distance(new Vector3(0, 0, -10), cameraObject.transform.localPosition) < 0.001f);
+        }
+
         // B60: a sound plays from the pool by id; while it plays another instance is made, up to the per-id cap,
         // and a finished one is played again instead of a new one.
         [Fact]
