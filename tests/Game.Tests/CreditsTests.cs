@@ -60,5 +60,20 @@ namespace Game.Tests
             Assert.Contains("Game design", ShownTexts(page));
             Assert.Contains("Thank you for playing!", ShownTexts(page));
         }
+        // B41 error path: a section whose style the page does not configure is refused with an error; the others are shown.
+        [Fact]
+        public void SectionOfUnknownStyleIsRefused()
+        {
+            SettingsScreenPageCredits page = CreateCreditsPage();
+            ((IList)ScreenTests.Get(page, "_CreditSectionsStyles")).RemoveAt(1);
+            var errors = new System.Collections.Generic.List<string>();
+            Application.logMessageReceived += (message, stack, type) => { if (type == LogType.Error) errors.Add(message); };
+
+            page._OpenPage();
+            EngineLoop.RunFrames(3);
+
+            Assert.Contains("SettingsScreenPageCredits: Style \"member\" is not configured!", errors);
+            Assert.Equal(new[] { "Credits", "Thank you for playing!" }, ShownTexts(page));
+        }
     }
 }
