@@ -46,6 +46,46 @@ namespace Game.Tests
             return playing;
         }
 
+        // A14: a unit's audio handler plays its shot clip on the unit's shared audio source; an animation event
+        // of the unit plays its sound through the game's sound manager, attached to the unit.
+        [Fact]
+        public void UnitSoundClipsAndAnimationEventSounds()
+        {
+            CreateSoundManager<TCSoundManager>();
+            SceneAudioSettings.Get().Soundbanks[0].Clips.Add("shot", AudioClip.Create("shot", 0.5f));
+            var unit = new GameObject("unit", typeof(AudioSource), typeof(SharedAudioSource));
+            unit.SetActive(false);
+            AudioHandler handler = unit.AddComponent<AudioHandler>();
+            PlatformTests.Set(handler, "_ShotSoundIDs", new[] { "shot" });
+            PlatformTests.Set(unit.AddComponent<AnimationEventHandler>(), "_Events", new List<AnimationEventHandler.Event> { new AnimationEventHandler.Event { EventName = "fire", SoundId = "shot" } });
+            unit.SetActive(true);
+
+            handler.PlayShot();
+            Assert.Equal("shot", unit.GetComponent<AudioSource>().lastOneShot.name);
+
+            unit.SendMessage("AnimEvent", new AnimationEvent { stringParameter = "fire" });
+            Sound sound = unit.GetComponentInChildren<Sound>();
+            Assert.True(sound.IsPlaying);
+        }
+
+        // B63: the camera shakes about its place while shake time is left, then settles back where it was.
+        [Fact]
+        public void CameraShakesThenSettles()
+        {
+            var cameraObject = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
+            cameraObject.transform.localPosition = new Vector3(0, 0, -10);
+            CameraShake shake = cameraObject.AddComponent<CameraShake>();
+            shake.shake = 0.2f;
+
+            EngineLoop.Step();
+            Assert.NotEqual(new Vector3(0, 0, -10), cameraObject.transform.localPosition);
+            Assert.True(Vector3.Distance(new Vector3(0, 0, -10), cameraObject.transform.localPosition) <= shake.shakeAmount + 0.001f);
+
+            EngineLoop.RunFrames(30);
+            Assert.True(shake.shake <= 0f);
+            Assert.True(Vector3.Distance(new Vector3(0, 0, -10), cameraObject.transform.localPosition) < 0.001f);
+        }
+
         // B60: a sound plays from the pool by id; while it plays another instance is made, up to the per-id cap,
         // and a finished one is played again instead of a new one.
         [Fact]
