@@ -364,9 +364,9 @@ namespace CloudServer
                         ["dhistory"] = new JsonArray(user.DefenseHistory.Select(h => (JsonNode)h.DeepClone()).ToArray()),
                         ["waitTime"] = 240,
                     };
-                case 6: // RefreshLBGlobalVictoryPoints: the leaderboard
+                case 6: // RefreshLBGlobalVictoryPoints: the leaderboard, as LeaderboardEntry fields
                     return new JsonArray(_Users.Values.OrderByDescending(u => u.VictoryPoints).Take(100)
-                        .Select(u => (JsonNode)new JsonObject { ["id"] = u.Uid, ["name"] = u.Name, ["score"] = u.VictoryPoints }).ToArray());
+                        .Select((u, i) => (JsonNode)new JsonObject { ["_UserID"] = u.Uid.ToString(), ["_UserName"] = u.Name, ["_Rank"] = i + 1, ["_Score"] = u.VictoryPoints, ["_IsMe"] = u == user }).ToArray());
                 case 7: // ProcessPurchaseApple
                 case 8: // ProcessPurchaseGoogle
                 {
