@@ -258,5 +258,39 @@ namespace Game.Tests
             Assert.Contains(trap, TrapManager.Get().AllTraps);
             Assert.IsType<TrapMudDataHandler.TrapMudProperties>(trap.CachedTrapProperties);
         }
+
+        // A17: the energy overlay marks every cell a generator powers (and follows it when placed); the special
+        // ability layer outlines the ring of cells at the given range around its origin.
+        [Fact]
+        public void GridOverlaysShowEnergyCellsAndRangeOutline()
+        {
+            var generatorData = GeneratorData();
+            Data(generatorData);
+            Create<PowerGeneratorManager>();
+            var grid = Scene(5, 5);
+            var energy = grid.gameObject.AddComponent<GridVisualizationLayerEnergy>();
+            Set(energy, "_EnergyIndicators", new List<Sprite> { null });
+            var range = grid.gameObject.AddComponent<GridVisualizationLayerSpecialAbility>();
+            EngineLoop.RunFrames(1);
+            energy.StartEnergyVisualizations();
+            Assert.Equal(0, Shown(grid, "energy_visualizations"));
+
+            PowerGeneratorManager.SpawnPowerGenerator(generatorData, grid.Cells[0, 0].GetWorldPos(), Quaternion.identity, 1);
+            EngineLoop.RunFrames(2);
+            Assert.Equal(4, Shown(grid, "energy_visualizations"));
+
+            range.VisualizeSpecialAbilityRange(grid.Cells[2, 2].GetWorldPos(), 1, 1, null);
+            Assert.Equal(8, Shown(grid, "SpecialAbilityVisualization"));
+        }
+
+        static int Shown(Our.Grid grid, string layer)
+        {
+            int shown = 0;
+            foreach (SpriteRenderer sprite in grid.transform.Find(layer).GetComponentsInChildren<SpriteRenderer>(true))
+            {
+                shown += sprite.enabled ? 1 : 0;
+            }
+            return shown;
+        }
     }
 }
