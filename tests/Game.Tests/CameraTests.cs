@@ -62,5 +62,56 @@ namespace Game.Tests
             MouseDrag(300, 350, 400);
             Assert.Equal(new[] { "begin", "drag 400", "end" }, camera.Events);
         }
+
+        const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+
+        // D44: the base camera, looking down on a ground plane within 60x60 bounds, zooms by the wheel no closer than
+        // its minimum and pans by a mouse drag no further than the bounds' edge.
+        [Fact]
+        public void BaseCameraZoomsAndPansWithinBounds()
+        {
+            var data = ScriptableObject.CreateInstance<GameData>();
+            typeof(GameData).GetField("_PlayerDataHandler", Any).SetValue(data, ScriptableObject.CreateInstance<PlayerDataHandler>());
+            typeof(GameDataBase).GetField("_Instance", Any).SetValue(null, data);
+            Create<Quanolix.Utility.App>();
+            Create<GameSaveController>();
+            Create<MilitaryBaseController>();
+            var events = new GameObject("EventSystem");
+            events.AddComponent<MultitouchInputModule>();
+            typeof(MultitouchEventModuleBase).GetField("_EventHandlers", Any).SetValue(events.AddComponent<MultitouchEventModuleZoom>(), new List<GameObject>());
+            GestureTests.UIObject<GroundUICollider>(GestureTests.Canvas(), new Vector2(640, 360), new Vector2(1280, 720));
+            LayerMask.SetLayerName(8, "GroundPlane");
+            var ground = new GameObject("Ground") { layer = 8 };
+            ground.AddComponent<BoxCollider>().size = new Vector3(1000, 0.1f, 1000);
+
+            var go = new GameObject("Camera");
+            go.SetActive(false);
+            go.transform.rotation = Quaternion.Euler(90, 0, 0);
+            go.AddComponent<Camera>().orthographic = true;
+            var controller = go.AddComponent<MilitaryBaseCameraController>();
+            System.Type modeType = typeof(MilitaryBaseCameraController).GetNestedType("CameraMode", Any);
+            object mode = System.Activator.CreateInstance(modeType);
+            modeType.GetField("_WorldMovementBounds").SetValue(mode, new Bounds(Vector3.zero, new Vector3(60, 0, 60)));
+            var modes = (System.Collections.IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(modeType));
+            modes.Add(mode);
+            typeof(MilitaryBaseCameraController).GetField("_MilitaryBaseBounds", Any).SetValue(controller, modes);
+            typeof(MilitaryBaseCameraController).GetField("_DefenseBounds", Any).SetValue(controller, mode);
+            go.SetActive(true);
+            EngineLoop.Step();
+            Assert.Equal(12f, controller.Camera.orthographicSize);
+
+            for (int i = 0; i < 5; i++)
+            {
+                Input.Scroll(new Vector2(0, -2f));
+                EngineLoop.Step();
+            }
+            EngineLoop.Step();
+            Assert.Equal(6f, controller.Camera.orthographicSize);
+
+            MouseDrag(640, 650, 900);
+            Assert.Equal(-250f * 12 / 720, controller.transform.position.x, 3);
+            MouseDrag(0, 10, 1270);
+            Assert.Equal(-30f + 6f * 1280 / 720, controller.transform.position.x, 3);
+        }
     }
 }

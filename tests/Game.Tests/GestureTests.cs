@@ -15,6 +15,11 @@ namespace Game.Tests
         internal static Transform InputScene()
         {
             new GameObject("EventSystem").AddComponent<TouchInputModule>();
+            return Canvas();
+        }
+
+        internal static Transform Canvas()
+        {
             var canvas = new GameObject("Canvas");
             canvas.AddComponent<Canvas>();
             canvas.AddComponent<GraphicRaycaster>();
