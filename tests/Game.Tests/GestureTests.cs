@@ -136,5 +136,36 @@ namespace Game.Tests
             EngineLoop.Step();
             Assert.Equal((1, 1), (pressureClicks, clicks));
         }
+
+        // Stands where a view takes the two-finger gestures: records the rotation and scroll it is sent.
+        class GestureRecorder : MonoBehaviour, IRotateUpdateEventHandler, IScrollUpdateEventHandler
+        {
+            public readonly List<string> Events = new List<string>();
+            public void OnRotateUpdate(RotateEventData data) { Events.Add("rotate " + data._DeltaBeginAngle.ToString("0")); }
+            public void OnScrollUpdate(ScrollEventData data) { Events.Add("scroll " + data._Scroll); }
+        }
+
+        // A22: one finger held while the other swings round it is sent to the handler as both a rotation and a scroll.
+        [Fact]
+        public void TwoFingerGesturesAreDispatchedAsEvents()
+        {
+            var events = Create<EventSystem>();
+            var recorder = Create<GestureRecorder>();
+            var detector = Create<DoubletouchGesturesDetector>();
+            detector.GestureSelector = detector.gameObject.AddComponent<AllGesturesPerFrameSelector>();
+            typeof(DoubletouchGesturesDetector).GetField("_GestureHandler", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(detector, recorder.gameObject);
+
+            var data = new DoubletouchEventData(events);
+            data.Touches[0] = new DoubletouchEventData.TouchData(0, new Vector2(500, 300));
+            data.Touches[1] = new DoubletouchEventData.TouchData(1, new Vector2(700, 300));
+            data.InitializeTouches();
+            detector.OnDoubletouchBegin(data);
+            data.Touches[1].SetNewPosition(new Vector2(500, 500));
+            data.UpdateTouches();
+            detector.OnDoubletouchUpdate(data);
+            detector.OnDoubletouchEnd(data);
+
+            Assert.Equal(new[] { "rotate 90", "scroll " + new Vector2(100, -100) }, recorder.Events);
+        }
     }
 }
