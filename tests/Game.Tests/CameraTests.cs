@@ -65,17 +65,10 @@ namespace Game.Tests
 
         const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 
-        // D44: the base camera, looking down on a ground plane within 60x60 bounds, zooms by the wheel no closer than
-        // its minimum and pans by a mouse drag no further than the bounds' edge.
-        [Fact]
-        public void BaseCameraZoomsAndPansWithinBounds()
+        // The event system with the multitouch and zoom modules, the ground (UI and plane), and an inactive camera
+        // looking straight down, carrying controller T.
+        static T CameraScene<T>() where T : CameraControllerBase
         {
-            var data = ScriptableObject.CreateInstance<GameData>();
-            typeof(GameData).GetField("_PlayerDataHandler", Any).SetValue(data, ScriptableObject.CreateInstance<PlayerDataHandler>());
-            typeof(GameDataBase).GetField("_Instance", Any).SetValue(null, data);
-            Create<Quanolix.Utility.App>();
-            Create<GameSaveController>();
-            Create<MilitaryBaseController>();
             var events = new GameObject("EventSystem");
             events.AddComponent<MultitouchInputModule>();
             typeof(MultitouchEventModuleBase).GetField("_EventHandlers", Any).SetValue(events.AddComponent<MultitouchEventModuleZoom>(), new List<GameObject>());
@@ -87,8 +80,45 @@ namespace Game.Tests
             var go = new GameObject("Camera");
             go.SetActive(false);
             go.transform.rotation = Quaternion.Euler(90, 0, 0);
-            go.AddComponent<Camera>().orthographic = true;
-            var controller = go.AddComponent<MilitaryBaseCameraController>();
+            go.AddComponent<Camera>();
+            return go.AddComponent<T>();
+        }
+
+        // A21: the combat camera zooms out by the wheel no further than its limit and is dragged no further than its bounds.
+        [Fact]
+        public void CombatCameraZoomsAndDragsWithinBounds()
+        {
+            var controller = CameraScene<CombatCameraController>();
+            controller.transform.position = new Vector3(0, 10, 0);
+            typeof(CombatCameraController).GetField("_WorldMovementBounds", Any).SetValue(controller, new Bounds(Vector3.zero, new Vector3(20, 0, 20)));
+            controller.gameObject.SetActive(true);
+            EngineLoop.Step();
+
+            for (int i = 0; i < 5; i++)
+            {
+                Input.Scroll(new Vector2(0, 2f));
+                EngineLoop.Step();
+            }
+            EngineLoop.Step();
+            Assert.Equal(15f, controller.transform.position.y, 3);
+
+            MouseDrag(0, 10, 1270);
+            Assert.Equal(-10f, controller.transform.position.x, 3);
+        }
+
+        // D44: the base camera, looking down on a ground plane within 60x60 bounds, zooms by the wheel no closer than
+        // its minimum and pans by a mouse drag no further than the bounds' edge.
+        [Fact]
+        public void BaseCameraZoomsAndPansWithinBounds()
+        {
+            var data = ScriptableObject.CreateInstance<GameData>();
+            typeof(GameData).GetField("_PlayerDataHandler", Any).SetValue(data, ScriptableObject.CreateInstance<PlayerDataHandler>());
+            typeof(GameDataBase).GetField("_Instance", Any).SetValue(null, data);
+            Create<Quanolix.Utility.App>();
+            Create<GameSaveController>();
+            Create<MilitaryBaseController>();
+            var controller = CameraScene<MilitaryBaseCameraController>();
+            controller.Camera.orthographic = true;
             System.Type modeType = typeof(MilitaryBaseCameraController).GetNestedType("CameraMode", Any);
             object mode = System.Activator.CreateInstance(modeType);
             modeType.GetField("_WorldMovementBounds").SetValue(mode, new Bounds(Vector3.zero, new Vector3(60, 0, 60)));
@@ -96,7 +126,7 @@ namespace Game.Tests
             modes.Add(mode);
             typeof(MilitaryBaseCameraController).GetField("_MilitaryBaseBounds", Any).SetValue(controller, modes);
             typeof(MilitaryBaseCameraController).GetField("_DefenseBounds", Any).SetValue(controller, mode);
-            go.SetActive(true);
+            controller.gameObject.SetActive(true);
             EngineLoop.Step();
             Assert.Equal(12f, controller.Camera.orthographicSize);
 
