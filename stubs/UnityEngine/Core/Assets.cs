@@ -11,6 +11,7 @@ namespace UnityEngine
         {
             var so = (ScriptableObject)System.Activator.CreateInstance(type, true);
             so.name = "";
+            ObjectCloner.FillSerializedDefaults(so);
             System.Reflection.MethodInfo awake = null;
             for (System.Type t = type; t != null && awake == null && t != typeof(ScriptableObject); t = t.BaseType)
             {

@@ -106,6 +106,7 @@ namespace UnityEngine
             }
             m_Adding.Remove(componentType);
             var c = (Component)Activator.CreateInstance(componentType, true);
+            ObjectCloner.FillSerializedDefaults(c);
             AttachComponent(c);
             if (activeInHierarchy) EngineLoop.AwakeAndEnable(c);
             return c;
