@@ -109,6 +109,7 @@ namespace Game.Tests
                 p._PlayerRenameCostData = new List<int> { 0, 50 };
                 Set(p, "_MissionRewards", new PlayerDataHandler.MissionRewards { _EndlessXpPerHpKilledCoeficient = 2, _EndlessScPerHpKilledCoeficient = 3 });
                 Set(p, "_TimeToHardCurrencyTradeConfig", Price(3600, 60));
+                Set(p, "_CreationTimeToHardCurrencyTradeConfig", Price(3600, 30));
                 object trade = Activator.CreateInstance(typeof(PlayerDataHandler).GetField("_SoftCurrencyToHardCurrencyTradeConfig", Any).FieldType, true);
                 Set(trade, "_Coins", Price(1000, 10));
                 Set(trade, "_Resources", Price(1000, 10));
@@ -264,6 +265,54 @@ namespace Game.Tests
             Assert.True(copy.FromJson(System.IO.File.ReadAllText(System.IO.Path.Combine(dir, "copy.json"))));
             Assert.Equal("Rook", copy.GetString(PlayerDataHandler._PlayerNameSaveKey, ""));
             Assert.False(save.LoadGameSaveDump("missing"));
+        }
+
+        // A rifleman barracks at level 1 with its soldiers (capacity 4, heal 60 s for 100 coins) and a two-bed hospital.
+        static ScriptableObject[] Hospital()
+        {
+            PlayerPrefs.SetString("Hospital/BuildingLevel", "1");
+            PlayerPrefs.SetString("Rifleman/BuildingLevel", "1");
+            var hospital = Handler<HospitalBuildingDataHandler>(h => Newtonsoft.Json.JsonConvert.PopulateObject(
+                "{ '_BuildingLevelData': [ { '_HealCapacity': 2, '_InstantHealAllDiscount': 1.0 } ] }", h));
+            Set(hospital, "_DefaultHealingSpeedUpMode", HospitalBuildingDataHandler.HealingSpeedUpMode.InstantHeal);
+            return new ScriptableObject[]
+            {
+                hospital,
+                Handler<RiflemanBuildingDataHandler>(b => Newtonsoft.Json.JsonConvert.PopulateObject("{ '_BuildingLevelData': [ {} ] }", b)),
+                Handler<RiflemanDataHandler>(r => Newtonsoft.Json.JsonConvert.PopulateObject(
+                    "{ '_SoldierLevelData': [ { '_SoldierCapacity': 4, '_HealTime': 60, '_HealCost': { '_SoftCurrencyCost': { '_Coins': 100 } } } ] }", r)),
+            };
+        }
+
+        // C8: an injured soldier takes a bed for coins, cancelling refunds half; a bed heals at once for hard currency.
+        [Fact]
+        public void HospitalHealsForCoinsRefundsHalfAndInstantHealsForHardCurrency()
+        {
+            GameData data = Boot(500, 50, Hospital());
+            HospitalBuildingDataHandler hospital = data.HospitalDataHandler;
+            RiflemanDataHandler rifleman = data.RiflemanDataHandler;
+            var sound = new GameObject("SoundManager");
+            sound.SetActive(false);
+            var manager = sound.AddComponent<TCSoundManager>();
+            Set(manager, "_MasterMixer", new UnityEngine.Audio.AudioMixer());
+            Set(manager, "_GuiSoundSourcePrefab", new GameObject("gui_audio", typeof(AudioSource), typeof(SharedAudioSource)));
+            sound.SetActive(true);
+            rifleman.Debug_InjureSoldiers(2);
+            hospital.StartHealingSoldier(rifleman);
+            Assert.True(hospital.IsBedOccupied(0));
+            Assert.Equal(400, data.PlayerDataHandler.Coins);
+            Assert.Equal(60f, hospital.GetRemainingSecondsToHeal(0), 0);
+            hospital.CancelHealingSoldier(0);
+            Assert.False(hospital.IsBedOccupied(0));
+            Assert.Equal(450, data.PlayerDataHandler.Coins);
+
+            hospital.StartHealingSoldier(rifleman);
+            hospital.InstantHealSoldier(0);
+            GamePurchaseMessageBoxScreen.Get().transform.Find("purchase_button").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            EngineLoop.Step();
+            Assert.False(hospital.IsBedOccupied(0));
+            Assert.Equal(1, rifleman.InjuredSoldiers);
+            Assert.Equal(49, data.PlayerDataHandler.HardCurrency);
         }
     }
 }
