@@ -291,12 +291,7 @@ namespace Game.Tests
             GameData data = Boot(500, 50, Hospital());
             HospitalBuildingDataHandler hospital = data.HospitalDataHandler;
             RiflemanDataHandler rifleman = data.RiflemanDataHandler;
-            var sound = new GameObject("SoundManager");
-            sound.SetActive(false);
-            var manager = sound.AddComponent<TCSoundManager>();
-            Set(manager, "_MasterMixer", new UnityEngine.Audio.AudioMixer());
-            Set(manager, "_GuiSoundSourcePrefab", new GameObject("gui_audio", typeof(AudioSource), typeof(SharedAudioSource)));
-            sound.SetActive(true);
+            SoundManager();
             rifleman.Debug_InjureSoldiers(2);
             hospital.StartHealingSoldier(rifleman);
             Assert.True(hospital.IsBedOccupied(0));
@@ -308,11 +303,86 @@ namespace Game.Tests
 
             hospital.StartHealingSoldier(rifleman);
             hospital.InstantHealSoldier(0);
-            GamePurchaseMessageBoxScreen.Get().transform.Find("purchase_button").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-            EngineLoop.Step();
+            ConfirmPurchase();
             Assert.False(hospital.IsBedOccupied(0));
             Assert.Equal(1, rifleman.InjuredSoldiers);
             Assert.Equal(49, data.PlayerDataHandler.HardCurrency);
+        }
+
+        // The cover factory at level 1 (two slots, half refunded) with 1x1 covers (capacity 3, 600 s for 100 coins) and the sound manager.
+        static GameData CoverFactory(params ScriptableObject[] extra)
+        {
+            PlayerPrefs.SetString("Cover/BuildingLevel", "1");
+            PlayerPrefs.SetString("Cover1x1/BuildingLevel", "1");
+            var handlers = new List<ScriptableObject>(Hospital())
+            {
+                Handler<CoverInstituteBuildingDataHandler>(f => Newtonsoft.Json.JsonConvert.PopulateObject(
+                    "{ '_BuildingLevelData': [ {} ], '_CoverCanceledRelativeRefund': 0.5 }", f)),
+                Handler<Cover1x1BuildingDataHandler>(b => b._BuildingLevelData.Add(new Cover1x1BuildingDataHandler.BuildingLevelData())),
+                Handler<Cover1x2BuildingDataHandler>(b => b._BuildingLevelData.Add(new Cover1x2BuildingDataHandler.BuildingLevelData())),
+                Handler<Cover1x3BuildingDataHandler>(b => b._BuildingLevelData.Add(new Cover1x3BuildingDataHandler.BuildingLevelData())),
+            };
+            foreach (Type cover in new[] { typeof(Cover1x1DataHandler), typeof(Cover1x2DataHandler), typeof(Cover1x3DataHandler) })
+            {
+                var handler = ScriptableObject.CreateInstance(cover);
+                Newtonsoft.Json.JsonConvert.PopulateObject(
+                    "{ '_CoverLevelData': [ { '_CoverCapacity': 3, '_TimeToCreateCover': 600, '_CreateCoverCost': { '_SoftCurrencyCost': { '_Coins': 100 } } } ] }", handler);
+                handlers.Add(handler);
+            }
+            Set(typeof(CoverDataHandlerHelper), "_CoverDataHandlerList", null);
+            handlers.AddRange(extra);
+            GameData data = Boot(500, 50, handlers.ToArray());
+            SoundManager();
+            return data;
+        }
+
+        // The sound manager with its GUI audio source, which the start of healing and cover creation plays a click on.
+        static void SoundManager()
+        {
+            var sound = new GameObject("SoundManager");
+            sound.SetActive(false);
+            var manager = sound.AddComponent<TCSoundManager>();
+            Set(manager, "_MasterMixer", new UnityEngine.Audio.AudioMixer());
+            Set(manager, "_GuiSoundSourcePrefab", new GameObject("gui_audio", typeof(AudioSource), typeof(SharedAudioSource)));
+            sound.SetActive(true);
+        }
+
+        static void ConfirmPurchase()
+        {
+            GamePurchaseMessageBoxScreen.Get().transform.Find("purchase_button").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            EngineLoop.Step();
+        }
+
+        // D26: covers queue in the factory's slots for coins, create-all fills the free slots, cancelling refunds half.
+        [Fact]
+        public void CoverFactoryQueuesCoversForCoinsAndRefundsHalfOnCancel()
+        {
+            GameData data = CoverFactory();
+            CoverInstituteBuildingDataHandler factory = data.CoverBuildingDataHandler;
+            factory.CreateCover(data.Cover1x1DataHandler);
+            Assert.Equal("Cover1x1", factory.GetCreatingCoverID(0));
+            Assert.Equal(400, data.PlayerDataHandler.Coins);
+            factory.CreateAllCovers(data.Cover1x1DataHandler);
+            Assert.Equal((2, 0, 300), (factory.CalculateCurrentlyCreatedCoversCount(), factory.GetNumberOfFreeSlots(), data.PlayerDataHandler.Coins));
+            factory.CancelCreatingCover(0);
+            Assert.False(factory.IsCreatingCover(0));
+            Assert.Equal(350, data.PlayerDataHandler.Coins);
+        }
+
+        // D27: in the hospital's reduce-time mode HC halves the time left; in instant mode HC finishes a cover at once.
+        [Fact]
+        public void CoverCreationSpeedsUpForHardCurrency()
+        {
+            GameData data = CoverFactory();
+            CoverInstituteBuildingDataHandler factory = data.CoverBuildingDataHandler;
+            factory.CreateCover(data.Cover1x1DataHandler);
+            factory.ReduceCoverCreationTimeForHC();
+            Assert.Equal(600f, factory.GetCreatingCoverTimer(0).GetRemainingTimeSecons(), 0);
+            factory.InstantlyFinishCoverCreation(0);
+            ConfirmPurchase();
+            Assert.False(factory.IsCreatingCover(0));
+            Assert.Equal(1, data.Cover1x1DataHandler.GetCreatedCoversCount());
+            Assert.Equal(45, data.PlayerDataHandler.HardCurrency);
         }
     }
 }
