@@ -268,13 +268,13 @@ namespace Game.Tests
         }
 
         // A rifleman barracks at level 1 with its soldiers (capacity 4, heal 60 s for 100 coins) and a two-bed hospital.
-        static ScriptableObject[] Hospital()
+        static ScriptableObject[] Hospital(HospitalBuildingDataHandler.HealingSpeedUpMode mode = HospitalBuildingDataHandler.HealingSpeedUpMode.InstantHeal)
         {
             PlayerPrefs.SetString("Hospital/BuildingLevel", "1");
             PlayerPrefs.SetString("Rifleman/BuildingLevel", "1");
             var hospital = Handler<HospitalBuildingDataHandler>(h => Newtonsoft.Json.JsonConvert.PopulateObject(
                 "{ '_BuildingLevelData': [ { '_HealCapacity': 2, '_InstantHealAllDiscount': 1.0 } ] }", h));
-            Set(hospital, "_DefaultHealingSpeedUpMode", HospitalBuildingDataHandler.HealingSpeedUpMode.InstantHeal);
+            Set(hospital, "_DefaultHealingSpeedUpMode", mode);
             return new ScriptableObject[]
             {
                 hospital,
@@ -310,11 +310,11 @@ namespace Game.Tests
         }
 
         // The cover factory at level 1 (two slots, half refunded) with 1x1 covers (capacity 3, 600 s for 100 coins) and the sound manager.
-        static GameData CoverFactory(params ScriptableObject[] extra)
+        static GameData CoverFactory(HospitalBuildingDataHandler.HealingSpeedUpMode mode = HospitalBuildingDataHandler.HealingSpeedUpMode.InstantHeal)
         {
             PlayerPrefs.SetString("Cover/BuildingLevel", "1");
             PlayerPrefs.SetString("Cover1x1/BuildingLevel", "1");
-            var handlers = new List<ScriptableObject>(Hospital())
+            var handlers = new List<ScriptableObject>(Hospital(mode))
             {
                 Handler<CoverInstituteBuildingDataHandler>(f => Newtonsoft.Json.JsonConvert.PopulateObject(
                     "{ '_BuildingLevelData': [ {} ], '_CoverCanceledRelativeRefund': 0.5 }", f)),
@@ -330,7 +330,6 @@ namespace Game.Tests
                 handlers.Add(handler);
             }
             Set(typeof(CoverDataHandlerHelper), "_CoverDataHandlerList", null);
-            handlers.AddRange(extra);
             GameData data = Boot(500, 50, handlers.ToArray());
             SoundManager();
             return data;
@@ -383,6 +382,35 @@ namespace Game.Tests
             Assert.False(factory.IsCreatingCover(0));
             Assert.Equal(1, data.Cover1x1DataHandler.GetCreatedCoversCount());
             Assert.Equal(45, data.PlayerDataHandler.HardCurrency);
+        }
+
+        // D28: in the reduce-time mode a watched ad cuts the cover's time left by its multiplier; a skipped ad leaves it.
+        [Fact]
+        public void CoverCreationTimeIsCutOnlyByAWatchedAd()
+        {
+            GameData data = CoverFactory(HospitalBuildingDataHandler.HealingSpeedUpMode.ReduceHealTime);
+            CoverInstituteBuildingDataHandler factory = data.CoverBuildingDataHandler;
+            Application.platform = RuntimePlatform.Android;
+            try
+            {
+                Create<ThreadingHelper>();
+                Create<AdsManager>();
+                Create<AdsPlayer>();
+                EngineLoop.Step();
+                factory.CreateCover(data.Cover1x1DataHandler);
+                Supersonic.Agent.ProvideAd(false);
+                factory.ReduceCoverCreationTimeByWatchingAds();
+                ConfirmPurchase();
+                Assert.Equal(600f, factory.GetCreatingCoverTimer(0).GetRemainingTimeSecons(), 0);
+                Supersonic.Agent.ProvideAd(true);
+                factory.ReduceCoverCreationTimeByWatchingAds();
+                ConfirmPurchase();
+                Assert.Equal(400f, factory.GetCreatingCoverTimer(0).GetRemainingTimeSecons(), 0);
+            }
+            finally
+            {
+                Application.platform = RuntimePlatform.LinuxPlayer;
+            }
         }
     }
 }
