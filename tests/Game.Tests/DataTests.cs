@@ -273,7 +273,8 @@ namespace Game.Tests
             PlayerPrefs.SetString("Hospital/BuildingLevel", "1");
             PlayerPrefs.SetString("Rifleman/BuildingLevel", "1");
             var hospital = Handler<HospitalBuildingDataHandler>(h => Newtonsoft.Json.JsonConvert.PopulateObject(
-                "{ '_BuildingLevelData': [ { '_HealCapacity': 2, '_InstantHealAllDiscount': 1.0 } ] }", h));
+                "{ '_BuildingLevelData': [ { '_HealCapacity': 2, '_InstantHealAllDiscount': 1.0 } ]," +
+                "  '_HealingPremiumSlotData': { '_PremiumSlotCountObsolete': -1, '_PremiumSlotCostsHC': [ 10 ] } }", h));
             Set(hospital, "_DefaultHealingSpeedUpMode", mode);
             return new ScriptableObject[]
             {
@@ -411,6 +412,27 @@ namespace Game.Tests
             {
                 Application.platform = RuntimePlatform.LinuxPlayer;
             }
+        }
+
+        // C5: with both beds taken, healing one more offers a premium bed for HC; bought once, the hospital has three beds.
+        [Fact]
+        public void FullHospitalSellsOnePremiumBedForHardCurrency()
+        {
+            GameData data = Boot(500, 50, Hospital());
+            SoundManager();
+            Create<GameplayEventLogger>();
+            HospitalBuildingDataHandler hospital = data.HospitalDataHandler;
+            data.RiflemanDataHandler.Debug_InjureSoldiers(3);
+            for (int i = 0; i < 3; i++)
+            {
+                hospital.StartHealingSoldier(data.RiflemanDataHandler);
+            }
+            Assert.Equal(2, hospital.CalcHealedSoldiersCount());
+            ConfirmPurchase();
+            Assert.Equal((3, 40), (hospital.CurrentHealCapacity, data.PlayerDataHandler.HardCurrency));
+            Assert.False(hospital.HealingSlotsDataHandler.CanPurchasePremiumSlot());
+            hospital.StartHealingSoldier(data.RiflemanDataHandler);
+            Assert.Equal(3, hospital.CalcHealedSoldiersCount());
         }
     }
 }
