@@ -434,5 +434,20 @@ namespace Game.Tests
             hospital.StartHealingSoldier(data.RiflemanDataHandler);
             Assert.Equal(3, hospital.CalcHealedSoldiersCount());
         }
+
+        // B55: the HQ lists its level's storage and command points; its upgrade rows run from this level's values to the next.
+        [Fact]
+        public void HeadquartersListsLevelAndUpgradeRows()
+        {
+            GameData data = Boot(0, 0);
+            Create<BuildingUpgradeUnlockIndicatorsConfiguration>();
+            HeadquartersBuildingDataHandler hq = data.HeadquartersBuildingDataHandler;
+            Assert.Equal(10, hq.CurrentPlayerCommandPoints);
+            Assert.Equal(new[] { 1000f, 1000f, 10f }, hq.GetGUIProperties(1).Select(p => p._Value));
+            BuildingUpgradeGUIProperty[] rows = hq.GetUpgradeGUIProperties(2).ToArray();
+            Assert.Equal(4, rows.Length);
+            Assert.Equal((1000f, 2000f, 2000f), (rows[0]._PreviousLevelBaseValue, rows[0]._CurrentLevelBaseValue, rows[0]._MaxLevelBaseValue));
+            Assert.Equal(10f, rows[3]._CurrentLevelBaseValue);
+        }
     }
 }
