@@ -72,11 +72,11 @@ namespace Game.Tests
             return go;
         }
 
-        // C65: the coins info button opens the popup over itself, showing the storage and the HC price of a full refill.
+        // C65, D41: the coins info button opens the popup over itself, showing the storage and the HC price of a full refill.
         [Fact]
         public void CurrencyInfoPopupOpensAtItsButton()
         {
-            var player = Shop(20, out _, out _);
+            var player = Shop(20, out MessageBoxScreen box, out _);
             var popupObject = new GameObject("info_popup", typeof(RectTransform));
             popupObject.SetActive(false);
             popupObject.transform.SetParent(Object.FindObjectOfType<UIRoot>().transform, false);
@@ -111,6 +111,13 @@ namespace Game.Tests
             Assert.Equal(new Vector2(100, 50), indicator.anchoredPosition);
             Assert.Equal("1 000", data.transform.Find("storage_capacity_label").GetComponent<Text>().text);
             Assert.Equal("10", data.transform.Find("refill_hc_cost").GetComponent<Text>().text);
+
+            // D41: the refill button fills the coins to the storage for that price, after the confirm box.
+            data.transform.Find("refill_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Child<Button>(box, "confirm_button").onClick.Invoke();
+            Assert.Equal((1000, 10), (player.Coins, player.HardCurrency));
+            Assert.Equal("0", data.transform.Find("refill_hc_cost").GetComponent<Text>().text);
         }
 
         // B32: a build short of coins prompts to buy the missing coins for HC; Purchase buys them, pays the build and closes the prompt.
