@@ -449,5 +449,27 @@ namespace Game.Tests
             Assert.Equal((1000f, 2000f, 2000f), (rows[0]._PreviousLevelBaseValue, rows[0]._CurrentLevelBaseValue, rows[0]._MaxLevelBaseValue));
             Assert.Equal(10f, rows[3]._CurrentLevelBaseValue);
         }
+
+        // B55: the engineer barracks at level 2 size the engineers by their level; the skill tree opens at its skills' level and unlocks once, saved.
+        [Fact]
+        public void EngineerBarracksUnlockSkillTreeAtItsSkillsLevel()
+        {
+            PlayerPrefs.SetString("Engineer/BuildingLevel", "2");
+            var engineer = Handler<EngineerDataHandler>(e => Newtonsoft.Json.JsonConvert.PopulateObject(
+                "{ '_SoldierLevelData': [ { '_SoldierCapacity': 2 }, { '_SoldierCapacity': 3 } ] }", e));
+            var skills = (List<SoldierSkillDataHandlerBase>)typeof(SoldierDataHandlerBase).GetField("_BaseSoldierSkills", Any).GetValue(engineer);
+            skills.Add(new SoldierSkillDataHandlerBase { _MinLevelToUnlock = 2 });
+            skills.Add(new SoldierSkillDataHandlerBase { _MinLevelToUnlock = 2 });
+            var barracks = Handler<EngineerBuildingDataHandler>(b => b._BuildingLevelData.AddRange(new[] { new EngineerBuildingDataHandler.BuildingLevelData(), new EngineerBuildingDataHandler.BuildingLevelData() }));
+            GameData data = Boot(0, 0, new List<ScriptableObject>(Hospital()) { barracks, engineer }.ToArray());
+            Assert.Equal(3, data.EngineerDataHandler.SoldierCapacity);
+            ContentLockDataHandler skillTreeLock = data.EngineerBuildingDataHandler.SkillTreeLockDataHandler;
+            Assert.Equal(2, skillTreeLock.UnlockLevel);
+            Assert.True(skillTreeLock.CanBeUnlocked());
+            skillTreeLock.Unlock();
+            Assert.True(skillTreeLock.IsUnlocked);
+            Assert.False(skillTreeLock.CanBeUnlocked());
+            Assert.Equal("1", PlayerPrefs.GetString("RifflemanBuilding/SkillTreeLock"));
+        }
     }
 }
