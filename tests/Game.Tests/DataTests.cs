@@ -109,6 +109,7 @@ namespace Game.Tests
                 p._PlayerRenameCostData = new List<int> { 0, 50 };
                 Set(p, "_MissionRewards", new PlayerDataHandler.MissionRewards { _EndlessXpPerHpKilledCoeficient = 2, _EndlessScPerHpKilledCoeficient = 3 });
                 Set(p, "_TimeToHardCurrencyTradeConfig", Price(3600, 60));
+                Set(p, "_CreationTimeToHardCurrencyTradeConfig", Price(3600, 30));
                 object trade = Activator.CreateInstance(typeof(PlayerDataHandler).GetField("_SoftCurrencyToHardCurrencyTradeConfig", Any).FieldType, true);
                 Set(trade, "_Coins", Price(1000, 10));
                 Set(trade, "_Resources", Price(1000, 10));
@@ -264,6 +265,211 @@ namespace Game.Tests
             Assert.True(copy.FromJson(System.IO.File.ReadAllText(System.IO.Path.Combine(dir, "copy.json"))));
             Assert.Equal("Rook", copy.GetString(PlayerDataHandler._PlayerNameSaveKey, ""));
             Assert.False(save.LoadGameSaveDump("missing"));
+        }
+
+        // A rifleman barracks at level 1 with its soldiers (capacity 4, heal 60 s for 100 coins) and a two-bed hospital.
+        static ScriptableObject[] Hospital(HospitalBuildingDataHandler.HealingSpeedUpMode mode = HospitalBuildingDataHandler.HealingSpeedUpMode.InstantHeal)
+        {
+            PlayerPrefs.SetString("Hospital/BuildingLevel", "1");
+            PlayerPrefs.SetString("Rifleman/BuildingLevel", "1");
+            var hospital = Handler<HospitalBuildingDataHandler>(h => Newtonsoft.Json.JsonConvert.PopulateObject(
+                "{ '_BuildingLevelData': [ { '_HealCapacity': 2, '_InstantHealAllDiscount': 1.0 } ]," +
+                "  '_HealingPremiumSlotData': { '_PremiumSlotCountObsolete': -1, '_PremiumSlotCostsHC': [ 10 ] } }", h));
+            Set(hospital, "_DefaultHealingSpeedUpMode", mode);
+            return new ScriptableObject[]
+            {
+                hospital,
+                Handler<RiflemanBuildingDataHandler>(b => Newtonsoft.Json.JsonConvert.PopulateObject("{ '_BuildingLevelData': [ {} ] }", b)),
+                Handler<RiflemanDataHandler>(r => Newtonsoft.Json.JsonConvert.PopulateObject(
+                    "{ '_SoldierLevelData': [ { '_SoldierCapacity': 4, '_HealTime': 60, '_HealCost': { '_SoftCurrencyCost': { '_Coins': 100 } } } ] }", r)),
+            };
+        }
+
+        // C8: an injured soldier takes a bed for coins, cancelling refunds half; a bed heals at once for hard currency.
+        [Fact]
+        public void HospitalHealsForCoinsRefundsHalfAndInstantHealsForHardCurrency()
+        {
+            GameData data = Boot(500, 50, Hospital());
+            HospitalBuildingDataHandler hospital = data.HospitalDataHandler;
+            RiflemanDataHandler rifleman = data.RiflemanDataHandler;
+            SoundManager();
+            rifleman.Debug_InjureSoldiers(2);
+            hospital.StartHealingSoldier(rifleman);
+            Assert.True(hospital.IsBedOccupied(0));
+            Assert.Equal(400, data.PlayerDataHandler.Coins);
+            Assert.Equal(60f, hospital.GetRemainingSecondsToHeal(0), 0);
+            hospital.CancelHealingSoldier(0);
+            Assert.False(hospital.IsBedOccupied(0));
+            Assert.Equal(450, data.PlayerDataHandler.Coins);
+
+            hospital.StartHealingSoldier(rifleman);
+            hospital.InstantHealSoldier(0);
+            ConfirmPurchase();
+            Assert.False(hospital.IsBedOccupied(0));
+            Assert.Equal(1, rifleman.InjuredSoldiers);
+            Assert.Equal(49, data.PlayerDataHandler.HardCurrency);
+        }
+
+        // The cover factory at level 1 (two slots, half refunded) with 1x1 covers (capacity 3, 600 s for 100 coins) and the sound manager.
+        static GameData CoverFactory(HospitalBuildingDataHandler.HealingSpeedUpMode mode = HospitalBuildingDataHandler.HealingSpeedUpMode.InstantHeal)
+        {
+            PlayerPrefs.SetString("Cover/BuildingLevel", "1");
+            PlayerPrefs.SetString("Cover1x1/BuildingLevel", "1");
+            var handlers = new List<ScriptableObject>(Hospital(mode))
+            {
+                Handler<CoverInstituteBuildingDataHandler>(f => Newtonsoft.Json.JsonConvert.PopulateObject(
+                    "{ '_BuildingLevelData': [ {} ], '_CoverCanceledRelativeRefund': 0.5 }", f)),
+                Handler<Cover1x1BuildingDataHandler>(b => b._BuildingLevelData.Add(new Cover1x1BuildingDataHandler.BuildingLevelData())),
+                Handler<Cover1x2BuildingDataHandler>(b => b._BuildingLevelData.Add(new Cover1x2BuildingDataHandler.BuildingLevelData())),
+                Handler<Cover1x3BuildingDataHandler>(b => b._BuildingLevelData.Add(new Cover1x3BuildingDataHandler.BuildingLevelData())),
+            };
+            foreach (Type cover in new[] { typeof(Cover1x1DataHandler), typeof(Cover1x2DataHandler), typeof(Cover1x3DataHandler) })
+            {
+                var handler = ScriptableObject.CreateInstance(cover);
+                Newtonsoft.Json.JsonConvert.PopulateObject(
+                    "{ '_CoverLevelData': [ { '_CoverCapacity': 3, '_TimeToCreateCover': 600, '_CreateCoverCost': { '_SoftCurrencyCost': { '_Coins': 100 } } } ] }", handler);
+                handlers.Add(handler);
+            }
+            Set(typeof(CoverDataHandlerHelper), "_CoverDataHandlerList", null);
+            GameData data = Boot(500, 50, handlers.ToArray());
+            SoundManager();
+            return data;
+        }
+
+        // The sound manager with its GUI audio source, which the start of healing and cover creation plays a click on.
+        static void SoundManager()
+        {
+            var sound = new GameObject("SoundManager");
+            sound.SetActive(false);
+            var manager = sound.AddComponent<TCSoundManager>();
+            Set(manager, "_MasterMixer", new UnityEngine.Audio.AudioMixer());
+            Set(manager, "_GuiSoundSourcePrefab", new GameObject("gui_audio", typeof(AudioSource), typeof(SharedAudioSource)));
+            sound.SetActive(true);
+        }
+
+        static void ConfirmPurchase()
+        {
+            GamePurchaseMessageBoxScreen.Get().transform.Find("purchase_button").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            EngineLoop.Step();
+        }
+
+        // D26: covers queue in the factory's slots for coins, create-all fills the free slots, cancelling refunds half.
+        [Fact]
+        public void CoverFactoryQueuesCoversForCoinsAndRefundsHalfOnCancel()
+        {
+            GameData data = CoverFactory();
+            CoverInstituteBuildingDataHandler factory = data.CoverBuildingDataHandler;
+            factory.CreateCover(data.Cover1x1DataHandler);
+            Assert.Equal("Cover1x1", factory.GetCreatingCoverID(0));
+            Assert.Equal(400, data.PlayerDataHandler.Coins);
+            factory.CreateAllCovers(data.Cover1x1DataHandler);
+            Assert.Equal((2, 0, 300), (factory.CalculateCurrentlyCreatedCoversCount(), factory.GetNumberOfFreeSlots(), data.PlayerDataHandler.Coins));
+            factory.CancelCreatingCover(0);
+            Assert.False(factory.IsCreatingCover(0));
+            Assert.Equal(350, data.PlayerDataHandler.Coins);
+        }
+
+        // D27: in the hospital's reduce-time mode HC halves the time left; in instant mode HC finishes a cover at once.
+        [Fact]
+        public void CoverCreationSpeedsUpForHardCurrency()
+        {
+            GameData data = CoverFactory();
+            CoverInstituteBuildingDataHandler factory = data.CoverBuildingDataHandler;
+            factory.CreateCover(data.Cover1x1DataHandler);
+            factory.ReduceCoverCreationTimeForHC();
+            Assert.Equal(600f, factory.GetCreatingCoverTimer(0).GetRemainingTimeSecons(), 0);
+            factory.InstantlyFinishCoverCreation(0);
+            ConfirmPurchase();
+            Assert.False(factory.IsCreatingCover(0));
+            Assert.Equal(1, data.Cover1x1DataHandler.GetCreatedCoversCount());
+            Assert.Equal(45, data.PlayerDataHandler.HardCurrency);
+        }
+
+        // D28: in the reduce-time mode a watched ad cuts the cover's time left by its multiplier; a skipped ad leaves it.
+        [Fact]
+        public void CoverCreationTimeIsCutOnlyByAWatchedAd()
+        {
+            GameData data = CoverFactory(HospitalBuildingDataHandler.HealingSpeedUpMode.ReduceHealTime);
+            CoverInstituteBuildingDataHandler factory = data.CoverBuildingDataHandler;
+            Application.platform = RuntimePlatform.Android;
+            try
+            {
+                Create<ThreadingHelper>();
+                Create<AdsManager>();
+                Create<AdsPlayer>();
+                EngineLoop.Step();
+                factory.CreateCover(data.Cover1x1DataHandler);
+                Supersonic.Agent.ProvideAd(false);
+                factory.ReduceCoverCreationTimeByWatchingAds();
+                ConfirmPurchase();
+                Assert.Equal(600f, factory.GetCreatingCoverTimer(0).GetRemainingTimeSecons(), 0);
+                Supersonic.Agent.ProvideAd(true);
+                factory.ReduceCoverCreationTimeByWatchingAds();
+                ConfirmPurchase();
+                Assert.Equal(400f, factory.GetCreatingCoverTimer(0).GetRemainingTimeSecons(), 0);
+            }
+            finally
+            {
+                Application.platform = RuntimePlatform.LinuxPlayer;
+            }
+        }
+
+        // C5: with both beds taken, healing one more offers a premium bed for HC; bought once, the hospital has three beds.
+        [Fact]
+        public void FullHospitalSellsOnePremiumBedForHardCurrency()
+        {
+            GameData data = Boot(500, 50, Hospital());
+            SoundManager();
+            Create<GameplayEventLogger>();
+            HospitalBuildingDataHandler hospital = data.HospitalDataHandler;
+            data.RiflemanDataHandler.Debug_InjureSoldiers(3);
+            for (int i = 0; i < 3; i++)
+            {
+                hospital.StartHealingSoldier(data.RiflemanDataHandler);
+            }
+            Assert.Equal(2, hospital.CalcHealedSoldiersCount());
+            ConfirmPurchase();
+            Assert.Equal((3, 40), (hospital.CurrentHealCapacity, data.PlayerDataHandler.HardCurrency));
+            Assert.False(hospital.HealingSlotsDataHandler.CanPurchasePremiumSlot());
+            hospital.StartHealingSoldier(data.RiflemanDataHandler);
+            Assert.Equal(3, hospital.CalcHealedSoldiersCount());
+        }
+
+        // B55: the HQ lists its level's storage and command points; its upgrade rows run from this level's values to the next.
+        [Fact]
+        public void HeadquartersListsLevelAndUpgradeRows()
+        {
+            GameData data = Boot(0, 0);
+            Create<BuildingUpgradeUnlockIndicatorsConfiguration>();
+            HeadquartersBuildingDataHandler hq = data.HeadquartersBuildingDataHandler;
+            Assert.Equal(10, hq.CurrentPlayerCommandPoints);
+            Assert.Equal(new[] { 1000f, 1000f, 10f }, hq.GetGUIProperties(1).Select(p => p._Value));
+            BuildingUpgradeGUIProperty[] rows = hq.GetUpgradeGUIProperties(2).ToArray();
+            Assert.Equal(4, rows.Length);
+            Assert.Equal((1000f, 2000f, 2000f), (rows[0]._PreviousLevelBaseValue, rows[0]._CurrentLevelBaseValue, rows[0]._MaxLevelBaseValue));
+            Assert.Equal(10f, rows[3]._CurrentLevelBaseValue);
+        }
+
+        // B55: the engineer barracks at level 2 size the engineers by their level; the skill tree opens at its skills' level and unlocks once, saved.
+        [Fact]
+        public void EngineerBarracksUnlockSkillTreeAtItsSkillsLevel()
+        {
+            PlayerPrefs.SetString("Engineer/BuildingLevel", "2");
+            var engineer = Handler<EngineerDataHandler>(e => Newtonsoft.Json.JsonConvert.PopulateObject(
+                "{ '_SoldierLevelData': [ { '_SoldierCapacity': 2 }, { '_SoldierCapacity': 3 } ] }", e));
+            var skills = (List<SoldierSkillDataHandlerBase>)typeof(SoldierDataHandlerBase).GetField("_BaseSoldierSkills", Any).GetValue(engineer);
+            skills.Add(new SoldierSkillDataHandlerBase { _MinLevelToUnlock = 2 });
+            skills.Add(new SoldierSkillDataHandlerBase { _MinLevelToUnlock = 2 });
+            var barracks = Handler<EngineerBuildingDataHandler>(b => b._BuildingLevelData.AddRange(new[] { new EngineerBuildingDataHandler.BuildingLevelData(), new EngineerBuildingDataHandler.BuildingLevelData() }));
+            GameData data = Boot(0, 0, new List<ScriptableObject>(Hospital()) { barracks, engineer }.ToArray());
+            Assert.Equal(3, data.EngineerDataHandler.SoldierCapacity);
+            ContentLockDataHandler skillTreeLock = data.EngineerBuildingDataHandler.SkillTreeLockDataHandler;
+            Assert.Equal(2, skillTreeLock.UnlockLevel);
+            Assert.True(skillTreeLock.CanBeUnlocked());
+            skillTreeLock.Unlock();
+            Assert.True(skillTreeLock.IsUnlocked);
+            Assert.False(skillTreeLock.CanBeUnlocked());
+            Assert.Equal("1", PlayerPrefs.GetString("RifflemanBuilding/SkillTreeLock"));
         }
     }
 }
