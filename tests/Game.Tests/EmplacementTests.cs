@@ -3,6 +3,7 @@ using System.Reflection;
 using Our;
 using Quanolix.Utility;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -40,11 +41,11 @@ namespace Game.Tests
         }
 
         // A prefab: an object under an inactive holder, so it stays out of the scene until instantiated.
-        static GameObject Prefab(string name)
+        static GameObject Prefab(string name, params System.Type[] components)
         {
             var holder = new GameObject("prefabs");
             holder.SetActive(false);
-            var go = new GameObject(name);
+            var go = new GameObject(name, components);
             go.transform.SetParent(holder.transform);
             return go;
         }
@@ -281,6 +282,77 @@ namespace Game.Tests
 
             range.VisualizeSpecialAbilityRange(grid.Cells[2, 2].GetWorldPos(), 1, 1, null);
             Assert.Equal(8, Shown(grid, "SpecialAbilityVisualization"));
+        }
+
+        // The command-points effect prefab as the combat scene holds it: a world anchor whose HUD (points text and
+        // background) plays under the HUD screen, seen by the main camera.
+        static void CommandPointsEffect(CombatSceneController scene)
+        {
+            new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
+            new GameObject("hud_screen", typeof(RectTransform)).AddComponent<Our.UI.HUDScreen>();
+            GameObject hud = Prefab("command_points_hud", typeof(RectTransform));
+            new GameObject("CommandPointsText", typeof(RectTransform), typeof(Text)).transform.SetParent(hud.transform);
+            new GameObject("CommandPointsBackground", typeof(RectTransform), typeof(Image)).transform.SetParent(hud.transform);
+            hud.AddComponent<CommandPointsEffectHUDComponent>();
+            GameObject effect = Prefab("command_points_effect");
+            var anchor = effect.AddComponent<Our.UI.HUDWorldSpaceAnchor>();
+            Set(anchor, "_UIPrefab", hud);
+            Set(effect.AddComponent<Our.CommandPointsEffect>(), "_HUDWorldSpaceAnchor", anchor);
+            Set(scene, "_CommandPointsEffectPrefab", effect);
+        }
+
+        // A5: a trap removed in the base editor leaves the registry; its command points come back once the points
+        // effect has played.
+        [Fact]
+        public void RemovedTrapRefundsCommandPointsThroughTheEffect()
+        {
+            var mineData = MineData(4);
+            Data(mineData);
+            Create<MilitaryBaseController>();
+            var editor = Create<DefenseEditorController>();
+            CommandPointsEffect(editor);
+            var grid = Scene(5, 3);
+            var trap = TrapManager.SpawnTrap(mineData, grid.Cells[1, 1].GetWorldPos(), Quaternion.identity, 1);
+            EngineLoop.RunFrames(2);
+            Assert.Equal(6f, editor.CurrentCommandPoints);
+
+            trap.DestroyTrapImmediate();
+            EngineLoop.RunFrames(1);
+            Assert.Empty(TrapManager.Get().AllTraps);
+            Assert.True(Our.CommandPointsEffect.IsAnyEffectInProgress);
+            Assert.True(EngineLoop.RunUntil(() => !Our.CommandPointsEffect.IsAnyEffectInProgress, 120));
+            Assert.Equal(10f, editor.CurrentCommandPoints);
+        }
+
+        // C34: a generator connects to the turret it powers by a power line; shot down in battle it grants its
+        // command points, and the turret still powered enough by the other generator stands.
+        [Fact]
+        public void DestroyedGeneratorGrantsPointsAndTurretKeepsOtherPower()
+        {
+            var cannonData = CannonData();
+            var generatorData = GeneratorData();
+            GameObject line = Prefab("power_line");
+            line.AddComponent<MeshFilter>();
+            line.AddComponent<PowerLine>();
+            Set(generatorData.SpawnPrefab.GetComponent<PowerGeneratorBase>(), "_PowerLinePrefab", line);
+            Data(cannonData, generatorData);
+            Create<TurretManager>();
+            Create<PowerGeneratorManager>();
+            var grid = Scene(5, 3);
+            CommandPointsEffect(CombatSceneController.Get());
+            var cannon = TurretManager.SpawnTurret(cannonData, grid.Cells[2, 1].GetWorldPos(), Quaternion.identity, 1);
+            var left = PowerGeneratorManager.SpawnPowerGenerator(generatorData, grid.Cells[1, 1].GetWorldPos(), Quaternion.identity, 1);
+            var right = PowerGeneratorManager.SpawnPowerGenerator(generatorData, grid.Cells[3, 1].GetWorldPos(), Quaternion.identity, 1);
+            EngineLoop.RunFrames(2);
+            Assert.True(PowerGeneratorManager.Get().IsConnected(cannon));
+            var scene = CombatSceneController.Get();
+            scene.DecreaseCommandPoints(5);
+
+            left.TakeDamage(1000f);
+            EngineLoop.RunUntil(() => !Our.CommandPointsEffect.IsAnyEffectInProgress, 120);
+            Assert.Equal(scene.MaximumCommandPoints - 4, scene.CurrentCommandPoints);
+            Assert.Equal(new List<PowerGeneratorBase> { right }, PowerGeneratorManager.Get().FindPowerGenerators(cannon));
+            Assert.True(cannon.IsAlive());
         }
 
         static int Shown(Our.Grid grid, string layer)

@@ -94,7 +94,7 @@ namespace Our {
 			foreach (var line in AllPowerLines) {
 				if (line.Target == turret) {
 					if (line.Source != null && line.Source.IsAlive ())
-						maxEnergy ++;
+						maxEnergy = Mathf.Max(maxEnergy, line.Source.Power);
 				}
 			}
 
