@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Reflection;
+using Newtonsoft.Json;
 using Our;
 using Quanolix.Utility;
 using UnityEngine;
@@ -12,7 +13,7 @@ namespace Game.Tests
     {
         const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 
-        static void Set(object target, string field, object value)
+        internal static void Set(object target, string field, object value)
         {
             System.Type type = target.GetType();
             FieldInfo info = null;
@@ -41,13 +42,57 @@ namespace Game.Tests
         }
 
         // A prefab: an object under an inactive holder, so it stays out of the scene until instantiated.
-        static GameObject Prefab(string name, params System.Type[] components)
+        internal static GameObject Prefab(string name, params System.Type[] components)
         {
             var holder = new GameObject("prefabs");
             holder.SetActive(false);
-            var go = new GameObject(name, components);
+            var go = new GameObject(name);
             go.transform.SetParent(holder.transform);
+            foreach (System.Type component in components)
+            {
+                go.AddComponent(component);
+            }
             return go;
+        }
+
+        // An emplacement's data and enemy soldiers in one battle: the rifleman battle of the battle tests with the
+        // given handlers looked up by id, and the managers emplacements register with.
+        internal static Our.Grid Battle(params GameDataHandlerBase[] handlers)
+        {
+            Our.Grid grid = BattleTests.Battle();
+            Set(GameData.Get(), "_WorkshopBuildingDataHandler", ScriptableObject.CreateInstance<WorkshopBuildingDataHandler>());
+            foreach (GameDataHandlerBase handler in handlers)
+            {
+                Set(GameData.Get(), "_" + handler.GetType().Name, handler);
+            }
+            typeof(GameData).GetMethod("InitSelf", Any).Invoke(GameData.Get(), null);
+            Create<TrapManager>();
+            Create<TurretManager>();
+            Create<PowerGeneratorManager>();
+            Create<EffectsManager>();
+            return grid;
+        }
+
+        // A turret's data, one level of 20 damage and 80 health over 1..5 cells (or the reach given) needing no power (json adds to the
+        // level and base properties), and its prefab: the parts every turret holds, an animator whose shot clip
+        // fires once, and the turret component of the given type, its fields still to be set.
+        internal static T TurretData<T>(System.Type turret, string level = "", string properties = "", string reach = "1, 1, 1, 1, 1") where T : TurretDataHandlerBase
+        {
+            var data = ScriptableObject.CreateInstance<T>();
+            JsonConvert.PopulateObject("{ '_TurretLevelData': [ { '_Damage': 20, '_Health': 80" + level + " } ], '_TurretBaseProperties': " +
+                "{ '_RequiredPowerLevel': 0, '_DamageOverDistance': { '_MinRange': 1, '_List': [" + reach + "] }" + properties + " } }", data);
+            GameObject prefab = Prefab(turret.Name, typeof(LevelBasedVisualBuilder), typeof(ActionCentral), typeof(AudioHandler), typeof(SharedAudioSource), typeof(Animator));
+            var clip = new AnimationClip();
+            clip.AddEvent(new AnimationEvent { functionName = "Animator_Fire" });
+            var controller = new RuntimeAnimatorController();
+            controller.AddState("idle");
+            controller.AddState("shoot", clip);
+            prefab.GetComponent<Animator>().runtimeAnimatorController = controller;
+            Set(prefab.AddComponent(turret), "_TurretDataHandlerID", data.GameDataTypeID);
+            Set(data, "_SpawnPrefab", prefab);
+            Set(data, "_LevelIcons", new LevelSprites());
+            Set(data, "_LevelBigImages", new LevelSprites());
+            return data;
         }
 
         static TrapMineDataHandler MineData(int commandPoints)

@@ -1,0 +1,207 @@
+using System.Reflection;
+using Newtonsoft.Json;
+using Our;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.EmplacementTests;
+
+namespace Game.Tests
+{
+    public class TurretTests : EngineTest
+    {
+        // A child of the turret prefab, as the fields naming its parts point at: a raised muzzle aiming up at 60°.
+        static Transform Part(TurretBase turret, string field, Transform parent = null)
+        {
+            var part = new GameObject(field).transform;
+            part.SetParent(parent != null ? parent : turret.transform);
+            part.localPosition = new Vector3(0f, 1f, 0f);
+            part.localRotation = Quaternion.Euler(-60f, 0f, 0f);
+            bool gameObject = turret.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).FieldType == typeof(GameObject);
+            Set(turret, field, gameObject ? (object)part.gameObject : part);
+            return part;
+        }
+
+        // Steps the spawned turret through the animator states its triggers ask for, as the states notify it,
+        // until it asks for a shot; then plays the shot state.
+        static void ToShot(TurretBase turret)
+        {
+            var animator = turret.GetComponent<Animator>();
+            Assert.True(EngineLoop.RunUntil(() => animator.GetBool("TriggerIdle"), 10));
+            turret.SendMessage("OnScriptStateEnter", 1);
+            Assert.True(EngineLoop.RunUntil(() => animator.GetBool("TriggerCombat"), 600));
+            turret.SendMessage("OnScriptStateEnter", 2);
+            Assert.True(EngineLoop.RunUntil(() => animator.GetBool("TriggerShoot"), 600));
+            turret.SendMessage("OnScriptStateEnter", 3);
+        }
+
+        // D2: the cannon finds the first soldier in front along its row and fires a shell that hits it.
+        [Fact]
+        public void CannonShellHitsTheSoldierInFront()
+        {
+            var data = TurretData<TurretCannonDataHandler>(typeof(TurretCannon));
+            var prefab = data.SpawnPrefab.GetComponent<TurretCannon>();
+            Transform muzzle = Part(prefab, "_MuzzleObject");
+            muzzle.localPosition = new Vector3(0f, 1f, 0.6f); // at the barrel's end, clear of the cannon's own cell
+            muzzle.localRotation = Quaternion.identity;
+            Set(prefab, "_ShellPrefab", Prefab("shell", typeof(WeaponCannonShell)).GetComponent<WeaponCannonShell>());
+            var grid = Battle(data);
+            Soldier behind = BattleTests.Spawn(Team.Enemy, 0, 1);
+            Soldier front = BattleTests.Spawn(Team.Enemy, 4, 1);
+            var cannon = TurretManager.SpawnTurret(data, grid.Cells[1, 1].GetWorldPos(), Quaternion.LookRotation(Vector3.left), 1);
+
+            ToShot(cannon);
+            cannon.Animator_Fire();
+            Assert.True(EngineLoop.RunUntil(() => front.Health.Value < 100f, 120));
+            Assert.Equal(100f, behind.Health.Value);
+        }
+
+        // D3: the machine gun turns to its target, then each shot damages it and slows it down.
+        [Fact]
+        public void MachinegunTurnsAndDamagesAndSlowsItsTarget()
+        {
+            var data = TurretData<TurretMachinegunDataHandler>(typeof(TurretMachinegun), "", ", '_TargetMovementSpeedOverride': 0.5");
+            var prefab = data.SpawnPrefab.GetComponent<TurretMachinegun>();
+            Part(prefab, "_MuzzleObject", Part(prefab, "_RotationRoot"));
+            Set(prefab, "_TrailEffect", new EffectsManager.TrailEffectProperties { _Material = new Material((Shader)null) });
+            var grid = Battle(data);
+            Soldier soldier = BattleTests.Spawn(Team.Enemy, 4, 2);
+            var gun = TurretManager.SpawnTurret(data, grid.Cells[1, 1].GetWorldPos(), Quaternion.identity, 1);
+
+            ToShot(gun);
+            gun.Animator_Fire();
+            Assert.Equal(84f, soldier.Health.Value, 3);
+            Assert.NotNull(soldier.ActionCentral.GetActiveAction<SoldierOverrideMovementSpeedAction>());
+        }
+
+        // D4: the mortar lobs its loaded shell at the target's cell; it bursts there, and the turret reloads.
+        [Fact]
+        public void MortarShellBurstsOnTheTargetsCellAndReloads()
+        {
+            var data = TurretData<TurretMortarDataHandler>(typeof(TurretMortar), ", '_ProjectileTravelSpeed': 1, '_SplashDamageCoefficient': 0.5");
+            var prefab = data.SpawnPrefab.GetComponent<TurretMortar>();
+            Part(prefab, "_ShellSpawnPoint", Part(prefab, "_RotationRoot"));
+            Set(prefab, "_ShellPrefab", Prefab("shell", typeof(WeaponMortarShell)).GetComponent<WeaponMortarShell>());
+            var grid = Battle(data);
+            Soldier soldier = BattleTests.Spawn(Team.Enemy, 4, 1);
+            var mortar = (TurretMortar)TurretManager.SpawnTurret(data, grid.Cells[1, 1].GetWorldPos(), Quaternion.identity, 1);
+
+            ToShot(mortar);
+            mortar.Animator_Fire();
+            Assert.True(EngineLoop.RunUntil(() => soldier.Health.Value < 100f, 600));
+            mortar.Animator_Reload();
+            Assert.NotNull(mortar.GetComponentInChildren<WeaponMortarShell>());
+        }
+
+        // D5, B21: the zapper's shell shocks its target, then jumps to the soldier next to it at half the damage.
+        [Fact]
+        public void ZapperChainJumpsToTheNextSoldier()
+        {
+            var data = TurretData<TurretZapperDataHandler>(typeof(TurretZapper), "",
+                ", '_SecondaryAttackPhases': [ { '_MaxTargetCellDistance': 1, '_PhaseDelaySeconds': 0.1, '_DamageModifier': 0.5 } ]");
+            var prefab = data.SpawnPrefab.GetComponent<TurretZapper>();
+            Part(prefab, "_RotationRoot");
+            Part(prefab, "_MuzzleObject");
+            GameObject shell = Prefab("zapper_shell", typeof(TurretZapperShell));
+            GameObject beam = Prefab("beam", typeof(MeshRenderer), typeof(TurretZapperShellVisual));
+            beam.GetComponent<MeshRenderer>().material = new Material((Shader)null);
+            Set(shell.GetComponent<TurretZapperShell>(), "_AttackVisualPrefab", beam);
+            Set(prefab, "_ZapperShellPrefab", shell);
+            var grid = Battle(data);
+            var camera = new GameObject("camera", typeof(Camera));
+            camera.SetActive(false);
+            BattleTests.Set(typeof(CombatCameraController), "_Instance", camera.AddComponent<CombatCameraController>());
+            Soldier target = BattleTests.Spawn(Team.Enemy, 4, 1);
+            Soldier next = BattleTests.Spawn(Team.Enemy, 5, 1);
+            var zapper = TurretManager.SpawnTurret(data, grid.Cells[1, 1].GetWorldPos(), Quaternion.identity, 1);
+
+            ToShot(zapper);
+            zapper.Animator_Fire();
+            Assert.True(EngineLoop.RunUntil(() => target.Health.Value < 100f, 60));
+            Assert.True(EngineLoop.RunUntil(() => next.Health.Value < 100f, 60));
+            Assert.Equal((100f - target.Health.Value) / 2f, 100f - next.Health.Value, 3);
+        }
+
+        // A9: the barricade stuns the soldiers in its range while active, lets them go after its active time, and
+        // stuns again once recharged.
+        [Fact]
+        public void BarricadeStunsSoldiersInRangeThenRecharges()
+        {
+            var data = TurretData<TurretBarricadeDataHandler>(typeof(TurretBarricade), ", '_DurationActive': 1, '_DurationRecharge': 1", "", "1");
+            var grid = Battle(data);
+            Soldier near = BattleTests.Spawn(Team.Enemy, 2, 1);
+            Soldier far = BattleTests.Spawn(Team.Enemy, 5, 1);
+            var barricade = TurretManager.SpawnTurret(data, grid.Cells[1, 1].GetWorldPos(), Quaternion.identity, 1);
+            var animator = barricade.GetComponent<Animator>();
+            Assert.True(EngineLoop.RunUntil(() => animator.GetBool("TriggerIdle"), 10));
+            barricade.SendMessage("OnScriptStateEnter", 1);
+
+            var brain = near.GetComponent<SoldierBrain>();
+            // the soldier's animator states take its stun and idle actions up
+            near.ActionCentral.AddListener((central, action) => { if (action is SoldierStunAction || action is SoldierIdleAction) action.Activate(near); });
+            Assert.True(EngineLoop.RunUntil(() => brain.IsStunned, 60));
+            Assert.False(far.GetComponent<SoldierBrain>().IsStunned);
+            Assert.True(animator.GetBool("TriggerCombat"));
+            barricade.SendMessage("OnScriptStateEnter", 2);
+
+            Assert.True(EngineLoop.RunUntil(() => !brain.IsStunned, 120));
+            Assert.True(EngineLoop.RunUntil(() => animator.GetBool("TriggerIdle"), 10));
+            barricade.SendMessage("OnScriptStateEnter", 1);
+            Assert.True(EngineLoop.RunUntil(() => brain.IsStunned, 120));
+        }
+
+        // The acid pool's data: one level burning 10 a second for 3 seconds, and its prefab.
+        static TrapAcidLobberDataHandler AcidPoolData()
+        {
+            var pool = ScriptableObject.CreateInstance<TrapAcidLobberDataHandler>();
+            JsonConvert.PopulateObject("{ '_TrapLevelData': [ { '_Damage': 10, '_Duration': 3, '_DamageTickDuration': 1 } ] }", pool);
+            Set(pool, "_SpawnPrefab", Prefab("acid_pool", typeof(TrapAcidLobber)));
+            Set(pool, "_LevelIcons", new LevelSprites());
+            Set(pool, "_LevelBigImages", new LevelSprites());
+            return pool;
+        }
+
+        // C32: the acid lobber lobs its shell at the target's cell, where it leaves an acid pool that burns the
+        // soldier; the turret reloads.
+        [Fact]
+        public void AcidLobberLeavesAnAcidPoolOnTheTargetsCell()
+        {
+            var pool = AcidPoolData();
+            var data = TurretData<TurretAcidLobberDataHandler>(typeof(TurretAcidLobber), ", '_ProjectileTravelSpeed': 1");
+            var prefab = data.SpawnPrefab.GetComponent<TurretAcidLobber>();
+            Part(prefab, "_ShellSpawnPoint", Part(prefab, "_RotationRoot"));
+            Set(prefab, "_ShellPrefab", Prefab("acid_shell", typeof(WeaponAcidLobberShell)).GetComponent<WeaponAcidLobberShell>());
+            Set(prefab, "_AcidLobberTrapPrefab", pool.SpawnPrefab);
+            var grid = Battle(data, pool);
+            Soldier soldier = BattleTests.Spawn(Team.Enemy, 4, 1);
+            var lobber = (TurretAcidLobber)TurretManager.SpawnTurret(data, grid.Cells[1, 1].GetWorldPos(), Quaternion.identity, 1);
+
+            ToShot(lobber);
+            lobber.Animator_Fire();
+            Assert.True(EngineLoop.RunUntil(() => grid.Cells[4, 1].HasTrap(), 600));
+            Assert.True(EngineLoop.RunUntil(() => soldier.Health.Value < 100f, 120));
+            lobber.Animator_Reload();
+            Assert.NotNull(lobber.GetComponentInChildren<WeaponAcidLobberShell>(true));
+        }
+
+        // A6: an acid pool burns the soldier on its cell every tick; a second pool on the cell replaces the first,
+        // and the pool dries up after its duration.
+        [Fact]
+        public void AcidPoolBurnsAndReplacesTheOldestAndDriesUp()
+        {
+            var pool = AcidPoolData();
+            var grid = Battle(pool);
+            Soldier soldier = BattleTests.Spawn(Team.Enemy, 3, 1);
+            var first = TrapManager.SpawnTrap(pool, grid.Cells[3, 1].GetWorldPos(), Quaternion.identity, 1);
+            EngineLoop.RunFrames(2);
+            float burnt = soldier.Health.Value;
+            Assert.Equal(92f, burnt, 3);
+            Assert.True(EngineLoop.RunUntil(() => soldier.Health.Value < burnt, 120));
+
+            var second = TrapManager.SpawnTrap(pool, grid.Cells[3, 1].GetWorldPos(), Quaternion.identity, 1);
+            EngineLoop.RunFrames(2);
+            Assert.True(first == null);
+            Assert.Equal(new TrapBase[] { second }, TrapManager.Get().AllTraps);
+            Assert.True(EngineLoop.RunUntil(() => TrapManager.Get().AllTraps.Count == 0, 400));
+        }
+    }
+}
