@@ -34,16 +34,23 @@ namespace Game.Tests
             turret.SendMessage("OnScriptStateEnter", 3);
         }
 
-        // D2: the cannon finds the first soldier in front along its row and fires a shell that hits it.
-        [Fact]
-        public void CannonShellHitsTheSoldierInFront()
+        // A cannon's data; its muzzle at the barrel's end, clear of the cannon's own cell, fires its shell prefab.
+        static TurretCannonDataHandler CannonData()
         {
             var data = TurretData<TurretCannonDataHandler>(typeof(TurretCannon));
             var prefab = data.SpawnPrefab.GetComponent<TurretCannon>();
             Transform muzzle = Part(prefab, "_MuzzleObject");
-            muzzle.localPosition = new Vector3(0f, 1f, 0.6f); // at the barrel's end, clear of the cannon's own cell
+            muzzle.localPosition = new Vector3(0f, 1f, 0.6f);
             muzzle.localRotation = Quaternion.identity;
             Set(prefab, "_ShellPrefab", Prefab("shell", typeof(WeaponCannonShell)).GetComponent<WeaponCannonShell>());
+            return data;
+        }
+
+        // D2: the cannon finds the first soldier in front along its row and fires a shell that hits it.
+        [Fact]
+        public void CannonShellHitsTheSoldierInFront()
+        {
+            var data = CannonData();
             var grid = Battle(data);
             Soldier behind = BattleTests.Spawn(Team.Enemy, 0, 1);
             Soldier front = BattleTests.Spawn(Team.Enemy, 4, 1);
@@ -53,6 +60,25 @@ namespace Game.Tests
             cannon.Animator_Fire();
             Assert.True(EngineLoop.RunUntil(() => front.Health.Value < 100f, 120));
             Assert.Equal(100f, behind.Health.Value);
+        }
+
+        // A cannon does not take a soldier standing behind another emplacement in its row: it never shoots.
+        [Fact]
+        public void CannonRefusesTargetBehindAnEmplacement()
+        {
+            var data = CannonData();
+            var grid = Battle(data);
+            BattleTests.Spawn(Team.Enemy, 4, 1);
+            var cannon = TurretManager.SpawnTurret(data, grid.Cells[1, 1].GetWorldPos(), Quaternion.LookRotation(Vector3.left), 1);
+            TurretManager.SpawnTurret(data, grid.Cells[3, 1].GetWorldPos(), Quaternion.LookRotation(Vector3.left), 1);
+            var animator = cannon.GetComponent<Animator>();
+            Assert.True(EngineLoop.RunUntil(() => animator.GetBool("TriggerIdle"), 10));
+            cannon.SendMessage("OnScriptStateEnter", 1);
+            Assert.True(EngineLoop.RunUntil(() => animator.GetBool("TriggerCombat"), 600));
+            cannon.SendMessage("OnScriptStateEnter", 2);
+
+            EngineLoop.RunFrames(400);
+            Assert.False(animator.GetBool("TriggerShoot"));
         }
 
         // D3: the machine gun turns to its target, then each shot damages it and slows it down.
@@ -73,7 +99,7 @@ namespace Game.Tests
             Assert.NotNull(soldier.ActionCentral.GetActiveAction<SoldierOverrideMovementSpeedAction>());
         }
 
-        // D4: the mortar lobs its loaded shell at the target's cell; it bursts there, and the turret reloads.
+        // D4: the mortar lobs its loaded shell at the target's cell; it bursts there, and the turret reloads once.
         [Fact]
         public void MortarShellBurstsOnTheTargetsCellAndReloads()
         {
@@ -89,7 +115,8 @@ namespace Game.Tests
             mortar.Animator_Fire();
             Assert.True(EngineLoop.RunUntil(() => soldier.Health.Value < 100f, 600));
             mortar.Animator_Reload();
-            Assert.NotNull(mortar.GetComponentInChildren<WeaponMortarShell>());
+            mortar.Animator_Reload(); // refused: already loaded
+            Assert.Single(mortar.GetComponentsInChildren<WeaponMortarShell>(true));
         }
 
         // D5, B21: the zapper's shell shocks its target, then jumps to the soldier next to it at half the damage.
