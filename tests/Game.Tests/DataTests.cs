@@ -337,7 +337,7 @@ namespace Game.Tests
         }
 
         // The sound manager with its GUI audio source, which the start of healing and cover creation plays a click on.
-        static void SoundManager()
+        internal static void SoundManager()
         {
             var sound = new GameObject("SoundManager");
             sound.SetActive(false);

@@ -8,14 +8,69 @@ namespace Game.Tests
     public class DebugToolsTests : EngineTest
     {
         // The developer menu object of the first scene: the debug manager with its config, and the menu.
-        internal static DebugMenu CreateDebugMenu()
+        internal static DebugMenu CreateDebugMenu(LogOptions log = null)
         {
             var go = new GameObject("DebugMenu");
             go.SetActive(false);
             PlatformTests.Set(go.AddComponent<Our.DebugManager>(), "_DebugConfig", ScriptableObject.CreateInstance<Our.DebugConfig>());
             var menu = go.AddComponent<DebugMenu>();
+            if (log != null)
+            {
+                go.AddComponent<RealTime>();
+                PlatformTests.Set(go.AddComponent<Log>(), "_LogOptions", log);
+            }
             go.SetActive(true);
             return menu;
+        }
+
+        // The debug object with its log over a booted game, switched on as a developer does: the manager turns itself off in Awake.
+        private static DebugMenu SwitchOnDevMenu(out GameData data)
+        {
+            DebugMenu menu = CreateDebugMenu(ScriptableObject.CreateInstance<LogOptions>());
+            data = DataTests.Boot(100, 5);
+            Create<GameController>();
+            DataTests.SoundManager();
+            Create<GameplayEventLogger>();
+            Our.DebugManager.Get().enabled = true;
+            EngineLoop.Step();
+            return menu;
+        }
+
+        // A59 + B34: the Dev menu builds its groups; its pause checkbox pauses the game, the player's cheats add currency,
+        // and the player controller ticks the game timers each frame.
+        [Fact]
+        public void DevMenuPausesGameAndCheatsAddCurrency()
+        {
+            DebugMenu menu = SwitchOnDevMenu(out GameData data);
+            Assert.NotNull(menu.GetGroup("Gameplay"));
+            Assert.NotNull(menu.FindGroup("Combat").GetItem<DebugMenu.Button>("Win"));
+
+            menu.GetItem<DebugMenu.Checkbox>(menu.GetGroup("Game"), "Paused")._SetValueDelegate("Paused", true);
+            Assert.True(GameController.GamePaused);
+            menu.FindGroup("Currency").GetItem<DebugMenu.Button>("Add Gems")._Delegate();
+            Assert.Equal(10005, data.PlayerDataHandler.HardCurrency);
+
+            var timer = new GameDataTimer();
+            bool reached = false;
+            timer._OnReachZeroOnce = t => reached = true;
+            timer.StartTimer(0);
+            EngineLoop.Step();
+            Assert.True(reached);
+        }
+
+        // B61: the log console lists Unity's log messages by filter colour and counts frames per second.
+        [Fact]
+        public void LogConsoleListsUnityLogAndCountsFps()
+        {
+            SwitchOnDevMenu(out _);
+            Log log = Log.Get();
+            Assert.True(log.enabled);
+            Debug.LogWarning("low ammo");
+            EngineLoop.RunFrames(40);
+
+            var messages = (System.Collections.IList)ScreenTests.Get(log, "_UnityMessageList");
+            Assert.Equal("<color=#" + ColorUtility.ToHtmlStringRGBA(Color.yellow) + ">low ammo</color>", ScreenTests.Get(messages[0], "_Text"));
+            Assert.InRange((float)ScreenTests.Get(log, "_Fps"), 58f, 63f);
         }
 
         // B61: the game's Debug wrapper passes messages on to Unity's log and to the developer console.
