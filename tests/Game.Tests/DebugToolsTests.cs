@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Our;
+using Our.UI;
 using UnityEngine;
 using Xunit;
 
@@ -90,6 +91,28 @@ namespace Game.Tests
             Assert.Equal(2, console.logBuffer._Entries.Count);
             Assert.Equal(LogType.Warning, console.logBuffer._Entries[0]._Type);
             Assert.Equal("System.InvalidOperationException: broken", console.logBuffer._Entries[1]._Message);
+        }
+
+        // C70: the debug result scene opens the result screen a second after it loads, with the combat's outcome.
+        [Fact]
+        public void DebugResultSceneOpensResultScreenAfterDelay()
+        {
+            GameData data = DataTests.Boot(100, 5);
+            var combat = new GameObject("combat");
+            combat.AddComponent<CombatSceneController>().enabled = false;
+            combat.AddComponent<MissionController>();
+            PlatformTests.Set(CombatSceneController.Get(), "_CurrentEndGameResult", new EndGameResult { EndState = EndGameResult.EndGameState.PlayerWon });
+            var ids = new List<string> { "animator:Animator" };
+            foreach (string id in new[] { "restart_button", "next_button", "double_reward_button", "fast_forward_button" }) ids.Add(id + ":Button");
+            foreach (string id in new[] { "mission_duration_label", "deployed_injured_soldiers_label", "soft_currency_gain_label", "resources_gain_label", "looted_percets_label", "victory_points_gain_label", "first_objective_text", "second_objective_text" }) ids.Add(id + ":Text");
+            foreach (string id in new[] { "primary_objective_animator", "secondary_objective_animator", "first_star_animator", "second_star_animator", "third_star_animator" }) ids.Add(id + ":Animator");
+            var screen = ScreenTests.AddScreen<ResultScreen>(UIRoot.Get() ?? ScreenTests.BuildRoot(), ids.ToArray());
+            Create<DebugTestingResultSceneController>();
+
+            EngineLoop.RunFrames(30);
+            Assert.False(screen.IsOpenedOrOpening);
+            EngineLoop.RunFrames(40);
+            Assert.True(screen.IsOpenedOrOpening);
         }
     }
 }
