@@ -1,4 +1,4 @@
-// Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUILayoutUtility, GUIUtility, GUIStyle, GUIContent, GUISkin, Event): keeps state, draws nothing; nothing is ever clicked.
+// Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUILayoutUtility, GUIUtility, GUIStyle, GUIContent, GUISkin, Event): keeps state, draws nothing; a GUI.Button is clicked by a left mouse release inside it.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -177,12 +177,18 @@ namespace UnityEngine
         public static void Box(Rect position, GUIContent content) { }
         public static void Box(Rect position, GUIContent content, GUIStyle style) { }
 
-        /// <summary>Nothing is ever clicked: false.</summary>
-        public static bool Button(Rect position, string text) { return false; }
-        public static bool Button(Rect position, string text, GUIStyle style) { return false; }
-        public static bool Button(Rect position, GUIContent content) { return false; }
-        public static bool Button(Rect position, GUIContent content, GUIStyle style) { return false; }
-        public static bool Button(Rect position, Texture image) { return false; }
+        /// <summary>True in the frame the left mouse button is released over the button (inside the open groups).</summary>
+        public static bool Button(Rect position, string text) { return Clicked(position); }
+        public static bool Button(Rect position, string text, GUIStyle style) { return Clicked(position); }
+        public static bool Button(Rect position, GUIContent content) { return Clicked(position); }
+        public static bool Button(Rect position, GUIContent content, GUIStyle style) { return Clicked(position); }
+        public static bool Button(Rect position, Texture image) { return Clicked(position); }
+
+        static bool Clicked(Rect position)
+        {
+            foreach (Rect group in s_Groups) { position.x += group.x; position.y += group.y; }
+            return enabled && Input.GetMouseButtonUp(0) && position.Contains(Event.current.mousePosition);
+        }
 
         /// <summary>Unchanged: the value given.</summary>
         public static bool Toggle(Rect position, bool value, string text) { return value; }
