@@ -107,7 +107,7 @@ namespace Game.Tests
         }
 
         // D44: the base camera, looking down on a ground plane within 60x60 bounds, zooms by the wheel no closer than
-        // its minimum and pans by a mouse drag no further than the bounds' edge.
+        // its minimum and pans by a mouse drag no further than the bounds' edge. B63: the map clouds show zoomed out and hide zoomed in.
         [Fact]
         public void BaseCameraZoomsAndPansWithinBounds()
         {
@@ -127,8 +127,11 @@ namespace Game.Tests
             typeof(MilitaryBaseCameraController).GetField("_MilitaryBaseBounds", Any).SetValue(controller, modes);
             typeof(MilitaryBaseCameraController).GetField("_DefenseBounds", Any).SetValue(controller, mode);
             controller.gameObject.SetActive(true);
+            var cloud = Create<Our.UI.MilitaryBaseCloudAnimation>().GetComponent<UnityEngine.UI.Image>();
             EngineLoop.Step();
             Assert.Equal(12f, controller.Camera.orthographicSize);
+            Assert.True(cloud.enabled);
+            Assert.Equal(1f, cloud.color.a, 3);
 
             for (int i = 0; i < 5; i++)
             {
@@ -137,6 +140,7 @@ namespace Game.Tests
             }
             EngineLoop.Step();
             Assert.Equal(6f, controller.Camera.orthographicSize);
+            Assert.False(cloud.enabled);
 
             MouseDrag(640, 650, 900);
             Assert.Equal(-250f * 12 / 720, controller.transform.position.x, 3);
