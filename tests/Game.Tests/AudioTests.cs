@@ -86,6 +86,38 @@ namespace Game.Tests
             Assert.True(Vector3.Distance(new Vector3(0, 0, -10), cameraObject.transform.localPosition) < 0.001f);
         }
 
+        // B63: a placeable's mount carries the attachment of the highest level not above its visual level;
+        // a level change swaps it and the sprite controller shows the matching level's sprite.
+        [Fact]
+        public void LevelBasedVisualsFollowTheLevel()
+        {
+            var placeable = new GameObject("turret");
+            placeable.SetActive(false);
+            var mount = new GameObject("mount");
+            mount.transform.SetParent(placeable.transform);
+            var attachments = new List<LevelBasedVisualAttachment.Attachments>();
+            foreach (int level in new[] { 0, 2 })
+            {
+                var item = new LevelBasedVisualAttachment.Attachments { _Level = level };
+                item._Prefabs.Add(new GameObject("barrel_" + level));
+                attachments.Add(item);
+                var visual = new GameObject("SpriteVisualLevel", typeof(SpriteRenderer));
+                visual.transform.SetParent(placeable.transform);
+                PlatformTests.Set(visual.AddComponent<SpriteVisualLevel>(), "_VisualAtLevel", level);
+            }
+            PlatformTests.Set(mount.AddComponent<LevelBasedVisualAttachment>(), "_Attachments", attachments);
+            var builder = placeable.AddComponent<LevelBasedVisualBuilder>();
+            var sprites = placeable.AddComponent<SpriteVisualLevelController>();
+            placeable.SetActive(true);
+            Assert.Equal("barrel_0(Clone)", mount.transform.GetChild(0).name);
+
+            builder.SetVisualLevel(3);
+            EngineLoop.Step();
+            Assert.Equal("barrel_2(Clone)", Assert.Single(mount.GetComponentsInChildren<Transform>(), t => t != mount.transform).name);
+            Assert.Equal(2, sprites.EnableVisual(3).GetComponent<SpriteVisualLevel>().VisualAtLevel);
+            Assert.Equal(0, sprites.EnableVisual(1).GetComponent<SpriteVisualLevel>().VisualAtLevel);
+        }
+
         // B60: a sound plays from the pool by id; while it plays another instance is made, up to the per-id cap,
         // and a finished one is played again instead of a new one.
         [Fact]
