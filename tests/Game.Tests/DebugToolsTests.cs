@@ -114,5 +114,24 @@ namespace Game.Tests
             EngineLoop.RunFrames(40);
             Assert.True(screen.IsOpenedOrOpening);
         }
+
+        // A59 error path: a second menu item of a taken name is refused with a warning; the first one stays.
+        [Fact]
+        public void DevMenuRefusesDuplicateItemName()
+        {
+            DebugMenu menu = CreateDebugMenu();
+            DebugMenuGroup group = menu.AddGroup("Cheats");
+            int first = 0;
+            menu.AddButton(group, "Add Coins", () => first++);
+            var warnings = new List<string>();
+            Application.LogCallback onLog = (message, stack, type) => { if (type == LogType.Warning) warnings.Add(message); };
+            Application.logMessageReceived += onLog;
+            Assert.Null(menu.AddButton(group, "Add Coins", () => { }));
+            Application.logMessageReceived -= onLog;
+
+            Assert.Equal(new[] { "DebugMenu.CheatsAlready contains a DebugMenu.Button Add Coins" }, warnings);
+            menu.GetItem<DebugMenu.Button>(group, "Add Coins")._Delegate();
+            Assert.Equal(1, first);
+        }
     }
 }
