@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using DalviVex;
 using Our;
 using Our.UI;
 using UnityEngine;
@@ -141,5 +142,74 @@ namespace Game.Tests
             Assert.Equal(0, player.Coins);
             Assert.False(prompt.IsOpenedOrOpening);
         }
-    }
+    
+        // A card or indicator as its prefab holds it: named children with their components.
+        static GameObject Prefab<T>(Transform parent, params (string, System.Type)[] ids) where T : Component
+        {
+            var go = new GameObject(typeof(T).Name, typeof(RectTransform));
+            foreach (var id in ids) Node(go.transform, id.Item1, id.Item2);
+            if (parent != null) go.transform.SetParent(parent, false);
+            go.AddComponent<T>();
+            return go;
+        }
+
+        // C44, C45: the shop opens on the Resources category with the Army Surplus card; with no store it can't be bought;
+        // once running, the card shows its day and the HUD indicator offers the day's HC.
+        [Fact]
+        public void ShopShowsArmySurplusCardAndItsDay()
+        {
+            Shop(0, out MessageBoxScreen box, out _);
+            var root = Object.FindObjectOfType<UIRoot>();
+            Create<Cloud>();
+            Set(GameData.Get(), "_DynamicServerDataHandler", ScriptableObject.CreateInstance<DynamicServerDataHandler>());
+            var skus = ScriptableObject.CreateInstance<SKUData>();
+            Set(skus, "_SKUs", new List<IAPManager.SKUItemData> { new IAPManager.SKUItemData { _SkuGameCode = "daily_rations_for_30_days", _DefaultRealMoneyCost = 4.99f } });
+            Set(Create<IAPManager>(), "_SkuData", skus);
+            var screenObject = new GameObject("shop", typeof(RectTransform));
+            screenObject.SetActive(false);
+            screenObject.transform.SetParent(root.transform, false);
+            foreach (var id in new[] { ("close_screen_button", typeof(Button)), ("category_buttons_parent", typeof(RectTransform)), ("scroll_rect_with_items", typeof(ScrollRect)) }) Node(screenObject.transform, id.Item1, id.Item2);
+            var items = Node(screenObject.transform, "item_buttons_parent");
+            var card = Prefab<ShopScreenArmySurplusDataGui>(items.transform, ("item_button", typeof(Button)), ("item_name_text", typeof(Text)), ("cost_indicator_parent", typeof(RectTransform)),
+                ("reward_text", typeof(Text)), ("enable_when_running_parent", typeof(RectTransform)), ("collecting_day_text", typeof(Text)), ("bonus_indicator_root", typeof(RectTransform)),
+                ("bonus_indicator_percentage", typeof(Text)), ("best_value_indicator_root", typeof(RectTransform)));
+            card.AddComponent<ShopScreenItemButtom>();
+            Set(card.GetComponent<ShopScreenArmySurplusDataGui>(), "_CollectingDayString", new LocalisedString("DAY {0}/{1}"));
+            var shop = screenObject.AddComponent<ShopScreen>();
+            Set(shop, "_ItemButtons", new List<ShopScreenItemButtom> { card.GetComponent<ShopScreenItemButtom>() });
+            Set(shop, "_MoneyCostIndicatorPrefab", Prefab<ShopScreenMoneyCostIndicator>(null, ("value_text", typeof(Text))).GetComponent<ShopScreenMoneyCostIndicator>());
+            Set(shop, "_CategoryButtonPrefab", Prefab<ShopScreenCategoryButton>(null, ("animator", typeof(Animator)), ("image", typeof(Image)), ("new_items_count_text", typeof(Text)), ("button", typeof(Button))).GetComponent<ShopScreenCategoryButton>());
+            Set(shop, "_ShopScreenCategoryButtonsData", new List<ShopScreenCategoryButton.Data> { new ShopScreenCategoryButton.Data { _Category = ShopItemCategory.Resources }, new ShopScreenCategoryButton.Data { _Category = ShopItemCategory.Packages } });
+            screenObject.SetActive(true);
+            var hud = Prefab<ArmySurplusCollectRewardIndicator>(null, ("collect_army_surplus_reward_indicator", typeof(RectTransform)));
+            EngineLoop.RunFrames(2);
+
+            shop.OpenScreen();
+            EngineLoop.RunFrames(2);
+            Assert.True(card.activeSelf);
+            Assert.Equal("4.99€", card.GetComponentInChildren<ShopScreenMoneyCostIndicator>().GetComponentInChildren<Text>().text);
+            Assert.False(card.transform.Find("enable_when_running_parent").gameObject.activeSelf);
+            Assert.False(hud.transform.Find("collect_army_surplus_reward_indicator").gameObject.activeSelf);
+            Child<Button>(screenObject.transform.Find("category_buttons_parent").GetChild(1), "button").onClick.Invoke();
+            Assert.False(card.activeSelf);
+            Child<Button>(screenObject.transform.Find("category_buttons_parent").GetChild(0), "button").onClick.Invoke();
+
+            // Bought for real money with no store client, the purchase is refused after the confirm, with a warning.
+            Child<Button>(card.transform, "item_button").onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Child<Button>(box, "confirm_button").onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.Equal("IAP_NOT_INITIALIZED", Child<Text>(box, "message_text").text);
+            Assert.False(GameData.Get().PurchaseDataHandler._ArmySurplusShopItemDataHandler.IsRunning());
+
+            // Bought (the store is stood in by the saved start of the pack), it runs on its first day.
+            GameSaveController.Get().SetDouble("ArmySurplusEffect/StartTime", GameDataTimer.GetServerTimestamp() - 3600);
+            GameData.Get().PurchaseDataHandler.InitializeNotRunning();
+            EngineLoop.RunFrames(2);
+            Assert.True(card.transform.Find("enable_when_running_parent").gameObject.activeSelf);
+            Assert.Equal("DAY 1/30", card.transform.Find("collecting_day_text").GetComponent<Text>().text);
+            Assert.True(hud.transform.Find("collect_army_surplus_reward_indicator").gameObject.activeSelf);
+
+        }
+}
 }

@@ -68,6 +68,7 @@ namespace Our.UI
 		public void Initialize(IShopItem itemData)
 		{
 			// Set data and gui.
+			this.UpdateRefences();
 			this._ShopScreenItemDataGui.SetData(itemData);
 
 			// Register item button click handler.
