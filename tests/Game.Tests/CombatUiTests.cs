@@ -43,5 +43,35 @@ namespace Game.Tests
             Assert.Equal(CombatSceneController.MissionState.Finished, CombatSceneController.Get().CurrentMissionState);
             Assert.False(Child(retreat, "confirm_button").interactable);
         }
+    
+        // The mission starts as the camera's flythrough ends (no selection screens).
+        static void StartMission(MissionConfiguration mission)
+        {
+            // The battle's save controller never woke: it gets the save timer its Awake makes.
+            Set(GameSaveController.Get(), "_SaveTimer", System.Activator.CreateInstance(typeof(GameSaveController).GetNestedType("SaveTimer", System.Reflection.BindingFlags.NonPublic), new object[] { null }));
+            typeof(MissionController).GetProperty("CurrentMissionData").SetValue(MissionController.Get(), mission);
+            typeof(CombatSceneController).GetMethod("OnFlythroughEnded", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(CombatSceneController.Get(), null);
+        }
+
+        // B23: single player, the progress bar empties towards the first objective's time and the third star is lost past the second's.
+        [Fact]
+        public void MissionTimerEmptiesAndLosesAStar()
+        {
+            Battle();
+            Create<CloudGameController>();
+            Create<GenericTimeFormatter>();
+            Spawn(Team.Friendly, 0, 1);
+            StartMission(new MissionConfiguration());
+            var timer = Widget<GameplayTimeProgressIndicator>(null, ("indicator_animator", typeof(Animator)), ("progress_indicator_image", typeof(Image)), ("time_text", typeof(Text)),
+                ("first_star_animator", typeof(Animator)), ("second_star_animator", typeof(Animator)), ("third_star_animator", typeof(Animator)));
+            EngineLoop.RunFrames(2);
+            Assert.True(timer.transform.Find("progress_indicator_image").GetComponent<Image>().fillAmount > 0.99f);
+            Assert.True(timer.transform.Find("third_star_animator").GetComponent<Animator>().GetBool("display_star"));
+
+            EngineLoop.Step(31f);
+            Assert.Equal(1f - 31f / 70f, timer.transform.Find("progress_indicator_image").GetComponent<Image>().fillAmount, 2);
+            Assert.True(timer.transform.Find("third_star_animator").GetComponent<Animator>().GetBool("lose_star"));
+            Assert.False(timer.transform.Find("second_star_animator").GetComponent<Animator>().GetBool("lose_star"));
+        }
     }
 }
