@@ -73,5 +73,33 @@ namespace Game.Tests
             Assert.True(timer.transform.Find("third_star_animator").GetComponent<Animator>().GetBool("lose_star"));
             Assert.False(timer.transform.Find("second_star_animator").GetComponent<Animator>().GetBool("lose_star"));
         }
+
+        // D19: an objective's world health bar follows its health, drawn on the HUD screen.
+        [Fact]
+        public void ObjectiveHealthBarFollowsItsHealth()
+        {
+            Battle();
+            typeof(MissionController).GetProperty("CurrentMissionData").SetValue(MissionController.Get(), new MissionConfiguration());
+            var hud = ScreenTests.AddScreen<HUDScreen>(ScreenTests.BuildRoot(), new string[0]);
+            EngineLoop.RunFrames(1);
+            hud.OpenScreen();
+            new GameObject("camera", typeof(Camera)).tag = "MainCamera";
+            var bar = Widget<ProgressBarHUDComponent>(null, ("progress_image", typeof(Image)));
+            var objectiveObject = new GameObject("gate");
+            objectiveObject.SetActive(false);
+            var objective = objectiveObject.AddComponent<DestructableObjective>();
+            var anchor = new GameObject("health_anchor");
+            anchor.transform.SetParent(objectiveObject.transform, false);
+            Set(anchor.AddComponent<HUDWorldSpaceAnchor>(), "_UIPrefab", bar.gameObject);
+            anchor.AddComponent<HUDObjectiveHealth>();
+            objectiveObject.SetActive(true);
+            EngineLoop.RunFrames(2);
+            var shown = anchor.GetComponent<HUDWorldSpaceAnchor>().UIPrefabInstance;
+            Assert.Same(HUDScreen.Get().transform, shown.transform.parent.parent);
+
+            objective.TakeDamage(30f);
+            EngineLoop.RunFrames(1);
+            Assert.Equal(0.7f, shown.transform.Find("progress_image").GetComponent<Image>().fillAmount, 3);
+        }
     }
 }
