@@ -101,5 +101,22 @@ namespace Game.Tests
             EngineLoop.RunFrames(1);
             Assert.Equal(0.7f, shown.transform.Find("progress_image").GetComponent<Image>().fillAmount, 3);
         }
+
+        // C15: Next with no soldier type chosen is refused with a warning; the mission does not start.
+        [Fact]
+        public void UnitSelectionWithoutSoldiersIsRefused()
+        {
+            Battle();
+            var root = ScreenTests.BuildRoot();
+            var box = ScreenTests.AddScreen<MessageBoxScreen>(root, new[] { "confirm_button:Button", "cancel_button:Button", "message_text:Text", "message_icon_image:Image" });
+            var selection = ScreenTests.AddScreen<UnitSelectionScreen>(root, new[] { "next_button:Button", "close_button:Button", "selected_items_scroll_rect:ScrollRect" });
+            EngineLoop.RunFrames(2);
+
+            Child(selection, "next_button").onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.True(box.IsOpenedOrOpening);
+            Assert.Equal("POPUP_QUESTION_03", box.transform.Find("message_text").GetComponent<Text>().text);
+            Assert.NotEqual(CombatSceneController.MissionState.Running, CombatSceneController.Get().CurrentMissionState);
+        }
     }
 }
