@@ -118,5 +118,28 @@ namespace Game.Tests
             Assert.Equal("POPUP_QUESTION_03", box.transform.Find("message_text").GetComponent<Text>().text);
             Assert.NotEqual(CombatSceneController.MissionState.Running, CombatSceneController.Get().CurrentMissionState);
         }
+
+        // B22, D18: the HUD gets one deploy button per chosen unit type, showing its CP cost; the cheapest soldier is reported.
+        [Fact]
+        public void DeployButtonsShowChosenUnitsAndTheCheapestSoldier()
+        {
+            Battle();
+            var gameplay = ScreenTests.AddScreen<GameplayScreen>(ScreenTests.BuildRoot(), new string[0]);
+            var templateObject = new GameObject("spawn_button", typeof(RectTransform), typeof(Image));
+            new GameObject("cp_cost", typeof(Text)).transform.SetParent(templateObject.transform, false);
+            var template = templateObject.AddComponent<GameplayScreenSpawnButtonUIComponent>();
+            Set(template, "_CPCostText", template.transform.Find("cp_cost").GetComponent<Text>());
+            Set(gameplay, "_SpawnButtonTemplatePrefab", template.gameObject);
+            var rifleman = new GameObject("rifleman");
+            rifleman.SetActive(false);
+            Set(rifleman.AddComponent<Soldier>(), "_SoldierData", GameData.Get().RiflemanDataHandler);
+            EngineLoop.RunFrames(2);
+
+            gameplay.ResetSpawnButtons(new System.Collections.Generic.List<GameObject> { rifleman });
+            var button = gameplay.transform.GetComponentInChildren<GameplayScreenSpawnButtonUIComponent>(true);
+            Assert.Equal("3", button.transform.Find("cp_cost").GetComponent<Text>().text);
+            Assert.Equal(3, gameplay.GetCheapestSpawnableSoldier());
+            Assert.Equal(5, gameplay.GetNumAvailableSoldiers());
+        }
     }
 }
