@@ -1,0 +1,179 @@
+using System;
+using Our;
+using Our.UI;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Game.Tests.ScreenTests;
+
+namespace Game.Tests
+{
+    public class MetaScreenTests : EngineTest
+    {
+        public MetaScreenTests() { Application.logMessageReceived += (c, st, t) => { if (t == LogType.Exception) Console.WriteLine("STACK " + st); }; } //DBG
+        public override void Dispose()
+        {
+            base.Dispose();
+            ClearGameData();
+        }
+
+        static GameObject Node(Transform parent, string name, params Type[] components)
+        {
+            var go = new GameObject(name, components);
+            go.transform.SetParent(parent, false);
+            return go;
+        }
+
+        // The meta scene with the commander's avatar frames as the game data holds them.
+        static UIRoot MetaScene(int hardCurrency, out PlayerDataHandler player)
+        {
+            DataTests.Boot(0, hardCurrency);
+            player = GameData.Get().PlayerDataHandler;
+            var frames = (System.Collections.IList)Get(player.CommanderProfilePictureHandler, "_ProfilePictureFramesList");
+            object frame = Activator.CreateInstance(frames.GetType().GetGenericArguments()[0]);
+            Set(frame, "_AvailableFromLevel", 0);
+            frames.Add(frame);
+            return UIRoot.Get();
+        }
+
+        // A number on the status bar: the value indicator with its label (no animator: it shows the value at once).
+        static Text ValueIndicator(Transform parent, string name)
+        {
+            var go = Node(parent, name, typeof(Text));
+            var indicator = go.AddComponent<StatusBarIntegerValueIndicatorUI>();
+            Set(Get(indicator, "_GuiObjects"), "_ValueLabel", go.GetComponent<Text>());
+            return go.GetComponent<Text>();
+        }
+
+        static Text CurrencyIndicator<T>(Transform parent, string name, Action<T> fill = null) where T : PlayerStatusBarCurrencyIndicatorBase
+        {
+            var go = Node(parent, name);
+            Text label = ValueIndicator(go.transform, "currency_value_indicator");
+            Node(go.transform, "currency_icon_parent");
+            T indicator = go.AddComponent<T>();
+            fill?.Invoke(indicator);
+            return label;
+        }
+
+        // The status bar as its prefab holds it: HC, coins and experience indicators, the "+" and avatar buttons.
+        static PlayerStatusBarScreen StatusBar(UIRoot root, out Text hardCurrency, out Text coins)
+        {
+            var bar = Node(root.transform, "status_bar", typeof(RectTransform));
+            hardCurrency = CurrencyIndicator<CurrentHardCurrencyIndicatorUI>(bar.transform, "hard_currency_indicator");
+            coins = CurrencyIndicator<PlayerStatusBarSoftCurrencyIndicatorBase>(bar.transform, "soft_currency_indicator", i => Set(i, "_SoftCurrencyType", SoftCurrencyType.Coins));
+            var experience = Node(bar.transform, "experience_indicator");
+            ValueIndicator(experience.transform, "experience_value_indicator");
+            ValueIndicator(experience.transform, "level_value_indicator");
+            Node(experience.transform, "level_icon_parent");
+            experience.AddComponent<CurrentExperienceIndicatorUI>();
+            foreach (string id in new[] { "add_hard_currency_button", "commander_screen_button" }) Node(bar.transform, id, typeof(Button));
+            Node(bar.transform, "players_name_indicator", typeof(Text));
+            foreach (string id in new[] { "commander_avatar_icon", "commander_avatar_frame" }) Node(bar.transform, id, typeof(Image));
+            return bar.AddComponent<PlayerStatusBarScreen>();
+        }
+
+        // D39: the coins indicator shows the coins, capped by the storage, and follows spending.
+        [Fact]
+        public void StatusBarCoinsFollowThePlayersCoins()
+        {
+            StatusBar(MetaScene(10, out PlayerDataHandler player), out _, out Text coins).OpenScreen();
+            EngineLoop.RunFrames(2);
+            Assert.Equal("0", coins.text);
+
+            player.AddCoins(1500);
+            Assert.Equal("1 000", coins.text);
+            Assert.True(player.SpendCoins(400));
+            Assert.Equal("600", coins.text);
+
+        }
+    
+        // B33: the status bar shows the player's HC and follows the commander's name.
+        [Fact]
+        public void StatusBarShowsHardCurrencyAndName()
+        {
+            var root = MetaScene(10, out PlayerDataHandler player);
+            var bar = StatusBar(root, out Text hardCurrency, out _);
+            Settings(root, (typeof(SettingsScreenPageMessage), MessagePage));
+            AddScreen<IntelligenceScreen>(root, new string[0]);
+            EngineLoop.RunFrames(2);
+            bar.OpenScreen();
+            EngineLoop.RunFrames(2);
+            Assert.Equal("10", hardCurrency.text);
+            player.SetUserName("Rex");
+            Assert.Equal("Rex", Child<Text>(bar, "players_name_indicator").text);
+        }
+
+        // The settings screen as its prefab holds it (inactive until built), with the given pages: (page type, child ids).
+        static SettingsScreen Settings(UIRoot root, params (Type, string[])[] pages)
+        {
+            var settings = Node(root.transform, "settings", typeof(RectTransform));
+            settings.SetActive(false);
+            foreach (string id in new[] { "title_text:Text", "close_button:Button", "okay_button:Button", "back_button:Button", "general_buttons_parent:RectTransform" })
+                Node(settings.transform, id.Split(':')[0], Type.GetType("UnityEngine.UI." + id.Split(':')[1] + ", UnityEngine") ?? typeof(RectTransform));
+            foreach ((Type page, string[] ids) in pages)
+            {
+                var pageObject = Node(settings.transform, "settings_page", typeof(RectTransform));
+                foreach (string id in ids)
+                    Node(pageObject.transform, id.Split(':')[0], Type.GetType("UnityEngine.UI." + id.Split(':')[1] + ", UnityEngine") ?? Type.GetType("UnityEngine." + id.Split(':')[1] + ", UnityEngine"));
+                pageObject.AddComponent(page);
+            }
+            var screen = settings.AddComponent<SettingsScreen>();
+            settings.SetActive(true);
+            return screen;
+        }
+
+        static readonly string[] MessagePage = { "secondary_header_text:Text", "upper_message_text:Text", "warning_text:Text", "lower_message:Text",
+            "secondary_header_container:Transform", "upper_message_container:Transform", "warning_container:Transform", "lower_message_container:Transform" };
+
+        // B38, C56: "new device" asks for the other device's code; Okay waits for a well-formed code, then a code nobody issued is refused with a warning.
+        [Fact]
+        public void EnteredLinkCodeMustBeWellFormedAndIssued()
+        {
+            Create<ActionScheduler>();
+            var settings = Settings(BuildRoot(), (typeof(SettingsScreenPageLinkDeviceSelectDataSource), new[] { "new_device_button:Button", "old_device_button:Button" }),
+                (typeof(SettingsScreenPageEnterLinkCode), new[] { "code_input_field:InputField", "code_input_field_animator:Animator" }), (typeof(SettingsScreenPageMessage), MessagePage));
+            EngineLoop.RunFrames(2);
+            settings.OpenScreen();
+            settings.OpenPage<SettingsScreenPageLinkDeviceSelectDataSource>();
+            var okay = Child<Button>(settings, "okay_button");
+
+            Child<Button>(settings.GetPage<SettingsScreenPageLinkDeviceSelectDataSource>(), "new_device_button").onClick.Invoke();
+            var enter = settings.GetPage<SettingsScreenPageEnterLinkCode>();
+            Assert.True(enter.IsOpened);
+            var input = Child<InputField>(enter, "code_input_field");
+            input.text = "1234 5678";
+            Assert.False(okay.interactable);
+            input.text = "1234 5678 ABCD";
+            Assert.True(okay.interactable);
+
+            okay.onClick.Invoke();
+            EngineLoop.RunFrames(300);
+            var message = settings.GetPage<SettingsScreenPageMessage>();
+            Assert.True(message.IsOpened);
+            Assert.True(Child<Text>(message, "warning_text").gameObject.activeInHierarchy);
+        }
+
+        // C56: "old device" gets a code to show with its expiry countdown; when it runs out the page reports it expired.
+        [Fact]
+        public void DisplayedLinkCodeCountsDownAndExpires()
+        {
+            Create<ActionScheduler>();
+            var settings = Settings(BuildRoot(), (typeof(SettingsScreenPageDisplayLinkCode), new[] { "code_text:Text", "expire_timer_text:Text" }), (typeof(SettingsScreenPageMessage), MessagePage));
+            Set(settings.SettingsDebugAccount, "_LinkCodeExpireTimeSecs", 10);
+            var display = settings.GetPage<SettingsScreenPageDisplayLinkCode>();
+            Set(display, "_ExpireTimeFormatter", new TimeFormatter("{S}s", "{H}h"));
+            EngineLoop.RunFrames(2);
+            settings.OpenScreen();
+
+            display.StartLinkingToDeviceWithCode();
+            EngineLoop.RunUntil(() => display.IsOpened, 300);
+            Assert.Equal("1234 5678 9ABC", Child<Text>(display, "code_text").text);
+            EngineLoop.RunFrames(1);
+            Assert.Contains(Child<Text>(display, "expire_timer_text").text, new[] { "8s", "9s", "10s" });
+
+            EngineLoop.RunUntil(() => settings.GetPage<SettingsScreenPageMessage>().IsOpened, 1200);
+            Assert.False(display.IsOpened);
+            Assert.Equal("DEVICE_LINK_FAILED_EXPIRED", Child<Text>(settings.GetPage<SettingsScreenPageMessage>(), "warning_text").text);
+        }
+    }
+}
