@@ -1,6 +1,7 @@
 using System;
 using Our;
 using Our.UI;
+using Quanolix.Utility;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -174,6 +175,72 @@ namespace Game.Tests
             EngineLoop.RunUntil(() => settings.GetPage<SettingsScreenPageMessage>().IsOpened, 1200);
             Assert.False(display.IsOpened);
             Assert.Equal("DEVICE_LINK_FAILED_EXPIRED", Child<Text>(settings.GetPage<SettingsScreenPageMessage>(), "warning_text").text);
+        }
+    
+        // The news list the studio serves, in a folder the web messages setting points at; "old" was read in an earlier run.
+        static StandardWebMessagesController News()
+        {
+            string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-news-" + Environment.ProcessId);
+            System.IO.Directory.CreateDirectory(dir);
+            System.IO.File.WriteAllText(System.IO.Path.Combine(dir, WebMessages.ListOfGeneralMessagesID),
+                "<WebMessages><StringMessages><Message><_ID>old</_ID><_Message>Season one</_Message><_Time>2026-01-01T00:00:00</_Time></Message>" +
+                "<Message><_ID>new</_ID><_Message>Season two</_Message><_Time>2026-06-01T00:00:00</_Time></Message></StringMessages></WebMessages>");
+            Environment.SetEnvironmentVariable(WebMessages.QuanolixURLSetting, new Uri(dir + "/").AbsoluteUri);
+            PlayerPrefs.SetInt("WebMessages: old", 0);
+            var save = new GameObject("App");
+            save.SetActive(false);
+            save.AddComponent<App>();
+            Set(save.AddComponent<GameSaveController>(), "_UseOfflineSave", false);
+            save.AddComponent<WebMessages>();
+            var controller = save.AddComponent<StandardWebMessagesController>();
+            save.SetActive(true);
+            return controller;
+        }
+
+        // A29: the inbox fetches the news list over the web and keeps which messages were already read.
+        [Fact]
+        public void NewsAreFetchedWithTheirReadFlags()
+        {
+            var controller = News();
+            Assert.True(Wait(() => controller.AllMessages.Count == 2));
+            var messages = controller.SortMessagesByDate(controller.AllMessages);
+            Assert.Equal("Season two", messages[0].MainText);
+            Assert.True(messages[0].IsNew);
+            Assert.False(messages[1].IsNew);
+        }
+    
+        // B43: the inbox tab lists the news newest first (social filtered out); leaving it marks them viewed.
+        [Fact]
+        public void InboxListsNewsAndMarksThemViewed()
+        {
+            var controller = News();
+            var widget = Node(null, "inbox", typeof(RectTransform));
+            Node(widget.transform, "news_filter_toggle", typeof(Toggle)).GetComponent<Toggle>().isOn = true;
+            Node(widget.transform, "social_filter_toggle", typeof(Toggle)).GetComponent<Toggle>().isOn = false;
+            var list = Node(widget.transform, "net_messages_scroll_rect", typeof(ScrollRect));
+            Node(list.transform, "net_messages_parent", typeof(RectTransform));
+            Node(widget.transform, "no_messages_notice_parent", typeof(RectTransform));
+            var prefab = Node(null, "message", typeof(RectTransform));
+            Node(prefab.transform, "main_text", typeof(Text));
+            Node(prefab.transform, "date_text", typeof(Text));
+            Node(prefab.transform, "new_marker", typeof(RectTransform));
+            var inbox = widget.AddComponent<WebMessagesWidget>();
+            var styles = (System.Collections.IList)Get(inbox, "_MessageStyles");
+            object style = Activator.CreateInstance(styles.GetType().GetGenericArguments()[0], true);
+            Set(style, "_Prefab", prefab.AddComponent<WebMessageIndicatorBase>());
+            Set(style, "_Style", "general_message");
+            styles.Add(style);
+            Assert.True(Wait(() => controller.AllMessages.Count == 2));
+
+            inbox.SetSelected(true);
+            var shown = list.GetComponentsInChildren<WebMessageIndicatorBase>();
+            Assert.Equal(2, shown.Length);
+            Assert.Equal("Season two", Child<Text>(shown[0], "main_text").text);
+            Assert.True(shown[0].transform.Find("new_marker").gameObject.activeSelf);
+            Assert.False(widget.transform.Find("no_messages_notice_parent").gameObject.activeSelf);
+
+            inbox.SetSelected(false);
+            Assert.Equal(0, PlayerPrefs.GetInt("WebMessages: new", 1));
         }
     }
 }

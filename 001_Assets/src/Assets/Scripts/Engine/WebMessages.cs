@@ -13,7 +13,9 @@ namespace Our
 	{
 		private const string TAG = "WebMessages: ";
 
-		public const string QuanolixURL = "http://studio.example/TakeCover/GameData/";
+		// Setting with the address the message lists are fetched from (this machine unless set otherwise).
+		public const string QuanolixURLSetting = "QUANOLIX_WEB_MESSAGES_URL";
+		public static string QuanolixURL { get { return Environment.GetEnvironmentVariable(QuanolixURLSetting) ?? "http://127.0.0.1:8750/TakeCover/GameData/"; } }
 
 		public const string ListOfGeneralMessagesID = "GeneralMessages.xml";
 		public const string ListOfCriticalMessagesID = "CriticalMessages.xml";
