@@ -242,5 +242,57 @@ namespace Game.Tests
             inbox.SetSelected(false);
             Assert.Equal(0, PlayerPrefs.GetInt("WebMessages: new", 1));
         }
+    
+        // The base scene's rating pieces: mission 1.5 in the data, the rate controller and its popup (both layouts' buttons).
+        static RateUsPopupScreen RateScene(out MissionConfiguration mission)
+        {
+            mission = new MissionConfiguration();
+            Set(mission, "_MissionID", "1.5");
+            var database = ScriptableObject.CreateInstance<MissionDatabaseHandler>();
+            database._MissionSets = new System.Collections.Generic.List<MissionConfigurationSet> { new MissionConfigurationSet { _MissionConfigurationList = new System.Collections.Generic.List<MissionConfiguration> { mission } } };
+            DataTests.Boot(0, 0, database);
+            Create<GameController>();
+            Create<RateApplicationController>();
+            var popup = AddScreen<RateUsPopupScreen>(UIRoot.Get(), new[] { "RateNowAndroid:Button", "RateLaterAndroid:Button", "NoThanksAndroid:Button", "RateNowIOS:Button", "RateLaterIOS:Button", "NoThanksIOS:Button" });
+            EngineLoop.RunFrames(2);
+            return popup;
+        }
+
+        // C62: finishing mission 1.5 with a star asks for a rating on the next base load; "Rate now" opens the store page and it is never asked again.
+        [Fact]
+        public void RateNowOpensStoreAndIsNotAskedAgain()
+        {
+            var popup = RateScene(out MissionConfiguration mission);
+            mission.SetPlayerStarResult(1);
+            RateApplicationController.Get().OnMissionCompleted(mission);
+            Assert.True(RateApplicationController.Get().ShouldDisplayRateMeScreen);
+            Create<MilitaryBaseController>();
+            EngineLoop.RunFrames(2);
+            Assert.True(popup.IsOpenedOrOpening);
+
+            Child<Button>(popup, "RateNowAndroid").onClick.Invoke();
+            Assert.Equal("http://studio.example/", Application.lastOpenedURL);
+            Assert.False(popup.IsOpenedOrOpening);
+            mission.SetPlayerStarResult(3);
+            RateApplicationController.Get().OnMissionCompleted(mission);
+            Assert.False(RateApplicationController.Get().ShouldDisplayRateMeScreen);
+        }
+    
+        // A49: the popup's "Later" closes it and a 3-star mission right after does not ask again.
+        [Fact]
+        public void RateLaterPostponesTheQuestion()
+        {
+            var popup = RateScene(out MissionConfiguration mission);
+            mission.SetPlayerStarResult(3);
+            RateApplicationController.Get().OnMissionCompleted(mission);
+            popup.OpenScreen();
+            EngineLoop.RunFrames(1);
+            Assert.False(RateApplicationController.Get().ShouldDisplayRateMeScreen);
+
+            Child<Button>(popup, "RateLaterAndroid").onClick.Invoke();
+            Assert.False(popup.IsOpenedOrOpening);
+            RateApplicationController.Get().OnMissionCompleted(mission);
+            Assert.False(RateApplicationController.Get().ShouldDisplayRateMeScreen);
+        }
     }
 }
