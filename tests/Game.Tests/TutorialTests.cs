@@ -52,5 +52,44 @@ namespace Game.Tests
             Assert.True((bool)Get(GameSaveController.Get(), "_WriteToCloudEnabled"));
             Assert.False(overlay.IsOpenedOrOpening);
         }
+    
+        // D51: tutorial steps pause the game and spawn the hint prefab at its marker; the hint text then flows in word by word.
+        [Fact]
+        public void TutorialStepsPauseSpawnAndRevealText()
+        {
+            AddScreen<TutorialScreen>(BuildMetaScene(0, out _), new string[0]);
+            Create<GameController>();
+            Create<RealTime>();
+            var marker = new GameObject("spawn_marker");
+            marker.transform.position = new Vector3(3, 0, 2);
+            var prefab = new GameObject("arrow_prefab");
+            var flowObject = new GameObject("tutorial");
+            flowObject.SetActive(false);
+            Action<TutorialActionPauseGame>(flowObject);
+            var spawn = Action<TutorialActionSpawnPrefab>(flowObject);
+            Set(spawn, "_PrefabType", TutorialActionSpawnPrefab.SpawnPrefabType.Other);
+            Set(spawn, "_PrefabToSpawn", prefab);
+            Set(spawn, "_SpawnPosition", marker);
+            Set(spawn, "_CustomObjectName", "hint_arrow");
+            Action<TutorialActionWait>(flowObject)._WaitSeconds = 100f;
+            flowObject.AddComponent<TutorialFlowController>();
+            flowObject.SetActive(true);
+            EngineLoop.RunFrames(5);
+            Assert.True(GameController.GamePaused);
+            Assert.Equal(new Vector3(3, 0, 2), GameObject.Find("hint_arrow").transform.position);
+
+            var hint = new GameObject("hint_text", typeof(RectTransform), typeof(UnityEngine.UI.Text));
+            hint.SetActive(false);
+            hint.GetComponent<UnityEngine.UI.Text>().text = "Tap the soldier to deploy";
+            var flow = hint.AddComponent<TextFlowTutorialTransition>();
+            Set(flow, "_MoveFunction", AnimationCurve.Linear(0, 0, 1, 1));
+            hint.SetActive(true);
+            EngineLoop.RunFrames(6);
+            string partial = hint.GetComponent<UnityEngine.UI.Text>().text;
+            Assert.StartsWith("Tap ", partial);
+            Assert.NotEqual("Tap the soldier to deploy ", partial);
+            EngineLoop.RunFrames(30);
+            Assert.Equal("Tap the soldier to deploy ", hint.GetComponent<UnityEngine.UI.Text>().text);
+        }
     }
 }
