@@ -8,6 +8,7 @@ namespace Game.Tests
 {
     public class TutorialTests : EngineTest
     {
+        public TutorialTests() { Application.logMessageReceived += (c, st, t) => { if (t == LogType.Exception) System.Console.WriteLine("STACK " + st); }; } //DBG
         public override void Dispose()
         {
             base.Dispose();
@@ -90,6 +91,42 @@ namespace Game.Tests
             Assert.NotEqual("Tap the soldier to deploy ", partial);
             EngineLoop.RunFrames(30);
             Assert.Equal("Tap the soldier to deploy ", hint.GetComponent<UnityEngine.UI.Text>().text);
+        }
+    
+        // D50: the step waits for a tap on the highlighted button, marking it with the hint; taps on other buttons are refused.
+        [Fact]
+        public void WaitForClickAcceptsOnlyTheHighlightedButton()
+        {
+            AddScreen<TutorialScreen>(BuildMetaScene(0, out _), new string[0]);
+            // Neither the hospital nor the cover factory is built yet.
+            Set(GameData.Get(), "_HospitalDataHandler", ScriptableObject.CreateInstance<HospitalBuildingDataHandler>());
+            Set(GameData.Get(), "_CoverBuildingDataHandler", ScriptableObject.CreateInstance<CoverInstituteBuildingDataHandler>());
+            Transform canvas = GestureTests.InputScene();
+            var deploy = GestureTests.UIObject<TutorialImportantButtonUIComponent>(canvas, new Vector2(100, 100), new Vector2(80, 80));
+            deploy.ID = "deploy";
+            var shop = GestureTests.UIObject<UnityEngine.UI.Button>(canvas, new Vector2(400, 100), new Vector2(80, 80));
+            int shopClicks = 0;
+            shop.onClick.AddListener(() => shopClicks++);
+            var flowObject = new GameObject("tutorial");
+            flowObject.SetActive(false);
+            var wait = Action<TutorialActionWaitForClickOnButton>(flowObject);
+            wait._TutorialButtonID = "deploy";
+            Set(wait, "_GUIIndicatorPrefab", new GameObject("hint", typeof(RectTransform)));
+            Action<TutorialActionWait>(flowObject)._WaitSeconds = 100f;
+            flowObject.AddComponent<TutorialFlowController>();
+            flowObject.SetActive(true);
+            EngineLoop.RunFrames(3);
+            Assert.NotNull(deploy.transform.Find("hint(Clone)"));
+
+            Input.Click(new Vector2(400, 100));
+            EngineLoop.RunFrames(3);
+            Assert.Equal(0, shopClicks);
+            Assert.NotNull(deploy.transform.Find("hint(Clone)"));
+
+            Input.Click(new Vector2(100, 100));
+            EngineLoop.RunFrames(20);
+            Assert.Equal(TutorialActionBase.ActionState.Succeeded, wait.CurrentState);
+            Assert.Null(deploy.transform.Find("hint(Clone)"));
         }
     }
 }
