@@ -11,7 +11,6 @@ namespace Game.Tests
 {
     public class MetaScreenTests : EngineTest
     {
-        public MetaScreenTests() { Application.logMessageReceived += (c, st, t) => { if (t == LogType.Exception) Console.WriteLine("STACK " + st); }; } //DBG
         public override void Dispose()
         {
             base.Dispose();

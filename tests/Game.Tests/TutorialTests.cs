@@ -8,7 +8,6 @@ namespace Game.Tests
 {
     public class TutorialTests : EngineTest
     {
-        public TutorialTests() { Application.logMessageReceived += (c, st, t) => { if (t == LogType.Exception) System.Console.WriteLine("STACK " + st); }; } //DBG
         public override void Dispose()
         {
             base.Dispose();
