@@ -1,0 +1,297 @@
+using System;
+using Our;
+using Our.UI;
+using Quanolix.Utility;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Game.Tests.ScreenTests;
+
+namespace Game.Tests
+{
+    public class MetaScreenTests : EngineTest
+    {
+        public override void Dispose()
+        {
+            base.Dispose();
+            ClearGameData();
+        }
+
+        static GameObject Node(Transform parent, string name, params Type[] components)
+        {
+            var go = new GameObject(name, components);
+            go.transform.SetParent(parent, false);
+            return go;
+        }
+
+        // The meta scene with the commander's avatar frames as the game data holds them.
+        static UIRoot MetaScene(int hardCurrency, out PlayerDataHandler player)
+        {
+            DataTests.Boot(0, hardCurrency);
+            player = GameData.Get().PlayerDataHandler;
+            var frames = (System.Collections.IList)Get(player.CommanderProfilePictureHandler, "_ProfilePictureFramesList");
+            object frame = Activator.CreateInstance(frames.GetType().GetGenericArguments()[0]);
+            Set(frame, "_AvailableFromLevel", 0);
+            frames.Add(frame);
+            return UIRoot.Get();
+        }
+
+        // A number on the status bar: the value indicator with its label (no animator: it shows the value at once).
+        static Text ValueIndicator(Transform parent, string name)
+        {
+            var go = Node(parent, name, typeof(Text));
+            var indicator = go.AddComponent<StatusBarIntegerValueIndicatorUI>();
+            Set(Get(indicator, "_GuiObjects"), "_ValueLabel", go.GetComponent<Text>());
+            return go.GetComponent<Text>();
+        }
+
+        static Text CurrencyIndicator<T>(Transform parent, string name, Action<T> fill = null) where T : PlayerStatusBarCurrencyIndicatorBase
+        {
+            var go = Node(parent, name);
+            Text label = ValueIndicator(go.transform, "currency_value_indicator");
+            Node(go.transform, "currency_icon_parent");
+            T indicator = go.AddComponent<T>();
+            fill?.Invoke(indicator);
+            return label;
+        }
+
+        // The status bar as its prefab holds it: HC, coins and experience indicators, the "+" and avatar buttons.
+        static PlayerStatusBarScreen StatusBar(UIRoot root, out Text hardCurrency, out Text coins)
+        {
+            var bar = Node(root.transform, "status_bar", typeof(RectTransform));
+            hardCurrency = CurrencyIndicator<CurrentHardCurrencyIndicatorUI>(bar.transform, "hard_currency_indicator");
+            coins = CurrencyIndicator<PlayerStatusBarSoftCurrencyIndicatorBase>(bar.transform, "soft_currency_indicator", i => Set(i, "_SoftCurrencyType", SoftCurrencyType.Coins));
+            var experience = Node(bar.transform, "experience_indicator");
+            ValueIndicator(experience.transform, "experience_value_indicator");
+            ValueIndicator(experience.transform, "level_value_indicator");
+            Node(experience.transform, "level_icon_parent");
+            experience.AddComponent<CurrentExperienceIndicatorUI>();
+            foreach (string id in new[] { "add_hard_currency_button", "commander_screen_button" }) Node(bar.transform, id, typeof(Button));
+            Node(bar.transform, "players_name_indicator", typeof(Text));
+            foreach (string id in new[] { "commander_avatar_icon", "commander_avatar_frame" }) Node(bar.transform, id, typeof(Image));
+            return bar.AddComponent<PlayerStatusBarScreen>();
+        }
+
+        // D39: the coins indicator shows the coins, capped by the storage, and follows spending.
+        [Fact]
+        public void StatusBarCoinsFollowThePlayersCoins()
+        {
+            StatusBar(MetaScene(10, out PlayerDataHandler player), out _, out Text coins).OpenScreen();
+            EngineLoop.RunFrames(2);
+            Assert.Equal("0", coins.text);
+
+            player.AddCoins(1500);
+            Assert.Equal("1 000", coins.text);
+            Assert.True(player.SpendCoins(400));
+            Assert.Equal("600", coins.text);
+
+        }
+    
+        // B33: the status bar shows the player's HC and follows the commander's name.
+        [Fact]
+        public void StatusBarShowsHardCurrencyAndName()
+        {
+            var root = MetaScene(10, out PlayerDataHandler player);
+            var bar = StatusBar(root, out Text hardCurrency, out _);
+            Settings(root, (typeof(SettingsScreenPageMessage), MessagePage));
+            AddScreen<IntelligenceScreen>(root, new string[0]);
+            EngineLoop.RunFrames(2);
+            bar.OpenScreen();
+            EngineLoop.RunFrames(2);
+            Assert.Equal("10", hardCurrency.text);
+            player.SetUserName("Rex");
+            Assert.Equal("Rex", Child<Text>(bar, "players_name_indicator").text);
+        }
+
+        // The settings screen as its prefab holds it (inactive until built), with the given pages: (page type, child ids).
+        static SettingsScreen Settings(UIRoot root, params (Type, string[])[] pages)
+        {
+            var settings = Node(root.transform, "settings", typeof(RectTransform));
+            settings.SetActive(false);
+            foreach (string id in new[] { "title_text:Text", "close_button:Button", "okay_button:Button", "back_button:Button", "general_buttons_parent:RectTransform" })
+                Node(settings.transform, id.Split(':')[0], Type.GetType("UnityEngine.UI." + id.Split(':')[1] + ", UnityEngine") ?? typeof(RectTransform));
+            foreach ((Type page, string[] ids) in pages)
+            {
+                var pageObject = Node(settings.transform, "settings_page", typeof(RectTransform));
+                foreach (string id in ids)
+                    Node(pageObject.transform, id.Split(':')[0], Type.GetType("UnityEngine.UI." + id.Split(':')[1] + ", UnityEngine") ?? Type.GetType("UnityEngine." + id.Split(':')[1] + ", UnityEngine"));
+                pageObject.AddComponent(page);
+            }
+            var screen = settings.AddComponent<SettingsScreen>();
+            settings.SetActive(true);
+            return screen;
+        }
+
+        static readonly string[] MessagePage = { "secondary_header_text:Text", "upper_message_text:Text", "warning_text:Text", "lower_message:Text",
+            "secondary_header_container:Transform", "upper_message_container:Transform", "warning_container:Transform", "lower_message_container:Transform" };
+
+        // B38, C56: "new device" asks for the other device's code; Okay waits for a well-formed code, then a code nobody issued is refused with a warning.
+        [Fact]
+        public void EnteredLinkCodeMustBeWellFormedAndIssued()
+        {
+            Create<ActionScheduler>();
+            var settings = Settings(BuildRoot(), (typeof(SettingsScreenPageLinkDeviceSelectDataSource), new[] { "new_device_button:Button", "old_device_button:Button" }),
+                (typeof(SettingsScreenPageEnterLinkCode), new[] { "code_input_field:InputField", "code_input_field_animator:Animator" }), (typeof(SettingsScreenPageMessage), MessagePage));
+            EngineLoop.RunFrames(2);
+            settings.OpenScreen();
+            settings.OpenPage<SettingsScreenPageLinkDeviceSelectDataSource>();
+            var okay = Child<Button>(settings, "okay_button");
+
+            Child<Button>(settings.GetPage<SettingsScreenPageLinkDeviceSelectDataSource>(), "new_device_button").onClick.Invoke();
+            var enter = settings.GetPage<SettingsScreenPageEnterLinkCode>();
+            Assert.True(enter.IsOpened);
+            var input = Child<InputField>(enter, "code_input_field");
+            input.text = "1234 5678";
+            Assert.False(okay.interactable);
+            input.text = "1234 5678 ABCD";
+            Assert.True(okay.interactable);
+
+            okay.onClick.Invoke();
+            EngineLoop.RunFrames(300);
+            var message = settings.GetPage<SettingsScreenPageMessage>();
+            Assert.True(message.IsOpened);
+            Assert.True(Child<Text>(message, "warning_text").gameObject.activeInHierarchy);
+        }
+
+        // C56: "old device" gets a code to show with its expiry countdown; when it runs out the page reports it expired.
+        [Fact]
+        public void DisplayedLinkCodeCountsDownAndExpires()
+        {
+            Create<ActionScheduler>();
+            var settings = Settings(BuildRoot(), (typeof(SettingsScreenPageDisplayLinkCode), new[] { "code_text:Text", "expire_timer_text:Text" }), (typeof(SettingsScreenPageMessage), MessagePage));
+            Set(settings.SettingsDebugAccount, "_LinkCodeExpireTimeSecs", 10);
+            var display = settings.GetPage<SettingsScreenPageDisplayLinkCode>();
+            Set(display, "_ExpireTimeFormatter", new TimeFormatter("{S}s", "{H}h"));
+            EngineLoop.RunFrames(2);
+            settings.OpenScreen();
+
+            display.StartLinkingToDeviceWithCode();
+            EngineLoop.RunUntil(() => display.IsOpened, 300);
+            Assert.Equal("1234 5678 9ABC", Child<Text>(display, "code_text").text);
+            EngineLoop.RunFrames(1);
+            Assert.Contains(Child<Text>(display, "expire_timer_text").text, new[] { "8s", "9s", "10s" });
+
+            EngineLoop.RunUntil(() => settings.GetPage<SettingsScreenPageMessage>().IsOpened, 1200);
+            Assert.False(display.IsOpened);
+            Assert.Equal("DEVICE_LINK_FAILED_EXPIRED", Child<Text>(settings.GetPage<SettingsScreenPageMessage>(), "warning_text").text);
+        }
+    
+        // The news list the studio serves, in a folder the web messages setting points at; "old" was read in an earlier run.
+        static StandardWebMessagesController News()
+        {
+            string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-news-" + Environment.ProcessId);
+            System.IO.Directory.CreateDirectory(dir);
+            System.IO.File.WriteAllText(System.IO.Path.Combine(dir, WebMessages.ListOfGeneralMessagesID),
+                "<WebMessages><StringMessages><Message><_ID>old</_ID><_Message>Season one</_Message><_Time>2026-01-01T00:00:00</_Time></Message>" +
+                "<Message><_ID>new</_ID><_Message>Season two</_Message><_Time>2026-06-01T00:00:00</_Time></Message></StringMessages></WebMessages>");
+            Environment.SetEnvironmentVariable(WebMessages.QuanolixURLSetting, new Uri(dir + "/").AbsoluteUri);
+            PlayerPrefs.SetInt("WebMessages: old", 0);
+            var save = new GameObject("App");
+            save.SetActive(false);
+            save.AddComponent<App>();
+            Set(save.AddComponent<GameSaveController>(), "_UseOfflineSave", false);
+            save.AddComponent<WebMessages>();
+            var controller = save.AddComponent<StandardWebMessagesController>();
+            save.SetActive(true);
+            return controller;
+        }
+
+        // A29: the inbox fetches the news list over the web and keeps which messages were already read.
+        [Fact]
+        public void NewsAreFetchedWithTheirReadFlags()
+        {
+            var controller = News();
+            Assert.True(Wait(() => controller.AllMessages.Count == 2));
+            var messages = controller.SortMessagesByDate(controller.AllMessages);
+            Assert.Equal("Season two", messages[0].MainText);
+            Assert.True(messages[0].IsNew);
+            Assert.False(messages[1].IsNew);
+        }
+    
+        // B43: the inbox tab lists the news newest first (social filtered out); leaving it marks them viewed.
+        [Fact]
+        public void InboxListsNewsAndMarksThemViewed()
+        {
+            var controller = News();
+            var widget = Node(null, "inbox", typeof(RectTransform));
+            Node(widget.transform, "news_filter_toggle", typeof(Toggle)).GetComponent<Toggle>().isOn = true;
+            Node(widget.transform, "social_filter_toggle", typeof(Toggle)).GetComponent<Toggle>().isOn = false;
+            var list = Node(widget.transform, "net_messages_scroll_rect", typeof(ScrollRect));
+            Node(list.transform, "net_messages_parent", typeof(RectTransform));
+            Node(widget.transform, "no_messages_notice_parent", typeof(RectTransform));
+            var prefab = Node(null, "message", typeof(RectTransform));
+            Node(prefab.transform, "main_text", typeof(Text));
+            Node(prefab.transform, "date_text", typeof(Text));
+            Node(prefab.transform, "new_marker", typeof(RectTransform));
+            var inbox = widget.AddComponent<WebMessagesWidget>();
+            var styles = (System.Collections.IList)Get(inbox, "_MessageStyles");
+            object style = Activator.CreateInstance(styles.GetType().GetGenericArguments()[0], true);
+            Set(style, "_Prefab", prefab.AddComponent<WebMessageIndicatorBase>());
+            Set(style, "_Style", "general_message");
+            styles.Add(style);
+            Assert.True(Wait(() => controller.AllMessages.Count == 2));
+
+            inbox.SetSelected(true);
+            var shown = list.GetComponentsInChildren<WebMessageIndicatorBase>();
+            Assert.Equal(2, shown.Length);
+            Assert.Equal("Season two", Child<Text>(shown[0], "main_text").text);
+            Assert.True(shown[0].transform.Find("new_marker").gameObject.activeSelf);
+            Assert.False(widget.transform.Find("no_messages_notice_parent").gameObject.activeSelf);
+
+            inbox.SetSelected(false);
+            Assert.Equal(0, PlayerPrefs.GetInt("WebMessages: new", 1));
+        }
+    
+        // The base scene's rating pieces: mission 1.5 in the data, the rate controller and its popup (both layouts' buttons).
+        static RateUsPopupScreen RateScene(out MissionConfiguration mission)
+        {
+            mission = new MissionConfiguration();
+            Set(mission, "_MissionID", "1.5");
+            var database = ScriptableObject.CreateInstance<MissionDatabaseHandler>();
+            database._MissionSets = new System.Collections.Generic.List<MissionConfigurationSet> { new MissionConfigurationSet { _MissionConfigurationList = new System.Collections.Generic.List<MissionConfiguration> { mission } } };
+            DataTests.Boot(0, 0, database);
+            Create<GameController>();
+            Create<RateApplicationController>();
+            var popup = AddScreen<RateUsPopupScreen>(UIRoot.Get(), new[] { "RateNowAndroid:Button", "RateLaterAndroid:Button", "NoThanksAndroid:Button", "RateNowIOS:Button", "RateLaterIOS:Button", "NoThanksIOS:Button" });
+            EngineLoop.RunFrames(2);
+            return popup;
+        }
+
+        // C62: finishing mission 1.5 with a star asks for a rating on the next base load; "Rate now" opens the store page and it is never asked again.
+        [Fact]
+        public void RateNowOpensStoreAndIsNotAskedAgain()
+        {
+            var popup = RateScene(out MissionConfiguration mission);
+            mission.SetPlayerStarResult(1);
+            RateApplicationController.Get().OnMissionCompleted(mission);
+            Assert.True(RateApplicationController.Get().ShouldDisplayRateMeScreen);
+            Create<MilitaryBaseController>();
+            EngineLoop.RunFrames(2);
+            Assert.True(popup.IsOpenedOrOpening);
+
+            Child<Button>(popup, "RateNowAndroid").onClick.Invoke();
+            Assert.Equal("http://studio.example/", Application.lastOpenedURL);
+            Assert.False(popup.IsOpenedOrOpening);
+            mission.SetPlayerStarResult(3);
+            RateApplicationController.Get().OnMissionCompleted(mission);
+            Assert.False(RateApplicationController.Get().ShouldDisplayRateMeScreen);
+        }
+    
+        // A49: the popup's "Later" closes it and a 3-star mission right after does not ask again.
+        [Fact]
+        public void RateLaterPostponesTheQuestion()
+        {
+            var popup = RateScene(out MissionConfiguration mission);
+            mission.SetPlayerStarResult(3);
+            RateApplicationController.Get().OnMissionCompleted(mission);
+            popup.OpenScreen();
+            EngineLoop.RunFrames(1);
+            Assert.False(RateApplicationController.Get().ShouldDisplayRateMeScreen);
+
+            Child<Button>(popup, "RateLaterAndroid").onClick.Invoke();
+            Assert.False(popup.IsOpenedOrOpening);
+            RateApplicationController.Get().OnMissionCompleted(mission);
+            Assert.False(RateApplicationController.Get().ShouldDisplayRateMeScreen);
+        }
+    }
+}
