@@ -471,5 +471,141 @@ namespace Game.Tests
             Assert.False(skillTreeLock.CanBeUnlocked());
             Assert.Equal("1", PlayerPrefs.GetString("RifflemanBuilding/SkillTreeLock"));
         }
+            // The base in its base mode and the upgrade screen's purchase settings, as the base scene holds them.
+        public override void Dispose()
+        {
+            Set(typeof(MilitaryBaseUpgradeBuildingScreen), "_Instance", null);
+            base.Dispose();
+        }
+
+        static void BaseScene()
+        {
+            var fade = new GameObject("FadeScreen", typeof(RectTransform));
+            fade.transform.SetParent(UIRoot.Get().transform, false);
+            Set(fade.AddComponent<FadeScreenColorTransition>(), "_FadeImage", new GameObject("fade_image").AddComponent<UnityEngine.UI.Image>());
+            fade.AddComponent<FadeScreen>();
+            Create<MilitaryBaseController>();
+            var screen = new GameObject("MilitaryBaseUpgradeBuildingScreen");
+            screen.SetActive(false);
+            Set(typeof(MilitaryBaseUpgradeBuildingScreen), "_Instance", screen.AddComponent<MilitaryBaseUpgradeBuildingScreen>());
+        }
+
+        // C3: a building upgrades for coins on a timer, finishes at once for hard currency and gains its level, saved.
+        [Fact]
+        public void BuildingUpgradesOnTimerAndFinishesForHardCurrency()
+        {
+            GameData data = Boot(500, 50);
+            BaseScene();
+            HeadquartersBuildingDataHandler hq = data.HeadquartersBuildingDataHandler;
+            hq.UpgradeBuilingLevel();
+            Assert.True(hq.IsUpgrading);
+            Assert.Equal(200, data.PlayerDataHandler.Coins);
+            hq.InstantFinishUpgrade();
+            EngineLoop.Step();
+            Assert.Equal(2, hq.BuildingLevel);
+            Assert.Equal(40, data.PlayerDataHandler.HardCurrency);
+            Assert.Equal(2000, data.PlayerDataHandler.MaxCoins);
+            Assert.Equal("2", PlayerPrefs.GetString("Headquarters/BuildingLevel"));
+        }
+
+        // A47: the barracks' skill tree stays locked below its level; the barracks reaching it announces it can be unlocked.
+        [Fact]
+        public void ContentLockOpensWhenItsBuildingReachesTheLevel()
+        {
+            ScriptableObject[] handlers = Hospital();
+            ((RiflemanBuildingDataHandler)handlers[1])._BuildingLevelData.Add(new RiflemanBuildingDataHandler.BuildingLevelData { _BuildTime = 60 });
+            var skills = (List<SoldierSkillDataHandlerBase>)typeof(SoldierDataHandlerBase).GetField("_BaseSoldierSkills", Any).GetValue(handlers[2]);
+            skills.Add(new SoldierSkillDataHandlerBase { _MinLevelToUnlock = 2 });
+            Newtonsoft.Json.JsonConvert.PopulateObject("{ '_SoldierLevelData': [ { '_SoldierCapacity': 5 } ] }", handlers[2]);
+            GameData data = Boot(500, 50, handlers);
+            BaseScene();
+            ContentLockDataHandler skillTreeLock = data.RiflemanBuildingDataHandler.SkillTreeLockDataHandler;
+            bool announced = false;
+            skillTreeLock._OnCanBeUnlocked += () => announced = true;
+            skillTreeLock.Unlock();
+            Assert.False(skillTreeLock.IsUnlocked);
+            data.RiflemanBuildingDataHandler.UpgradeBuilingLevel();
+            Assert.True(data.RiflemanBuildingDataHandler.IsUpgrading);
+            data.RiflemanBuildingDataHandler.InstantFinishUpgrade();
+            EngineLoop.Step();
+            Assert.Equal(2, data.RiflemanBuildingDataHandler.BuildingLevel);
+            Assert.True(announced);
+            skillTreeLock.Unlock();
+            Assert.True(skillTreeLock.IsUnlocked);
+        }
+
+        // The scrapyard at level 1 (two mission slots, three scouts, 120 coins and 60 scrap an hour) with two 30-minute missions.
+        static ScrapyardBuildingDataHandler Scrapyard()
+        {
+            PlayerPrefs.SetString("Scrapyard/BuildingLevel", "1");
+            return Handler<ScrapyardBuildingDataHandler>(s =>
+            {
+                s._BuildingLevelData.Add(new ScrapyardBuildingDataHandler.BuildingLevelData
+                {
+                    _OngoingMisionSlotsCount = 2, _AvailableScoutsCount = 3, _AvailableLongMissionCount = 1,
+                    _SoftCurrencyMissionRewardPerHour = Sc(120, 60), _MaxGeneratedSoftCurrency = Sc(600, 300)
+                });
+                for (int i = 0; i < 2; i++)
+                {
+                    s._ScoutMissions.Add(new ScrapyardBuildingDataHandler.ScoutMissionData
+                    {
+                        _MissionDuration = 30, _RequiredScoutsCount = 2, _LevelRangeToUnlock = new IntRange(1, 5),
+                        _Reward1 = ScrapyardBuildingDataHandler.ScoutMissionRewardType.Coins, _Reward2 = ScrapyardBuildingDataHandler.ScoutMissionRewardType.Scrap
+                    });
+                }
+            });
+        }
+
+        // C6: a mission the save holds as finished pays its coins and scrap and frees its scouts; too few free scouts refuse a start.
+        [Fact]
+        public void ScrapyardMissionPaysRewardsAndFreesItsScouts()
+        {
+            PlayerPrefs.SetString("Scrapyard/OngoingMission/0/MissionIndex", "0");
+            PlayerPrefs.SetString("Scrapyard/OngoingMission/0/ScrapyardLevel", "1");
+            PlayerPrefs.SetString("Scrapyard/OngoingMission/0/Timer", (DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 10).ToString());
+            GameData data = Boot(500, 50, Scrapyard());
+            SoundManager();
+            ScrapyardBuildingDataHandler scrapyard = data.ScrapyardDataHandler;
+            EngineLoop.Step();
+            Assert.Equal(1, scrapyard.AvailableScoutsCount);
+            Assert.Equal(-1, scrapyard.StartScoutMission(0));
+            scrapyard.CollectRewardsFromMission(0);
+            Assert.Equal((560, 530), (data.PlayerDataHandler.Coins, data.PlayerDataHandler.Resources));
+            Assert.Equal(3, scrapyard.AvailableScoutsCount);
+            int slot = scrapyard.StartScoutMission(0);
+            Assert.Equal(1800f, scrapyard.GetOngoingScoutMissionTimer(slot).GetRemainingTimeSecons(), 0);
+            Assert.Equal(1, scrapyard.AvailableScoutsCount);
+        }
+
+        // A44: the registry holds the handlers by kind; re-initializing reads levels anew from the save; a second initialize is refused.
+        [Fact]
+        public void GameDataRegistryReinitializesFromTheSave()
+        {
+            GameData data = Boot(1500, 0);
+            Assert.Equal(3, data.GetBuildingDataHandlersCount());
+            Assert.Same(data.PlayerDataHandler, data.GetDataHandler<PlayerDataHandler>("PlayerData"));
+            GameSaveController.Get().SetInt("Headquarters/BuildingLevel", 2);
+            data.InitializeGameData();
+            Assert.Equal(1, data.HeadquartersBuildingDataHandler.BuildingLevel);
+            data.ReinitializeGameData();
+            Assert.Equal(2, data.HeadquartersBuildingDataHandler.BuildingLevel);
+            Assert.Equal(2000, data.PlayerDataHandler.MaxCoins);
+        }
+
+        // B54: every handler but the player's gets an MD5 of its JSON for server sync; server JSON repopulates one; empty JSON is refused.
+        [Fact]
+        public void HandlerHashesFollowTheirJson()
+        {
+            GameData data = Boot(0, 0);
+            HeadquartersBuildingDataHandler hq = data.HeadquartersBuildingDataHandler;
+            Dictionary<string, string> hashes = GameDataHashes.CreateGameDataHashTable(data.AllDataHandlers.Values.ToArray());
+            Assert.Equal(data.AllDataHandlers.Count - 1, hashes.Count);
+            Assert.DoesNotContain("PlayerData", hashes.Keys);
+            Assert.Equal(hq.ComputeHash(), hashes[hq.GameDataTypeID]);
+            Assert.True(GameDataHandlerBase.PopulateFromJson(hq, hq.ToJson().Replace("\"_BuildTime\": 600", "\"_BuildTime\": 900")));
+            Assert.Equal(900, hq.TimeToUpgradeToNextLevel);
+            Assert.NotEqual(hashes[hq.GameDataTypeID], hq.ComputeHash());
+            Assert.False(GameDataHandlerBase.PopulateFromJson(hq, ""));
+        }
     }
 }
