@@ -607,5 +607,52 @@ namespace Game.Tests
             Assert.NotEqual(hashes[hq.GameDataTypeID], hq.ComputeHash());
             Assert.False(GameDataHandlerBase.PopulateFromJson(hq, ""));
         }
+            // The workshop at level 1 (of two) and a mine at level 1 whose level 2 needs workshop 1 and level 3 workshop 2 (600 s, 100 coins each).
+        static ScriptableObject[] Workshop()
+        {
+            PlayerPrefs.SetString("Workshop/BuildingLevel", "1");
+            PlayerPrefs.SetString("Emplacement/TrapMine/Level", "1");
+            var levels = new List<TrapMineDataHandler.TrapMineLevelData>();
+            for (int level = 1; level <= 3; level++)
+            {
+                var data = new TrapMineDataHandler.TrapMineLevelData { _RequiredWorkshopBuildingLevel = Math.Max(1, level - 1), _UpgradeTime = 600 };
+                data._UpgradeCost._SoftCurrencyCost = Sc(level > 1 ? 100 : 0, 0);
+                levels.Add(data);
+            }
+            return new ScriptableObject[]
+            {
+                Handler<WorkshopBuildingDataHandler>(w => w._BuildingLevelData.AddRange(new[] { new WorkshopBuildingDataHandler.BuildingLevelData(), new WorkshopBuildingDataHandler.BuildingLevelData() })),
+                Handler<TrapMineDataHandler>(m => Set(m, "_TrapLevelData", levels)),
+            };
+        }
+
+        // A40: an emplacement upgrades in the workshop for coins on a timer, finishes for hard currency; the next level waits for the workshop's.
+        [Fact]
+        public void WorkshopUpgradesEmplacementUntilWorkshopLevelLocksIt()
+        {
+            GameData data = Boot(500, 50, Workshop());
+            TrapMineDataHandler mine = data.TrapMineDataHandler;
+            Assert.True(mine.Upgrade());
+            Assert.True(data.WorkshopBuildingDataHandler.IsEmplacementUpgrading());
+            Assert.Equal(400, data.PlayerDataHandler.Coins);
+            mine.InstantFinishUpgrade();
+            EngineLoop.Step();
+            Assert.Equal((2, 40), (mine.CurrentLevel, data.PlayerDataHandler.HardCurrency));
+            Assert.Equal("2", PlayerPrefs.GetString("Emplacement/TrapMine/Level"));
+            Assert.False(mine.Upgrade());
+            Assert.Equal(2, mine.GetUnlockLevel());
+        }
+
+        // C12: the workshop lists the game data's emplacements it upgrades and finds the one its next level unlocks.
+        [Fact]
+        public void WorkshopListsItsEmplacements()
+        {
+            GameData data = Boot(0, 0, Workshop());
+            WorkshopBuildingDataHandler workshop = data.WorkshopBuildingDataHandler;
+            Assert.Equal(new EmplacementDataHandlerBase[] { data.TrapMineDataHandler }, workshop.EmplacementList);
+            Assert.Empty(workshop.TurrentList);
+            Assert.Same(data.TrapMineDataHandler, workshop.FindEmplacementUnlockedOnLevel(1));
+            Assert.True(workshop.CanStartEmplacementUpgrade());
+        }
     }
 }
