@@ -654,5 +654,21 @@ namespace Game.Tests
             Assert.Same(data.TrapMineDataHandler, workshop.FindEmplacementUnlockedOnLevel(1));
             Assert.True(workshop.CanStartEmplacementUpgrade());
         }
+            // B31: the 30-day rations, once bought, can be collected today and not bought again while running; a save whose days are over clears them.
+        [Fact]
+        public void ArmySurplusRunsItsDaysAndExpires()
+        {
+            GameData data = Boot(0, 0, Handler<PurchaseDataHandler>(), Handler<DynamicServerDataHandler>());
+            ArmySurplusShopItemDataHandler rations = data.PurchaseDataHandler._ArmySurplusShopItemDataHandler;
+            Assert.True(rations.ExecutePurchase());
+            Assert.False(rations.ExecutePurchase());
+            Assert.Equal(1, rations.CalculateCurrentDay());
+            Assert.True(rations.CanCollectReward());
+            Assert.Equal(135, rations.HCRewardPerDay);
+            GameSaveController.Get().SetDouble("ArmySurplusEffect/StartTime", DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 31 * 86400);
+            data.ReinitializeGameData();
+            Assert.False(rations.IsRunning());
+            Assert.True(rations.ExecutePurchase());
+        }
     }
 }
