@@ -670,5 +670,33 @@ namespace Game.Tests
             Assert.False(rations.IsRunning());
             Assert.True(rations.ExecutePurchase());
         }
+            // D36: a watched ad starts the hospital's healing boost: while it runs a soldier heals in 70% of the time.
+        [Fact]
+        public void WatchedAdBoostsHealingTime()
+        {
+            GameData data = Boot(500, 50, Hospital());
+            SoundManager();
+            Application.platform = RuntimePlatform.Android;
+            try
+            {
+                Create<ThreadingHelper>();
+                Create<AdsManager>();
+                Create<AdsPlayer>();
+                EngineLoop.Step();
+                Supersonic.Agent.ProvideAd(true);
+                UnitCreationBoostDataHandler boost = data.HospitalDataHandler.HealingBoost;
+                boost.ActivateBoost();
+                ConfirmPurchase();
+                Assert.True(boost.IsBoostActive());
+                Assert.False(boost.CanActivateBoost());
+                data.RiflemanDataHandler.Debug_InjureSoldiers(1);
+                data.HospitalDataHandler.StartHealingSoldier(data.RiflemanDataHandler);
+                Assert.Equal(42f, data.HospitalDataHandler.GetRemainingSecondsToHeal(0), 0);
+            }
+            finally
+            {
+                Application.platform = RuntimePlatform.LinuxPlayer;
+            }
+        }
     }
 }
