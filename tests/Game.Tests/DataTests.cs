@@ -471,5 +471,232 @@ namespace Game.Tests
             Assert.False(skillTreeLock.CanBeUnlocked());
             Assert.Equal("1", PlayerPrefs.GetString("RifflemanBuilding/SkillTreeLock"));
         }
+            // The base in its base mode and the upgrade screen's purchase settings, as the base scene holds them.
+        public override void Dispose()
+        {
+            Set(typeof(MilitaryBaseUpgradeBuildingScreen), "_Instance", null);
+            base.Dispose();
+        }
+
+        static void BaseScene()
+        {
+            var fade = new GameObject("FadeScreen", typeof(RectTransform));
+            fade.transform.SetParent(UIRoot.Get().transform, false);
+            Set(fade.AddComponent<FadeScreenColorTransition>(), "_FadeImage", new GameObject("fade_image").AddComponent<UnityEngine.UI.Image>());
+            fade.AddComponent<FadeScreen>();
+            Create<MilitaryBaseController>();
+            var screen = new GameObject("MilitaryBaseUpgradeBuildingScreen");
+            screen.SetActive(false);
+            Set(typeof(MilitaryBaseUpgradeBuildingScreen), "_Instance", screen.AddComponent<MilitaryBaseUpgradeBuildingScreen>());
+        }
+
+        // C3: a building upgrades for coins on a timer, finishes at once for hard currency and gains its level, saved.
+        [Fact]
+        public void BuildingUpgradesOnTimerAndFinishesForHardCurrency()
+        {
+            GameData data = Boot(500, 50);
+            BaseScene();
+            HeadquartersBuildingDataHandler hq = data.HeadquartersBuildingDataHandler;
+            hq.UpgradeBuilingLevel();
+            Assert.True(hq.IsUpgrading);
+            Assert.Equal(200, data.PlayerDataHandler.Coins);
+            hq.InstantFinishUpgrade();
+            EngineLoop.Step();
+            Assert.Equal(2, hq.BuildingLevel);
+            Assert.Equal(40, data.PlayerDataHandler.HardCurrency);
+            Assert.Equal(2000, data.PlayerDataHandler.MaxCoins);
+            Assert.Equal("2", PlayerPrefs.GetString("Headquarters/BuildingLevel"));
+        }
+
+        // A47: the barracks' skill tree stays locked below its level; the barracks reaching it announces it can be unlocked.
+        [Fact]
+        public void ContentLockOpensWhenItsBuildingReachesTheLevel()
+        {
+            ScriptableObject[] handlers = Hospital();
+            ((RiflemanBuildingDataHandler)handlers[1])._BuildingLevelData.Add(new RiflemanBuildingDataHandler.BuildingLevelData { _BuildTime = 60 });
+            var skills = (List<SoldierSkillDataHandlerBase>)typeof(SoldierDataHandlerBase).GetField("_BaseSoldierSkills", Any).GetValue(handlers[2]);
+            skills.Add(new SoldierSkillDataHandlerBase { _MinLevelToUnlock = 2 });
+            Newtonsoft.Json.JsonConvert.PopulateObject("{ '_SoldierLevelData': [ { '_SoldierCapacity': 5 } ] }", handlers[2]);
+            GameData data = Boot(500, 50, handlers);
+            BaseScene();
+            ContentLockDataHandler skillTreeLock = data.RiflemanBuildingDataHandler.SkillTreeLockDataHandler;
+            bool announced = false;
+            skillTreeLock._OnCanBeUnlocked += () => announced = true;
+            skillTreeLock.Unlock();
+            Assert.False(skillTreeLock.IsUnlocked);
+            data.RiflemanBuildingDataHandler.UpgradeBuilingLevel();
+            Assert.True(data.RiflemanBuildingDataHandler.IsUpgrading);
+            data.RiflemanBuildingDataHandler.InstantFinishUpgrade();
+            EngineLoop.Step();
+            Assert.Equal(2, data.RiflemanBuildingDataHandler.BuildingLevel);
+            Assert.True(announced);
+            skillTreeLock.Unlock();
+            Assert.True(skillTreeLock.IsUnlocked);
+        }
+
+        // The scrapyard at level 1 (two mission slots, three scouts, 120 coins and 60 scrap an hour) with two 30-minute missions.
+        static ScrapyardBuildingDataHandler Scrapyard()
+        {
+            PlayerPrefs.SetString("Scrapyard/BuildingLevel", "1");
+            return Handler<ScrapyardBuildingDataHandler>(s =>
+            {
+                s._BuildingLevelData.Add(new ScrapyardBuildingDataHandler.BuildingLevelData
+                {
+                    _OngoingMisionSlotsCount = 2, _AvailableScoutsCount = 3, _AvailableLongMissionCount = 1,
+                    _SoftCurrencyMissionRewardPerHour = Sc(120, 60), _MaxGeneratedSoftCurrency = Sc(600, 300)
+                });
+                for (int i = 0; i < 2; i++)
+                {
+                    s._ScoutMissions.Add(new ScrapyardBuildingDataHandler.ScoutMissionData
+                    {
+                        _MissionDuration = 30, _RequiredScoutsCount = 2, _LevelRangeToUnlock = new IntRange(1, 5),
+                        _Reward1 = ScrapyardBuildingDataHandler.ScoutMissionRewardType.Coins, _Reward2 = ScrapyardBuildingDataHandler.ScoutMissionRewardType.Scrap
+                    });
+                }
+            });
+        }
+
+        // C6: a mission the save holds as finished pays its coins and scrap and frees its scouts; too few free scouts refuse a start.
+        [Fact]
+        public void ScrapyardMissionPaysRewardsAndFreesItsScouts()
+        {
+            PlayerPrefs.SetString("Scrapyard/OngoingMission/0/MissionIndex", "0");
+            PlayerPrefs.SetString("Scrapyard/OngoingMission/0/ScrapyardLevel", "1");
+            PlayerPrefs.SetString("Scrapyard/OngoingMission/0/Timer", (DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 10).ToString());
+            GameData data = Boot(500, 50, Scrapyard());
+            SoundManager();
+            ScrapyardBuildingDataHandler scrapyard = data.ScrapyardDataHandler;
+            EngineLoop.Step();
+            Assert.Equal(1, scrapyard.AvailableScoutsCount);
+            Assert.Equal(-1, scrapyard.StartScoutMission(0));
+            scrapyard.CollectRewardsFromMission(0);
+            Assert.Equal((560, 530), (data.PlayerDataHandler.Coins, data.PlayerDataHandler.Resources));
+            Assert.Equal(3, scrapyard.AvailableScoutsCount);
+            int slot = scrapyard.StartScoutMission(0);
+            Assert.Equal(1800f, scrapyard.GetOngoingScoutMissionTimer(slot).GetRemainingTimeSecons(), 0);
+            Assert.Equal(1, scrapyard.AvailableScoutsCount);
+        }
+
+        // A44: the registry holds the handlers by kind; re-initializing reads levels anew from the save; a second initialize is refused.
+        [Fact]
+        public void GameDataRegistryReinitializesFromTheSave()
+        {
+            GameData data = Boot(1500, 0);
+            Assert.Equal(3, data.GetBuildingDataHandlersCount());
+            Assert.Same(data.PlayerDataHandler, data.GetDataHandler<PlayerDataHandler>("PlayerData"));
+            GameSaveController.Get().SetInt("Headquarters/BuildingLevel", 2);
+            data.InitializeGameData();
+            Assert.Equal(1, data.HeadquartersBuildingDataHandler.BuildingLevel);
+            data.ReinitializeGameData();
+            Assert.Equal(2, data.HeadquartersBuildingDataHandler.BuildingLevel);
+            Assert.Equal(2000, data.PlayerDataHandler.MaxCoins);
+        }
+
+        // B54: every handler but the player's gets an MD5 of its JSON for server sync; server JSON repopulates one; empty JSON is refused.
+        [Fact]
+        public void HandlerHashesFollowTheirJson()
+        {
+            GameData data = Boot(0, 0);
+            HeadquartersBuildingDataHandler hq = data.HeadquartersBuildingDataHandler;
+            Dictionary<string, string> hashes = GameDataHashes.CreateGameDataHashTable(data.AllDataHandlers.Values.ToArray());
+            Assert.Equal(data.AllDataHandlers.Count - 1, hashes.Count);
+            Assert.DoesNotContain("PlayerData", hashes.Keys);
+            Assert.Equal(hq.ComputeHash(), hashes[hq.GameDataTypeID]);
+            Assert.True(GameDataHandlerBase.PopulateFromJson(hq, hq.ToJson().Replace("\"_BuildTime\": 600", "\"_BuildTime\": 900")));
+            Assert.Equal(900, hq.TimeToUpgradeToNextLevel);
+            Assert.NotEqual(hashes[hq.GameDataTypeID], hq.ComputeHash());
+            Assert.False(GameDataHandlerBase.PopulateFromJson(hq, ""));
+        }
+            // The workshop at level 1 (of two) and a mine at level 1 whose level 2 needs workshop 1 and level 3 workshop 2 (600 s, 100 coins each).
+        static ScriptableObject[] Workshop()
+        {
+            PlayerPrefs.SetString("Workshop/BuildingLevel", "1");
+            PlayerPrefs.SetString("Emplacement/TrapMine/Level", "1");
+            var levels = new List<TrapMineDataHandler.TrapMineLevelData>();
+            for (int level = 1; level <= 3; level++)
+            {
+                var data = new TrapMineDataHandler.TrapMineLevelData { _RequiredWorkshopBuildingLevel = Math.Max(1, level - 1), _UpgradeTime = 600 };
+                data._UpgradeCost._SoftCurrencyCost = Sc(level > 1 ? 100 : 0, 0);
+                levels.Add(data);
+            }
+            return new ScriptableObject[]
+            {
+                Handler<WorkshopBuildingDataHandler>(w => w._BuildingLevelData.AddRange(new[] { new WorkshopBuildingDataHandler.BuildingLevelData(), new WorkshopBuildingDataHandler.BuildingLevelData() })),
+                Handler<TrapMineDataHandler>(m => Set(m, "_TrapLevelData", levels)),
+            };
+        }
+
+        // A40: an emplacement upgrades in the workshop for coins on a timer, finishes for hard currency; the next level waits for the workshop's.
+        [Fact]
+        public void WorkshopUpgradesEmplacementUntilWorkshopLevelLocksIt()
+        {
+            GameData data = Boot(500, 50, Workshop());
+            TrapMineDataHandler mine = data.TrapMineDataHandler;
+            Assert.True(mine.Upgrade());
+            Assert.True(data.WorkshopBuildingDataHandler.IsEmplacementUpgrading());
+            Assert.Equal(400, data.PlayerDataHandler.Coins);
+            mine.InstantFinishUpgrade();
+            EngineLoop.Step();
+            Assert.Equal((2, 40), (mine.CurrentLevel, data.PlayerDataHandler.HardCurrency));
+            Assert.Equal("2", PlayerPrefs.GetString("Emplacement/TrapMine/Level"));
+            Assert.False(mine.Upgrade());
+            Assert.Equal(2, mine.GetUnlockLevel());
+        }
+
+        // C12: the workshop lists the game data's emplacements it upgrades and finds the one its next level unlocks.
+        [Fact]
+        public void WorkshopListsItsEmplacements()
+        {
+            GameData data = Boot(0, 0, Workshop());
+            WorkshopBuildingDataHandler workshop = data.WorkshopBuildingDataHandler;
+            Assert.Equal(new EmplacementDataHandlerBase[] { data.TrapMineDataHandler }, workshop.EmplacementList);
+            Assert.Empty(workshop.TurrentList);
+            Assert.Same(data.TrapMineDataHandler, workshop.FindEmplacementUnlockedOnLevel(1));
+            Assert.True(workshop.CanStartEmplacementUpgrade());
+        }
+            // B31: the 30-day rations, once bought, can be collected today and not bought again while running; a save whose days are over clears them.
+        [Fact]
+        public void ArmySurplusRunsItsDaysAndExpires()
+        {
+            GameData data = Boot(0, 0, Handler<PurchaseDataHandler>(), Handler<DynamicServerDataHandler>());
+            ArmySurplusShopItemDataHandler rations = data.PurchaseDataHandler._ArmySurplusShopItemDataHandler;
+            Assert.True(rations.ExecutePurchase());
+            Assert.False(rations.ExecutePurchase());
+            Assert.Equal(1, rations.CalculateCurrentDay());
+            Assert.True(rations.CanCollectReward());
+            Assert.Equal(135, rations.HCRewardPerDay);
+            GameSaveController.Get().SetDouble("ArmySurplusEffect/StartTime", DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 31 * 86400);
+            data.ReinitializeGameData();
+            Assert.False(rations.IsRunning());
+            Assert.True(rations.ExecutePurchase());
+        }
+            // D36: a watched ad starts the hospital's healing boost: while it runs a soldier heals in 70% of the time.
+        [Fact]
+        public void WatchedAdBoostsHealingTime()
+        {
+            GameData data = Boot(500, 50, Hospital());
+            SoundManager();
+            Application.platform = RuntimePlatform.Android;
+            try
+            {
+                Create<ThreadingHelper>();
+                Create<AdsManager>();
+                Create<AdsPlayer>();
+                EngineLoop.Step();
+                Supersonic.Agent.ProvideAd(true);
+                UnitCreationBoostDataHandler boost = data.HospitalDataHandler.HealingBoost;
+                boost.ActivateBoost();
+                ConfirmPurchase();
+                Assert.True(boost.IsBoostActive());
+                Assert.False(boost.CanActivateBoost());
+                data.RiflemanDataHandler.Debug_InjureSoldiers(1);
+                data.HospitalDataHandler.StartHealingSoldier(data.RiflemanDataHandler);
+                Assert.Equal(42f, data.HospitalDataHandler.GetRemainingSecondsToHeal(0), 0);
+            }
+            finally
+            {
+                Application.platform = RuntimePlatform.LinuxPlayer;
+            }
+        }
     }
 }
