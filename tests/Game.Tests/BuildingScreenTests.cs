@@ -40,5 +40,72 @@ namespace Game.Tests
             Assert.True(vault.UpgradeLevels[1].Visual.activeSelf);
             Assert.False(Find(vault.gameObject, "BuildingNotifyComponent").gameObject.activeSelf);
         }
+    
+        // C1, B4: Enter on a built barracks opens its building screen; the building is found again from its data through that screen.
+        [Fact]
+        public void EnterOnBuildingOpensItsScreen()
+        {
+            var screen = Barracks(null);
+            var barracks = Building<MilitaryBaseBuildingRifleman>();
+            barracks.gameObject.SetActive(true);
+            EngineLoop.RunFrames(2);
+            GameObject root = screen.transform.parent.gameObject;
+
+            barracks.OnClick(null);
+            EngineLoop.RunFrames(1);
+            Assert.True(Find(root, "MilitaryBaseBuildingActions/button_enter").gameObject.activeSelf);
+            Find(root, "MilitaryBaseBuildingActions/button_enter").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(30);
+
+            Assert.True(screen.IsOpenedOrOpening);
+            Assert.Same(barracks, MilitaryBaseBuildingHelpers.FindBuilding(GameData.Get().RiflemanBuildingDataHandler));
+        }
+
+        // The building info screen with its soldier, cover and property panels (sharing the info children), and the property row prefab.
+        static MilitaryBaseBuildingInfoScreen InfoScreen(GameObject root)
+        {
+            var screen = Screen<MilitaryBaseBuildingInfoScreen>(root, "close_button:Button", "building_name_text:Text", "building_image_gui:BuildingImageGui", "info_parent:RectTransform",
+                "level_text:Text", "description_text:Text", "status_parent:RectTransform", "soldier_image:Image", "soldier_status_text:Text", "soldier_standard_status_indicator:RectTransform",
+                "soldier_elite_status_indicator:RectTransform", "soldier_talent_image:Image", "soldier_talent_name_text:Text", "soldier_talent_description_text:Text", "cover_image:Image",
+                "cover_type_image:Image", "cover_status_text:Text", "cover_standard_status_indicator:RectTransform", "cover_elite_status_indicator:RectTransform", "cover_skin_description_text:Text");
+            var prefab = new GameObject("property", typeof(RectTransform));
+            prefab.SetActive(false);
+            foreach (string child in new[] { "property_name_text", "property_value_text" }) Child(prefab, child, typeof(Text));
+            Child(prefab, "property_icon_image", typeof(Image));
+            screen.gameObject.AddComponent<MilitaryBaseBuildingInfoSoldier>();
+            screen.gameObject.AddComponent<MilitaryBaseBuildingInfoCover>();
+            Set(screen.gameObject.AddComponent<MilitaryBaseBuildingInfoNonUnit>(), "_PropertyPrefab", prefab.AddComponent<MilitaryBaseBuildingPropertyGUI>());
+            return screen;
+        }
+
+        // B5: Info on the vault opens the info screen with its name, level and a row per property (storage and protection), the coin storage first.
+        [Fact]
+        public void InfoOnBuildingShowsItsProperties()
+        {
+            var vaultData = UnbuiltVault(150);
+            vaultData._BuildingLevelData[0]._SoftCurrencyStorage._Coins = 500;
+            var root = BaseUi();
+            UpgradeUi(root);
+            var buttons = Screen<MilitaryBaseActionButtonsScreen>(root);
+            var screen = InfoScreen(root);
+            var vault = Building<MilitaryBaseBuildingVault>();
+            root.SetActive(true);
+            vault.gameObject.SetActive(true);
+            EngineLoop.RunFrames(2);
+            buttons.OpenScreen();
+            EngineLoop.RunFrames(30);
+
+            vault.OnClick(null);
+            EngineLoop.RunFrames(1);
+            Find(root, "MilitaryBaseBuildingActions/button_info").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(30);
+
+            Assert.True(screen.IsOpenedOrOpening);
+            Assert.Equal(vaultData.BuildingName, Find(screen.gameObject, "building_name_text").GetComponent<Text>().text);
+            Assert.Equal("1", Find(screen.gameObject, "level_text").GetComponent<Text>().text);
+            var rows = Find(screen.gameObject, "status_parent").GetComponentsInChildren<MilitaryBaseBuildingPropertyGUI>();
+            Assert.Equal(4, rows.Length);
+            Assert.Equal("500", Find(rows[0].gameObject, "property_value_text").GetComponent<Text>().text);
+        }
     }
 }
