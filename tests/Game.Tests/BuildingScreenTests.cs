@@ -78,7 +78,8 @@ namespace Game.Tests
             return screen;
         }
 
-        // B5: Info on the vault opens the info screen with its name, level and a row per property (storage and protection), the coin storage first.
+        // B5, C2: Info on the vault opens the info screen with its name, level and a row per property (storage and protection), the coin storage first;
+        // the action bar hides while that restrictive screen is open and comes back for the still selected building when it closes.
         [Fact]
         public void InfoOnBuildingShowsItsProperties()
         {
@@ -106,6 +107,11 @@ namespace Game.Tests
             var rows = Find(screen.gameObject, "status_parent").GetComponentsInChildren<MilitaryBaseBuildingPropertyGUI>();
             Assert.Equal(4, rows.Length);
             Assert.Equal("500", Find(rows[0].gameObject, "property_value_text").GetComponent<Text>().text);
+            Assert.False(MilitaryBaseBuildingActions.Get().IsOpenedOrOpening);
+
+            Find(screen.gameObject, "close_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(30);
+            Assert.True(MilitaryBaseBuildingActions.Get().IsOpenedOrOpening);
         }
     }
 }
