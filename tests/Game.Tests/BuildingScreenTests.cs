@@ -113,5 +113,65 @@ namespace Game.Tests
             EngineLoop.RunFrames(30);
             Assert.True(MilitaryBaseBuildingActions.Get().IsOpenedOrOpening);
         }
+    
+        // A prefab row of the skill tree: the level label and two skill buttons (kept out of the scene under an inactive holder).
+        static SkillLevelDataIndicatorUI SkillLevelPrefab()
+        {
+            var holder = new GameObject("prefabs");
+            holder.SetActive(false);
+            var row = Child(holder, "skill_level", typeof(RectTransform));
+            Child(row, "level_indicator_label", typeof(Text));
+            Child(row, "level_indicator_animator", typeof(Animator));
+            foreach (string id in new[] { "skill_a_button", "skill_b_button" })
+            {
+                var button = Child(row, id, typeof(RectTransform), typeof(Button), typeof(Animator));
+                Set(button.AddComponent<BuildingScreenSkillButton>(), "_SkillIcon", Child(button, "icon", typeof(Image)).GetComponent<Image>());
+            }
+            return row.AddComponent<SkillLevelDataIndicatorUI>();
+        }
+
+        // B7: the barracks' skill tree: a skill selected shows its name and price; bought, it is active and the coins are spent; its pair then offers a retrain that takes its time.
+        [Fact]
+        public void SkillTreeBuysAndRetrainsSkill()
+        {
+            var screen = Barracks(typeof(SoldierBuildingScreenSkillTreeUI), s =>
+            {
+                foreach (string child in new[] { "skill_tree_parent:RectTransform", "selected_skill_name_label:Text", "selected_skill_description_label:Text", "change_skill_button_label:Text",
+                    "change_skill_button:Button", "change_skill_cost_label:Text", "button_animator:Animator", "health_value_change_label:Text", "damage_value_change_label:Text",
+                    "armor_value_change_label:Text", "movement_speed_value_change_label:Text", "range_value_change_label:Text", "command_points_value_change_label:Text" })
+                {
+                    string[] parts = child.Split(':');
+                    Child(s.gameObject, parts[0], parts[1] == "RectTransform" ? new[] { typeof(RectTransform) } : new[] { typeof(RectTransform), Type.GetType("UnityEngine.UI." + parts[1] + ", UnityEngine") ?? typeof(Animator) });
+                }
+                var skillTree = s.GetComponent<SoldierBuildingScreenSkillTreeUI>();
+                Set(s.GetComponent<SoldierPropertyChangeIndicatorUI>(), "_BuildingScreenData", ScriptableObject.CreateInstance<BuildingScreenData>());
+                Set(skillTree, "_SkillLevelDataIndicatorUIPrefab", SkillLevelPrefab());
+                var timer = new GameObject("timer", typeof(RectTransform));
+                timer.SetActive(false);
+                Child(timer, "remaining_time_label", typeof(Text));
+                Child(timer, "animator", typeof(Animator));
+                Set(s.GetComponent<TimerIndicatorUIManager>(), "_TimerIndicatorPrefab", timer.AddComponent<TimerIndicatorUI>());
+            });
+            var rifleman = GameData.Get().RiflemanDataHandler;
+            GameData.Get().PlayerDataHandler.AddCoins(100);
+            screen.OpenScreen();
+            EngineLoop.RunFrames(30);
+            Transform row = Find(screen.gameObject, "skill_tree_parent").GetChild(0);
+
+            row.Find("skill_a_button").GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(Localisation.Get().GetString("SKILL_A"), Find(screen.gameObject, "selected_skill_name_label").GetComponent<Text>().text);
+            Assert.Equal("30", Find(screen.gameObject, "change_skill_cost_label").GetComponent<Text>().text);
+            Find(screen.gameObject, "change_skill_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.True(rifleman.SkillTree.LevelSkillList[0]._SkillA.IsActivated);
+            Assert.Equal(70, GameData.Get().PlayerDataHandler.CurrentSoftCurrency._Coins);
+
+            row.Find("skill_b_button").GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(Localisation.Get().GetString("RETRAIN_SKILL"), Find(screen.gameObject, "change_skill_button_label").GetComponent<Text>().text);
+            Find(screen.gameObject, "change_skill_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.True(rifleman.SkillTree.LevelSkillList[0]._SkillB.IsActivatingInProgress());
+            Assert.Equal(Localisation.Get().GetString("SKILL_IS_ACTIVATING"), Find(screen.gameObject, "change_skill_button_label").GetComponent<Text>().text);
+        }
     }
 }
