@@ -173,5 +173,48 @@ namespace Game.Tests
             Assert.True(rifleman.SkillTree.LevelSkillList[0]._SkillB.IsActivatingInProgress());
             Assert.Equal(Localisation.Get().GetString("SKILL_IS_ACTIVATING"), Find(screen.gameObject, "change_skill_button_label").GetComponent<Text>().text);
         }
+    
+        // An info popup on the UI root showing the given popup data kind, with its header, description and highlight.
+        static InfoPopup Popup<T>(GameObject root) where T : InfoPopupGuiDataBase
+        {
+            var go = Child(root, "info_popup", typeof(RectTransform), typeof(CanvasGroup));
+            go.SetActive(false);
+            Child(go, "animator", typeof(Animator));
+            Child(go, "close_button", typeof(RectTransform), typeof(Button));
+            Child(go, "indicator_target", typeof(RectTransform));
+            var data = Child(go, "data_component", typeof(RectTransform));
+            foreach (string id in new[] { "header_label", "description_label" }) Child(data, id, typeof(RectTransform), typeof(Text));
+            Child(data, "highlight_image", typeof(RectTransform), typeof(Image));
+            data.AddComponent<T>();
+            var popup = go.AddComponent<InfoPopup>();
+            go.SetActive(true);
+            return popup;
+        }
+
+        // B8: the barracks' stats panel shows the soldier's health; tapping it opens the health tooltip over the button.
+        [Fact]
+        public void SoldierStatTapOpensItsTooltip()
+        {
+            var config = new GameObject("soldier_info_popups").AddComponent<SoldierInfoPopupConfiguration>();
+            config._Health._Header = new LocalisedString("HEALTH");
+            var screen = Barracks(typeof(SoldierCurrentPropertiesUI), s =>
+            {
+                foreach (string stat in new[] { "health", "damage", "armor", "movement_speed", "range", "command_points" })
+                {
+                    Child(s.gameObject, stat + "_value_label", typeof(RectTransform), typeof(Text));
+                    Child(s.gameObject, stat + "_button", typeof(RectTransform), typeof(Button));
+                }
+                Set(s.GetComponent<SoldierCurrentPropertiesUI>(), "_SoldierData", GameData.Get().RiflemanDataHandler);
+            });
+            var popup = Popup<InfoPopupGuiDataSoldierProperty>(screen.transform.parent.gameObject);
+            screen.OpenScreen();
+            EngineLoop.RunFrames(30);
+            Assert.Equal("80", Find(screen.gameObject, "health_value_label").GetComponent<Text>().text);
+
+            Find(screen.gameObject, "health_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.True(popup.IsOpenedOrOpening);
+            Assert.Equal(Localisation.Get().GetString("HEALTH"), Find(popup.gameObject, "data_component/header_label").GetComponent<Text>().text);
+        }
     }
 }
