@@ -216,5 +216,50 @@ namespace Game.Tests
             Assert.True(popup.IsOpenedOrOpening);
             Assert.Equal(Localisation.Get().GetString("HEALTH"), Find(popup.gameObject, "data_component/header_label").GetComponent<Text>().text);
         }
+    
+        // The hospital's screen with its unit list (an indicator per soldier type, made from its prefab) and the drag indicator, on the base UI.
+        static BuildingScreenHospital HospitalScreen(GameObject root)
+        {
+            var screen = Screen<BuildingScreenHospital>(root, "building_info_button:Button", "close_screen_button:Button", "building_level_label:Text", "building_image_gui:BuildingImageGui",
+                "building_level_up_button:Button", "unit_info_indicator_parent:RectTransform", "drag_indicator_animator:Animator", "drag_spring_transform_transition:SpringTransformTransition");
+            Child(screen.gameObject, "unit_info_drag_indicator", typeof(RectTransform)).AddComponent<UnitCreationStartByDragIndicator>();
+            var holder = new GameObject("prefabs");
+            holder.SetActive(false);
+            var prefab = Child(holder, "unit_info", typeof(RectTransform));
+            foreach (string id in new[] { "soldier_name_label", "injured_not_healed_soldiers_count_label", "healing_time_label", "healing_bonus_label" }) Child(prefab, id, typeof(RectTransform), typeof(Text));
+            Child(prefab, "soldier_animator", typeof(Animator));
+            Child(prefab, "soldier_icon", typeof(RectTransform), typeof(Image));
+            Child(prefab, "soldier_button", typeof(RectTransform), typeof(Button));
+            Child(prefab, "unit_creation_start_by_drag", typeof(RectTransform), typeof(UnitCreationStartByDrag));
+            Set(screen.gameObject.AddComponent<BuildingScreenHospitalUnitInfo>(), "_UnitInfoIndicatorPrefab", prefab.AddComponent<BuildingScreenHospitalUnitInfoIndicator>());
+            return screen;
+        }
+
+        // A32: in the hospital's screen a tap on the injured riflemen lays one in a bed for its coins, and the count of those waiting drops.
+        [Fact]
+        public void HospitalTapHealsOneInjuredSoldier()
+        {
+            GameData data = DataTests.Boot(500, 50, DataTests.Hospital());
+            DataTests.SoundManager();
+            data.RiflemanDataHandler.Debug_InjureSoldiers(2);
+            var root = BaseUi();
+            UpgradeUi(root);
+            var buttons = Screen<MilitaryBaseActionButtonsScreen>(root);
+            var screen = HospitalScreen(root);
+            root.SetActive(true);
+            EngineLoop.RunFrames(2);
+            buttons.OpenScreen();
+            EngineLoop.RunFrames(30);
+            screen.OpenScreen();
+            EngineLoop.RunFrames(30);
+            Transform rifleman = Find(screen.gameObject, "unit_info_indicator_parent").GetChild(0);
+            Assert.Equal("2", rifleman.Find("injured_not_healed_soldiers_count_label").GetComponent<Text>().text);
+
+            rifleman.Find("soldier_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.True(data.HospitalDataHandler.IsBedOccupied(0));
+            Assert.Equal(400, data.PlayerDataHandler.Coins);
+            Assert.Equal("1", rifleman.Find("injured_not_healed_soldiers_count_label").GetComponent<Text>().text);
+        }
     }
 }

@@ -268,7 +268,7 @@ namespace Game.Tests
         }
 
         // A rifleman barracks at level 1 with its soldiers (capacity 4, heal 60 s for 100 coins) and a two-bed hospital.
-        static ScriptableObject[] Hospital(HospitalBuildingDataHandler.HealingSpeedUpMode mode = HospitalBuildingDataHandler.HealingSpeedUpMode.InstantHeal)
+        internal static ScriptableObject[] Hospital(HospitalBuildingDataHandler.HealingSpeedUpMode mode = HospitalBuildingDataHandler.HealingSpeedUpMode.InstantHeal)
         {
             PlayerPrefs.SetString("Hospital/BuildingLevel", "1");
             PlayerPrefs.SetString("Rifleman/BuildingLevel", "1");
@@ -337,7 +337,7 @@ namespace Game.Tests
         }
 
         // The sound manager with its GUI audio source, which the start of healing and cover creation plays a click on.
-        static void SoundManager()
+        internal static void SoundManager()
         {
             var sound = new GameObject("SoundManager");
             sound.SetActive(false);
@@ -347,7 +347,7 @@ namespace Game.Tests
             sound.SetActive(true);
         }
 
-        static void ConfirmPurchase()
+        internal static void ConfirmPurchase()
         {
             GamePurchaseMessageBoxScreen.Get().transform.Find("purchase_button").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
             EngineLoop.Step();
