@@ -261,5 +261,41 @@ namespace Game.Tests
             Assert.Equal(400, data.PlayerDataHandler.Coins);
             Assert.Equal("1", rifleman.Find("injured_not_healed_soldiers_count_label").GetComponent<Text>().text);
         }
+    
+        // A33: the hospital's heal-all panel prices finishing all beds in hard currency; bought after the purchase box, no soldier is left injured.
+        [Fact]
+        public void HospitalHealsAllInjuredForHardCurrency()
+        {
+            GameData data = DataTests.Boot(500, 50, DataTests.Hospital());
+            DataTests.SoundManager();
+            data.RiflemanDataHandler.Debug_InjureSoldiers(2);
+            var root = BaseUi();
+            UpgradeUi(root);
+            var buttons = Screen<MilitaryBaseActionButtonsScreen>(root);
+            var screen = HospitalScreen(root);
+            foreach (string id in new[] { "instant_heal_all_hc_label", "speed_up_healing_hc_label", "boost_button_text", "remaining_boost_text_1", "remaining_boost_text_2", "boost_description_text" }) Child(screen.gameObject, id, typeof(RectTransform), typeof(Text));
+            foreach (string id in new[] { "instant_heal_all_hc_button", "instant_heal_all_by_watching_ads_button", "speed_up_healing_hc_button", "speed_up_healing_by_watching_ads_button", "boost_button" }) Child(screen.gameObject, id, typeof(RectTransform), typeof(Button));
+            foreach (string id in new[] { "enable_on_instant_heal_mode", "enable_on_speed_up_healing_mode", "enable_on_boost_active", "enable_on_boost_inactive" }) Child(screen.gameObject, id, typeof(RectTransform));
+            Child(screen.gameObject, "boost_remaining_time_indicator_image", typeof(RectTransform), typeof(Image));
+            screen.gameObject.AddComponent<BuildingScreenHospitalHealAllGui>();
+            root.SetActive(true);
+            EngineLoop.RunFrames(2);
+            buttons.OpenScreen();
+            EngineLoop.RunFrames(30);
+            screen.OpenScreen();
+            EngineLoop.RunFrames(30);
+            data.HospitalDataHandler.StartHealingSoldier(data.RiflemanDataHandler);
+            data.HospitalDataHandler.StartHealingSoldier(data.RiflemanDataHandler);
+            EngineLoop.RunFrames(1);
+            int cost = data.HospitalDataHandler.CalculateInstantHealAllCostHC();
+            Assert.True(cost > 0);
+            Assert.Equal(cost.ToString(), Find(screen.gameObject, "instant_heal_all_hc_label").GetComponent<Text>().text);
+
+            Find(screen.gameObject, "instant_heal_all_hc_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(30);
+            DataTests.ConfirmPurchase();
+            Assert.Equal(0, data.RiflemanDataHandler.InjuredSoldiers);
+            Assert.Equal(50 - cost, data.PlayerDataHandler.HardCurrency);
+        }
     }
 }
