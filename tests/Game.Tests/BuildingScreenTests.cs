@@ -297,5 +297,32 @@ namespace Game.Tests
             Assert.Equal(0, data.RiflemanDataHandler.InjuredSoldiers);
             Assert.Equal(50 - cost, data.PlayerDataHandler.HardCurrency);
         }
+    
+        // A39: the base's arsenal badge shows while a commander ability can be upgraded, and hides while one upgrades; a tap on it opens the arsenal's screen.
+        [Fact]
+        public void ArsenalBadgeShowsUpgradeAndOpensArsenal()
+        {
+            GameData data = DataTests.Boot(500, 50);
+            var root = BaseUi();
+            UpgradeUi(root);
+            var buttons = Screen<MilitaryBaseActionButtonsScreen>(root);
+            var screen = Screen<BuildingScreenArsenal>(root, "building_info_button:Button", "close_screen_button:Button", "building_level_label:Text", "building_image_gui:BuildingImageGui", "building_level_up_button:Button");
+            var badge = new GameObject("arsenal_badge");
+            Child(badge, "available_upgrades_indicator");
+            var indicator = badge.AddComponent<ArsenalAvailableUpgradesIndicator>();
+            root.SetActive(true);
+            EngineLoop.RunFrames(2);
+            buttons.OpenScreen();
+            EngineLoop.RunFrames(30);
+            Assert.True(data.ArsenalBuildingDataHandler.CanStartAbilityUpgrade());
+            Assert.True(Find(badge, "available_upgrades_indicator").gameObject.activeSelf);
+
+            data.ArsenalBuildingDataHandler.GetCommanderAbilityHandler(0).Upgrade();
+            Assert.False(Find(badge, "available_upgrades_indicator").gameObject.activeSelf);
+
+            indicator.OnClickedOnIndicator();
+            EngineLoop.RunFrames(30);
+            Assert.True(screen.IsOpenedOrOpening);
+        }
     }
 }
