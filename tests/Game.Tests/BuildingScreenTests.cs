@@ -324,5 +324,50 @@ namespace Game.Tests
             EngineLoop.RunFrames(30);
             Assert.True(screen.IsOpenedOrOpening);
         }
+    
+        // A prefab of the tech tree (kept under an inactive holder) with a label, the given parts and the unlocked/current/locked graphics.
+        static T TechTreePrefab<T>(string label, params string[] parts) where T : Component
+        {
+            var holder = new GameObject("prefabs");
+            holder.SetActive(false);
+            var prefab = Child(holder, typeof(T).Name, typeof(RectTransform));
+            Child(prefab, label, typeof(RectTransform), typeof(Text));
+            foreach (string part in parts.Concat(new[] { "unlocked_graphic", "current_graphic", "locked_graphic" })) Child(prefab, part, typeof(RectTransform));
+            return prefab.AddComponent<T>();
+        }
+
+        // A4, D37: the tech tree button opens the tech tree: a row per commander level, the current one marked, the first holding
+        // the buildings it unlocks and the next the hard currency its level-up gives.
+        [Fact]
+        public void TechTreeButtonOpensTreeByCommanderLevel()
+        {
+            var workshop = ScriptableObject.CreateInstance<WorkshopBuildingDataHandler>();
+            workshop._BuildingLevelData.Add(new WorkshopBuildingDataHandler.BuildingLevelData { _RequiredCommanderLevel = 1 });
+            GameData data = DataTests.Boot(0, 0, workshop);
+            data.VaultBuildingDataHandler._BuildingLevelData.Add(new VaultBuildingDataHandler.BuildingLevelData());
+            var root = BaseUi();
+            var screen = Screen<TechTreeScreen>(root, "level_indicator_parent:RectTransform", "indicators_scroll_rect:ScrollRect");
+            var tree = screen.gameObject.AddComponent<TechTreeIndicatorManager>();
+            Set(screen, "_TechTreeIndicatorManager", tree);
+            Set(tree, "_LevelIndicatorPrefab", TechTreePrefab<TechTreeLevelIndicator>("level_label", "items_parent"));
+            Set(tree, "_HardCurrencyItemPrefab", TechTreePrefab<TechTreeHardCurrencyItem>("description_text"));
+            Set(tree, "_BuildingItemPrefab", TechTreePrefab<TechTreeBuildingItem>("description_text"));
+            var menu = new GameObject("menu");
+            Child(menu, "open_tech_tree_screen_button", typeof(RectTransform), typeof(Button));
+            menu.AddComponent<OpenTechTreeScreenButton>();
+            root.SetActive(true);
+            EngineLoop.RunFrames(2);
+
+            Find(menu, "open_tech_tree_screen_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(30);
+            Assert.True(screen.IsOpenedOrOpening);
+            Transform rows = Find(screen.gameObject, "level_indicator_parent");
+            Assert.Equal(2, rows.childCount);
+            Assert.True(rows.GetChild(0).Find("current_graphic").gameObject.activeSelf);
+            Assert.True(rows.GetChild(1).Find("locked_graphic").gameObject.activeSelf);
+            var buildings = rows.GetChild(0).Find("items_parent").GetComponentsInChildren<TechTreeBuildingItem>().Select(i => i.transform.Find("description_text").GetComponent<Text>().text);
+            Assert.Contains(workshop.BuildingName, buildings);
+            Assert.Equal("5", rows.GetChild(1).Find("items_parent").GetComponentInChildren<TechTreeHardCurrencyItem>().transform.Find("description_text").GetComponent<Text>().text);
+        }
     }
 }
