@@ -130,11 +130,10 @@ namespace Game.Tests
             return row.AddComponent<SkillLevelDataIndicatorUI>();
         }
 
-        // B7: the barracks' skill tree: a skill selected shows its name and price; bought, it is active and the coins are spent; its pair then offers a retrain that takes its time.
-        [Fact]
-        public void SkillTreeBuysAndRetrainsSkill()
+        // The barracks' screen with its skill tree part, as its prefab holds it: the selection panel, the stat change labels and the row and timer prefabs.
+        static BuildingScreenRiffleman SkillTreeBarracks()
         {
-            var screen = Barracks(typeof(SoldierBuildingScreenSkillTreeUI), s =>
+            return Barracks(typeof(SoldierBuildingScreenSkillTreeUI), s =>
             {
                 foreach (string child in new[] { "skill_tree_parent:RectTransform", "selected_skill_name_label:Text", "selected_skill_description_label:Text", "change_skill_button_label:Text",
                     "change_skill_button:Button", "change_skill_cost_label:Text", "button_animator:Animator", "health_value_change_label:Text", "damage_value_change_label:Text",
@@ -152,15 +151,26 @@ namespace Game.Tests
                 Child(timer, "animator", typeof(Animator));
                 Set(s.GetComponent<TimerIndicatorUIManager>(), "_TimerIndicatorPrefab", timer.AddComponent<TimerIndicatorUI>());
             });
+        }
+
+        // B7, D38: the barracks' skill tree: a row per skill level; a skill selected shows its name, price and the soldier's stat change;
+        // bought, it is active and the coins are spent; its pair then offers a retrain that takes its time.
+        [Fact]
+        public void SkillTreeBuysAndRetrainsSkill()
+        {
+            var screen = SkillTreeBarracks();
             var rifleman = GameData.Get().RiflemanDataHandler;
+            ((SoldierSkillDataHandlerBase)rifleman.SkillTree.LevelSkillList[0]._SkillA)._SoldierPropertiesModifiers._HealthModifier._AbsoluteValueModifier = 10;
             GameData.Get().PlayerDataHandler.AddCoins(100);
             screen.OpenScreen();
             EngineLoop.RunFrames(30);
             Transform row = Find(screen.gameObject, "skill_tree_parent").GetChild(0);
+            Assert.Equal("1", row.Find("level_indicator_label").GetComponent<Text>().text);
 
             row.Find("skill_a_button").GetComponent<Button>().onClick.Invoke();
             Assert.Equal(Localisation.Get().GetString("SKILL_A"), Find(screen.gameObject, "selected_skill_name_label").GetComponent<Text>().text);
             Assert.Equal("30", Find(screen.gameObject, "change_skill_cost_label").GetComponent<Text>().text);
+            Assert.Equal("+10", Find(screen.gameObject, "health_value_change_label").GetComponent<Text>().text);
             Find(screen.gameObject, "change_skill_button").GetComponent<Button>().onClick.Invoke();
             EngineLoop.RunFrames(1);
             Assert.True(rifleman.SkillTree.LevelSkillList[0]._SkillA.IsActivated);
@@ -368,6 +378,24 @@ namespace Game.Tests
             var buildings = rows.GetChild(0).Find("items_parent").GetComponentsInChildren<TechTreeBuildingItem>().Select(i => i.transform.Find("description_text").GetComponent<Text>().text);
             Assert.Contains(workshop.BuildingName, buildings);
             Assert.Equal("5", rows.GetChild(1).Find("items_parent").GetComponentInChildren<TechTreeHardCurrencyItem>().transform.Find("description_text").GetComponent<Text>().text);
+        }
+    
+        // B7: a skill the barracks' level has not reached is refused: selecting it warns with the level it needs and offers no purchase.
+        [Fact]
+        public void LockedSkillWarnsAndCannotBeBought()
+        {
+            var screen = SkillTreeBarracks();
+            var rifleman = GameData.Get().RiflemanDataHandler;
+            rifleman.SkillTree.LevelSkillList[0]._SkillA._MinLevelToUnlock = 2;
+            GameData.Get().PlayerDataHandler.AddCoins(100);
+            screen.OpenScreen();
+            EngineLoop.RunFrames(30);
+
+            Find(screen.gameObject, "skill_tree_parent").GetChild(0).Find("skill_a_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.Equal(Localisation.Get().GetString("LOCKED_SKILL_REQUIRED_BUILDING_LEVEL_WARNING", 2), Find(screen.transform.parent.gameObject, "SimpleMessagePopup/message_text").GetComponent<Text>().text);
+            Assert.False(Find(screen.gameObject, "change_skill_button").GetComponent<Button>().interactable);
+            Assert.False(rifleman.SkillTree.LevelSkillList[0]._SkillA.IsActivated);
         }
     }
 }
