@@ -397,5 +397,31 @@ namespace Game.Tests
             Assert.False(Find(screen.gameObject, "change_skill_button").GetComponent<Button>().interactable);
             Assert.False(rifleman.SkillTree.LevelSkillList[0]._SkillA.IsActivated);
         }
+    
+        // D40: a general info button opens the general popup of its own id (here the elite status one, not the plain one), over the button, with its header.
+        [Fact]
+        public void InfoButtonOpensThePopupOfItsId()
+        {
+            Data(1);
+            var root = UiRoot();
+            root.SetActive(true);
+            EngineLoop.RunFrames(1);
+            var plain = Popup<InfoPopupGuiDataGeneral>(root);
+            var elite = Popup<InfoPopupGuiDataGeneral>(root);
+            Set(elite.GetComponentInChildren<InfoPopupGuiDataGeneral>(), "_InfoPopupID", "elite");
+            var buttonObject = Child(root, "elite_info", typeof(RectTransform));
+            Child(buttonObject, "info_popup_button", typeof(RectTransform), typeof(Button));
+            Child(buttonObject, "info_popup_target_transform", typeof(RectTransform));
+            var button = buttonObject.AddComponent<InfoPopupButtonGeneral>();
+            var popupData = new InfoPopupGuiDataGeneral.GeneralData { _InfoPopupID = "elite", _PopupModifierFlags = "", _Header = new LocalisedString("ELITE_STATUS") };
+            Set(button, "_InfoPopupData", popupData);
+            EngineLoop.RunFrames(2);
+
+            Find(buttonObject, "info_popup_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.True(elite.IsOpenedOrOpening);
+            Assert.False(plain.IsOpenedOrOpening);
+            Assert.Equal(Localisation.Get().GetString("ELITE_STATUS"), Find(elite.gameObject, "data_component/header_label").GetComponent<Text>().text);
+        }
     }
 }
