@@ -423,5 +423,25 @@ namespace Game.Tests
             Assert.False(plain.IsOpenedOrOpening);
             Assert.Equal(Localisation.Get().GetString("ELITE_STATUS"), Find(elite.gameObject, "data_component/header_label").GetComponent<Text>().text);
         }
+    
+        // D29: the cover institute's screen shows how many covers it can build at once (its two slots).
+        [Fact]
+        public void CoverScreenShowsItsCapacity()
+        {
+            DataTests.CoverFactory();
+            var root = BaseUi();
+            UpgradeUi(root);
+            var buttons = Screen<MilitaryBaseActionButtonsScreen>(root);
+            var screen = Screen<BuildingScreenCover>(root, "building_info_button:Button", "close_screen_button:Button", "building_level_label:Text", "building_image_gui:BuildingImageGui",
+                "building_level_up_button:Button", "capacity_text:Text");
+            root.SetActive(true);
+            EngineLoop.RunFrames(2);
+            buttons.OpenScreen();
+            EngineLoop.RunFrames(30);
+
+            screen.OpenScreen();
+            EngineLoop.RunFrames(30);
+            Assert.Equal("2", Find(screen.gameObject, "capacity_text").GetComponent<Text>().text);
+        }
     }
 }

@@ -311,7 +311,7 @@ namespace Game.Tests
         }
 
         // The cover factory at level 1 (two slots, half refunded) with 1x1 covers (capacity 3, 600 s for 100 coins) and the sound manager.
-        static GameData CoverFactory(HospitalBuildingDataHandler.HealingSpeedUpMode mode = HospitalBuildingDataHandler.HealingSpeedUpMode.InstantHeal)
+        internal static GameData CoverFactory(HospitalBuildingDataHandler.HealingSpeedUpMode mode = HospitalBuildingDataHandler.HealingSpeedUpMode.InstantHeal)
         {
             PlayerPrefs.SetString("Cover/BuildingLevel", "1");
             PlayerPrefs.SetString("Cover1x1/BuildingLevel", "1");
