@@ -1,0 +1,447 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Our;
+using Our.UI;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Game.Tests.BaseScreenTests;
+
+namespace Game.Tests
+{
+    public class BuildingScreenTests : EngineTest
+    {
+        // B3: the building shows its level's visual and the "affordable" badge; building it shows the upgrading visual, and when the timer ends the next level's.
+        [Fact]
+        public void BuildingVisualFollowsItsUpgrade()
+        {
+            var vaultData = UnbuiltVault(150);
+            vaultData._BuildingLevelData[0]._BuildTime = 0;
+            Create<MilitaryBaseController>();
+            Create<PlayerDataController>();
+            var root = UiRoot();
+            UpgradeUi(root);
+            Screen<FadeScreen>(root);
+            var vault = Building<MilitaryBaseBuildingVault>();
+            root.SetActive(true);
+            vault.gameObject.SetActive(true);
+            EngineLoop.RunFrames(2);
+            Assert.True(vault.UpgradeLevels[0].Visual.activeSelf);
+            Assert.True(Find(vault.gameObject, "BuildingNotifyComponent").gameObject.activeSelf);
+
+            vaultData.UpgradeBuilingLevel();
+            Assert.True(vault.UpgradeLevels[0].UpgradeVisual.activeSelf);
+            Assert.False(vault.UpgradeLevels[0].Visual.activeSelf);
+
+            EngineLoop.RunFrames(3);
+            Assert.Equal(1, vaultData.BuildingLevel);
+            Assert.True(vault.UpgradeLevels[1].Visual.activeSelf);
+            Assert.False(Find(vault.gameObject, "BuildingNotifyComponent").gameObject.activeSelf);
+        }
+    
+        // C1, B4: Enter on a built barracks opens its building screen; the building is found again from its data through that screen.
+        [Fact]
+        public void EnterOnBuildingOpensItsScreen()
+        {
+            var screen = Barracks(null);
+            var barracks = Building<MilitaryBaseBuildingRifleman>();
+            barracks.gameObject.SetActive(true);
+            EngineLoop.RunFrames(2);
+            GameObject root = screen.transform.parent.gameObject;
+
+            barracks.OnClick(null);
+            EngineLoop.RunFrames(1);
+            Assert.True(Find(root, "MilitaryBaseBuildingActions/button_enter").gameObject.activeSelf);
+            Find(root, "MilitaryBaseBuildingActions/button_enter").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(30);
+
+            Assert.True(screen.IsOpenedOrOpening);
+            Assert.Same(barracks, MilitaryBaseBuildingHelpers.FindBuilding(GameData.Get().RiflemanBuildingDataHandler));
+        }
+
+        // The building info screen with its soldier, cover and property panels (sharing the info children), and the property row prefab.
+        static MilitaryBaseBuildingInfoScreen InfoScreen(GameObject root)
+        {
+            var screen = Screen<MilitaryBaseBuildingInfoScreen>(root, "close_button:Button", "building_name_text:Text", "building_image_gui:BuildingImageGui", "info_parent:RectTransform",
+                "level_text:Text", "description_text:Text", "status_parent:RectTransform", "soldier_image:Image", "soldier_status_text:Text", "soldier_standard_status_indicator:RectTransform",
+                "soldier_elite_status_indicator:RectTransform", "soldier_talent_image:Image", "soldier_talent_name_text:Text", "soldier_talent_description_text:Text", "cover_image:Image",
+                "cover_type_image:Image", "cover_status_text:Text", "cover_standard_status_indicator:RectTransform", "cover_elite_status_indicator:RectTransform", "cover_skin_description_text:Text");
+            var prefab = new GameObject("property", typeof(RectTransform));
+            prefab.SetActive(false);
+            foreach (string child in new[] { "property_name_text", "property_value_text" }) Child(prefab, child, typeof(Text));
+            Child(prefab, "property_icon_image", typeof(Image));
+            screen.gameObject.AddComponent<MilitaryBaseBuildingInfoSoldier>();
+            screen.gameObject.AddComponent<MilitaryBaseBuildingInfoCover>();
+            Set(screen.gameObject.AddComponent<MilitaryBaseBuildingInfoNonUnit>(), "_PropertyPrefab", prefab.AddComponent<MilitaryBaseBuildingPropertyGUI>());
+            return screen;
+        }
+
+        // B5, C2: Info on the vault opens the info screen with its name, level and a row per property (storage and protection), the coin storage first;
+        // the action bar hides while that restrictive screen is open and comes back for the still selected building when it closes.
+        [Fact]
+        public void InfoOnBuildingShowsItsProperties()
+        {
+            var vaultData = UnbuiltVault(150);
+            vaultData._BuildingLevelData[0]._SoftCurrencyStorage._Coins = 500;
+            var root = BaseUi();
+            UpgradeUi(root);
+            var buttons = Screen<MilitaryBaseActionButtonsScreen>(root);
+            var screen = InfoScreen(root);
+            var vault = Building<MilitaryBaseBuildingVault>();
+            root.SetActive(true);
+            vault.gameObject.SetActive(true);
+            EngineLoop.RunFrames(2);
+            buttons.OpenScreen();
+            EngineLoop.RunFrames(30);
+
+            vault.OnClick(null);
+            EngineLoop.RunFrames(1);
+            Find(root, "MilitaryBaseBuildingActions/button_info").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(30);
+
+            Assert.True(screen.IsOpenedOrOpening);
+            Assert.Equal(vaultData.BuildingName, Find(screen.gameObject, "building_name_text").GetComponent<Text>().text);
+            Assert.Equal("1", Find(screen.gameObject, "level_text").GetComponent<Text>().text);
+            var rows = Find(screen.gameObject, "status_parent").GetComponentsInChildren<MilitaryBaseBuildingPropertyGUI>();
+            Assert.Equal(4, rows.Length);
+            Assert.Equal("500", Find(rows[0].gameObject, "property_value_text").GetComponent<Text>().text);
+            Assert.False(MilitaryBaseBuildingActions.Get().IsOpenedOrOpening);
+
+            Find(screen.gameObject, "close_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(30);
+            Assert.True(MilitaryBaseBuildingActions.Get().IsOpenedOrOpening);
+        }
+    
+        // A prefab row of the skill tree: the level label and two skill buttons (kept out of the scene under an inactive holder).
+        static SkillLevelDataIndicatorUI SkillLevelPrefab()
+        {
+            var holder = new GameObject("prefabs");
+            holder.SetActive(false);
+            var row = Child(holder, "skill_level", typeof(RectTransform));
+            Child(row, "level_indicator_label", typeof(Text));
+            Child(row, "level_indicator_animator", typeof(Animator));
+            foreach (string id in new[] { "skill_a_button", "skill_b_button" })
+            {
+                var button = Child(row, id, typeof(RectTransform), typeof(Button), typeof(Animator));
+                Set(button.AddComponent<BuildingScreenSkillButton>(), "_SkillIcon", Child(button, "icon", typeof(Image)).GetComponent<Image>());
+            }
+            return row.AddComponent<SkillLevelDataIndicatorUI>();
+        }
+
+        // The barracks' screen with its skill tree part, as its prefab holds it: the selection panel, the stat change labels and the row and timer prefabs.
+        static BuildingScreenRiffleman SkillTreeBarracks()
+        {
+            return Barracks(typeof(SoldierBuildingScreenSkillTreeUI), s =>
+            {
+                foreach (string child in new[] { "skill_tree_parent:RectTransform", "selected_skill_name_label:Text", "selected_skill_description_label:Text", "change_skill_button_label:Text",
+                    "change_skill_button:Button", "change_skill_cost_label:Text", "button_animator:Animator", "health_value_change_label:Text", "damage_value_change_label:Text",
+                    "armor_value_change_label:Text", "movement_speed_value_change_label:Text", "range_value_change_label:Text", "command_points_value_change_label:Text" })
+                {
+                    string[] parts = child.Split(':');
+                    Child(s.gameObject, parts[0], parts[1] == "RectTransform" ? new[] { typeof(RectTransform) } : new[] { typeof(RectTransform), Type.GetType("UnityEngine.UI." + parts[1] + ", UnityEngine") ?? typeof(Animator) });
+                }
+                var skillTree = s.GetComponent<SoldierBuildingScreenSkillTreeUI>();
+                Set(s.GetComponent<SoldierPropertyChangeIndicatorUI>(), "_BuildingScreenData", ScriptableObject.CreateInstance<BuildingScreenData>());
+                Set(skillTree, "_SkillLevelDataIndicatorUIPrefab", SkillLevelPrefab());
+                var timer = new GameObject("timer", typeof(RectTransform));
+                timer.SetActive(false);
+                Child(timer, "remaining_time_label", typeof(Text));
+                Child(timer, "animator", typeof(Animator));
+                Set(s.GetComponent<TimerIndicatorUIManager>(), "_TimerIndicatorPrefab", timer.AddComponent<TimerIndicatorUI>());
+            });
+        }
+
+        // B7, D38: the barracks' skill tree: a row per skill level; a skill selected shows its name, price and the soldier's stat change;
+        // bought, it is active and the coins are spent; its pair then offers a retrain that takes its time.
+        [Fact]
+        public void SkillTreeBuysAndRetrainsSkill()
+        {
+            var screen = SkillTreeBarracks();
+            var rifleman = GameData.Get().RiflemanDataHandler;
+            ((SoldierSkillDataHandlerBase)rifleman.SkillTree.LevelSkillList[0]._SkillA)._SoldierPropertiesModifiers._HealthModifier._AbsoluteValueModifier = 10;
+            GameData.Get().PlayerDataHandler.AddCoins(100);
+            screen.OpenScreen();
+            EngineLoop.RunFrames(30);
+            Transform row = Find(screen.gameObject, "skill_tree_parent").GetChild(0);
+            Assert.Equal("1", row.Find("level_indicator_label").GetComponent<Text>().text);
+
+            row.Find("skill_a_button").GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(Localisation.Get().GetString("SKILL_A"), Find(screen.gameObject, "selected_skill_name_label").GetComponent<Text>().text);
+            Assert.Equal("30", Find(screen.gameObject, "change_skill_cost_label").GetComponent<Text>().text);
+            Assert.Equal("+10", Find(screen.gameObject, "health_value_change_label").GetComponent<Text>().text);
+            Find(screen.gameObject, "change_skill_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.True(rifleman.SkillTree.LevelSkillList[0]._SkillA.IsActivated);
+            Assert.Equal(70, GameData.Get().PlayerDataHandler.CurrentSoftCurrency._Coins);
+
+            row.Find("skill_b_button").GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(Localisation.Get().GetString("RETRAIN_SKILL"), Find(screen.gameObject, "change_skill_button_label").GetComponent<Text>().text);
+            Find(screen.gameObject, "change_skill_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.True(rifleman.SkillTree.LevelSkillList[0]._SkillB.IsActivatingInProgress());
+            Assert.Equal(Localisation.Get().GetString("SKILL_IS_ACTIVATING"), Find(screen.gameObject, "change_skill_button_label").GetComponent<Text>().text);
+        }
+    
+        // An info popup on the UI root showing the given popup data kind, with its header, description and highlight.
+        static InfoPopup Popup<T>(GameObject root) where T : InfoPopupGuiDataBase
+        {
+            var go = Child(root, "info_popup", typeof(RectTransform), typeof(CanvasGroup));
+            go.SetActive(false);
+            Child(go, "animator", typeof(Animator));
+            Child(go, "close_button", typeof(RectTransform), typeof(Button));
+            Child(go, "indicator_target", typeof(RectTransform));
+            var data = Child(go, "data_component", typeof(RectTransform));
+            foreach (string id in new[] { "header_label", "description_label" }) Child(data, id, typeof(RectTransform), typeof(Text));
+            Child(data, "highlight_image", typeof(RectTransform), typeof(Image));
+            data.AddComponent<T>();
+            var popup = go.AddComponent<InfoPopup>();
+            go.SetActive(true);
+            return popup;
+        }
+
+        // B8: the barracks' stats panel shows the soldier's health; tapping it opens the health tooltip over the button.
+        [Fact]
+        public void SoldierStatTapOpensItsTooltip()
+        {
+            var config = new GameObject("soldier_info_popups").AddComponent<SoldierInfoPopupConfiguration>();
+            config._Health._Header = new LocalisedString("HEALTH");
+            var screen = Barracks(typeof(SoldierCurrentPropertiesUI), s =>
+            {
+                foreach (string stat in new[] { "health", "damage", "armor", "movement_speed", "range", "command_points" })
+                {
+                    Child(s.gameObject, stat + "_value_label", typeof(RectTransform), typeof(Text));
+                    Child(s.gameObject, stat + "_button", typeof(RectTransform), typeof(Button));
+                }
+                Set(s.GetComponent<SoldierCurrentPropertiesUI>(), "_SoldierData", GameData.Get().RiflemanDataHandler);
+            });
+            var popup = Popup<InfoPopupGuiDataSoldierProperty>(screen.transform.parent.gameObject);
+            screen.OpenScreen();
+            EngineLoop.RunFrames(30);
+            Assert.Equal("80", Find(screen.gameObject, "health_value_label").GetComponent<Text>().text);
+
+            Find(screen.gameObject, "health_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.True(popup.IsOpenedOrOpening);
+            Assert.Equal(Localisation.Get().GetString("HEALTH"), Find(popup.gameObject, "data_component/header_label").GetComponent<Text>().text);
+        }
+    
+        // The hospital's screen with its unit list (an indicator per soldier type, made from its prefab) and the drag indicator, on the base UI.
+        static BuildingScreenHospital HospitalScreen(GameObject root)
+        {
+            var screen = Screen<BuildingScreenHospital>(root, "building_info_button:Button", "close_screen_button:Button", "building_level_label:Text", "building_image_gui:BuildingImageGui",
+                "building_level_up_button:Button", "unit_info_indicator_parent:RectTransform", "drag_indicator_animator:Animator", "drag_spring_transform_transition:SpringTransformTransition");
+            Child(screen.gameObject, "unit_info_drag_indicator", typeof(RectTransform)).AddComponent<UnitCreationStartByDragIndicator>();
+            var holder = new GameObject("prefabs");
+            holder.SetActive(false);
+            var prefab = Child(holder, "unit_info", typeof(RectTransform));
+            foreach (string id in new[] { "soldier_name_label", "injured_not_healed_soldiers_count_label", "healing_time_label", "healing_bonus_label" }) Child(prefab, id, typeof(RectTransform), typeof(Text));
+            Child(prefab, "soldier_animator", typeof(Animator));
+            Child(prefab, "soldier_icon", typeof(RectTransform), typeof(Image));
+            Child(prefab, "soldier_button", typeof(RectTransform), typeof(Button));
+            Child(prefab, "unit_creation_start_by_drag", typeof(RectTransform), typeof(UnitCreationStartByDrag));
+            Set(screen.gameObject.AddComponent<BuildingScreenHospitalUnitInfo>(), "_UnitInfoIndicatorPrefab", prefab.AddComponent<BuildingScreenHospitalUnitInfoIndicator>());
+            return screen;
+        }
+
+        // A32: in the hospital's screen a tap on the injured riflemen lays one in a bed for its coins, and the count of those waiting drops.
+        [Fact]
+        public void HospitalTapHealsOneInjuredSoldier()
+        {
+            GameData data = DataTests.Boot(500, 50, DataTests.Hospital());
+            DataTests.SoundManager();
+            data.RiflemanDataHandler.Debug_InjureSoldiers(2);
+            var root = BaseUi();
+            UpgradeUi(root);
+            var buttons = Screen<MilitaryBaseActionButtonsScreen>(root);
+            var screen = HospitalScreen(root);
+            root.SetActive(true);
+            EngineLoop.RunFrames(2);
+            buttons.OpenScreen();
+            EngineLoop.RunFrames(30);
+            screen.OpenScreen();
+            EngineLoop.RunFrames(30);
+            Transform rifleman = Find(screen.gameObject, "unit_info_indicator_parent").GetChild(0);
+            Assert.Equal("2", rifleman.Find("injured_not_healed_soldiers_count_label").GetComponent<Text>().text);
+
+            rifleman.Find("soldier_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.True(data.HospitalDataHandler.IsBedOccupied(0));
+            Assert.Equal(400, data.PlayerDataHandler.Coins);
+            Assert.Equal("1", rifleman.Find("injured_not_healed_soldiers_count_label").GetComponent<Text>().text);
+        }
+    
+        // A33: the hospital's heal-all panel prices finishing all beds in hard currency; bought after the purchase box, no soldier is left injured.
+        [Fact]
+        public void HospitalHealsAllInjuredForHardCurrency()
+        {
+            GameData data = DataTests.Boot(500, 50, DataTests.Hospital());
+            DataTests.SoundManager();
+            data.RiflemanDataHandler.Debug_InjureSoldiers(2);
+            var root = BaseUi();
+            UpgradeUi(root);
+            var buttons = Screen<MilitaryBaseActionButtonsScreen>(root);
+            var screen = HospitalScreen(root);
+            foreach (string id in new[] { "instant_heal_all_hc_label", "speed_up_healing_hc_label", "boost_button_text", "remaining_boost_text_1", "remaining_boost_text_2", "boost_description_text" }) Child(screen.gameObject, id, typeof(RectTransform), typeof(Text));
+            foreach (string id in new[] { "instant_heal_all_hc_button", "instant_heal_all_by_watching_ads_button", "speed_up_healing_hc_button", "speed_up_healing_by_watching_ads_button", "boost_button" }) Child(screen.gameObject, id, typeof(RectTransform), typeof(Button));
+            foreach (string id in new[] { "enable_on_instant_heal_mode", "enable_on_speed_up_healing_mode", "enable_on_boost_active", "enable_on_boost_inactive" }) Child(screen.gameObject, id, typeof(RectTransform));
+            Child(screen.gameObject, "boost_remaining_time_indicator_image", typeof(RectTransform), typeof(Image));
+            screen.gameObject.AddComponent<BuildingScreenHospitalHealAllGui>();
+            root.SetActive(true);
+            EngineLoop.RunFrames(2);
+            buttons.OpenScreen();
+            EngineLoop.RunFrames(30);
+            screen.OpenScreen();
+            EngineLoop.RunFrames(30);
+            data.HospitalDataHandler.StartHealingSoldier(data.RiflemanDataHandler);
+            data.HospitalDataHandler.StartHealingSoldier(data.RiflemanDataHandler);
+            EngineLoop.RunFrames(1);
+            int cost = data.HospitalDataHandler.CalculateInstantHealAllCostHC();
+            Assert.True(cost > 0);
+            Assert.Equal(cost.ToString(), Find(screen.gameObject, "instant_heal_all_hc_label").GetComponent<Text>().text);
+
+            Find(screen.gameObject, "instant_heal_all_hc_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(30);
+            DataTests.ConfirmPurchase();
+            Assert.Equal(0, data.RiflemanDataHandler.InjuredSoldiers);
+            Assert.Equal(50 - cost, data.PlayerDataHandler.HardCurrency);
+        }
+    
+        // A39: the base's arsenal badge shows while a commander ability can be upgraded, and hides while one upgrades; a tap on it opens the arsenal's screen.
+        [Fact]
+        public void ArsenalBadgeShowsUpgradeAndOpensArsenal()
+        {
+            GameData data = DataTests.Boot(500, 50);
+            var root = BaseUi();
+            UpgradeUi(root);
+            var buttons = Screen<MilitaryBaseActionButtonsScreen>(root);
+            var screen = Screen<BuildingScreenArsenal>(root, "building_info_button:Button", "close_screen_button:Button", "building_level_label:Text", "building_image_gui:BuildingImageGui", "building_level_up_button:Button");
+            var badge = new GameObject("arsenal_badge");
+            Child(badge, "available_upgrades_indicator");
+            var indicator = badge.AddComponent<ArsenalAvailableUpgradesIndicator>();
+            root.SetActive(true);
+            EngineLoop.RunFrames(2);
+            buttons.OpenScreen();
+            EngineLoop.RunFrames(30);
+            Assert.True(data.ArsenalBuildingDataHandler.CanStartAbilityUpgrade());
+            Assert.True(Find(badge, "available_upgrades_indicator").gameObject.activeSelf);
+
+            data.ArsenalBuildingDataHandler.GetCommanderAbilityHandler(0).Upgrade();
+            Assert.False(Find(badge, "available_upgrades_indicator").gameObject.activeSelf);
+
+            indicator.OnClickedOnIndicator();
+            EngineLoop.RunFrames(30);
+            Assert.True(screen.IsOpenedOrOpening);
+        }
+    
+        // A prefab of the tech tree (kept under an inactive holder) with a label, the given parts and the unlocked/current/locked graphics.
+        static T TechTreePrefab<T>(string label, params string[] parts) where T : Component
+        {
+            var holder = new GameObject("prefabs");
+            holder.SetActive(false);
+            var prefab = Child(holder, typeof(T).Name, typeof(RectTransform));
+            Child(prefab, label, typeof(RectTransform), typeof(Text));
+            foreach (string part in parts.Concat(new[] { "unlocked_graphic", "current_graphic", "locked_graphic" })) Child(prefab, part, typeof(RectTransform));
+            return prefab.AddComponent<T>();
+        }
+
+        // A4, D37: the tech tree button opens the tech tree: a row per commander level, the current one marked, the first holding
+        // the buildings it unlocks and the next the hard currency its level-up gives.
+        [Fact]
+        public void TechTreeButtonOpensTreeByCommanderLevel()
+        {
+            var workshop = ScriptableObject.CreateInstance<WorkshopBuildingDataHandler>();
+            workshop._BuildingLevelData.Add(new WorkshopBuildingDataHandler.BuildingLevelData { _RequiredCommanderLevel = 1 });
+            GameData data = DataTests.Boot(0, 0, workshop);
+            data.VaultBuildingDataHandler._BuildingLevelData.Add(new VaultBuildingDataHandler.BuildingLevelData());
+            var root = BaseUi();
+            var screen = Screen<TechTreeScreen>(root, "level_indicator_parent:RectTransform", "indicators_scroll_rect:ScrollRect");
+            var tree = screen.gameObject.AddComponent<TechTreeIndicatorManager>();
+            Set(screen, "_TechTreeIndicatorManager", tree);
+            Set(tree, "_LevelIndicatorPrefab", TechTreePrefab<TechTreeLevelIndicator>("level_label", "items_parent"));
+            Set(tree, "_HardCurrencyItemPrefab", TechTreePrefab<TechTreeHardCurrencyItem>("description_text"));
+            Set(tree, "_BuildingItemPrefab", TechTreePrefab<TechTreeBuildingItem>("description_text"));
+            var menu = new GameObject("menu");
+            Child(menu, "open_tech_tree_screen_button", typeof(RectTransform), typeof(Button));
+            menu.AddComponent<OpenTechTreeScreenButton>();
+            root.SetActive(true);
+            EngineLoop.RunFrames(2);
+
+            Find(menu, "open_tech_tree_screen_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(30);
+            Assert.True(screen.IsOpenedOrOpening);
+            Transform rows = Find(screen.gameObject, "level_indicator_parent");
+            Assert.Equal(2, rows.childCount);
+            Assert.True(rows.GetChild(0).Find("current_graphic").gameObject.activeSelf);
+            Assert.True(rows.GetChild(1).Find("locked_graphic").gameObject.activeSelf);
+            var buildings = rows.GetChild(0).Find("items_parent").GetComponentsInChildren<TechTreeBuildingItem>().Select(i => i.transform.Find("description_text").GetComponent<Text>().text);
+            Assert.Contains(workshop.BuildingName, buildings);
+            Assert.Equal("5", rows.GetChild(1).Find("items_parent").GetComponentInChildren<TechTreeHardCurrencyItem>().transform.Find("description_text").GetComponent<Text>().text);
+        }
+    
+        // B7: a skill the barracks' level has not reached is refused: selecting it warns with the level it needs and offers no purchase.
+        [Fact]
+        public void LockedSkillWarnsAndCannotBeBought()
+        {
+            var screen = SkillTreeBarracks();
+            var rifleman = GameData.Get().RiflemanDataHandler;
+            rifleman.SkillTree.LevelSkillList[0]._SkillA._MinLevelToUnlock = 2;
+            GameData.Get().PlayerDataHandler.AddCoins(100);
+            screen.OpenScreen();
+            EngineLoop.RunFrames(30);
+
+            Find(screen.gameObject, "skill_tree_parent").GetChild(0).Find("skill_a_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.Equal(Localisation.Get().GetString("LOCKED_SKILL_REQUIRED_BUILDING_LEVEL_WARNING", 2), Find(screen.transform.parent.gameObject, "SimpleMessagePopup/message_text").GetComponent<Text>().text);
+            Assert.False(Find(screen.gameObject, "change_skill_button").GetComponent<Button>().interactable);
+            Assert.False(rifleman.SkillTree.LevelSkillList[0]._SkillA.IsActivated);
+        }
+    
+        // D40: a general info button opens the general popup of its own id (here the elite status one, not the plain one), over the button, with its header.
+        [Fact]
+        public void InfoButtonOpensThePopupOfItsId()
+        {
+            Data(1);
+            var root = UiRoot();
+            root.SetActive(true);
+            EngineLoop.RunFrames(1);
+            var plain = Popup<InfoPopupGuiDataGeneral>(root);
+            var elite = Popup<InfoPopupGuiDataGeneral>(root);
+            Set(elite.GetComponentInChildren<InfoPopupGuiDataGeneral>(), "_InfoPopupID", "elite");
+            var buttonObject = Child(root, "elite_info", typeof(RectTransform));
+            Child(buttonObject, "info_popup_button", typeof(RectTransform), typeof(Button));
+            Child(buttonObject, "info_popup_target_transform", typeof(RectTransform));
+            var button = buttonObject.AddComponent<InfoPopupButtonGeneral>();
+            var popupData = new InfoPopupGuiDataGeneral.GeneralData { _InfoPopupID = "elite", _PopupModifierFlags = "", _Header = new LocalisedString("ELITE_STATUS") };
+            Set(button, "_InfoPopupData", popupData);
+            EngineLoop.RunFrames(2);
+
+            Find(buttonObject, "info_popup_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.True(elite.IsOpenedOrOpening);
+            Assert.False(plain.IsOpenedOrOpening);
+            Assert.Equal(Localisation.Get().GetString("ELITE_STATUS"), Find(elite.gameObject, "data_component/header_label").GetComponent<Text>().text);
+        }
+    
+        // D29: the cover institute's screen shows how many covers it can build at once (its two slots).
+        [Fact]
+        public void CoverScreenShowsItsCapacity()
+        {
+            DataTests.CoverFactory();
+            var root = BaseUi();
+            UpgradeUi(root);
+            var buttons = Screen<MilitaryBaseActionButtonsScreen>(root);
+            var screen = Screen<BuildingScreenCover>(root, "building_info_button:Button", "close_screen_button:Button", "building_level_label:Text", "building_image_gui:BuildingImageGui",
+                "building_level_up_button:Button", "capacity_text:Text");
+            root.SetActive(true);
+            EngineLoop.RunFrames(2);
+            buttons.OpenScreen();
+            EngineLoop.RunFrames(30);
+
+            screen.OpenScreen();
+            EngineLoop.RunFrames(30);
+            Assert.Equal("2", Find(screen.gameObject, "capacity_text").GetComponent<Text>().text);
+        }
+    }
+}
