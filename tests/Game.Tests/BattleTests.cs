@@ -69,12 +69,54 @@ namespace Game.Tests
             return grid;
         }
 
+        // The soldier's animator controller as its asset holds it: a state per AnimBehaviour, left by the triggers the
+        // behaviours set (stun, flying, death and mission end from any state); the fire clip sends the shot's event.
+        internal static RuntimeAnimatorController SoldierController()
+        {
+            var c = new RuntimeAnimatorController();
+            var fire = new AnimationClip { length = 0.3f };
+            fire.AddEvent(new AnimationEvent { functionName = "AnimEventShoot", time = 0.1f });
+            var cover = ScriptableObject.CreateInstance<AnimBehaviourIdle>();
+            Set(cover, "_CoverIdle", true);
+            c.AddState("Idle", null, "", 0, ScriptableObject.CreateInstance<AnimBehaviourIdle>());
+            c.AddState("Cover", null, "", 0, cover);
+            c.AddState("Move", new AnimationClip { wrapMode = WrapMode.Loop }, "", 0, ScriptableObject.CreateInstance<AnimBehaviourMove>());
+            c.AddState("Jump", new AnimationClip { length = 0.5f }, "", 0, ScriptableObject.CreateInstance<AnimBehaviourJump>());
+            c.AddState("Shoot", null, "", 0, ScriptableObject.CreateInstance<AnimBehaviourShoot>());
+            c.AddState("Fire", fire, "", 0, ScriptableObject.CreateInstance<AnimBehaviourFire>());
+            c.AddState("Heal", null, "", 0, ScriptableObject.CreateInstance<AnimBehaviourHeal>());
+            c.AddState("Ability", new AnimationClip { length = 0.5f }, "", 0, ScriptableObject.CreateInstance<AnimBehaviourAbility>());
+            c.AddState("Stun", null, "", 0, ScriptableObject.CreateInstance<AnimBehaviourStun>());
+            c.AddState("FlyingIdle", null, "", 0, ScriptableObject.CreateInstance<AnimBehaviourFlyingIdle>());
+            c.AddState("DeathNormal", null, "", 0, ScriptableObject.CreateInstance<AnimBehaviourDeath>());
+            c.AddState("DeathCover", null, "", 0, ScriptableObject.CreateInstance<AnimBehaviourDeath>());
+            c.AddState("Win", null, "", 0, ScriptableObject.CreateInstance<AnimBehaviourBase>());
+            c.AddState("Lose", null, "", 0, ScriptableObject.CreateInstance<AnimBehaviourBase>());
+            foreach (string t in new[] { "Idle>Move:TriggerMove", "Idle>Shoot:TriggerShoot", "Idle>Heal:TriggerHealing", "Idle>Cover:TriggerCover",
+                "Idle>Ability:TriggerAbility", "Cover>Idle:TriggerIdle", "Cover>Move:TriggerMove", "Cover>Shoot:TriggerShoot",
+                "Cover>Heal:TriggerHealing", "Cover>Ability:TriggerAbility", "Move>Idle:TriggerIdle", "Move>Cover:TriggerCover",
+                "Move>Jump:TriggerJump", "Jump>Move:", "Shoot>Fire:TriggerFire", "Shoot>Idle:TriggerIdle", "Shoot>Move:TriggerMove",
+                "Shoot>Ability:TriggerAbility", "Fire>Idle:", "Fire>Idle:TriggerFireStop", "Heal>Idle:TriggerFinishHealing",
+                "Ability>Idle:", "Ability>Idle:TriggerFireStop", "Stun>Idle:TriggerIdle", "Stun>Cover:TriggerCover", "FlyingIdle>Idle:TriggerIdle",
+                ">Stun:TriggerStun", ">FlyingIdle:TriggerFlyingIdle", ">DeathNormal:TriggerDeathNormal", ">DeathCover:TriggerDeathCover",
+                ">Win:TriggerWin", ">Lose:TriggerLose" })
+            {
+                string[] p = t.Split('>', ':');
+                c.AddTransition(p[0] == "" ? null : p[0], p[1], p[2] == "" ? null : p[2]);
+            }
+            c.AddParameter("IdleAnim", AnimatorControllerParameterType.Int);
+            c.AddParameter("DamageAnim", AnimatorControllerParameterType.Int);
+            c.AddParameter("FloatMoveBlend", AnimatorControllerParameterType.Float);
+            c.AddParameter("FloatMudBlend", AnimatorControllerParameterType.Float);
+            return c;
+        }
+
         // A rifleman the way its prefab holds it, spawned through the soldier manager at cell (x, y).
         internal static Soldier Spawn(Team team, int x, int y)
         {
             var prefab = new GameObject("rifleman");
             prefab.SetActive(false);
-            prefab.AddComponent<Animator>();
+            prefab.AddComponent<Animator>().runtimeAnimatorController = SoldierController();
             prefab.AddComponent<ActionCentral>();
             prefab.AddComponent<AudioHandler>();
             prefab.AddComponent<SoldierBody>();

@@ -1,6 +1,7 @@
 // Stand-in for Unity's Animator: keeps parameters, the current state of each layer (set by Play/CrossFade, or the
-// controller's first state) and its time, advanced every frame and by Update(dt). There is no transition graph, so
-// triggers stay set until ResetTrigger; StateMachineBehaviours of described states get Enter/Update/Exit.
+// controller's first state) and its time, advanced every frame and by Update(dt), sending the clip's animation events and
+// taking the described transitions (a trigger stays set until a transition uses it or ResetTrigger); StateMachineBehaviours
+// of described states, copied per animator as in Unity, get Enter/Update/Exit.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -31,6 +32,7 @@ namespace UnityEngine
 
         readonly Dictionary<int, object> m_Params = new Dictionary<int, object>();
         readonly List<Layer> m_Layers = new List<Layer>();
+        readonly Dictionary<RuntimeAnimatorController.State, StateMachineBehaviour[]> m_Behaviours = new Dictionary<RuntimeAnimatorController.State, StateMachineBehaviour[]>();
         [SerializeField] RuntimeAnimatorController m_Controller;
         bool m_Bound;     // not serialised: a clone binds its controller on first use
 
@@ -62,7 +64,7 @@ namespace UnityEngine
             set
             {
                 m_Controller = value;
-                Rebind();
+                m_Bound = false;     // binds on first use, as an inactive prefab's animator runs no states
             }
         }
 
@@ -212,14 +214,14 @@ namespace UnityEngine
             l.Started = true;
             if (state == null) return;
             AnimatorStateInfo info = Info(l);
-            foreach (StateMachineBehaviour b in state.Behaviours.ToArray()) Guard(() => b.OnStateEnter(this, info, index));
+            foreach (StateMachineBehaviour b in Behaviours(state)) Guard(() => b.OnStateEnter(this, info, index));
         }
 
         void Leave(Layer l, int index)
         {
             if (!l.Started || l.State == null) return;
             AnimatorStateInfo info = Info(l);
-            foreach (StateMachineBehaviour b in l.State.Behaviours.ToArray()) Guard(() => b.OnStateExit(this, info, index));
+            foreach (StateMachineBehaviour b in Behaviours(l.State)) Guard(() => b.OnStateExit(this, info, index));
         }
 
         static void Guard(System.Action a)
@@ -232,6 +234,13 @@ namespace UnityEngine
             {
                 Debug.LogException(e);
             }
+        }
+
+        StateMachineBehaviour[] Behaviours(RuntimeAnimatorController.State state)
+        {
+            if (!m_Behaviours.TryGetValue(state, out StateMachineBehaviour[] copies))
+                m_Behaviours[state] = copies = state.Behaviours.Select(Instantiate).ToArray();
+            return copies;
         }
 
         AnimatorStateInfo Info(Layer l)
@@ -250,7 +259,7 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return Info(GetLayer(layerIndex)); }
 
-        /// <summary>No transitions run: an empty state info.</summary>
+        /// <summary>Transitions are instant: an empty state info.</summary>
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
 
         public bool IsInTransition(int layerIndex) { return false; }
@@ -268,22 +277,51 @@ namespace UnityEngine
 
         public T GetBehaviour<T>() where T : StateMachineBehaviour
         {
-            return m_Controller?.m_States.SelectMany(s => s.Behaviours).OfType<T>().FirstOrDefault();
+            return m_Controller?.m_States.SelectMany(Behaviours).OfType<T>().FirstOrDefault();
         }
 
         /// <summary>Advances every layer by deltaTime times speed and sends OnStateUpdate.</summary>
         public void Update(float deltaTime)
         {
+            Bind();
             for (int i = 0; i < m_Layers.Count; i++)
             {
                 Layer l = m_Layers[i];
                 if (!l.Started) continue;
+                float from = l.Time;
                 l.Time += deltaTime * speed * (l.State != null ? l.State.Speed : 1f);
                 if (l.State == null) continue;
                 AnimatorStateInfo info = Info(l);
                 int index = i;
-                foreach (StateMachineBehaviour b in l.State.Behaviours.ToArray()) Guard(() => b.OnStateUpdate(this, info, index));
+                RuntimeAnimatorController.State state = l.State;
+                foreach (StateMachineBehaviour b in Behaviours(state)) Guard(() => b.OnStateUpdate(this, info, index));
+                if (l.State != state) continue;
+                SendEvents(l, from);
+                TakeTransition(l, i);
             }
+        }
+
+        void SendEvents(Layer l, float from)
+        {
+            if (l.State?.Clip == null) return;
+            float length = Length(l);
+            foreach (AnimationEvent e in l.State.Clip.events)
+            {
+                bool crossed = l.State.Loop ? System.MathF.Floor((l.Time - e.time) / length) > System.MathF.Floor((from - e.time) / length) : from < e.time && e.time <= l.Time;
+                if (crossed) gameObject.SendMessage(e.functionName, e, SendMessageOptions.DontRequireReceiver);
+            }
+        }
+
+        void TakeTransition(Layer l, int index)
+        {
+            RuntimeAnimatorController.Transition t = m_Controller.m_Transitions
+                .Where(c => c.To.Layer == index && (c.From == null ? c.To != l.State : c.From == l.State))
+                .OrderBy(c => c.From == null ? 0 : 1)
+                .FirstOrDefault(c => c.Parameter == null ? l.Time >= Length(l) : GetBool(StringToHash(c.Parameter)));
+            if (t == null) return;
+            if (t.Parameter != null && m_Params.TryGetValue(StringToHash(t.Parameter), out object v) && v is Trigger trigger) trigger.Set = false;
+            Leave(l, index);
+            Enter(l, index, t.To, StringToHash(t.To.Name), 0f);
         }
 
         // ---- frame tick: every enabled animator on an active object advances by the frame's delta time ----

@@ -1,5 +1,5 @@
 // Stand-in for Unity's RuntimeAnimatorController, AnimationClip and AnimationEvent: the controller has no graph asset, so a host
-// or test may describe its states and parameters with AddState/AddParameter; Animator reads them.
+// or test may describe its states, parameters and transitions with AddState/AddParameter/AddTransition; Animator runs them.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -59,7 +59,15 @@ namespace UnityEngine
             public bool Loop { get { return Clip != null && Clip.isLooping; } }
         }
 
+        /// <summary>A transition of the described graph; From null is the Any State.</summary>
+        public sealed class Transition
+        {
+            public State From, To;
+            public string Parameter;
+        }
+
         internal readonly List<State> m_States = new List<State>();
+        internal readonly List<Transition> m_Transitions = new List<Transition>();
         internal readonly List<AnimatorControllerParameter> m_Parameters = new List<AnimatorControllerParameter>();
         internal readonly List<string> m_Layers = new List<string> { "Base Layer" };
 
@@ -81,6 +89,15 @@ namespace UnityEngine
         public void AddParameter(string parameterName, AnimatorControllerParameterType type, float defaultValue = 0f)
         {
             m_Parameters.Add(new AnimatorControllerParameter { name = parameterName, type = type, defaultFloat = defaultValue, defaultInt = (int)defaultValue, defaultBool = defaultValue != 0f });
+        }
+
+        /// <summary>Host/test API: a transition between named states (from null: Any State), taken when the trigger or bool
+        /// parameter is set (a trigger is used up); without a parameter, when the from-state's clip has played once.</summary>
+        public Transition AddTransition(string from, string to, string parameter = null)
+        {
+            var t = new Transition { From = m_States.FirstOrDefault(s => s.Name == from), To = m_States.First(s => s.Name == to), Parameter = parameter };
+            m_Transitions.Add(t);
+            return t;
         }
 
         internal State FindState(int layer, int hash)
