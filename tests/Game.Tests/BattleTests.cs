@@ -56,6 +56,7 @@ namespace Game.Tests
             scene.AddComponent<ObjectiveManager>();
             scene.AddComponent<GameplayEventLogger>();
             scene.AddComponent<MissionController>();
+            scene.AddComponent<EffectsManager>();
 
             var go = new GameObject("grid");
             go.SetActive(false);
@@ -125,7 +126,12 @@ namespace Game.Tests
             new GameObject("hand").transform.SetParent(prefab.transform);
             soldier.WeaponHolderObjectName = "hand";
             soldier.WeaponPrefab = new GameObject("rifle");
-            soldier.WeaponPrefab.AddComponent<WeaponGun>();
+            var gun = soldier.WeaponPrefab.AddComponent<WeaponGun>();
+            new GameObject("muzzle").transform.SetParent(soldier.WeaponPrefab.transform);
+            gun._MuzzleShotObjectHolderName = "muzzle";
+            gun._MuzzleShotEffectPrefab = new GameObject("muzzle_flash");
+            gun._MuzzleShotEffectPrefab.AddComponent<ParticleSystem>();
+            gun._MuzzleEffectTrailProperties = new EffectsManager.TrailEffectProperties { _Material = new Material((Shader)null) };
             soldier.WeaponPrefab.SetActive(false);
             Set(soldier, "_SoldierData", GameData.Get().RiflemanDataHandler);
 
@@ -205,6 +211,73 @@ namespace Game.Tests
             Assert.Same(near, target._Target);
             Assert.Equal(2, target._Distance);
             TargetSelector.PriorityTarget = null;
+        }
+
+        internal static bool InState(Soldier soldier, string state)
+        {
+            return soldier.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state);
+        }
+
+        // B16, C22, D9: ordered to a cell, the soldier walks the grid path there (animator in Move), then stands idle on it.
+        [Fact]
+        public void SoldierWalksTheGridPathToItsCell()
+        {
+            Our.Grid grid = Battle();
+            Soldier soldier = Spawn(Team.Friendly, 0, 1);
+            EngineLoop.RunFrames(5);
+            soldier.Body.Brain.Impulses.MoveTo(grid.GetCell(3, 2));
+            EngineLoop.RunFrames(10);
+            Assert.True(InState(soldier, "Move"));
+
+            Assert.True(EngineLoop.RunUntil(() => InState(soldier, "Idle"), 600));
+            Assert.Equal(new Vector3(-3f, 0f, 2f), soldier.transform.position);
+            Assert.Same(grid.GetCell(3, 2), soldier.CurrentGridCell);
+        }
+
+        // B14, C20, D11: with a target in range the rifleman aims, and its fire animation's event shoots it once.
+        [Fact]
+        public void RiflemanShootsItsTargetOnTheFireEvent()
+        {
+            Battle();
+            Soldier shooter = Spawn(Team.Friendly, 0, 1);
+            Soldier target = Spawn(Team.Enemy, 2, 1);
+            TargetSelector.PriorityTarget = target;
+
+            Assert.True(EngineLoop.RunUntil(() => InState(shooter, "Fire"), 600));
+            Assert.True(EngineLoop.RunUntil(() => InState(shooter, "Idle"), 60));
+            TargetSelector.PriorityTarget = null;
+            Assert.Equal(92f, target.Health.Value, 3);
+        }
+
+        // A13, D12: a stun takes the animator to Stun and holds the soldier's fire; released, it returns to Idle.
+        [Fact]
+        public void StunHoldsTheSoldierUntilReleased()
+        {
+            Battle();
+            Soldier soldier = Spawn(Team.Friendly, 0, 1);
+            Soldier target = Spawn(Team.Enemy, 2, 1);
+            TargetSelector.PriorityTarget = target;
+            soldier.Body.Brain.Impulses.Stun(true, target);
+            EngineLoop.RunFrames(300);
+            Assert.True(InState(soldier, "Stun"));
+            Assert.Equal(100f, target.Health.Value, 3);
+
+            soldier.Body.Brain.Impulses.Stun(false, target);
+            Assert.True(EngineLoop.RunUntil(() => InState(soldier, "Idle"), 10));
+            TargetSelector.PriorityTarget = null;
+        }
+
+        // C41: a dead soldier plays its death animation; when it ends, the body is removed after the wait time.
+        [Fact]
+        public void DeadSoldierIsRemovedAfterItsDeathAnimation()
+        {
+            Battle();
+            Soldier soldier = Spawn(Team.Enemy, 2, 1);
+            soldier.TakeDamage(500f);
+            EngineLoop.RunFrames(5);
+            Assert.True(InState(soldier, "DeathNormal"));
+
+            Assert.True(EngineLoop.RunUntil(() => soldier == null, 60 * 7));
         }
     }
 }
