@@ -41,6 +41,11 @@ namespace Game.Tests
                 "{ '_SoldierLevelData': [ { '_SoldierCapacity': 5, '_SoldierHealth': 100, '_SoldierDamage': 10, '_CommandPointsCost': 3 } ]," +
                 "  '_SoldierBaseProperties': { '_Armor': 2, '_DamageTakenWhileMoving': 2.0, '_DamageOverDistance': { '_MinRange': 1, '_List': [1.0, 1.0, 0.5] } } }");
             typeof(SoldierDataHandlerBase).GetMethod("UpdateLevelBasedValues", Any).Invoke(rifleman, null);
+            Set(Data<MedicBuildingDataHandler>(data, "_MedicBuildingDataHandler"), "_BuildingLevel", 1);
+            var medic = Data<MedicDataHandler>(data, "_MedicDataHandler",
+                "{ '_SoldierLevelData': [ { '_SoldierHealth': 100, '_HealingPerTick': 5, '_HealingTickDelaySecs': 0.5 } ]," +
+                "  '_SoldierBaseProperties': { '_DamageOverDistance': { '_MinRange': 1, '_List': [1.0, 1.0] } } }");
+            typeof(SoldierDataHandlerBase).GetMethod("UpdateLevelBasedValues", Any).Invoke(medic, null);
 
             var save = new GameObject("save");
             save.SetActive(false);
@@ -112,16 +117,21 @@ namespace Game.Tests
             return c;
         }
 
-        // A rifleman the way its prefab holds it, spawned through the soldier manager at cell (x, y).
+        // A rifleman (or another soldier) the way its prefab holds it, spawned through the soldier manager at cell (x, y).
         internal static Soldier Spawn(Team team, int x, int y)
         {
-            var prefab = new GameObject("rifleman");
+            return Spawn<RiflemanBrain>(team, x, y, GameData.Get().RiflemanDataHandler);
+        }
+
+        internal static Soldier Spawn<TBrain>(Team team, int x, int y, SoldierDataHandlerBase data) where TBrain : SoldierBrain
+        {
+            var prefab = new GameObject(data.GameDataTypeID);
             prefab.SetActive(false);
             prefab.AddComponent<Animator>().runtimeAnimatorController = SoldierController();
             prefab.AddComponent<ActionCentral>();
             prefab.AddComponent<AudioHandler>();
             prefab.AddComponent<SoldierBody>();
-            prefab.AddComponent<RiflemanBrain>();
+            prefab.AddComponent<TBrain>();
             var soldier = prefab.AddComponent<Soldier>();
             new GameObject("hand").transform.SetParent(prefab.transform);
             soldier.WeaponHolderObjectName = "hand";
@@ -133,7 +143,7 @@ namespace Game.Tests
             gun._MuzzleShotEffectPrefab.AddComponent<ParticleSystem>();
             gun._MuzzleEffectTrailProperties = new EffectsManager.TrailEffectProperties { _Material = new Material((Shader)null) };
             soldier.WeaponPrefab.SetActive(false);
-            Set(soldier, "_SoldierData", GameData.Get().RiflemanDataHandler);
+            Set(soldier, "_SoldierData", data);
 
             Soldier spawned = SoldierManager.Get().SpawnSoldier(prefab, new Vector3(-x, 0f, y), Quaternion.identity, team);
             spawned.gameObject.SetActive(true);
@@ -278,6 +288,21 @@ namespace Game.Tests
             Assert.True(InState(soldier, "DeathNormal"));
 
             Assert.True(EngineLoop.RunUntil(() => soldier == null, 60 * 7));
+        }
+
+        // A10, B15, C21: a medic finds the wounded ally in its range and heals it every tick until it is whole.
+        [Fact]
+        public void MedicHealsTheWoundedAllyInRange()
+        {
+            Battle();
+            Soldier medic = Spawn<MedicBrain>(Team.Friendly, 0, 1, GameData.Get().MedicDataHandler);
+            Soldier wounded = Spawn(Team.Friendly, 1, 1);
+            wounded.TakeDamage(25f);
+            Assert.Equal(80f, wounded.Health.Value, 3);
+
+            Assert.True(EngineLoop.RunUntil(() => InState(medic, "Heal"), 600));
+            Assert.True(EngineLoop.RunUntil(() => wounded.Health.Value >= 100f, 600));
+            Assert.True(EngineLoop.RunUntil(() => InState(medic, "Idle"), 600));
         }
     }
 }
