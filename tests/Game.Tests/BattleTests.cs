@@ -304,5 +304,37 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => wounded.Health.Value >= 100f, 600));
             Assert.True(EngineLoop.RunUntil(() => InState(medic, "Idle"), 600));
         }
+
+        // A11: a knock-back pushes the soldier cell by cell toward its own side and stops before an occupied cell.
+        [Fact]
+        public void KnockBackStopsBeforeAnOccupiedCell()
+        {
+            Our.Grid grid = Battle();
+            Soldier soldier = Spawn(Team.Enemy, 4, 1);
+            Spawn(Team.Enemy, 1, 1);
+            EngineLoop.RunFrames(5);
+
+            soldier.ActionCentral.DoAction(SoldierKnockbackAction.Create(soldier, 3));
+            EngineLoop.RunFrames(120);
+            Assert.Same(grid.GetCell(2, 1), soldier.LockedGridCell);
+            Assert.Equal(-2f, soldier.transform.position.x, 3);
+        }
+
+        // D10: speed modifiers of different kinds multiply; each ends after its own time, then the soldier is back to full speed.
+        [Fact]
+        public void TimedSpeedModifiersStack()
+        {
+            Battle();
+            Soldier soldier = Spawn(Team.Enemy, 4, 1);
+            var trap = new GameObject("trap").AddComponent<AudioHandler>();
+            soldier.ActionCentral.DoAction(SoldierOverrideMovementSpeedAction.Create(soldier, soldier.ActionCentral, 1f, 0.5f, SoldierOverrideMovementSpeedAction.MovementOverrideType.Default));
+            soldier.ActionCentral.DoAction(SoldierOverrideMovementSpeedAction.Create(trap, soldier.ActionCentral, 2f, 0.6f, SoldierOverrideMovementSpeedAction.MovementOverrideType.Mud));
+            EngineLoop.RunFrames(30);
+            Assert.Equal(0.3f, soldier.SpeedModificator, 3);
+            EngineLoop.RunFrames(45);
+            Assert.Equal(0.6f, soldier.SpeedModificator, 3);
+            EngineLoop.RunFrames(75);
+            Assert.Equal(1f, soldier.SpeedModificator, 3);
+        }
     }
 }
