@@ -47,6 +47,12 @@ namespace Game.Tests
                 "  '_SoldierBaseProperties': { '_DamageOverDistance': { '_MinRange': 1, '_List': [1.0, 1.0] } } }");
             typeof(SoldierDataHandlerBase).GetMethod("UpdateLevelBasedValues", Any).Invoke(medic, null);
 
+            Set(Data<Cover1x1BuildingDataHandler>(data, "_Cover1x1BuildingDataHandler"), "_BuildingLevel", 1);
+            Data<CoverInstituteBuildingDataHandler>(data, "_CoverBuildingDataHandler");
+            var cover = Data<Cover1x1DataHandler>(data, "_Cover1x1DataHandler", "{ '_CoverLevelData': [ { '_MaxHealth': 50, '_Armor': 0 } ] }");
+            typeof(CoverDataHandlerBase).GetMethod("UpdateLevelBasedValues", Any).Invoke(cover, null);
+            typeof(GameData).GetMethod("InitSelf", Any).Invoke(data, null);
+
             var save = new GameObject("save");
             save.SetActive(false);
             Set(typeof(GameSaveController), "_Instance", save.AddComponent<GameSaveController>());
@@ -223,6 +229,29 @@ namespace Game.Tests
             TargetSelector.PriorityTarget = null;
         }
 
+        // A 1x1 cover the way its prefab holds it, with a cover point for each team, spawned and placed on cell (x, y).
+        internal static Cover PlaceCover(int x, int y)
+        {
+            var prefab = new GameObject("cover");
+            prefab.SetActive(false);
+            prefab.AddComponent<DamageHandlerComponent>();
+            var cover = prefab.AddComponent<Cover>();
+            Set(cover, "_CoverDataID", "Cover1x1");
+            cover.GridSizeX = cover.GridSizeY = 1;
+            foreach (float side in new[] { 1f, -1f })
+            {
+                var point = new GameObject("point").AddComponent<CoverPoint>();
+                point.transform.SetParent(prefab.transform);
+                point.transform.localPosition = new Vector3(side, 0f, 0f);
+                point.transform.rotation = Quaternion.LookRotation(new Vector3(0f, 0f, -side));
+            }
+            Cover spawned = CoverManager.Get().SpawnCover(prefab, new Vector3(-x, 0f, y), Quaternion.identity);
+            spawned.gameObject.SetActive(true);
+            GridUtils.PlaceCover(spawned, spawned.transform.position);
+            EngineLoop.Step();
+            return spawned;
+        }
+
         internal static bool InState(Soldier soldier, string state)
         {
             return soldier.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state);
@@ -335,6 +364,43 @@ namespace Game.Tests
             Assert.Equal(0.6f, soldier.SpeedModificator, 3);
             EngineLoop.RunFrames(75);
             Assert.Equal(1f, soldier.SpeedModificator, 3);
+        }
+
+        // B18, C11: ordered into cover, the soldier takes the closest free cover point of its team (jumping the cover on the way)
+        // and settles into the cover idle.
+        [Fact]
+        public void SoldierTakesTheFreeCoverPointOfItsTeam()
+        {
+            Battle();
+            Cover cover = PlaceCover(3, 1);
+            Soldier soldier = Spawn(Team.Friendly, 0, 1);
+            EngineLoop.RunFrames(5);
+            CoverPoint point = CoverManager.Get().FindCover(soldier);
+            Assert.Equal(Team.Friendly, point.Team);
+
+            soldier.Body.Brain.Impulses.MoveToCover();
+            Assert.True(EngineLoop.RunUntil(() => InState(soldier, "Cover"), 600));
+            Assert.Same(soldier, point.Occupier);
+            Assert.Same(cover, soldier.GetCurrentCover());
+            Assert.False(point.Occupy(Spawn(Team.Friendly, 5, 2)));
+        }
+
+        // C10: a cover loses health to damage, is repaired up to its maximum, and at zero health it is destroyed and unregistered.
+        [Fact]
+        public void CoverIsRepairedAndDestroyed()
+        {
+            Battle();
+            Cover cover = PlaceCover(3, 1);
+            cover.TakeDamage(30f);
+            cover.AddHealth(10f);
+            Assert.Equal(30f, cover.Health, 3);
+            cover.AddHealth(100f);
+            Assert.Equal(50f, cover.Health, 3);
+
+            cover.TakeDamage(60f);
+            EngineLoop.Step();
+            Assert.True(cover == null);
+            Assert.Empty(CoverManager.Get().AllCovers);
         }
     }
 }
