@@ -131,6 +131,14 @@ namespace Game.Tests
 
         internal static Soldier Spawn<TBrain>(Team team, int x, int y, SoldierDataHandlerBase data) where TBrain : SoldierBrain
         {
+            Soldier spawned = SoldierManager.Get().SpawnSoldier(Prefab<TBrain>(data), new Vector3(-x, 0f, y), Quaternion.identity, team);
+            spawned.gameObject.SetActive(true);
+            EngineLoop.Step();
+            return spawned;
+        }
+
+        internal static GameObject Prefab<TBrain>(SoldierDataHandlerBase data) where TBrain : SoldierBrain
+        {
             var prefab = new GameObject(data.GameDataTypeID);
             prefab.SetActive(false);
             prefab.AddComponent<Animator>().runtimeAnimatorController = SoldierController();
@@ -150,11 +158,7 @@ namespace Game.Tests
             gun._MuzzleEffectTrailProperties = new EffectsManager.TrailEffectProperties { _Material = new Material((Shader)null) };
             soldier.WeaponPrefab.SetActive(false);
             Set(soldier, "_SoldierData", data);
-
-            Soldier spawned = SoldierManager.Get().SpawnSoldier(prefab, new Vector3(-x, 0f, y), Quaternion.identity, team);
-            spawned.gameObject.SetActive(true);
-            EngineLoop.Step();
-            return spawned;
+            return prefab;
         }
 
         // B13: damage is cut by the soldier's armor; at zero health the soldier dies
@@ -401,6 +405,31 @@ namespace Game.Tests
             EngineLoop.Step();
             Assert.True(cover == null);
             Assert.Empty(CoverManager.Get().AllCovers);
+        }
+
+        // B17, C23: an enemy spawns at its team's spawn point off the grid, walks in to the free enemy cover point ahead of the
+        // friendly front, and is then found by range queries.
+        [Fact]
+        public void EnemySpawnsAndAdvancesToCover()
+        {
+            Battle();
+            Cover cover = PlaceCover(3, 1);
+            Soldier friendly = Spawn(Team.Friendly, 0, 1);
+            var point = new GameObject("enemy spawn") { tag = "Respawn" };
+            point.AddComponent<SpawnPoint>().team = Team.Enemy;
+            point.transform.position = new Vector3(-8f, 0f, 1f);
+            new GameObject("spawns").AddComponent<SpawnPointManager>();
+            EngineLoop.Step();
+
+            Soldier enemy = SoldierManager.Get().SpawnSoldier(Prefab<RiflemanBrain>(GameData.Get().RiflemanDataHandler), Team.Enemy);
+            enemy.gameObject.SetActive(true);
+            Assert.Equal(-8f, enemy.transform.position.x, 3);
+            Assert.True(EngineLoop.RunUntil(() => InState(enemy, "Cover"), 600));
+            Assert.Same(cover, enemy.GetCurrentCover());
+            Assert.Equal(Team.Enemy, enemy.CurrentCoverPoint.Team);
+
+            Assert.Equal(new[] { enemy }, SoldierManager.Get().GetSoldiersInGridRange(Team.Enemy, friendly.transform.position, 3, 1));
+            Assert.Equal(new[] { friendly }, SoldierManager.Get().GetSoldiersInRange(friendly.transform.position, 1.5f));
         }
     }
 }
