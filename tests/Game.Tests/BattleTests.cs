@@ -38,7 +38,8 @@ namespace Game.Tests
             Data<HospitalBuildingDataHandler>(data, "_HospitalDataHandler");
             Data<ArsenalBuildingDataHandler>(data, "_ArsenalBuildingDataHandler");
             var rifleman = Data<RiflemanDataHandler>(data, "_RiflemanDataHandler",
-                "{ '_SoldierLevelData': [ { '_SoldierCapacity': 5, '_SoldierHealth': 100, '_SoldierDamage': 10, '_CommandPointsCost': 3 } ]," +
+                "{ '_SoldierLevelData': [ { '_SoldierCapacity': 5, '_SoldierHealth': 100, '_SoldierDamage': 10, '_CommandPointsCost': 3," +
+                "    '_BurstFireAbilityData': { '_Range': 3, '_Cooldown': 5, '_CommandPointsCost': 2 } } ]," +
                 "  '_SoldierBaseProperties': { '_Armor': 2, '_DamageTakenWhileMoving': 2.0, '_DamageOverDistance': { '_MinRange': 1, '_List': [1.0, 1.0, 0.5] } } }");
             typeof(SoldierDataHandlerBase).GetMethod("UpdateLevelBasedValues", Any).Invoke(rifleman, null);
             Set(Data<MedicBuildingDataHandler>(data, "_MedicBuildingDataHandler"), "_BuildingLevel", 1);
@@ -68,6 +69,7 @@ namespace Game.Tests
             scene.AddComponent<GameplayEventLogger>();
             scene.AddComponent<MissionController>();
             scene.AddComponent<EffectsManager>();
+            new GameObject("debug").AddComponent<DebugManager>();
 
             var go = new GameObject("grid");
             go.SetActive(false);
@@ -82,7 +84,7 @@ namespace Game.Tests
         }
 
         // The soldier's animator controller as its asset holds it: a state per AnimBehaviour, left by the triggers the
-        // behaviours set (stun, flying, death and mission end from any state); the fire clip sends the shot's event.
+        // behaviours set (stun, flying, death and mission end from any state); the fire and ability clips send their events.
         internal static RuntimeAnimatorController SoldierController()
         {
             var c = new RuntimeAnimatorController();
@@ -97,7 +99,9 @@ namespace Game.Tests
             c.AddState("Shoot", null, "", 0, ScriptableObject.CreateInstance<AnimBehaviourShoot>());
             c.AddState("Fire", fire, "", 0, ScriptableObject.CreateInstance<AnimBehaviourFire>());
             c.AddState("Heal", null, "", 0, ScriptableObject.CreateInstance<AnimBehaviourHeal>());
-            c.AddState("Ability", new AnimationClip { length = 0.5f }, "", 0, ScriptableObject.CreateInstance<AnimBehaviourAbility>());
+            var ability = new AnimationClip { length = 0.5f };
+            ability.AddEvent(new AnimationEvent { functionName = "AnimEventSpecialAbility", time = 0.2f });
+            c.AddState("Ability", ability, "", 0, ScriptableObject.CreateInstance<AnimBehaviourAbility>());
             c.AddState("Stun", null, "", 0, ScriptableObject.CreateInstance<AnimBehaviourStun>());
             c.AddState("FlyingIdle", null, "", 0, ScriptableObject.CreateInstance<AnimBehaviourFlyingIdle>());
             c.AddState("DeathNormal", null, "", 0, ScriptableObject.CreateInstance<AnimBehaviourDeath>());
@@ -129,15 +133,15 @@ namespace Game.Tests
             return Spawn<RiflemanBrain>(team, x, y, GameData.Get().RiflemanDataHandler);
         }
 
-        internal static Soldier Spawn<TBrain>(Team team, int x, int y, SoldierDataHandlerBase data) where TBrain : SoldierBrain
+        internal static Soldier Spawn<TBrain>(Team team, int x, int y, SoldierDataHandlerBase data, SpecialAbilityBase ability = null) where TBrain : SoldierBrain
         {
-            Soldier spawned = SoldierManager.Get().SpawnSoldier(Prefab<TBrain>(data), new Vector3(-x, 0f, y), Quaternion.identity, team);
+            Soldier spawned = SoldierManager.Get().SpawnSoldier(Prefab<TBrain>(data, ability), new Vector3(-x, 0f, y), Quaternion.identity, team);
             spawned.gameObject.SetActive(true);
             EngineLoop.Step();
             return spawned;
         }
 
-        internal static GameObject Prefab<TBrain>(SoldierDataHandlerBase data) where TBrain : SoldierBrain
+        internal static GameObject Prefab<TBrain>(SoldierDataHandlerBase data, SpecialAbilityBase ability = null) where TBrain : SoldierBrain
         {
             var prefab = new GameObject(data.GameDataTypeID);
             prefab.SetActive(false);
@@ -158,6 +162,7 @@ namespace Game.Tests
             gun._MuzzleEffectTrailProperties = new EffectsManager.TrailEffectProperties { _Material = new Material((Shader)null) };
             soldier.WeaponPrefab.SetActive(false);
             Set(soldier, "_SoldierData", data);
+            if (ability != null) Set(prefab.AddComponent<SoldierSpecialAbilityHandler>(), "_SpecialAbility", ability);
             return prefab;
         }
 
