@@ -1,5 +1,7 @@
 using Our;
+using UnityEngine;
 using Xunit;
+using static Game.Tests.BattleTests;
 
 namespace Game.Tests
 {
@@ -43,6 +45,33 @@ namespace Game.Tests
             Assert.True(end._TotalRewards);
             Assert.Equal((30, 130, 120), (end.XP, end.SC, end.Score));
             Assert.Equal((1, 3, 120), (stats._MaximumStagesCompleted, stats._MaximumDistanceReached, stats._HighScore));
+        }
+
+        // A20, D12: a friendly soldier crossing the required finish line wins the mission: the objective's health reward goes
+        // to the team, the mission ends as won, and the soldiers' animators play the win.
+        [Fact]
+        public void CrossingTheFinishLineWinsTheMission()
+        {
+            Our.Grid grid = Battle();
+            var cloud = new GameObject("cloud");
+            cloud.SetActive(false);
+            Set(typeof(CloudGameController), "_Instance", cloud.AddComponent<CloudGameController>());
+            var objective = new GameObject("finish line") { tag = "Objective" }.AddComponent<FinishLineObjective>();
+            objective.transform.position = new Vector3(-2.5f, 0f, 0f);
+            objective._ForTeam = Team.Friendly;
+            objective._RequiredForMissionSuccess = true;
+            objective._Reward._Health = 10f;
+            Soldier soldier = Spawn(Team.Friendly, 3, 1);
+            EngineLoop.RunFrames(5);
+            soldier.TakeDamage(25f);
+            Assert.False(objective.Completed);
+
+            soldier.Body.Brain.Impulses.MoveTo(grid.GetCell(1, 1));
+            Assert.True(EngineLoop.RunUntil(() => objective.Completed, 300));
+            EngineLoop.Step();
+            Assert.Equal(EndGameResult.EndGameState.PlayerWon, CombatSceneController.Get().CurrentEndGameResult.EndState);
+            Assert.Equal(90f, soldier.Health.Value, 3);
+            Assert.True(EngineLoop.RunUntil(() => InState(soldier, "Win"), 10));
         }
     }
 }

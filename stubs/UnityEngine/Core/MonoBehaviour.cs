@@ -27,7 +27,9 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(string methodName, object value)
         {
-            var method = GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+            System.Reflection.MethodInfo method = null;
+            for (System.Type t = GetType(); method == null && t != null; t = t.BaseType)     // a base class's private routine too, as Unity finds it
+                method = t.GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
             object[] args = method.GetParameters().Length == 0 ? null : new[] { value };
             var routine = (IEnumerator)method.Invoke(this, args);
             return EngineLoop.StartCoroutine(this, routine, methodName);
