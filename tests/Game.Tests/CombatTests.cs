@@ -2,6 +2,7 @@ using System.Reflection;
 using Our;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.BattleTests;
 
 namespace Game.Tests
 {
@@ -33,6 +34,21 @@ namespace Game.Tests
             EngineLoop.RunFrames(60);
             Assert.True(effect == null);
             Assert.False(effects.UnregisterParticleEffect(effect));
+        }
+
+        // C38: damage over time is kept as a damage state on the receiver and dealt tick by tick until its ticks run out.
+        [Fact]
+        public void DamageOverTimeIsDealtTickByTick()
+        {
+            Battle();
+            Cover cover = PlaceCover(3, 1);
+            Soldier shooter = Spawn(Team.Enemy, 5, 1);
+            cover.ActionCentral.DoAction(DamageAction.WeaponFire(shooter, cover, 20f, 2f, 4, DamageAction.EDoDamage.WhenActivated));
+
+            EngineLoop.RunFrames(2);
+            Assert.True(cover.Health < 50f && cover.Health > 30f);
+            EngineLoop.RunFrames(180);
+            Assert.Equal(30f, cover.Health, 3);
         }
     }
 }
