@@ -36,6 +36,11 @@ namespace UnityEngine
         [SerializeField] RuntimeAnimatorController m_Controller;
         bool m_Bound;     // not serialised: a clone binds its controller on first use
 
+        static Animator()
+        {
+            EngineLoop.Resetting += () => s_TickFrame = -1;     // the reset drops the queued tick: the next animator queues it again
+        }
+
         public Animator()
         {
             s_Live.Add(this);
