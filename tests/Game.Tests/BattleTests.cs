@@ -38,9 +38,21 @@ namespace Game.Tests
             Data<HospitalBuildingDataHandler>(data, "_HospitalDataHandler");
             Data<ArsenalBuildingDataHandler>(data, "_ArsenalBuildingDataHandler");
             var rifleman = Data<RiflemanDataHandler>(data, "_RiflemanDataHandler",
-                "{ '_SoldierLevelData': [ { '_SoldierCapacity': 5, '_SoldierHealth': 100, '_SoldierDamage': 10, '_CommandPointsCost': 3 } ]," +
+                "{ '_SoldierLevelData': [ { '_SoldierCapacity': 5, '_SoldierHealth': 100, '_SoldierDamage': 10, '_CommandPointsCost': 3," +
+                "    '_BurstFireAbilityData': { '_Range': 3, '_Cooldown': 5, '_CommandPointsCost': 2 } } ]," +
                 "  '_SoldierBaseProperties': { '_Armor': 2, '_DamageTakenWhileMoving': 2.0, '_DamageOverDistance': { '_MinRange': 1, '_List': [1.0, 1.0, 0.5] } } }");
             typeof(SoldierDataHandlerBase).GetMethod("UpdateLevelBasedValues", Any).Invoke(rifleman, null);
+            Set(Data<MedicBuildingDataHandler>(data, "_MedicBuildingDataHandler"), "_BuildingLevel", 1);
+            var medic = Data<MedicDataHandler>(data, "_MedicDataHandler",
+                "{ '_SoldierLevelData': [ { '_SoldierHealth': 100, '_HealingPerTick': 5, '_HealingTickDelaySecs': 0.5 } ]," +
+                "  '_SoldierBaseProperties': { '_DamageOverDistance': { '_MinRange': 1, '_List': [1.0, 1.0] } } }");
+            typeof(SoldierDataHandlerBase).GetMethod("UpdateLevelBasedValues", Any).Invoke(medic, null);
+
+            Set(Data<Cover1x1BuildingDataHandler>(data, "_Cover1x1BuildingDataHandler"), "_BuildingLevel", 1);
+            Data<CoverInstituteBuildingDataHandler>(data, "_CoverBuildingDataHandler");
+            var cover = Data<Cover1x1DataHandler>(data, "_Cover1x1DataHandler", "{ '_CoverLevelData': [ { '_MaxHealth': 50, '_Armor': 0 } ] }");
+            typeof(CoverDataHandlerBase).GetMethod("UpdateLevelBasedValues", Any).Invoke(cover, null);
+            typeof(GameData).GetMethod("InitSelf", Any).Invoke(data, null);
 
             var save = new GameObject("save");
             save.SetActive(false);
@@ -56,6 +68,8 @@ namespace Game.Tests
             scene.AddComponent<ObjectiveManager>();
             scene.AddComponent<GameplayEventLogger>();
             scene.AddComponent<MissionController>();
+            scene.AddComponent<EffectsManager>();
+            new GameObject("debug").AddComponent<DebugManager>();
 
             var go = new GameObject("grid");
             go.SetActive(false);
@@ -69,28 +83,87 @@ namespace Game.Tests
             return grid;
         }
 
-        // A rifleman the way its prefab holds it, spawned through the soldier manager at cell (x, y).
+        // The soldier's animator controller as its asset holds it: a state per AnimBehaviour, left by the triggers the
+        // behaviours set (stun, flying, death and mission end from any state); the fire and ability clips send their events.
+        internal static RuntimeAnimatorController SoldierController()
+        {
+            var c = new RuntimeAnimatorController();
+            var fire = new AnimationClip { length = 0.3f };
+            fire.AddEvent(new AnimationEvent { functionName = "AnimEventShoot", time = 0.1f });
+            var cover = ScriptableObject.CreateInstance<AnimBehaviourIdle>();
+            Set(cover, "_CoverIdle", true);
+            c.AddState("Idle", null, "", 0, ScriptableObject.CreateInstance<AnimBehaviourIdle>());
+            c.AddState("Cover", null, "", 0, cover);
+            c.AddState("Move", new AnimationClip { wrapMode = WrapMode.Loop }, "", 0, ScriptableObject.CreateInstance<AnimBehaviourMove>());
+            c.AddState("Jump", new AnimationClip { length = 0.5f }, "", 0, ScriptableObject.CreateInstance<AnimBehaviourJump>());
+            c.AddState("Shoot", null, "", 0, ScriptableObject.CreateInstance<AnimBehaviourShoot>());
+            c.AddState("Fire", fire, "", 0, ScriptableObject.CreateInstance<AnimBehaviourFire>());
+            c.AddState("Heal", null, "", 0, ScriptableObject.CreateInstance<AnimBehaviourHeal>());
+            var ability = new AnimationClip { length = 0.5f };
+            ability.AddEvent(new AnimationEvent { functionName = "AnimEventSpecialAbility", time = 0.2f });
+            c.AddState("Ability", ability, "", 0, ScriptableObject.CreateInstance<AnimBehaviourAbility>());
+            c.AddState("Stun", null, "", 0, ScriptableObject.CreateInstance<AnimBehaviourStun>());
+            c.AddState("FlyingIdle", null, "", 0, ScriptableObject.CreateInstance<AnimBehaviourFlyingIdle>());
+            c.AddState("DeathNormal", null, "", 0, ScriptableObject.CreateInstance<AnimBehaviourDeath>());
+            c.AddState("DeathCover", null, "", 0, ScriptableObject.CreateInstance<AnimBehaviourDeath>());
+            c.AddState("Win", null, "", 0, ScriptableObject.CreateInstance<AnimBehaviourBase>());
+            c.AddState("Lose", null, "", 0, ScriptableObject.CreateInstance<AnimBehaviourBase>());
+            foreach (string t in new[] { "Idle>Move:TriggerMove", "Idle>Shoot:TriggerShoot", "Idle>Heal:TriggerHealing", "Idle>Cover:TriggerCover",
+                "Idle>Ability:TriggerAbility", "Cover>Idle:TriggerIdle", "Cover>Move:TriggerMove", "Cover>Shoot:TriggerShoot",
+                "Cover>Heal:TriggerHealing", "Cover>Ability:TriggerAbility", "Move>Idle:TriggerIdle", "Move>Cover:TriggerCover",
+                "Move>Jump:TriggerJump", "Jump>Move:", "Shoot>Fire:TriggerFire", "Shoot>Idle:TriggerIdle", "Shoot>Move:TriggerMove",
+                "Shoot>Ability:TriggerAbility", "Fire>Idle:", "Fire>Idle:TriggerFireStop", "Heal>Idle:TriggerFinishHealing",
+                "Ability>Idle:", "Ability>Idle:TriggerFireStop", "Stun>Idle:TriggerIdle", "Stun>Cover:TriggerCover", "FlyingIdle>Idle:TriggerIdle",
+                ">Stun:TriggerStun", ">FlyingIdle:TriggerFlyingIdle", ">DeathNormal:TriggerDeathNormal", ">DeathCover:TriggerDeathCover",
+                ">Win:TriggerWin", ">Lose:TriggerLose" })
+            {
+                string[] p = t.Split('>', ':');
+                c.AddTransition(p[0] == "" ? null : p[0], p[1], p[2] == "" ? null : p[2]);
+            }
+            c.AddParameter("IdleAnim", AnimatorControllerParameterType.Int);
+            c.AddParameter("DamageAnim", AnimatorControllerParameterType.Int);
+            c.AddParameter("FloatMoveBlend", AnimatorControllerParameterType.Float);
+            c.AddParameter("FloatMudBlend", AnimatorControllerParameterType.Float);
+            return c;
+        }
+
+        // A rifleman (or another soldier) the way its prefab holds it, spawned through the soldier manager at cell (x, y).
         internal static Soldier Spawn(Team team, int x, int y)
         {
-            var prefab = new GameObject("rifleman");
+            return Spawn<RiflemanBrain>(team, x, y, GameData.Get().RiflemanDataHandler);
+        }
+
+        internal static Soldier Spawn<TBrain>(Team team, int x, int y, SoldierDataHandlerBase data, SpecialAbilityBase ability = null) where TBrain : SoldierBrain
+        {
+            Soldier spawned = SoldierManager.Get().SpawnSoldier(Prefab<TBrain>(data, ability), new Vector3(-x, 0f, y), Quaternion.identity, team);
+            spawned.gameObject.SetActive(true);
+            EngineLoop.Step();
+            return spawned;
+        }
+
+        internal static GameObject Prefab<TBrain>(SoldierDataHandlerBase data, SpecialAbilityBase ability = null) where TBrain : SoldierBrain
+        {
+            var prefab = new GameObject(data.GameDataTypeID);
             prefab.SetActive(false);
-            prefab.AddComponent<Animator>();
+            prefab.AddComponent<Animator>().runtimeAnimatorController = SoldierController();
             prefab.AddComponent<ActionCentral>();
             prefab.AddComponent<AudioHandler>();
             prefab.AddComponent<SoldierBody>();
-            prefab.AddComponent<RiflemanBrain>();
+            prefab.AddComponent<TBrain>();
             var soldier = prefab.AddComponent<Soldier>();
             new GameObject("hand").transform.SetParent(prefab.transform);
             soldier.WeaponHolderObjectName = "hand";
             soldier.WeaponPrefab = new GameObject("rifle");
-            soldier.WeaponPrefab.AddComponent<WeaponGun>();
+            var gun = soldier.WeaponPrefab.AddComponent<WeaponGun>();
+            new GameObject("muzzle").transform.SetParent(soldier.WeaponPrefab.transform);
+            gun._MuzzleShotObjectHolderName = "muzzle";
+            gun._MuzzleShotEffectPrefab = new GameObject("muzzle_flash");
+            gun._MuzzleShotEffectPrefab.AddComponent<ParticleSystem>();
+            gun._MuzzleEffectTrailProperties = new EffectsManager.TrailEffectProperties { _Material = new Material((Shader)null) };
             soldier.WeaponPrefab.SetActive(false);
-            Set(soldier, "_SoldierData", GameData.Get().RiflemanDataHandler);
-
-            Soldier spawned = SoldierManager.Get().SpawnSoldier(prefab, new Vector3(-x, 0f, y), Quaternion.identity, team);
-            spawned.gameObject.SetActive(true);
-            EngineLoop.Step();
-            return spawned;
+            Set(soldier, "_SoldierData", data);
+            if (ability != null) Set(prefab.AddComponent<SoldierSpecialAbilityHandler>(), "_SpecialAbility", ability);
+            return prefab;
         }
 
         // B13: damage is cut by the soldier's armor; at zero health the soldier dies
@@ -163,6 +236,205 @@ namespace Game.Tests
             Assert.Same(near, target._Target);
             Assert.Equal(2, target._Distance);
             TargetSelector.PriorityTarget = null;
+        }
+
+        // A 1x1 cover the way its prefab holds it, with a cover point for each team, spawned and placed on cell (x, y).
+        internal static Cover PlaceCover(int x, int y)
+        {
+            var prefab = new GameObject("cover");
+            prefab.SetActive(false);
+            prefab.AddComponent<DamageHandlerComponent>();
+            var cover = prefab.AddComponent<Cover>();
+            Set(cover, "_CoverDataID", "Cover1x1");
+            cover.GridSizeX = cover.GridSizeY = 1;
+            foreach (float side in new[] { 1f, -1f })
+            {
+                var point = new GameObject("point").AddComponent<CoverPoint>();
+                point.transform.SetParent(prefab.transform);
+                point.transform.localPosition = new Vector3(side, 0f, 0f);
+                point.transform.rotation = Quaternion.LookRotation(new Vector3(0f, 0f, -side));
+            }
+            Cover spawned = CoverManager.Get().SpawnCover(prefab, new Vector3(-x, 0f, y), Quaternion.identity);
+            spawned.gameObject.SetActive(true);
+            GridUtils.PlaceCover(spawned, spawned.transform.position);
+            EngineLoop.Step();
+            return spawned;
+        }
+
+        internal static bool InState(Soldier soldier, string state)
+        {
+            return soldier.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state);
+        }
+
+        // B16, C22, D9: ordered to a cell, the soldier walks the grid path there (animator in Move), then stands idle on it.
+        [Fact]
+        public void SoldierWalksTheGridPathToItsCell()
+        {
+            Our.Grid grid = Battle();
+            Soldier soldier = Spawn(Team.Friendly, 0, 1);
+            EngineLoop.RunFrames(5);
+            soldier.Body.Brain.Impulses.MoveTo(grid.GetCell(3, 2));
+            EngineLoop.RunFrames(10);
+            Assert.True(InState(soldier, "Move"));
+
+            Assert.True(EngineLoop.RunUntil(() => InState(soldier, "Idle"), 600));
+            Assert.Equal(new Vector3(-3f, 0f, 2f), soldier.transform.position);
+            Assert.Same(grid.GetCell(3, 2), soldier.CurrentGridCell);
+        }
+
+        // B14, C20, D11: with a target in range the rifleman aims, and its fire animation's event shoots it once.
+        [Fact]
+        public void RiflemanShootsItsTargetOnTheFireEvent()
+        {
+            Battle();
+            Soldier shooter = Spawn(Team.Friendly, 0, 1);
+            Soldier target = Spawn(Team.Enemy, 2, 1);
+            TargetSelector.PriorityTarget = target;
+
+            Assert.True(EngineLoop.RunUntil(() => InState(shooter, "Fire"), 600));
+            Assert.True(EngineLoop.RunUntil(() => InState(shooter, "Idle"), 60));
+            TargetSelector.PriorityTarget = null;
+            Assert.Equal(92f, target.Health.Value, 3);
+        }
+
+        // A13, D12: a stun takes the animator to Stun and holds the soldier's fire; released, it returns to Idle.
+        [Fact]
+        public void StunHoldsTheSoldierUntilReleased()
+        {
+            Battle();
+            Soldier soldier = Spawn(Team.Friendly, 0, 1);
+            Soldier target = Spawn(Team.Enemy, 2, 1);
+            TargetSelector.PriorityTarget = target;
+            soldier.Body.Brain.Impulses.Stun(true, target);
+            EngineLoop.RunFrames(300);
+            Assert.True(InState(soldier, "Stun"));
+            Assert.Equal(100f, target.Health.Value, 3);
+
+            soldier.Body.Brain.Impulses.Stun(false, target);
+            Assert.True(EngineLoop.RunUntil(() => InState(soldier, "Idle"), 10));
+            TargetSelector.PriorityTarget = null;
+        }
+
+        // C41: a dead soldier plays its death animation; when it ends, the body is removed after the wait time.
+        [Fact]
+        public void DeadSoldierIsRemovedAfterItsDeathAnimation()
+        {
+            Battle();
+            Soldier soldier = Spawn(Team.Enemy, 2, 1);
+            soldier.TakeDamage(500f);
+            EngineLoop.RunFrames(5);
+            Assert.True(InState(soldier, "DeathNormal"));
+
+            Assert.True(EngineLoop.RunUntil(() => soldier == null, 60 * 7));
+        }
+
+        // A10, B15, C21: a medic finds the wounded ally in its range and heals it every tick until it is whole.
+        [Fact]
+        public void MedicHealsTheWoundedAllyInRange()
+        {
+            Battle();
+            Soldier medic = Spawn<MedicBrain>(Team.Friendly, 0, 1, GameData.Get().MedicDataHandler);
+            Soldier wounded = Spawn(Team.Friendly, 1, 1);
+            wounded.TakeDamage(25f);
+            Assert.Equal(80f, wounded.Health.Value, 3);
+
+            Assert.True(EngineLoop.RunUntil(() => InState(medic, "Heal"), 600));
+            Assert.True(EngineLoop.RunUntil(() => wounded.Health.Value >= 100f, 600));
+            Assert.True(EngineLoop.RunUntil(() => InState(medic, "Idle"), 600));
+        }
+
+        // A11: a knock-back pushes the soldier cell by cell toward its own side and stops before an occupied cell.
+        [Fact]
+        public void KnockBackStopsBeforeAnOccupiedCell()
+        {
+            Our.Grid grid = Battle();
+            Soldier soldier = Spawn(Team.Enemy, 4, 1);
+            Spawn(Team.Enemy, 1, 1);
+            EngineLoop.RunFrames(5);
+
+            soldier.ActionCentral.DoAction(SoldierKnockbackAction.Create(soldier, 3));
+            EngineLoop.RunFrames(120);
+            Assert.Same(grid.GetCell(2, 1), soldier.LockedGridCell);
+            Assert.Equal(-2f, soldier.transform.position.x, 3);
+        }
+
+        // D10: speed modifiers of different kinds multiply; each ends after its own time, then the soldier is back to full speed.
+        [Fact]
+        public void TimedSpeedModifiersStack()
+        {
+            Battle();
+            Soldier soldier = Spawn(Team.Enemy, 4, 1);
+            var trap = new GameObject("trap").AddComponent<AudioHandler>();
+            soldier.ActionCentral.DoAction(SoldierOverrideMovementSpeedAction.Create(soldier, soldier.ActionCentral, 1f, 0.5f, SoldierOverrideMovementSpeedAction.MovementOverrideType.Default));
+            soldier.ActionCentral.DoAction(SoldierOverrideMovementSpeedAction.Create(trap, soldier.ActionCentral, 2f, 0.6f, SoldierOverrideMovementSpeedAction.MovementOverrideType.Mud));
+            EngineLoop.RunFrames(30);
+            Assert.Equal(0.3f, soldier.SpeedModificator, 3);
+            EngineLoop.RunFrames(45);
+            Assert.Equal(0.6f, soldier.SpeedModificator, 3);
+            EngineLoop.RunFrames(75);
+            Assert.Equal(1f, soldier.SpeedModificator, 3);
+        }
+
+        // B18, C11: ordered into cover, the soldier takes the closest free cover point of its team (jumping the cover on the way)
+        // and settles into the cover idle.
+        [Fact]
+        public void SoldierTakesTheFreeCoverPointOfItsTeam()
+        {
+            Battle();
+            Cover cover = PlaceCover(3, 1);
+            Soldier soldier = Spawn(Team.Friendly, 0, 1);
+            EngineLoop.RunFrames(5);
+            CoverPoint point = CoverManager.Get().FindCover(soldier);
+            Assert.Equal(Team.Friendly, point.Team);
+
+            soldier.Body.Brain.Impulses.MoveToCover();
+            Assert.True(EngineLoop.RunUntil(() => InState(soldier, "Cover"), 600));
+            Assert.Same(soldier, point.Occupier);
+            Assert.Same(cover, soldier.GetCurrentCover());
+            Assert.False(point.Occupy(Spawn(Team.Friendly, 5, 2)));
+        }
+
+        // C10: a cover loses health to damage, is repaired up to its maximum, and at zero health it is destroyed and unregistered.
+        [Fact]
+        public void CoverIsRepairedAndDestroyed()
+        {
+            Battle();
+            Cover cover = PlaceCover(3, 1);
+            cover.TakeDamage(30f);
+            cover.AddHealth(10f);
+            Assert.Equal(30f, cover.Health, 3);
+            cover.AddHealth(100f);
+            Assert.Equal(50f, cover.Health, 3);
+
+            cover.TakeDamage(60f);
+            EngineLoop.Step();
+            Assert.True(cover == null);
+            Assert.Empty(CoverManager.Get().AllCovers);
+        }
+
+        // B17, C23: an enemy spawns at its team's spawn point off the grid, walks in to the free enemy cover point ahead of the
+        // friendly front, and is then found by range queries.
+        [Fact]
+        public void EnemySpawnsAndAdvancesToCover()
+        {
+            Battle();
+            Cover cover = PlaceCover(3, 1);
+            Soldier friendly = Spawn(Team.Friendly, 0, 1);
+            var point = new GameObject("enemy spawn") { tag = "Respawn" };
+            point.AddComponent<SpawnPoint>().team = Team.Enemy;
+            point.transform.position = new Vector3(-8f, 0f, 1f);
+            new GameObject("spawns").AddComponent<SpawnPointManager>();
+            EngineLoop.Step();
+
+            Soldier enemy = SoldierManager.Get().SpawnSoldier(Prefab<RiflemanBrain>(GameData.Get().RiflemanDataHandler), Team.Enemy);
+            enemy.gameObject.SetActive(true);
+            Assert.Equal(-8f, enemy.transform.position.x, 3);
+            Assert.True(EngineLoop.RunUntil(() => InState(enemy, "Cover"), 600));
+            Assert.Same(cover, enemy.GetCurrentCover());
+            Assert.Equal(Team.Enemy, enemy.CurrentCoverPoint.Team);
+
+            Assert.Equal(new[] { enemy }, SoldierManager.Get().GetSoldiersInGridRange(Team.Enemy, friendly.transform.position, 3, 1));
+            Assert.Equal(new[] { friendly }, SoldierManager.Get().GetSoldiersInRange(friendly.transform.position, 1.5f));
         }
     }
 }
