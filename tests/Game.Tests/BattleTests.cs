@@ -20,7 +20,7 @@ namespace Game.Tests
             throw new System.MissingFieldException(field);
         }
 
-        static T Data<T>(GameData data, string field, string json = "{}") where T : ScriptableObject
+        internal static T Data<T>(GameData data, string field, string json = "{}") where T : ScriptableObject
         {
             var handler = ScriptableObject.CreateInstance<T>();
             JsonConvert.PopulateObject(json, handler);
@@ -42,10 +42,9 @@ namespace Game.Tests
                 "  '_SoldierBaseProperties': { '_Armor': 2, '_DamageTakenWhileMoving': 2.0, '_DamageOverDistance': { '_MinRange': 1, '_List': [1.0, 1.0, 0.5] } } }");
             typeof(SoldierDataHandlerBase).GetMethod("UpdateLevelBasedValues", Any).Invoke(rifleman, null);
 
-            var save = new GameObject("save");
-            save.SetActive(false);
-            Set(typeof(GameSaveController), "_Instance", save.AddComponent<GameSaveController>());
-            Set(GameSaveController.Get(), "_CurrentGameSave", save.AddComponent<DefaultGameSaveClient>());
+            // The offline save wakes as the scene's would (presetting its instance made its Awake destroy it as a duplicate).
+            if (Quanolix.Utility.App.Get() == null) Create<Quanolix.Utility.App>();
+            Create<GameSaveController>();
 
             var scene = new GameObject("combat");
             scene.AddComponent<ActionCentral>();

@@ -45,10 +45,8 @@ namespace Game.Tests
         }
     
         // The mission starts as the camera's flythrough ends (no selection screens).
-        static void StartMission(MissionConfiguration mission)
+        internal static void StartMission(MissionConfiguration mission)
         {
-            // The battle's save controller never woke: it gets the save timer its Awake makes.
-            Set(GameSaveController.Get(), "_SaveTimer", System.Activator.CreateInstance(typeof(GameSaveController).GetNestedType("SaveTimer", System.Reflection.BindingFlags.NonPublic), new object[] { null }));
             typeof(MissionController).GetProperty("CurrentMissionData").SetValue(MissionController.Get(), mission);
             typeof(CombatSceneController).GetMethod("OnFlythroughEnded", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(CombatSceneController.Get(), null);
         }
@@ -102,6 +100,91 @@ namespace Game.Tests
             Assert.Equal(0.7f, shown.transform.Find("progress_image").GetComponent<Image>().fillAmount, 3);
         }
 
+        // The HUD screen with its deploy button template.
+        static GameplayScreen Gameplay(UIRoot root)
+        {
+            var gameplay = ScreenTests.AddScreen<GameplayScreen>(root, new string[0]);
+            var templateObject = new GameObject("spawn_button", typeof(RectTransform), typeof(Image));
+            new GameObject("cp_cost", typeof(Text)).transform.SetParent(templateObject.transform, false);
+            var template = templateObject.AddComponent<GameplayScreenSpawnButtonUIComponent>();
+            Set(template, "_CPCostText", template.transform.Find("cp_cost").GetComponent<Text>());
+            Set(gameplay, "_SpawnButtonTemplatePrefab", template.gameObject);
+            return gameplay;
+        }
+
+        // A pre-battle selection screen (units or commander abilities) as its prefab holds it: the card, selected card, slot and
+        // empty slot prefabs it fills its lists from, an empty promoted-slot config, and HQ/Arsenal data allowing two item types at level 1.
+        internal static T Selection<T, TCard>(UIRoot root) where T : ItemSelectionScreenBase where TCard : GuiDataComponentBase
+        {
+            GameData data = GameData.Get();
+            Set(Data<HeadquartersBuildingDataHandler>(data, "_HeadquartersBuildingDataHandler", "{ '_BuildingLevelData': [ { '_MaxUnitTypesInBattle': 2 } ] }"), "_BuildingLevel", 1);
+            var arsenal = Data<ArsenalBuildingDataHandler>(data, "_ArsenalBuildingDataHandler", "{ '_BuildingLevelData': [ { '_MaxAbilityTypesInBattle': 2 } ] }");
+            Set(arsenal, "_BuildingLevel", 1);
+            Set(ScreenTests.Get(arsenal, "_CommanderAbilityDataHandlers"), "_Data", new CommanderAbilityDataHandler[0]);
+            typeof(GameData).GetMethod("InitSelf", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(data, null);
+
+            var screen = ScreenTests.AddScreen<T>(root, new[] { "next_button:Button", "close_button:Button", "available_items_container", "animated_available_items_container",
+                "selected_items_slots_container", "selected_items_indicators_container", "selected_items_scroll_rect:ScrollRect" });
+            var card = Widget<ItemSelectionScreenBaseAvailableItemIndicator>(null, ("indicated_item_gui_data", typeof(TCard)), ("select_button", typeof(Button)));
+            var selected = Widget<ItemSelectionScreenBaseSelectedItemIndicator>(null, ("indicated_item_gui_data", typeof(TCard)), ("unselect_button", typeof(Button)));
+            Set(screen, "_AvailableItemIndicatorPrefab", card);
+            Set(screen, "_SelectedItemIndicatorPrefab", selected);
+            Set(screen, "_SelectedItemSlotPrefab", Widget<SelectedIndicatorSlot>(null, ("unit_icon_parent", typeof(RectTransform))));
+            Set(screen, "_EmptyItemSlotPrefab", new GameObject("empty_slot", typeof(RectTransform)));
+            Set(screen, "_SelectedItemsPromotedSlots", new PromotedLevelUpSlotIndicatorList());
+            return screen;
+        }
+
+        // C15: the soldier selection opens as the flythrough ends; a chosen rifleman gets the HUD's deploy button and Next starts the mission.
+        [Fact]
+        public void ChosenSoldiersAreDeployableAndNextStartsTheMission()
+        {
+            var root = ScreenTests.BuildRoot();
+            Battle();
+            var prefab = new GameObject("rifleman");
+            prefab.SetActive(false);
+            Set(prefab.AddComponent<Soldier>(), "_SoldierData", GameData.Get().RiflemanDataHandler);
+            Set(GameData.Get().RiflemanDataHandler, "_SpawnPrefab", prefab);
+            var gameplay = Gameplay(root);
+            var selection = Selection<UnitSelectionScreen, SpawnableUnitGuiData>(root);
+            Set(CombatSceneController.Get(), "_UseSelectionScreen", true);
+            StartMission(new MissionConfiguration());
+            EngineLoop.RunFrames(2);
+            Assert.True(selection.IsOpenedOrOpening);
+            var card = selection.GetComponentInChildren<ItemSelectionScreenBaseAvailableItemIndicator>();
+            Assert.Equal(2, selection.transform.Find("selected_items_slots_container").childCount);
+
+            Child(card, "select_button").onClick.Invoke();
+            Assert.Equal(1, selection.CalcSelectedItemsCount());
+            Child(selection, "next_button").onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.Equal(CombatSceneController.MissionState.Running, CombatSceneController.Get().CurrentMissionState);
+            Assert.True(gameplay.IsOpenedOrOpening);
+            Assert.False(selection.IsOpenedOrOpening);
+            Assert.Equal("3", gameplay.GetComponentInChildren<GameplayScreenSpawnButtonUIComponent>(true).transform.Find("cp_cost").GetComponent<Text>().text);
+        }
+
+        // C14: the commander ability selection's Next closes it and starts the mission.
+        [Fact]
+        public void AbilitySelectionNextStartsTheMission()
+        {
+            var root = ScreenTests.BuildRoot();
+            Battle();
+            Gameplay(root);
+            Spawn(Team.Friendly, 0, 1);
+            var abilities = Selection<CommanderSpecialAbilitySelectionScreen, CommanderAbilityGuiData>(root);
+            typeof(MissionController).GetProperty("CurrentMissionData").SetValue(MissionController.Get(), new MissionConfiguration());
+            EngineLoop.RunFrames(2);
+            CombatSceneController.Get().EnableCommanderSpecialAbilitySelectionScreen();
+            EngineLoop.RunFrames(1);
+            Assert.True(abilities.IsOpenedOrOpening);
+
+            Child(abilities, "next_button").onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.False(abilities.IsOpenedOrOpening);
+            Assert.Equal(CombatSceneController.MissionState.Running, CombatSceneController.Get().CurrentMissionState);
+        }
+
         // C15: Next with no soldier type chosen is refused with a warning; the mission does not start.
         [Fact]
         public void UnitSelectionWithoutSoldiersIsRefused()
@@ -124,12 +207,7 @@ namespace Game.Tests
         public void DeployButtonsShowChosenUnitsAndTheCheapestSoldier()
         {
             Battle();
-            var gameplay = ScreenTests.AddScreen<GameplayScreen>(ScreenTests.BuildRoot(), new string[0]);
-            var templateObject = new GameObject("spawn_button", typeof(RectTransform), typeof(Image));
-            new GameObject("cp_cost", typeof(Text)).transform.SetParent(templateObject.transform, false);
-            var template = templateObject.AddComponent<GameplayScreenSpawnButtonUIComponent>();
-            Set(template, "_CPCostText", template.transform.Find("cp_cost").GetComponent<Text>());
-            Set(gameplay, "_SpawnButtonTemplatePrefab", template.gameObject);
+            var gameplay = Gameplay(ScreenTests.BuildRoot());
             var rifleman = new GameObject("rifleman");
             rifleman.SetActive(false);
             Set(rifleman.AddComponent<Soldier>(), "_SoldierData", GameData.Get().RiflemanDataHandler);

@@ -1,0 +1,73 @@
+using Our;
+using Our.UI;
+using Quanolix.Utility;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Game.Tests.BattleTests;
+
+namespace Game.Tests
+{
+    public class ResultScreenTests : EngineTest
+    {
+        // The battle's result screen as its prefab holds it, with the services the results go to.
+        static ResultScreen Results(out PlayerDataHandler player)
+        {
+            var root = ScreenTests.BuildRoot();
+            Battle();
+            player = Data<PlayerDataHandler>(GameData.Get(), "_PlayerDataHandler");
+            Data<MissionDatabaseHandler>(GameData.Get(), "_MissionDatabaseHandler");
+            Data<VaultBuildingDataHandler>(GameData.Get(), "_VaultBuildingDataHandler");
+            Create<CloudGameController>();
+            Create<Cloud>();
+            Create<GameController>();
+            Create<RateApplicationController>();
+            ScreenTests.AddScreen<GameplayScreen>(root, new string[0]);
+            var screen = ScreenTests.AddScreen<ResultScreen>(root, new[] { "restart_button:Button", "next_button:Button", "double_reward_button:Button", "fast_forward_button:Button",
+                "mission_duration_label:Text", "deployed_injured_soldiers_label:Text", "soft_currency_gain_label:Text", "resources_gain_label:Text", "looted_percets_label:Text",
+                "victory_points_gain_label:Text", "primary_objective_animator:Animator", "secondary_objective_animator:Animator", "first_star_animator:Animator",
+                "second_star_animator:Animator", "third_star_animator:Animator", "first_objective_text:Text", "second_objective_text:Text", "animator:Animator" });
+            Set(ScreenTests.Get(screen, "_AnimatorConfig"), "_Animator", screen.transform.Find("animator").GetComponent<Animator>());
+            EngineLoop.RunFrames(2);
+            return screen;
+        }
+
+        // B25: a single player mission won within the second objective's time shows three stars and grants the mission's full reward pool.
+        [Fact]
+        public void WonMissionShowsStarsAndGrantsTheReward()
+        {
+            var screen = Results(out PlayerDataHandler player);
+            var mission = new MissionConfiguration();
+            Set(mission, "_MissionID", "m1");
+            mission.RewardPool._Coins = 400;
+            mission.RewardPool._Resources = 50;
+            Spawn(Team.Friendly, 0, 1);
+            CombatUiTests.StartMission(mission);
+            EngineLoop.Step(20f);
+
+            ObjectiveManager.Get().MissionEnded(true);
+            EngineLoop.RunUntil(() => screen.IsOpenedOrOpening, 300);
+            Assert.True(screen.transform.Find("third_star_animator").GetComponent<Animator>().GetBool("star_gained"));
+            Assert.Equal(3, screen.transform.Find("animator").GetComponent<Animator>().GetInteger("star_count"));
+            Assert.Equal((400, 50), (player.Coins, player.Resources));
+            Assert.Equal(3, mission.GetPlayerStarResult());
+        }
+
+        // B25: a lost mission earns no star and grants nothing.
+        [Fact]
+        public void LostMissionGrantsNothing()
+        {
+            var screen = Results(out PlayerDataHandler player);
+            var mission = new MissionConfiguration();
+            mission.RewardPool._Coins = 400;
+            Spawn(Team.Friendly, 0, 1);
+            CombatUiTests.StartMission(mission);
+
+            ObjectiveManager.Get().MissionEnded(false);
+            EngineLoop.RunUntil(() => screen.IsOpenedOrOpening, 300);
+            Assert.False(screen.transform.Find("first_star_animator").GetComponent<Animator>().GetBool("star_gained"));
+            Assert.Equal(0, player.Coins);
+            Assert.Equal(0, mission.GetPlayerStarResult());
+        }
+    }
+}
