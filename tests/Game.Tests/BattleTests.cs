@@ -52,11 +52,12 @@ namespace Game.Tests
             Data<CoverInstituteBuildingDataHandler>(data, "_CoverBuildingDataHandler");
             var cover = Data<Cover1x1DataHandler>(data, "_Cover1x1DataHandler", "{ '_CoverLevelData': [ { '_MaxHealth': 50, '_Armor': 0 } ] }");
             typeof(CoverDataHandlerBase).GetMethod("UpdateLevelBasedValues", Any).Invoke(cover, null);
-            typeof(GameData).GetMethod("InitSelf", Any).Invoke(data, null);
 
-            // The offline save wakes as the scene's would (presetting its instance made its Awake destroy it as a duplicate).
+            // The offline save wakes as the scene's would (presetting its instance made its Awake destroy it as a duplicate);
+            // the handlers join the registry after it, so its Awake keeps the levels set here.
             if (Quanolix.Utility.App.Get() == null) Create<Quanolix.Utility.App>();
             Create<GameSaveController>();
+            typeof(GameData).GetMethod("InitSelf", Any).Invoke(data, null);
 
             var scene = new GameObject("combat");
             scene.AddComponent<ActionCentral>();

@@ -151,7 +151,8 @@ namespace Game.Tests
             StartMission(new MissionConfiguration());
             EngineLoop.RunFrames(2);
             Assert.True(selection.IsOpenedOrOpening);
-            var card = selection.GetComponentInChildren<ItemSelectionScreenBaseAvailableItemIndicator>();
+            var card = System.Array.Find(selection.GetComponentsInChildren<ItemSelectionScreenBaseAvailableItemIndicator>(),
+                c => ((SpawnableUnitGuiData)ScreenTests.Get(c, "_IndicatedItemGuiData")).SpawnableUnit == GameData.Get().RiflemanDataHandler);
             Assert.Equal(2, selection.transform.Find("selected_items_slots_container").childCount);
 
             Child(card, "select_button").onClick.Invoke();
