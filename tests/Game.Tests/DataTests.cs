@@ -670,7 +670,100 @@ namespace Game.Tests
             Assert.False(rations.IsRunning());
             Assert.True(rations.ExecutePurchase());
         }
-            // D36: a watched ad starts the hospital's healing boost: while it runs a soldier heals in 70% of the time.
+            // A41: soldier stats follow the barracks level, raised by the hospital's HP and the arsenal's damage bonus; the injured count is kept in the save and never exceeds the soldiers.
+        [Fact]
+        public void SoldierStatsTakeBuildingBonusesAndInjuriesPersist()
+        {
+            ScriptableObject[] handlers = Hospital();
+            ((HospitalBuildingDataHandler)handlers[0]).GetBuildingLevelData(1)._TroopHPBonus = 0.5f;
+            SoldierDataHandlerBase.SoldierLevelDataBase level = ((RiflemanDataHandler)handlers[2]).GetSoldierLevelDataBase(1);
+            (level._SoldierHealth, level._SoldierDamage) = (100, 40);
+            GameData data = Boot(0, 0, handlers);
+            data.ArsenalBuildingDataHandler._BuildingLevelData[0]._TroopDamageBonus = 0.25f;
+            data.RiflemanDataHandler.OnSoldierInjured();
+            data.ReinitializeGameData();
+            RiflemanDataHandler rifleman = data.RiflemanDataHandler;
+            Assert.Equal((150, 50), (rifleman.CurrentSoldierProperties._Health, rifleman.CurrentSoldierProperties._Damage));
+            Assert.Equal((1, 3), (rifleman.InjuredSoldiers, rifleman.HealthySoldiers));
+            rifleman.Debug_InjureSoldiers(10);
+            Assert.Equal(4, rifleman.InjuredSoldiers);
+        }
+
+        // A42: created covers count in the save against the cover's capacity, those in the factory too; the factory's HP bonus raises them; the count stays at or above zero.
+        [Fact]
+        public void CreatedCoversCountAgainstCapacity()
+        {
+            GameData data = CoverFactory();
+            Cover1x1DataHandler cover = data.Cover1x1DataHandler;
+            cover.ChangeCreatedCoversCount(2);
+            data.CoverBuildingDataHandler.CreateCover(cover);
+            Assert.Equal((2, 1, 0), (cover.GetCreatedCoversCount(), cover.CalcFreeCoverCapacity(), cover.CalcFreeNotCreatedCoverCapacity()));
+            Assert.Equal("2", PlayerPrefs.GetString(cover.GetCreatedCoversCountSaveKey()));
+            data.CoverBuildingDataHandler.CurrentBuildingData._CoverHPBonus = 0.5f;
+            cover.OnCoverFactoryPropertiesUpdated();
+            Assert.Equal(150f, cover.GetMaxHealth);
+            cover.ChangeCreatedCoversCount(-5);
+            Assert.Equal(0, cover.GetCreatedCoversCount());
+        }
+
+        // A46: the commander's picture is a soldier portrait in a frame its barracks level unlocks; a locked frame is refused, a chosen one saved.
+        [Fact]
+        public void ProfilePictureFrameNeedsTheSoldiersLevel()
+        {
+            GameData data = Boot(0, 0, Hospital());
+            Sprite sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
+            Set(data.RiflemanDataHandler, "_SoldierStandardSprite", sprite);
+            CommanderProfilePicture pictures = data.PlayerDataHandler.CommanderProfilePictureHandler;
+            var frames = (System.Collections.IList)typeof(CommanderProfilePicture).GetField("_ProfilePictureFramesList", Any).GetValue(pictures);
+            for (int level = 1; level <= 2; level++)
+            {
+                object frame = Activator.CreateInstance(frames.GetType().GetGenericArguments()[0]);
+                Set(frame, "_Icon", sprite);
+                Set(frame, "_AvailableFromLevel", level);
+                frames.Add(frame);
+            }
+            List<CommanderProfilePicture.ProfilePictureData> all = pictures.GetAllProfilePictures();
+            Assert.Equal(new[] { true, false }, all.Select(p => p.PrerequisitesMet));
+            Assert.False(pictures.SetProfilePicture(all[1].Hash));
+            Assert.True(pictures.SetProfilePicture(all[0].Hash));
+            Assert.Equal("SH.Rifleman.1", PlayerPrefs.GetString(CommanderProfilePicture._ProfilePictureSaveKey));
+            Assert.Same(sprite, pictures.GetCurrentProfilePicture().Icon);
+        }
+
+        // D30: while a commander ability upgrades, the arsenal's HUD bar shows its progress and time left; it hides when none upgrades.
+        [Fact]
+        public void ArsenalBarFollowsAbilityUpgrade()
+        {
+            GameData data = Boot(500, 50);
+            Screen<HUDScreen>();
+            var hud = new GameObject("arsenal_hud", typeof(RectTransform));
+            foreach (string id in new[] { "bar_special:ProgressBarHUDComponent", "time_remaining_special:Text", "special_bar_root:Transform", "special_icon:Image" })
+            {
+                string[] parts = id.Split(':');
+                var child = new GameObject(parts[0], typeof(RectTransform));
+                child.transform.SetParent(hud.transform, false);
+                if (parts[1] == "ProgressBarHUDComponent") new GameObject("progress_image", typeof(UnityEngine.UI.Image)).transform.SetParent(child.transform, false);
+                if (parts[1] != "Transform") child.AddComponent(Type.GetType("UnityEngine.UI." + parts[1] + ", UnityEngine") ?? typeof(ProgressBarHUDComponent));
+            }
+            var arsenal = new GameObject("arsenal");
+            arsenal.SetActive(false);
+            Set(arsenal.AddComponent<HUDWorldSpaceAnchor>(), "_UIPrefab", hud);
+            var bar = arsenal.AddComponent<HUDBuildingSpecialProgressBarArsenal>();
+            arsenal.SetActive(true);
+            EngineLoop.Step();
+            Transform shown = arsenal.GetComponent<HUDWorldSpaceAnchor>().UIPrefabInstance.transform;
+            Assert.False(bar.enabled);
+            Assert.False(shown.Find("special_bar_root").gameObject.activeSelf);
+
+            data.ArsenalBuildingDataHandler.GetCommanderAbilityHandler(0).Upgrade();
+            EngineLoop.Step(150f);
+            EngineLoop.Step();
+            Assert.True(shown.Find("special_bar_root").gameObject.activeSelf);
+            Assert.Equal(0.25f, shown.Find("bar_special/progress_image").GetComponent<UnityEngine.UI.Image>().fillAmount, 2);
+            Assert.Equal(UnityGuiUtils.GetFormattedTimeString(449), shown.Find("time_remaining_special").GetComponent<UnityEngine.UI.Text>().text);
+        }
+
+        // D36: a watched ad starts the hospital's healing boost: while it runs a soldier heals in 70% of the time.
         [Fact]
         public void WatchedAdBoostsHealingTime()
         {
