@@ -14,7 +14,7 @@ namespace Game.Tests
     {
         const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 
-        static void Set(object target, string field, object value)
+        internal static void Set(object target, string field, object value)
         {
             for (Type t = target as Type ?? target.GetType(); t != null; t = t.BaseType)
             {
@@ -24,14 +24,14 @@ namespace Game.Tests
             throw new MissingFieldException(field);
         }
 
-        static T Handler<T>(Action<T> fill = null) where T : ScriptableObject
+        internal static T Handler<T>(Action<T> fill = null) where T : ScriptableObject
         {
             var handler = ScriptableObject.CreateInstance<T>();
             fill?.Invoke(handler);
             return handler;
         }
 
-        static SoftCurrency Sc(int coins, int resources) { return new SoftCurrency { _Coins = coins, _Resources = resources }; }
+        internal static SoftCurrency Sc(int coins, int resources) { return new SoftCurrency { _Coins = coins, _Resources = resources }; }
 
         // A line from 0 to `max` input mapped onto 0 to `out` output: the time/soft currency to hard currency price.
         static CurrencyConversionData Price(int max, int output)
@@ -51,7 +51,7 @@ namespace Game.Tests
         }
 
         // A screen as its prefab holds it, under the UI root: children named by its component ids.
-        static T Screen<T>(params string[] ids) where T : Component
+        internal static T Screen<T>(params string[] ids) where T : Component
         {
             UIRoot root = UIRoot.Get();
             if (root == null) root = new GameObject("ui_root", typeof(RectTransform)).AddComponent<UIRoot>();
@@ -60,7 +60,7 @@ namespace Game.Tests
             foreach (string id in ids)
             {
                 string[] parts = id.Split(':');
-                var child = new GameObject(parts[0], Type.GetType("UnityEngine.UI." + parts[1] + ", UnityEngine") ?? Type.GetType("UnityEngine." + parts[1] + ", UnityEngine"));
+                var child = new GameObject(parts[0], Type.GetType("UnityEngine.UI." + parts[1] + ", UnityEngine") ?? Type.GetType("UnityEngine." + parts[1] + ", UnityEngine") ?? typeof(UIRoot).Assembly.GetTypes().First(t => t.Name == parts[1]));
                 child.transform.SetParent(go.transform, false);
             }
             return go.AddComponent<T>();
@@ -478,12 +478,14 @@ namespace Game.Tests
             base.Dispose();
         }
 
-        static void BaseScene()
+        internal static void BaseScene()
         {
             var fade = new GameObject("FadeScreen", typeof(RectTransform));
             fade.transform.SetParent(UIRoot.Get().transform, false);
             Set(fade.AddComponent<FadeScreenColorTransition>(), "_FadeImage", new GameObject("fade_image").AddComponent<UnityEngine.UI.Image>());
             fade.AddComponent<FadeScreen>();
+            Create<GameController>();
+            Create<RateApplicationController>();
             Create<MilitaryBaseController>();
             var screen = new GameObject("MilitaryBaseUpgradeBuildingScreen");
             screen.SetActive(false);
@@ -535,7 +537,7 @@ namespace Game.Tests
         }
 
         // The scrapyard at level 1 (two mission slots, three scouts, 120 coins and 60 scrap an hour) with two 30-minute missions.
-        static ScrapyardBuildingDataHandler Scrapyard()
+        internal static ScrapyardBuildingDataHandler Scrapyard()
         {
             PlayerPrefs.SetString("Scrapyard/BuildingLevel", "1");
             return Handler<ScrapyardBuildingDataHandler>(s =>
