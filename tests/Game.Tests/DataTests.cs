@@ -14,7 +14,7 @@ namespace Game.Tests
     {
         const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 
-        static void Set(object target, string field, object value)
+        internal static void Set(object target, string field, object value)
         {
             for (Type t = target as Type ?? target.GetType(); t != null; t = t.BaseType)
             {
@@ -24,14 +24,14 @@ namespace Game.Tests
             throw new MissingFieldException(field);
         }
 
-        static T Handler<T>(Action<T> fill = null) where T : ScriptableObject
+        internal static T Handler<T>(Action<T> fill = null) where T : ScriptableObject
         {
             var handler = ScriptableObject.CreateInstance<T>();
             fill?.Invoke(handler);
             return handler;
         }
 
-        static SoftCurrency Sc(int coins, int resources) { return new SoftCurrency { _Coins = coins, _Resources = resources }; }
+        internal static SoftCurrency Sc(int coins, int resources) { return new SoftCurrency { _Coins = coins, _Resources = resources }; }
 
         // A line from 0 to `max` input mapped onto 0 to `out` output: the time/soft currency to hard currency price.
         static CurrencyConversionData Price(int max, int output)
@@ -51,7 +51,7 @@ namespace Game.Tests
         }
 
         // A screen as its prefab holds it, under the UI root: children named by its component ids.
-        static T Screen<T>(params string[] ids) where T : Component
+        internal static T Screen<T>(params string[] ids) where T : Component
         {
             UIRoot root = UIRoot.Get();
             if (root == null) root = new GameObject("ui_root", typeof(RectTransform)).AddComponent<UIRoot>();
@@ -60,7 +60,7 @@ namespace Game.Tests
             foreach (string id in ids)
             {
                 string[] parts = id.Split(':');
-                var child = new GameObject(parts[0], Type.GetType("UnityEngine.UI." + parts[1] + ", UnityEngine") ?? Type.GetType("UnityEngine." + parts[1] + ", UnityEngine"));
+                var child = new GameObject(parts[0], Type.GetType("UnityEngine.UI." + parts[1] + ", UnityEngine") ?? Type.GetType("UnityEngine." + parts[1] + ", UnityEngine") ?? typeof(UIRoot).Assembly.GetTypes().First(t => t.Name == parts[1]));
                 child.transform.SetParent(go.transform, false);
             }
             return go.AddComponent<T>();
@@ -478,12 +478,14 @@ namespace Game.Tests
             base.Dispose();
         }
 
-        static void BaseScene()
+        internal static void BaseScene()
         {
             var fade = new GameObject("FadeScreen", typeof(RectTransform));
             fade.transform.SetParent(UIRoot.Get().transform, false);
             Set(fade.AddComponent<FadeScreenColorTransition>(), "_FadeImage", new GameObject("fade_image").AddComponent<UnityEngine.UI.Image>());
             fade.AddComponent<FadeScreen>();
+            Create<GameController>();
+            Create<RateApplicationController>();
             Create<MilitaryBaseController>();
             var screen = new GameObject("MilitaryBaseUpgradeBuildingScreen");
             screen.SetActive(false);
@@ -535,7 +537,7 @@ namespace Game.Tests
         }
 
         // The scrapyard at level 1 (two mission slots, three scouts, 120 coins and 60 scrap an hour) with two 30-minute missions.
-        static ScrapyardBuildingDataHandler Scrapyard()
+        internal static ScrapyardBuildingDataHandler Scrapyard()
         {
             PlayerPrefs.SetString("Scrapyard/BuildingLevel", "1");
             return Handler<ScrapyardBuildingDataHandler>(s =>
@@ -670,7 +672,100 @@ namespace Game.Tests
             Assert.False(rations.IsRunning());
             Assert.True(rations.ExecutePurchase());
         }
-            // D36: a watched ad starts the hospital's healing boost: while it runs a soldier heals in 70% of the time.
+            // A41: soldier stats follow the barracks level, raised by the hospital's HP and the arsenal's damage bonus; the injured count is kept in the save and never exceeds the soldiers.
+        [Fact]
+        public void SoldierStatsTakeBuildingBonusesAndInjuriesPersist()
+        {
+            ScriptableObject[] handlers = Hospital();
+            ((HospitalBuildingDataHandler)handlers[0]).GetBuildingLevelData(1)._TroopHPBonus = 0.5f;
+            SoldierDataHandlerBase.SoldierLevelDataBase level = ((RiflemanDataHandler)handlers[2]).GetSoldierLevelDataBase(1);
+            (level._SoldierHealth, level._SoldierDamage) = (100, 40);
+            GameData data = Boot(0, 0, handlers);
+            data.ArsenalBuildingDataHandler._BuildingLevelData[0]._TroopDamageBonus = 0.25f;
+            data.RiflemanDataHandler.OnSoldierInjured();
+            data.ReinitializeGameData();
+            RiflemanDataHandler rifleman = data.RiflemanDataHandler;
+            Assert.Equal((150, 50), (rifleman.CurrentSoldierProperties._Health, rifleman.CurrentSoldierProperties._Damage));
+            Assert.Equal((1, 3), (rifleman.InjuredSoldiers, rifleman.HealthySoldiers));
+            rifleman.Debug_InjureSoldiers(10);
+            Assert.Equal(4, rifleman.InjuredSoldiers);
+        }
+
+        // A42: created covers count in the save against the cover's capacity, those in the factory too; the factory's HP bonus raises them; the count stays at or above zero.
+        [Fact]
+        public void CreatedCoversCountAgainstCapacity()
+        {
+            GameData data = CoverFactory();
+            Cover1x1DataHandler cover = data.Cover1x1DataHandler;
+            cover.ChangeCreatedCoversCount(2);
+            data.CoverBuildingDataHandler.CreateCover(cover);
+            Assert.Equal((2, 1, 0), (cover.GetCreatedCoversCount(), cover.CalcFreeCoverCapacity(), cover.CalcFreeNotCreatedCoverCapacity()));
+            Assert.Equal("2", PlayerPrefs.GetString(cover.GetCreatedCoversCountSaveKey()));
+            data.CoverBuildingDataHandler.CurrentBuildingData._CoverHPBonus = 0.5f;
+            cover.OnCoverFactoryPropertiesUpdated();
+            Assert.Equal(150f, cover.GetMaxHealth);
+            cover.ChangeCreatedCoversCount(-5);
+            Assert.Equal(0, cover.GetCreatedCoversCount());
+        }
+
+        // A46: the commander's picture is a soldier portrait in a frame its barracks level unlocks; a locked frame is refused, a chosen one saved.
+        [Fact]
+        public void ProfilePictureFrameNeedsTheSoldiersLevel()
+        {
+            GameData data = Boot(0, 0, Hospital());
+            Sprite sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
+            Set(data.RiflemanDataHandler, "_SoldierStandardSprite", sprite);
+            CommanderProfilePicture pictures = data.PlayerDataHandler.CommanderProfilePictureHandler;
+            var frames = (System.Collections.IList)typeof(CommanderProfilePicture).GetField("_ProfilePictureFramesList", Any).GetValue(pictures);
+            for (int level = 1; level <= 2; level++)
+            {
+                object frame = Activator.CreateInstance(frames.GetType().GetGenericArguments()[0]);
+                Set(frame, "_Icon", sprite);
+                Set(frame, "_AvailableFromLevel", level);
+                frames.Add(frame);
+            }
+            List<CommanderProfilePicture.ProfilePictureData> all = pictures.GetAllProfilePictures();
+            Assert.Equal(new[] { true, false }, all.Select(p => p.PrerequisitesMet));
+            Assert.False(pictures.SetProfilePicture(all[1].Hash));
+            Assert.True(pictures.SetProfilePicture(all[0].Hash));
+            Assert.Equal("SH.Rifleman.1", PlayerPrefs.GetString(CommanderProfilePicture._ProfilePictureSaveKey));
+            Assert.Same(sprite, pictures.GetCurrentProfilePicture().Icon);
+        }
+
+        // D30: while a commander ability upgrades, the arsenal's HUD bar shows its progress and time left; it hides when none upgrades.
+        [Fact]
+        public void ArsenalBarFollowsAbilityUpgrade()
+        {
+            GameData data = Boot(500, 50);
+            Screen<HUDScreen>();
+            var hud = new GameObject("arsenal_hud", typeof(RectTransform));
+            foreach (string id in new[] { "bar_special:ProgressBarHUDComponent", "time_remaining_special:Text", "special_bar_root:Transform", "special_icon:Image" })
+            {
+                string[] parts = id.Split(':');
+                var child = new GameObject(parts[0], typeof(RectTransform));
+                child.transform.SetParent(hud.transform, false);
+                if (parts[1] == "ProgressBarHUDComponent") new GameObject("progress_image", typeof(UnityEngine.UI.Image)).transform.SetParent(child.transform, false);
+                if (parts[1] != "Transform") child.AddComponent(Type.GetType("UnityEngine.UI." + parts[1] + ", UnityEngine") ?? typeof(ProgressBarHUDComponent));
+            }
+            var arsenal = new GameObject("arsenal");
+            arsenal.SetActive(false);
+            Set(arsenal.AddComponent<HUDWorldSpaceAnchor>(), "_UIPrefab", hud);
+            var bar = arsenal.AddComponent<HUDBuildingSpecialProgressBarArsenal>();
+            arsenal.SetActive(true);
+            EngineLoop.Step();
+            Transform shown = arsenal.GetComponent<HUDWorldSpaceAnchor>().UIPrefabInstance.transform;
+            Assert.False(bar.enabled);
+            Assert.False(shown.Find("special_bar_root").gameObject.activeSelf);
+
+            data.ArsenalBuildingDataHandler.GetCommanderAbilityHandler(0).Upgrade();
+            EngineLoop.Step(150f);
+            EngineLoop.Step();
+            Assert.True(shown.Find("special_bar_root").gameObject.activeSelf);
+            Assert.Equal(0.25f, shown.Find("bar_special/progress_image").GetComponent<UnityEngine.UI.Image>().fillAmount, 2);
+            Assert.Equal(UnityGuiUtils.GetFormattedTimeString(449), shown.Find("time_remaining_special").GetComponent<UnityEngine.UI.Text>().text);
+        }
+
+        // D36: a watched ad starts the hospital's healing boost: while it runs a soldier heals in 70% of the time.
         [Fact]
         public void WatchedAdBoostsHealingTime()
         {
