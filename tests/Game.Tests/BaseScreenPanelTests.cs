@@ -67,5 +67,145 @@ namespace Game.Tests
             Assert.True(rows.GetChild(2).Find("locked_graphic").gameObject.activeSelf);
             Assert.False(rows.GetChild(2).Find("current_graphic").gameObject.activeSelf);
         }
+    
+
+        // An info popup on the running base UI (the scene orders the UI root's start after the screens'), showing data of the given kind ("name:Type" children for its data component).
+        static InfoPopup Popup(GameObject root, Type dataComponent, params string[] children)
+        {
+            var go = Child(root, "InfoPopup", typeof(RectTransform), typeof(CanvasGroup));
+            go.SetActive(false);
+            Child(go, "animator", typeof(Animator));
+            Child(go, "close_button", typeof(RectTransform), typeof(Button));
+            Child(go, "indicator_target", typeof(RectTransform));
+            var data = Child(go, "data_component", typeof(RectTransform));
+            foreach (string child in new[] { "header_label:Text", "description_label:Text", "highlight_image:Image" }.Concat(children))
+            {
+                string[] parts = child.Split(':');
+                Child(data, parts[0], new[] { typeof(RectTransform), Type.GetType("UnityEngine.UI." + parts[1] + ", UnityEngine") ?? Type.GetType("UnityEngine." + parts[1] + ", UnityEngine") }.Distinct().ToArray());
+            }
+            data.AddComponent(dataComponent);
+            var popup = go.AddComponent<InfoPopup>();
+            go.SetActive(true);
+            return popup;
+        }
+
+        // D38: the barracks' specialization button selects the soldiers' special ability: the panel names it, shows no
+        // stat change (it is always active) and its info popup opens with the specialization.
+        [Fact]
+        public void SpecializationButtonShowsSpecialAbility()
+        {
+            var screen = Barracks(null);
+            var popup = Popup(screen.transform.parent.gameObject, typeof(InfoPopupGuiDataSoldierSpecialization), "specialization_type_label:Text", "properties_parent:RectTransform");
+            var ability = GameData.Get().RiflemanDataHandler._SpecialAbilityGuiData;
+            ability._Header = new LocalisedString("SOLDIER_STATUS_ELITE");
+            ability._SpecializationType = new LocalisedString("SOLDIER_STATUS_STANDARD");
+            foreach (string label in new[] { "selected_skill_name_label", "selected_skill_description_label", "change_skill_button_label", "change_skill_cost_label", "health_value_change_label",
+                "damage_value_change_label", "armor_value_change_label", "movement_speed_value_change_label", "range_value_change_label", "command_points_value_change_label" })
+            {
+                Child(screen.gameObject, label, typeof(RectTransform), typeof(Text)).GetComponent<Text>().text = "?";
+            }
+            Child(screen.gameObject, "button_animator", typeof(Animator));
+            Child(screen.gameObject, "change_skill_button", typeof(RectTransform), typeof(Button));
+            Child(screen.gameObject, "specialization_a_button", typeof(RectTransform), typeof(Animator), typeof(Button), typeof(BuildingScreenSoldierSpecializationButton));
+            screen.GetComponent<NewRequiredComponentsWithID>().Initialized = false;
+            var panel = screen.gameObject.AddComponent<SoldierSpecializationUI>();
+            Set(panel, "_SoldierData", GameData.Get().RiflemanDataHandler);
+            Set(screen.GetComponent<SoldierPropertyChangeIndicatorUI>(), "_BuildingScreenData", ScriptableObject.CreateInstance<BuildingScreenData>());
+            EngineLoop.RunFrames(2);
+            screen.OpenScreen();
+            EngineLoop.RunFrames(30);
+
+            Find(screen.gameObject, "specialization_a_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(30);
+
+            Assert.Equal(Localisation.Get().GetString("SOLDIER_STATUS_ELITE"), Find(screen.gameObject, "selected_skill_name_label").GetComponent<Text>().text);
+            Assert.False(Find(screen.gameObject, "change_skill_button").GetComponent<Button>().interactable);
+            Assert.Equal("", Find(screen.gameObject, "health_value_change_label").GetComponent<Text>().text);
+            Assert.True(popup.IsOpenedOrOpening);
+            Assert.Equal(Localisation.Get().GetString("SOLDIER_STATUS_STANDARD"), Find(popup.gameObject, "data_component/specialization_type_label").GetComponent<Text>().text);
+        }
+
+        // An info button on the base UI, its general popup data with the given header key and popup id.
+        static Button InfoButton(GameObject root, string header, string popupID)
+        {
+            var button = Screen<InfoPopupButtonGeneral>(root, "info_popup_button:Button", "info_popup_target_transform:RectTransform");
+            var data = new InfoPopupGuiDataGeneral.GeneralData { _Header = new LocalisedString(header), _Description = new LocalisedString(), _PopupModifierFlags = "", _InfoPopupID = popupID };
+            Set(button, "_InfoPopupData", data);
+            return Find(button.gameObject, "info_popup_button").GetComponent<Button>();
+        }
+
+        // D40: an info button opens the general tooltip with its header.
+        [Fact]
+        public void InfoButtonOpensTooltip()
+        {
+            Data(1);
+            var root = BaseUi();
+            root.SetActive(true);
+            EngineLoop.RunFrames(2);
+            var popup = Popup(root, typeof(InfoPopupGuiDataGeneral));
+            Button button = InfoButton(root, "SOLDIER_STATUS_ELITE", "");
+            EngineLoop.RunFrames(2);
+
+            button.onClick.Invoke();
+            EngineLoop.RunFrames(30);
+
+            Assert.True(popup.IsOpenedOrOpening);
+            Assert.Equal(Localisation.Get().GetString("SOLDIER_STATUS_ELITE"), Find(popup.gameObject, "data_component/header_label").GetComponent<Text>().text);
+        }
+
+        // D40: a tooltip meant for a popup the scene lacks (another popup id) opens nothing and is reported.
+        [Fact]
+        public void InfoButtonWithoutMatchingPopupOpensNothing()
+        {
+            Data(1);
+            var root = BaseUi();
+            root.SetActive(true);
+            EngineLoop.RunFrames(2);
+            var popup = Popup(root, typeof(InfoPopupGuiDataGeneral));
+            Button button = InfoButton(root, "SOLDIER_STATUS_ELITE", "shop");
+            var errors = CaptureLog(LogType.Error);
+            EngineLoop.RunFrames(2);
+
+            button.onClick.Invoke();
+            EngineLoop.RunFrames(30);
+
+            Assert.False(popup.IsOpenedOrOpening);
+            Assert.Contains(errors, e => e.StartsWith("InfoPopupManager: No info popup can show data"));
+        }
+    
+
+        // A39: the arsenal's badge on the base shows while a commander ability can be upgraded and hides once an upgrade
+        // starts; a tap on it opens the arsenal's screen.
+        [Fact]
+        public void ArsenalBadgeShowsAvailableUpgradeAndOpensArsenal()
+        {
+            PlayerPrefs.SetString("Arsenal/BuildingLevel", "1");
+            UnbuiltVault(500, DataTests.Arsenal());
+            var root = BaseUi();
+            UpgradeUi(root);
+            var buttons = Screen<MilitaryBaseActionButtonsScreen>(root);
+            var screen = Screen<BuildingScreenArsenal>(root, "building_name:Text", "building_info_button:Button", "close_screen_button:Button", "building_level_label:Text",
+                "building_image_gui:BuildingImageGui", "building_level_up_button:Button");
+            Set(screen, "_BuildingNameTextComponentID", "building_name");
+            var arsenal = Building<MilitaryBaseBuildingArsenal>();
+            var badge = Child(arsenal.gameObject, "upgrades_badge");
+            Child(badge, "available_upgrades_indicator");
+            var indicator = badge.AddComponent<ArsenalAvailableUpgradesIndicator>();
+            var tap = badge.AddComponent<Button>();
+            tap.onClick.AddListener(indicator.OnClickedOnIndicator);
+            root.SetActive(true);
+            arsenal.gameObject.SetActive(true);
+            EngineLoop.RunFrames(2);
+            buttons.OpenScreen();
+            EngineLoop.RunFrames(30);
+            Assert.True(Find(badge, "available_upgrades_indicator").gameObject.activeSelf);
+
+            tap.onClick.Invoke();
+            EngineLoop.RunFrames(30);
+            Assert.True(screen.IsOpenedOrOpening);
+
+            GameData.Get().ArsenalBuildingDataHandler.GetCommanderAbilityHandler(0).Upgrade();
+            Assert.False(Find(badge, "available_upgrades_indicator").gameObject.activeSelf);
+        }
     }
 }
