@@ -207,5 +207,68 @@ namespace Game.Tests
             GameData.Get().ArsenalBuildingDataHandler.GetCommanderAbilityHandler(0).Upgrade();
             Assert.False(Find(badge, "available_upgrades_indicator").gameObject.activeSelf);
         }
+    
+
+        // Adds the named children ("name:Type") to a part of a screen, then the part's component.
+        static T Part<T>(GameObject go, params string[] children) where T : Component
+        {
+            foreach (string child in children)
+            {
+                string[] parts = child.Split(':');
+                Child(go, parts[0], new[] { typeof(RectTransform), Type.GetType("UnityEngine.UI." + parts[1] + ", UnityEngine") ?? Type.GetType("UnityEngine." + parts[1] + ", UnityEngine") }.Distinct().ToArray());
+            }
+            return go.AddComponent<T>();
+        }
+
+        // D32: the workshop's screen puts its first emplacement on the card: name, next level, upgrade cost; the card's
+        // upgrade button starts the upgrade and pays the coins.
+        [Fact]
+        public void WorkshopCardShowsEmplacementAndUpgradesIt()
+        {
+            var workshop = ScriptableObject.CreateInstance<WorkshopBuildingDataHandler>();
+            workshop._BuildingLevelData.Add(new WorkshopBuildingDataHandler.BuildingLevelData { _RequiredCommanderLevel = 1 });
+            var cannon = EmplacementTests.TurretData<TurretCannonDataHandler>(typeof(TurretCannon), ", '_RequiredWorkshopBuildingLevel': 1, '_UpgradeTime': 60, '_UpgradeCost': { '_SoftCurrencyCost': { '_Coins': 100 } }");
+            UnbuiltVault(150, workshop, cannon);
+            GameSaveController.Get().SetInt(workshop.BuildingLevelSaveKey, 1);
+            typeof(BuildingDataHandlerBase).GetMethod("InitializeBuildingLevel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(workshop, null);
+            cannon.Initialize();
+            var root = BaseUi();
+            UpgradeUi(root);
+            var buttons = Screen<MilitaryBaseActionButtonsScreen>(root);
+            var building = Building<MilitaryBaseBuildingWorkshop>();
+            root.SetActive(true);
+            building.gameObject.SetActive(true);
+            EngineLoop.RunFrames(2);
+            buttons.OpenScreen();
+            EngineLoop.RunFrames(30);
+            // The screen joins the running UI whole, so its parts start before it first opens (as the scene orders the UI root's start last).
+            var holder = new GameObject("holder", typeof(RectTransform));
+            holder.SetActive(false);
+            var screen = Screen<BuildingScreenWorkshop>(holder, "building_name:Text", "building_info_button:Button", "close_screen_button:Button", "building_level_label:Text",
+                "building_image_gui:BuildingImageGui", "building_level_up_button:Button", "emplacement_indicator_parent:RectTransform", "upgrade_emplacement_gui_data:RectTransform",
+                "upgrade_cost_currency_gui:RectTransform", "emplacement_property_indicator:RectTransform");
+            Set(screen, "_BuildingNameTextComponentID", "building_name");
+            string[] card = { "animator:Animator", "name_label:Text", "icon_image:Image", "level_label:Text" };
+            Part<EmplacementGuiData>(Find(screen.gameObject, "upgrade_emplacement_gui_data").gameObject, card);
+            var coins = Child(Find(screen.gameObject, "upgrade_cost_currency_gui").gameObject, "coins_value_indicator", typeof(RectTransform));
+            Part<IntegerValueIndicatorWithStatusAndIconUI>(coins, "animator:Animator", "value_label:Text", "icon:RectTransform");
+            Find(screen.gameObject, "upgrade_cost_currency_gui").gameObject.AddComponent<CurrencyValuesGUI>();
+            Part<EmplacementPropertyStatusIndicator>(Find(screen.gameObject, "emplacement_property_indicator").gameObject, "property_value_label:Text", "property_value_change_label:Text", "property_value_progress_image:Image");
+            Part<EmplacementGuiDataExtendedWithUpgrade>(screen.gameObject, card.Concat(new[] { "next_level_label:Text", "description_label:Text", "upgrade_button:Button" }).ToArray());
+            var indicators = screen.gameObject.AddComponent<BuildingScreenWorkshopEmplacementIndicators>();
+            Set(indicators, "_IndicatorPrefab", Prefab(card.Concat(new[] { "button:Button" }).ToArray(), typeof(EmplacementIndicator)).GetComponent<EmplacementIndicator>());
+            screen.transform.SetParent(root.transform, false);
+            EngineLoop.RunFrames(2);
+
+            screen.OpenScreen();
+            EngineLoop.RunFrames(30);
+            Assert.Equal(cannon.EmplacementName, Find(screen.gameObject, "name_label").GetComponent<Text>().text);
+            Assert.Equal("1", Find(screen.gameObject, "next_level_label").GetComponent<Text>().text);
+            Assert.Equal("100", coins.transform.Find("value_label").GetComponent<Text>().text);
+
+            Find(screen.gameObject, "upgrade_button").GetComponent<Button>().onClick.Invoke();
+            Assert.True(cannon.IsUpgrading());
+            Assert.Equal(50, GameData.Get().PlayerDataHandler.Coins);
+        }
     }
 }
