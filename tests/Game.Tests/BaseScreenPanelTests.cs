@@ -270,5 +270,55 @@ namespace Game.Tests
             Assert.True(cannon.IsUpgrading());
             Assert.Equal(50, GameData.Get().PlayerDataHandler.Coins);
         }
+    
+
+        // D31: the arsenal's screen lists its commander abilities and puts the first on the card with its level, next level and
+        // upgrade cost; the card's upgrade button starts the upgrade for coins.
+        [Fact]
+        public void ArsenalCardShowsAbilityAndUpgradesIt()
+        {
+            PlayerPrefs.SetString("Arsenal/BuildingLevel", "1");
+            UnbuiltVault(500, DataTests.Arsenal());
+            var root = BaseUi();
+            UpgradeUi(root);
+            var buttons = Screen<MilitaryBaseActionButtonsScreen>(root);
+            var building = Building<MilitaryBaseBuildingArsenal>();
+            root.SetActive(true);
+            building.gameObject.SetActive(true);
+            EngineLoop.RunFrames(2);
+            buttons.OpenScreen();
+            EngineLoop.RunFrames(30);
+            // The screen joins the running UI whole, so its parts start before it first opens (as the scene orders the UI root's start last).
+            var holder = new GameObject("holder", typeof(RectTransform));
+            holder.SetActive(false);
+            var screen = Screen<BuildingScreenArsenal>(holder, "building_name:Text", "building_info_button:Button", "close_screen_button:Button", "building_level_label:Text",
+                "building_image_gui:BuildingImageGui", "building_level_up_button:Button", "commander_ability_indicator_parent:RectTransform", "upgrade_commander_ability_gui_data:RectTransform",
+                "upgrade_cost_currency_gui:RectTransform", "upgrade_duration_indicator_parent:RectTransform", "upgrade_in_progress_indicator_parent:RectTransform", "ability_property_indicator:RectTransform");
+            Set(screen, "_BuildingNameTextComponentID", "building_name");
+            string[] card = { "animator:Animator", "name_label:Text", "icon_image:Image", "level_label:Text" };
+            Part<CommanderAbilityGuiData>(Find(screen.gameObject, "upgrade_commander_ability_gui_data").gameObject, card);
+            var coins = Child(Find(screen.gameObject, "upgrade_cost_currency_gui").gameObject, "coins_value_indicator", typeof(RectTransform));
+            Part<IntegerValueIndicatorWithStatusAndIconUI>(coins, "animator:Animator", "value_label:Text", "icon:RectTransform");
+            Find(screen.gameObject, "upgrade_cost_currency_gui").gameObject.AddComponent<CurrencyValuesGUI>();
+            Part<CommanderAbilityPropertyStatusIndicator>(Find(screen.gameObject, "ability_property_indicator").gameObject, "property_value_label:Text", "property_value_change_label:Text", "property_value_progress_image:Image");
+            Part<CommanderAbilityGuiDataExtendedWithUpgradeButton>(screen.gameObject, card.Concat(new[] { "next_level_label:Text", "description_label:Text", "upgrade_button:Button", "upgrade_duration_text:Text" }).ToArray());
+            var indicators = screen.gameObject.AddComponent<CommanderAbilitiesIndicators>();
+            Set(indicators, "_IndicatorPrefab", Prefab(card.Concat(new[] { "button:Button" }).ToArray(), typeof(CommanderAbilityIndicator)).GetComponent<CommanderAbilityIndicator>());
+            Set(indicators, "_EmptyIndicatorPrefab", EmplacementTests.Prefab("empty_slot").transform);
+            screen.transform.SetParent(root.transform, false);
+            EngineLoop.RunFrames(2);
+
+            screen.OpenScreen();
+            EngineLoop.RunFrames(30);
+            CommanderAbilityDataHandler ability = GameData.Get().ArsenalBuildingDataHandler.GetCommanderAbilityHandler(0);
+            Assert.Equal(6, Find(screen.gameObject, "commander_ability_indicator_parent").childCount);
+            Assert.Equal("1", Find(screen.gameObject, "upgrade_commander_ability_gui_data/level_label").GetComponent<Text>().text);
+            Assert.Equal("2", Find(screen.gameObject, "next_level_label").GetComponent<Text>().text);
+            Assert.Equal("100", coins.transform.Find("value_label").GetComponent<Text>().text);
+
+            Find(screen.gameObject, "upgrade_button").GetComponent<Button>().onClick.Invoke();
+            Assert.True(ability.IsUpgrading());
+            Assert.Equal(400, GameData.Get().PlayerDataHandler.Coins);
+        }
     }
 }
