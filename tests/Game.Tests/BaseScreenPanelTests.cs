@@ -320,5 +320,28 @@ namespace Game.Tests
             Assert.True(ability.IsUpgrading());
             Assert.Equal(400, GameData.Get().PlayerDataHandler.Coins);
         }
+    
+
+        // A36: a building's slots still locked show one indicator per slot a later level brings; a slot's info button
+        // explains the building level it needs.
+        [Fact]
+        public void LockedSlotExplainsBuildingLevelNeeded()
+        {
+            Data(1);
+            var root = BaseUi();
+            var parent = Child(Screen<BuildingScreenWorkshop>(root).gameObject, "slots_parent", typeof(RectTransform));
+            root.SetActive(true);
+            EngineLoop.RunFrames(2);
+            var slots = new PromotedLevelUpSlotIndicatorList();
+            Set(slots, "_PromotedLevelUpSlotIndicatorPrefab", Prefab(new[] { "animator:Animator", "level_label:Text", "unlock_info_button:Button", "purchase_slot_button:Button",
+                "purchase_slot_cost_hc_label:Text", "purchase_slot_parent:RectTransform" }, typeof(PromotedLevelUpSlotIndicator)).GetComponent<PromotedLevelUpSlotIndicator>());
+
+            slots.Configure(1, 3, level => level, parent.transform, 0, "Hospital");
+
+            Assert.Equal(new[] { "2", "3" }, parent.GetComponentsInChildren<PromotedLevelUpSlotIndicator>(true).Select(i => i.transform.Find("level_label").GetComponent<Text>().text).ToArray());
+            parent.transform.GetChild(0).Find("unlock_info_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.Equal(Localisation.Get().GetString("BUILDING_LEVEL_REQUIRED_FOR_SLOR", "Hospital", 2), Find(root, "SimpleMessagePopup/message_text").GetComponent<Text>().text);
+        }
     }
 }
