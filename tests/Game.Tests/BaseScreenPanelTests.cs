@@ -343,5 +343,43 @@ namespace Game.Tests
             EngineLoop.RunFrames(1);
             Assert.Equal(Localisation.Get().GetString("BUILDING_LEVEL_REQUIRED_FOR_SLOR", "Hospital", 2), Find(root, "SimpleMessagePopup/message_text").GetComponent<Text>().text);
         }
+    
+
+        // B36: the scrapyard's screen shows its free scouts; a scout-mission card there shows the mission's name, duration
+        // and the scouts it needs.
+        [Fact]
+        public void ScoutMissionCardShowsMission()
+        {
+            var scrapyard = ScriptableObject.CreateInstance<ScrapyardBuildingDataHandler>();
+            Set(scrapyard, "_BuildingLevelData", new System.Collections.Generic.List<ScrapyardBuildingDataHandler.BuildingLevelData> { new ScrapyardBuildingDataHandler.BuildingLevelData { _RequiredCommanderLevel = 1, _AvailableScoutsCount = 2 } });
+            UnbuiltVault(0, scrapyard);
+            var root = BaseUi();
+            UpgradeUi(root);
+            GameSaveController.Get().SetInt(scrapyard.BuildingLevelSaveKey, 1);
+            typeof(BuildingDataHandlerBase).GetMethod("InitializeBuildingLevel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(scrapyard, null);
+            var buttons = Screen<MilitaryBaseActionButtonsScreen>(root);
+            var screen = Screen<BuildingScreenScrapyard>(root, "building_name:Text", "building_info_button:Button", "close_screen_button:Button", "building_level_label:Text",
+                "building_image_gui:BuildingImageGui", "building_level_up_button:Button", "capacity_value_label:Text", "mission_card:RectTransform");
+            Set(screen, "_BuildingNameTextComponentID", "building_name");
+            screen.gameObject.AddComponent<ScreenRequiredComponentsWithID>();
+            screen.gameObject.AddComponent<UpdateBlock>();
+            var card = Part<ScrapyardScoutMissionDataGui>(Find(screen.gameObject, "mission_card").gameObject, "mission_indicator_animator:Animator", "mission_name_label:Text",
+                "mission_description_label:Text", "mission_duration_value_label:Text", "mission_required_scouts:Text");
+            var building = Building<MilitaryBaseBuildingScrapyard>();
+            root.SetActive(true);
+            building.gameObject.SetActive(true);
+            EngineLoop.RunFrames(2);
+            buttons.OpenScreen();
+            EngineLoop.RunFrames(30);
+
+            screen.OpenScreen();
+            EngineLoop.RunFrames(30);
+            card.SetData(new ScrapyardBuildingDataHandler.ScoutMissionData { _MissionNameLocKey = "SOLDIER_STATUS_ELITE", _MissionDuration = 90, _RequiredScoutsCount = 3 });
+
+            Assert.Equal(Localisation.Get().GetString("SCRAPYARD_BUILDING_CAPACITY_VALUE", 2, 2), Find(screen.gameObject, "capacity_value_label").GetComponent<Text>().text);
+            Assert.Equal(Localisation.Get().GetString("SOLDIER_STATUS_ELITE"), Find(card.gameObject, "mission_name_label").GetComponent<Text>().text);
+            Assert.Equal(TimeUtils.FormatStaticTime(90 * 60), Find(card.gameObject, "mission_duration_value_label").GetComponent<Text>().text);
+            Assert.Equal("3", Find(card.gameObject, "mission_required_scouts").GetComponent<Text>().text);
+        }
     }
 }
