@@ -7,7 +7,7 @@ namespace Game.Tests
 {
     public class AbilityTests : EngineTest
     {
-        static T Ability<T>(Team team, bool cover) where T : SpecialAbilityBase
+        internal static T Ability<T>(Team team, bool cover) where T : SpecialAbilityBase
         {
             var ability = ScriptableObject.CreateInstance<T>();
             Set(ability, "_TargetTeam", team);
@@ -16,7 +16,7 @@ namespace Game.Tests
             return ability;
         }
 
-        static Soldier Engineer(SpecialAbilityBase ability)
+        internal static Soldier Engineer(SpecialAbilityBase ability)
         {
             Soldier engineer = Spawn<RiflemanBrain>(Team.Friendly, 0, 1, GameData.Get().RiflemanDataHandler, ability);
             EngineLoop.RunFrames(5);

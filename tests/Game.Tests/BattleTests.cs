@@ -1,6 +1,7 @@
 using System.Reflection;
 using Newtonsoft.Json;
 using Our;
+using Quanolix.Utility;
 using UnityEngine;
 using Xunit;
 
@@ -58,6 +59,13 @@ namespace Game.Tests
             save.SetActive(false);
             Set(typeof(GameSaveController), "_Instance", save.AddComponent<GameSaveController>());
             Set(GameSaveController.Get(), "_CurrentGameSave", save.AddComponent<DefaultGameSaveClient>());
+
+            // What the boot kept with DontDestroyOnLoad: the app, its cloud front, the ads and the cloud game controller.
+            var boot = new GameObject("boot", typeof(ThreadingHelper));
+            boot.AddComponent<App>();
+            boot.AddComponent<Cloud>();
+            boot.AddComponent<AdsManager>();
+            boot.AddComponent<CloudGameController>();
 
             var scene = new GameObject("combat");
             scene.AddComponent<ActionCentral>();

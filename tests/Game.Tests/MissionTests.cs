@@ -1,4 +1,5 @@
 using Our;
+using Our.UI;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.BattleTests;
@@ -53,9 +54,6 @@ namespace Game.Tests
         public void CrossingTheFinishLineWinsTheMission()
         {
             Our.Grid grid = Battle();
-            var cloud = new GameObject("cloud");
-            cloud.SetActive(false);
-            Set(typeof(CloudGameController), "_Instance", cloud.AddComponent<CloudGameController>());
             var objective = new GameObject("finish line") { tag = "Objective" }.AddComponent<FinishLineObjective>();
             objective.transform.position = new Vector3(-2.5f, 0f, 0f);
             objective._ForTeam = Team.Friendly;
@@ -72,6 +70,57 @@ namespace Game.Tests
             Assert.Equal(EndGameResult.EndGameState.PlayerWon, CombatSceneController.Get().CurrentEndGameResult.EndState);
             Assert.Equal(90f, soldier.Health.Value, 3);
             Assert.True(EngineLoop.RunUntil(() => InState(soldier, "Win"), 10));
+        }
+
+        // A19: the battle scene starts with the camera's flythrough, whose end starts the mission (no selection screen):
+        // command points full, cloud-save writes paused; spent points replenish; the last soldier lost, with none left
+        // to deploy, the mission ends as lost, and two seconds later the gameplay screen gives way to the result screen.
+        [Fact]
+        public void MissionRunsFromFlythroughToResultScreen()
+        {
+            Battle();
+            var headquarters = ScriptableObject.CreateInstance<HeadquartersBuildingDataHandler>();
+            headquarters._BuildingLevelData.Add(new HeadquartersBuildingDataHandler.BuildingLevelData { _CommandPoints = 10 });
+            typeof(HeadquartersBuildingDataHandler).GetMethod("UpdateLevelBasedValues", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(headquarters, null);
+            Set(GameData.Get(), "_HeadquartersBuildingDataHandler", headquarters);
+            Set(GameData.Get(), "_PlayerDataHandler", ScriptableObject.CreateInstance<PlayerDataHandler>());
+            Set(GameSaveController.Get(), "_SaveTimer", System.Activator.CreateInstance(typeof(GameSaveController).GetNestedType("SaveTimer", System.Reflection.BindingFlags.NonPublic), new object[] { null }));
+            var camera = new GameObject("combat camera", typeof(Camera));
+            camera.SetActive(false);
+            Set(typeof(CombatCameraController), "_Instance", camera.AddComponent<CombatCameraController>());
+            Soldier soldier = Spawn(Team.Friendly, 1, 1);
+            UIRoot root = ScreenTests.BuildRoot();
+            var gameplay = ScreenTests.AddScreen<GameplayScreen>(root, new string[0]);
+            var result = ScreenTests.AddScreen<ResultScreen>(root, ResultScreenIds());
+            typeof(MissionController).GetProperty("CurrentMissionData").SetValue(MissionController.Get(), new MissionConfiguration());
+            EngineLoop.RunFrames(2);
+            gameplay.OpenScreen();
+            CombatSceneController scene = CombatSceneController.Get();
+            Assert.Equal(CombatSceneController.MissionState.Running, scene.CurrentMissionState);
+            Assert.Equal(10f, scene.CurrentCommandPoints, 3);
+            Assert.False((bool)typeof(GameSaveController).GetField("_WriteToCloudEnabled", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(GameSaveController.Get()));
+
+            scene.DecreaseCommandPoints(4);
+            EngineLoop.RunFrames(240);
+            Assert.Equal(7f, scene.CurrentCommandPoints, 1);
+
+            soldier.TakeDamage(500f);
+            Assert.True(EngineLoop.RunUntil(() => scene.CurrentMissionState == CombatSceneController.MissionState.Finished, 600));
+            Assert.Equal(EndGameResult.EndGameState.PlayerLost, scene.CurrentEndGameResult.EndState);
+            EngineLoop.RunFrames(60);
+            Assert.False(result.IsOpenedOrOpening);
+            EngineLoop.RunFrames(90);
+            Assert.True(result.IsOpenedOrOpening);
+            Assert.False(gameplay.IsOpenedOrOpening);
+        }
+
+        static string[] ResultScreenIds()
+        {
+            var ids = new System.Collections.Generic.List<string> { "animator:Animator" };
+            foreach (string id in new[] { "restart_button", "next_button", "double_reward_button", "fast_forward_button" }) ids.Add(id + ":Button");
+            foreach (string id in new[] { "mission_duration_label", "deployed_injured_soldiers_label", "soft_currency_gain_label", "resources_gain_label", "looted_percets_label", "victory_points_gain_label", "first_objective_text", "second_objective_text" }) ids.Add(id + ":Text");
+            foreach (string id in new[] { "primary_objective_animator", "secondary_objective_animator", "first_star_animator", "second_star_animator", "third_star_animator" }) ids.Add(id + ":Animator");
+            return ids.ToArray();
         }
     }
 }
