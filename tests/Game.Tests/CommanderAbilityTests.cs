@@ -68,6 +68,22 @@ namespace Game.Tests
             Assert.Equal(100f, away.Health.Value, 3);
         }
 
+        // C16: a barrage still running when its scene goes (the mission left) no longer counts as running, so it can't keep
+        // the next mission from being lost.
+        [Fact]
+        public void AbilityGoneWithItsSceneStopsCountingAsRunning()
+        {
+            Our.Grid grid = Battle();
+            CommanderData();
+            GameObject barrage = Object.Instantiate(Ability<CommanderAbilityExplosiveBarrage>());
+            barrage.GetComponent<CommanderSpecialAbilityBase>().Execute(Cells(grid, 1, 1));
+            Assert.True(CommanderSpecialAbilityBase.IsAnyAbilityRunning);
+
+            Object.Destroy(barrage);
+            EngineLoop.Step();
+            Assert.False(CommanderSpecialAbilityBase.IsAnyAbilityRunning);
+        }
+
         // C17: field repairs, placed on a cell, mend every cover in its range; a cover beyond it stays as it was.
         [Fact]
         public void FieldRepairsMendTheCoversInRange()

@@ -84,6 +84,11 @@ namespace Our
 			Destroy(this);
 		}
 
+		private void OnDestroy()
+		{
+			_RunningAbilities.Remove(this);
+		}
+
 		public void CalcGridRange(out GridCell centerCell, out int startIndexX, out int endIndexX, out int startIndexY, out int endIndexY)
 		{
 			int rangeX = this.CommanderAbilityDataHandler.CurrentAbilityProperties._AbilityRangeX;
