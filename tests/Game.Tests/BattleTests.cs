@@ -1,6 +1,7 @@
 using System.Reflection;
 using Newtonsoft.Json;
 using Our;
+using Quanolix.Utility;
 using UnityEngine;
 using Xunit;
 
@@ -58,6 +59,13 @@ namespace Game.Tests
             if (Quanolix.Utility.App.Get() == null) Create<Quanolix.Utility.App>();
             Create<GameSaveController>();
             typeof(GameData).GetMethod("InitSelf", Any).Invoke(data, null);
+
+            // What the boot kept with DontDestroyOnLoad: the app, its cloud front, the ads and the cloud game controller.
+            var boot = new GameObject("boot", typeof(ThreadingHelper));
+            boot.AddComponent<App>();
+            boot.AddComponent<Cloud>();
+            boot.AddComponent<AdsManager>();
+            boot.AddComponent<CloudGameController>();
 
             var scene = new GameObject("combat");
             scene.AddComponent<ActionCentral>();
