@@ -227,12 +227,21 @@ namespace Game.Tests
             Assert.Equal(Localisation.Get().GetString("HEALTH"), Find(popup.gameObject, "data_component/header_label").GetComponent<Text>().text);
         }
     
+        // The indicator a unit is dragged by (its animator and spring), on a building screen.
+        static void DragIndicator(GameObject screen)
+        {
+            var drag = Child(screen, "unit_info_drag_indicator", typeof(RectTransform));
+            Child(drag, "drag_indicator_animator", typeof(Animator));
+            Child(drag, "drag_spring_transform_transition", typeof(RectTransform), typeof(SpringTransformTransition));
+            drag.AddComponent<UnitCreationStartByDragIndicator>();
+        }
+
         // The hospital's screen with its unit list (an indicator per soldier type, made from its prefab) and the drag indicator, on the base UI.
         static BuildingScreenHospital HospitalScreen(GameObject root)
         {
             var screen = Screen<BuildingScreenHospital>(root, "building_info_button:Button", "close_screen_button:Button", "building_level_label:Text", "building_image_gui:BuildingImageGui",
-                "building_level_up_button:Button", "unit_info_indicator_parent:RectTransform", "drag_indicator_animator:Animator", "drag_spring_transform_transition:SpringTransformTransition");
-            Child(screen.gameObject, "unit_info_drag_indicator", typeof(RectTransform)).AddComponent<UnitCreationStartByDragIndicator>();
+                "building_level_up_button:Button", "unit_info_indicator_parent:RectTransform");
+            DragIndicator(screen.gameObject);
             var holder = new GameObject("prefabs");
             holder.SetActive(false);
             var prefab = Child(holder, "unit_info", typeof(RectTransform));
@@ -442,6 +451,332 @@ namespace Game.Tests
             screen.OpenScreen();
             EngineLoop.RunFrames(30);
             Assert.Equal("2", Find(screen.gameObject, "capacity_text").GetComponent<Text>().text);
+        }
+
+        static readonly string[] BuildingScreenIds = { "building_info_button:Button", "close_screen_button:Button", "building_level_label:Text", "building_image_gui:BuildingImageGui", "building_level_up_button:Button" };
+
+        // A child of the given type ("name:Type"), as a prefab holds it.
+        static GameObject Part(GameObject parent, string id)
+        {
+            string[] parts = id.Split(':');
+            Type type = Type.GetType("UnityEngine.UI." + parts[1] + ", UnityEngine") ?? Type.GetType("UnityEngine." + parts[1] + ", UnityEngine") ?? typeof(UIRoot).Assembly.GetTypes().First(t => t.Name == parts[1]);
+            return type == typeof(RectTransform) ? Child(parent, parts[0], type) : Child(parent, parts[0], typeof(RectTransform), type);
+        }
+
+        // A prefab with the given parts, kept out of the scene under an inactive holder.
+        static GameObject Prefab(string name, params string[] parts)
+        {
+            var holder = new GameObject("prefabs");
+            holder.SetActive(false);
+            var prefab = Child(holder, name, typeof(RectTransform));
+            foreach (string part in parts) Part(prefab, part);
+            return prefab;
+        }
+
+        // The base UI on the cover factory's data (two slots; 1x1 covers, capacity 3, 600 s for 100 coins; 500 coins, 50 HC).
+        static GameObject CoverUi()
+        {
+            DataTests.CoverFactory();
+            var root = BaseUi();
+            UpgradeUi(root);
+            Screen<MilitaryBaseActionButtonsScreen>(root);
+            return root;
+        }
+
+        // Starts the scene: the base's buttons, then the given screens open.
+        static void Open(GameObject root, params BaseUnityUIScreen[] screens)
+        {
+            root.SetActive(true);
+            EngineLoop.RunFrames(2);
+            root.GetComponentInChildren<MilitaryBaseActionButtonsScreen>(true).OpenScreen();
+            EngineLoop.RunFrames(30);
+            foreach (BaseUnityUIScreen screen in screens) screen.OpenScreen();
+            EngineLoop.RunFrames(30);
+        }
+
+        static readonly string[] CoverParts = { "cover_animator:Animator", "cover_image:Image", "cover_name:Text", "cover_button:PressureButton", "created_covers_status:Text" };
+
+        // The cover factory's screen as its prefab holds it: a row per cover type and a slot per cover in production (both from prefabs), the drag indicator.
+        static BuildingScreenCover CoverFactoryScreen(GameObject root, params string[] parts)
+        {
+            var screen = Screen<BuildingScreenCover>(root, BuildingScreenIds.Concat(new[] { "capacity_text:Text", "unit_info_indicator_parent:RectTransform", "unit_creation_slot_parent:RectTransform" }).Concat(parts).ToArray());
+            DragIndicator(screen.gameObject);
+            screen.gameObject.AddComponent<UnitCreationStartByDragIndicatorParent>();
+            var row = Prefab("unit_info", CoverParts.Append("unit_creation_start_by_drag:UnitCreationStartByDrag").ToArray());
+            Set(screen.gameObject.AddComponent<BuildingScreenCoverUnitInfo>(), "_UnitInfoIndicatorPrefab", row.AddComponent<BuildingScreenCoverUnitInfoIndicator>());
+            var slot = Prefab("build_slot", CoverParts.Concat(new[] { "building_timer_label:Text", "cancel_build_button:Button", "enable_when_creating_cover:RectTransform",
+                "enable_when_not_creating_cover:RectTransform", "building_progress_image:Image", "inversed_building_progress_image:Image" }).ToArray());
+            slot.AddComponent<DynamicScreenComponent>();
+            Set(screen.gameObject.AddComponent<BuildingScreenCoverBuildCoversIndicatorManager>(), "_BuildCoverIndicatorPrefab", slot.AddComponent<BuildingScreenCoverBuildCoverIndicator>());
+            return screen;
+        }
+
+        // The status bar with the hard currency and both soft currencies, and the settings and intelligence screens it checks; returns its coins label.
+        static Text StatusBar(GameObject root)
+        {
+            MetaScreenTests.Settings(root.GetComponent<UIRoot>());
+            ScreenTests.AddScreen<IntelligenceScreen>(root.GetComponent<UIRoot>(), new string[0]);
+            var bar = MetaScreenTests.StatusBar(root.GetComponent<UIRoot>(), out _, out Text coins);
+            MetaScreenTests.CurrencyIndicator<PlayerStatusBarSoftCurrencyIndicatorBase>(bar.transform, "soft_currency_indicator", i => Set(i, "_SoftCurrencyType", SoftCurrencyType.Resources));
+            return coins;
+        }
+
+        // The gained-currency screen with an indicator prefab (animator, scale and flight transitions) for each currency, three of each at most.
+        static GainedCurrencyAnimScreen CurrencyAnim(GameObject root)
+        {
+            var screen = Screen<GainedCurrencyAnimScreen>(root, "indicators_parent:RectTransform");
+            var indicator = Prefab("currency_indicator", "animator:Animator", "scale_transition:ScaleTransition", "position_transition:CombinedRectScreenTransition").AddComponent<GainedCurrencyAnimIndicator>();
+            FieldInfo hc = typeof(GainedCurrencyAnimScreen).GetField("_HardCurrencyIndicatorsHandler", BindingFlags.Instance | BindingFlags.NonPublic);
+            var handlers = Array.CreateInstance(hc.FieldType, SoftCurrency.Count + 2);
+            for (int i = 0; i < handlers.Length; i++)
+            {
+                object handler = Activator.CreateInstance(hc.FieldType);
+                Set(handler, "_IndicatorPrefab", indicator);
+                Set(handler, "_MaxIndicators", 3);
+                handlers.SetValue(handler, i);
+            }
+            hc.SetValue(screen, handlers.GetValue(0));
+            Set(screen, "_ExperienceIndicatorsHandler", handlers.GetValue(1));
+            var soft = Array.CreateInstance(hc.FieldType, SoftCurrency.Count);
+            Array.Copy(handlers, 2, soft, 0, SoftCurrency.Count);
+            Set(typeof(GainedCurrencyAnimScreen).GetField("_SoftCurrencyIndicatorsHandler", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen), "_Data", soft);
+            return screen;
+        }
+
+        // The flying currency lands: each indicator's animation ends.
+        static void Land(GainedCurrencyAnimScreen screen)
+        {
+            foreach (var indicator in screen.GetComponentsInChildren<GainedCurrencyAnimIndicator>()) indicator.Animator_FinishAnimation();
+            EngineLoop.RunFrames(30);
+        }
+
+        // A34: the 1x1 cover screen shows how many covers its building holds; its factory button closes it and opens the cover factory.
+        [Fact]
+        public void CoverScreenShowsCapacityAndOpensFactory()
+        {
+            var root = CoverUi();
+            var factory = Screen<BuildingScreenCover>(root, BuildingScreenIds.Append("capacity_text:Text").ToArray());
+            var screen = Screen<BuildingScreenCover1x1>(root, BuildingScreenIds.Concat(new[] { "capacity_text:Text", "cover_factory_button:Button", "unit_name_text:Text", "unit_image:Image" }).ToArray());
+            Open(root, screen);
+            Assert.Equal("3", Find(screen.gameObject, "capacity_text").GetComponent<Text>().text);
+
+            Find(screen.gameObject, "cover_factory_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(30);
+            Assert.True(factory.IsOpenedOrOpening);
+            Assert.False(screen.IsOpenedOrOpening);
+        }
+
+        // A34: a cover in production shows in its factory slot with its time left; cancelled there, half its coins come back, flying to the status bar,
+        // which shows them once they land.
+        [Fact]
+        public void CoverSlotCancelRefundsCoinsAnimated()
+        {
+            var root = CoverUi();
+            var screen = CoverFactoryScreen(root);
+            Text coins = StatusBar(root);
+            var anim = CurrencyAnim(root);
+            Open(root, screen, root.GetComponentInChildren<PlayerStatusBarScreen>(true));
+            GameData data = GameData.Get();
+            data.CoverBuildingDataHandler.CreateCover(data.Cover1x1DataHandler);
+            EngineLoop.RunFrames(1);
+            Transform slot = Find(screen.gameObject, "unit_creation_slot_parent").GetChild(0);
+            Assert.True(slot.Find("enable_when_creating_cover").gameObject.activeSelf);
+            Assert.Equal("10:00", slot.Find("building_timer_label").GetComponent<Text>().text);
+
+            slot.Find("cancel_build_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.False(data.CoverBuildingDataHandler.IsCreatingCover(0));
+            Assert.Equal(450, data.PlayerDataHandler.Coins);
+            Assert.True(anim.IsOpenedOrOpening);
+            Assert.Equal("400", coins.text);
+            Land(anim);
+            Assert.Equal("450", coins.text);
+            Assert.False(anim.IsOpenedOrOpening);
+        }
+
+        // B11: a tap on the 1x1 covers starts one, for its coins, and the capacity gauge shows one slot of two free; a long press fills the free slots.
+        [Fact]
+        public void CoverTapBuildsOneAndLongPressBuildsAll()
+        {
+            var root = CoverUi();
+            var screen = CoverFactoryScreen(root);
+            var gauge = Part(screen.gameObject, "capacity_gauge:RectTransform");
+            foreach (string id in new[] { "capacity_animator:Animator", "capacity_text:Text", "max_capacity_text:Text", "capacity_indicator_progress_image:Image" }) Part(gauge, id);
+            gauge.AddComponent<BuildingScreenCoverCapacityIndicator>();
+            Open(root, screen);
+            GameData data = GameData.Get();
+            var button = Find(screen.gameObject, "unit_info_indicator_parent/Cover1x1/cover_button").GetComponent<PressureButton>();
+
+            button.onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.Equal(1, data.CoverBuildingDataHandler.CalculateCurrentlyCreatedCoversCount());
+            Assert.Equal(400, data.PlayerDataHandler.Coins);
+            Assert.Equal(("1", "2"), (Find(gauge, "capacity_text").GetComponent<Text>().text, Find(gauge, "max_capacity_text").GetComponent<Text>().text));
+
+            button._OnBeginPressureTouch.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.Equal(2, data.CoverBuildingDataHandler.CalculateCurrentlyCreatedCoversCount());
+            Assert.Equal("0", Find(gauge, "capacity_text").GetComponent<Text>().text);
+        }
+
+        // The 1x1 cover screen with its status panel (health, armor, CP, stock, free capacity, elite status).
+        static BuildingScreenCover1x1 CoverStatusScreen(GameObject root)
+        {
+            var screen = Screen<BuildingScreenCover1x1>(root, BuildingScreenIds.Concat(new[] { "capacity_text:Text", "cover_factory_button:Button", "cover_status_animator:Animator",
+                "cover_health_value_label:Text", "cover_damage_reduction_value_label:Text", "cover_command_points_value_text:Text", "covers_in_stock_count_value_label:Text", "status_label:Text",
+                "free_capacity_text:Text", "purchase_elite_status_button:Button", "open_cover_institute_screen_button:Button" }).ToArray());
+            Set(screen.gameObject.AddComponent<CoverCurrentStatusUI>(), "_BuildingScreenData", ScriptableObject.CreateInstance<BuildingScreenData>());
+            return screen;
+        }
+
+        // B10: the 1x1 cover screen's status shows the stock and free capacity; the elite status (open with the covers' first skill, from level 1)
+        // is bought for hard currency, and its institute button opens the cover factory.
+        [Fact]
+        public void CoverStatusBuysEliteStatusAndOpensInstitute()
+        {
+            var root = CoverUi();
+            var factory = Screen<BuildingScreenCover>(root, BuildingScreenIds.Append("capacity_text:Text").ToArray());
+            var screen = CoverStatusScreen(root);
+            var cover = GameData.Get().Cover1x1DataHandler;
+            ((List<CoverSkillDataHandlerBase>)typeof(CoverDataHandlerBase).GetField("_CoverSkillList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(cover)).Add(new CoverSkillDataHandlerBase { _MinLevelToUnlock = 1 });
+            typeof(CoverDataHandlerBase).GetMethod("InitializeSkillTree", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(cover, null);
+            // The base scene's root prepares its screens (the boot's purchase box root is not the scene's).
+            typeof(UIRoot).GetField("_Instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            Open(root, screen);
+            Assert.Equal(("0", "3", "Standard"), (Find(screen.gameObject, "covers_in_stock_count_value_label").GetComponent<Text>().text,
+                Find(screen.gameObject, "free_capacity_text").GetComponent<Text>().text, Find(screen.gameObject, "status_label").GetComponent<Text>().text));
+
+            Find(screen.gameObject, "purchase_elite_status_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(30);
+            Assert.True(GameData.Get().Cover1x1DataHandler.SkillTree.EliteStatusUnlocked);
+            Assert.Equal("Elite", Find(screen.gameObject, "status_label").GetComponent<Text>().text);
+
+            Find(screen.gameObject, "open_cover_institute_screen_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(30);
+            Assert.True(factory.IsOpenedOrOpening);
+            Assert.False(screen.IsOpenedOrOpening);
+        }
+
+        static readonly string[] CreateAllParts = { "instant_create_all_hc_label:Text", "speed_up_creating_hc_label:Text", "boost_button_text:Text", "remaining_boost_text_1:Text",
+            "remaining_boost_text_2:Text", "boost_description_text:Text", "instant_create_all_hc_button:Button", "instant_create_all_by_watching_ads_button:Button", "speed_up_creating_hc_button:Button",
+            "speed_up_creating_by_watching_ads_button:Button", "boost_button:Button", "enable_on_instant_create_cover_mode:RectTransform", "enable_on_speed_up_cover_creating_mode:RectTransform",
+            "enable_on_boost_active:RectTransform", "enable_on_boost_inactive:RectTransform", "boost_remaining_time_indicator_image:Image" };
+
+        // C9: the HUD's free-capacity badge shows while covers can be built and opens the factory; its create-all panel prices finishing the covers
+        // in production, and bought after the purchase box they are in stock.
+        [Fact]
+        public void CoverFactoryFinishesAllCoversForHardCurrency()
+        {
+            var root = CoverUi();
+            var screen = CoverFactoryScreen(root, CreateAllParts);
+            screen.gameObject.AddComponent<BuildingScreenCoverCreateAllGui>();
+            var badge = new GameObject("cover_badge");
+            Child(badge, "free_cover_capacity_indicator");
+            var indicator = badge.AddComponent<CoverInstituteFreeCoverCapacityIndicator>();
+            Open(root);
+            Assert.True(Find(badge, "free_cover_capacity_indicator").gameObject.activeSelf);
+            indicator.OnClickedOnIndicator();
+            EngineLoop.RunFrames(30);
+            Assert.True(screen.IsOpenedOrOpening);
+
+            GameData data = GameData.Get();
+            data.CoverBuildingDataHandler.CreateAllCovers(data.Cover1x1DataHandler);
+            EngineLoop.RunFrames(1);
+            int cost = data.CoverBuildingDataHandler.CalculateInstantCreateAllCoversCostHC();
+            Assert.True(cost > 0);
+            Assert.Equal(cost.ToString(), Find(screen.gameObject, "instant_create_all_hc_label").GetComponent<Text>().text);
+            Find(screen.gameObject, "instant_create_all_hc_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(30);
+            DataTests.ConfirmPurchase();
+            Assert.Equal(2, data.Cover1x1DataHandler.GetCreatedCoversCount());
+            Assert.Equal(50 - cost, data.PlayerDataHandler.HardCurrency);
+        }
+
+        // C9: create-all with no cover in production is refused with a warning; nothing is spent.
+        [Fact]
+        public void CoverCreateAllWithNothingInProductionWarns()
+        {
+            var root = CoverUi();
+            var screen = CoverFactoryScreen(root, CreateAllParts);
+            screen.gameObject.AddComponent<BuildingScreenCoverCreateAllGui>();
+            Open(root, screen);
+
+            Find(screen.gameObject, "instant_create_all_hc_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(30);
+            Assert.True(SimpleMessagePopup.Get().IsOpenedOrOpening);
+            Assert.False(GamePurchaseMessageBoxScreen.Get().IsOpenedOrOpening);
+            Assert.Equal(50, GameData.Get().PlayerDataHandler.HardCurrency);
+        }
+
+        // D29: the progress bar over the cover factory shows while a cover is built, with its time left, and hides once it is done.
+        [Fact]
+        public void CoverFactoryProgressBarShowsWhileBuilding()
+        {
+            GameData data = DataTests.CoverFactory();
+            var root = UiRoot();
+            var hud = Screen<HUDScreen>(root);
+            new GameObject("camera", typeof(Camera)).tag = "MainCamera";
+            var bar = new GameObject("special_bar", typeof(RectTransform));
+            var barRoot = Child(bar, "special_bar_root", typeof(RectTransform));
+            Part(Part(barRoot, "bar_special:ProgressBarHUDComponent"), "progress_image:Image");
+            Part(barRoot, "time_remaining_special:Text");
+            Part(barRoot, "special_icon:Image");
+            var building = new GameObject("cover_factory");
+            building.SetActive(false);
+            var anchor = Child(building, "progress_bar_anchor");
+            Set(anchor.AddComponent<HUDWorldSpaceAnchor>(), "_UIPrefab", bar);
+            anchor.AddComponent<HUDBuildingSpecialProgressBarCover>();
+            root.SetActive(true);
+            EngineLoop.RunFrames(1);
+            hud.OpenScreen();
+            building.SetActive(true);
+            EngineLoop.RunFrames(2);
+            GameObject shown = anchor.GetComponent<HUDWorldSpaceAnchor>().UIPrefabInstance;
+            Assert.False(shown.transform.Find("special_bar_root").gameObject.activeSelf);
+
+            data.CoverBuildingDataHandler.CreateCover(data.Cover1x1DataHandler);
+            EngineLoop.RunFrames(1);
+            Assert.True(shown.transform.Find("special_bar_root").gameObject.activeSelf);
+            Assert.Equal("9:59", shown.transform.Find("special_bar_root/time_remaining_special").GetComponent<Text>().text);
+
+            data.CoverBuildingDataHandler.InstantlyFinishCoverCreation(0);
+            DataTests.ConfirmPurchase();
+            Assert.False(shown.transform.Find("special_bar_root").gameObject.activeSelf);
+        }
+
+        // D33: a hospital bed shows the soldier healing with its time left; a tap on it cancels the healing, half the coins coming back,
+        // flying to the status bar, which shows them once they land.
+        [Fact]
+        public void HospitalBedCancelRefundsCoinsAnimated()
+        {
+            GameData data = DataTests.Boot(500, 50, DataTests.Hospital());
+            DataTests.SoundManager();
+            data.RiflemanDataHandler.Debug_InjureSoldiers(1);
+            var root = BaseUi();
+            UpgradeUi(root);
+            Screen<MilitaryBaseActionButtonsScreen>(root);
+            var screen = HospitalScreen(root);
+            Part(screen.gameObject, "unit_creation_slot_parent:RectTransform");
+            var bed = Prefab("bed", "soldier_animator:Animator", "soldier_name_label:Text", "soldier_icon:Image", "soldier_button:Button", "remaining_time_label:Text", "instant_heal_button:Button",
+                "activate_when_healed:RectTransform", "deactivate_when_healed:RectTransform", "healing_progress_image:Image", "inversed_healing_progress_image:Image");
+            Set(screen.gameObject.AddComponent<BuildingScreenHospitalHealedSoldiers>(), "_HealedSoldierIndicatorPrefab", bed.AddComponent<BuildingScreenHospitalHealedSoldierIndicator>());
+            Text coins = StatusBar(root);
+            var anim = CurrencyAnim(root);
+            Open(root, screen, root.GetComponentInChildren<PlayerStatusBarScreen>(true));
+            data.HospitalDataHandler.StartHealingSoldier(data.RiflemanDataHandler);
+            EngineLoop.RunFrames(1);
+            Transform slot = Find(screen.gameObject, "unit_creation_slot_parent").GetChild(0);
+            Assert.True(slot.Find("activate_when_healed").gameObject.activeSelf);
+            Assert.Equal("1:00", slot.Find("remaining_time_label").GetComponent<Text>().text);
+
+            slot.Find("soldier_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.False(data.HospitalDataHandler.IsBedOccupied(0));
+            Assert.Equal(450, data.PlayerDataHandler.Coins);
+            Assert.Equal("400", coins.text);
+            Land(anim);
+            Assert.Equal("450", coins.text);
+            Assert.False(anim.IsOpenedOrOpening);
         }
     }
 }

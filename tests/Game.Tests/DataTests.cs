@@ -67,7 +67,7 @@ namespace Game.Tests
         }
 
         // The arsenal with its three commander abilities, two levels each (the first unlocked with arsenal level 1).
-        static ArsenalBuildingDataHandler Arsenal()
+        internal static ArsenalBuildingDataHandler Arsenal()
         {
             return Handler<ArsenalBuildingDataHandler>(a =>
             {

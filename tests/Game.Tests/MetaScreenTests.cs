@@ -17,7 +17,7 @@ namespace Game.Tests
             ClearGameData();
         }
 
-        static GameObject Node(Transform parent, string name, params Type[] components)
+        internal static GameObject Node(Transform parent, string name, params Type[] components)
         {
             var go = new GameObject(name, components);
             go.transform.SetParent(parent, false);
@@ -37,7 +37,7 @@ namespace Game.Tests
         }
 
         // A number on the status bar: the value indicator with its label (no animator: it shows the value at once).
-        static Text ValueIndicator(Transform parent, string name)
+        internal static Text ValueIndicator(Transform parent, string name)
         {
             var go = Node(parent, name, typeof(Text));
             var indicator = go.AddComponent<StatusBarIntegerValueIndicatorUI>();
@@ -45,7 +45,7 @@ namespace Game.Tests
             return go.GetComponent<Text>();
         }
 
-        static Text CurrencyIndicator<T>(Transform parent, string name, Action<T> fill = null) where T : PlayerStatusBarCurrencyIndicatorBase
+        internal static Text CurrencyIndicator<T>(Transform parent, string name, Action<T> fill = null) where T : PlayerStatusBarCurrencyIndicatorBase
         {
             var go = Node(parent, name);
             Text label = ValueIndicator(go.transform, "currency_value_indicator");
@@ -56,7 +56,7 @@ namespace Game.Tests
         }
 
         // The status bar as its prefab holds it: HC, coins and experience indicators, the "+" and avatar buttons.
-        static PlayerStatusBarScreen StatusBar(UIRoot root, out Text hardCurrency, out Text coins)
+        internal static PlayerStatusBarScreen StatusBar(UIRoot root, out Text hardCurrency, out Text coins)
         {
             var bar = Node(root.transform, "status_bar", typeof(RectTransform));
             hardCurrency = CurrencyIndicator<CurrentHardCurrencyIndicatorUI>(bar.transform, "hard_currency_indicator");
@@ -104,7 +104,7 @@ namespace Game.Tests
         }
 
         // The settings screen as its prefab holds it (inactive until built), with the given pages: (page type, child ids).
-        static SettingsScreen Settings(UIRoot root, params (Type, string[])[] pages)
+        internal static SettingsScreen Settings(UIRoot root, params (Type, string[])[] pages)
         {
             var settings = Node(root.transform, "settings", typeof(RectTransform));
             settings.SetActive(false);
