@@ -17,7 +17,7 @@ namespace Game.Tests
             ClearGameData();
         }
 
-        static GameObject Node(Transform parent, string name, params Type[] components)
+        internal static GameObject Node(Transform parent, string name, params Type[] components)
         {
             var go = new GameObject(name, components);
             go.transform.SetParent(parent, false);
@@ -37,7 +37,7 @@ namespace Game.Tests
         }
 
         // A number on the status bar: the value indicator with its label (no animator: it shows the value at once).
-        static Text ValueIndicator(Transform parent, string name)
+        internal static Text ValueIndicator(Transform parent, string name)
         {
             var go = Node(parent, name, typeof(Text));
             var indicator = go.AddComponent<StatusBarIntegerValueIndicatorUI>();
