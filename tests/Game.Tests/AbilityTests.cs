@@ -23,6 +23,17 @@ namespace Game.Tests
             return engineer;
         }
 
+        // A soldier at cell (x, 1) holding the ability, given the ability's level data as its soldier type's data handler holds it.
+        static SoldierSpecialAbilityHandler User(SpecialAbilityBase ability, SoldierDataHandlerBase.SpecialAbilityDataBase data, int x = 0)
+        {
+            data._Range = 3;
+            Soldier user = Spawn<RiflemanBrain>(Team.Friendly, x, 1, GameData.Get().RiflemanDataHandler, ability);
+            var handler = user.GetComponent<SoldierSpecialAbilityHandler>();
+            typeof(SpecialAbilityBase).GetProperty("SpecialAbilityDataBase").SetValue(handler.SpecialAbility, data);
+            EngineLoop.RunFrames(5);
+            return handler;
+        }
+
         // D13, C30: the engineer repairs a friendly cover in range: it pays the ability's CP, plays the ability animation,
         // whose event makes the cover whole, and the ability then cools down.
         [Fact]
@@ -73,6 +84,113 @@ namespace Game.Tests
             Assert.Equal(0.5f, ally.ActionCentral.GetActiveAction<EffectOverTimeCooldownReduced>().CooldownMultiplier);
             EngineLoop.RunFrames(150);
             Assert.Null(ally.ActionCentral.GetActiveAction<EffectOverTimeCooldownReduced>());
+        }
+
+        // C28: the cannoneer's grenade blasts its target and splashes the one beside it; the engineer's static shock stuns its target
+        // for the ability's time.
+        [Fact]
+        public void GrenadeAndStaticShockAbilitiesHitTheirTargets()
+        {
+            Battle();
+            Soldier target = Spawn(Team.Enemy, 2, 1);
+            Soldier beside = Spawn(Team.Enemy, 3, 1);
+            var grenade = Ability<SpecialAbilityExplosiveGrenade>(Team.Enemy, false);
+            Set(grenade, "_GrenadePrefab", WeaponTests.Throwable<WeaponShortRangedGrenade>(0, 0));
+            User(grenade, new SpecialAbilityExplosiveGrenadeData { _Damage = 22f, _SplashDamage = 0.5f }).UseSpecialAbility(target);
+            Assert.True(EngineLoop.RunUntil(() => target.Health.Value < 100f, 300));
+            Assert.Equal((80f, 91f), (target.Health.Value, beside.Health.Value));
+
+            var shock = Ability<SpecialAbilityStaticShock>(Team.Enemy, false);
+            shock._StaticShockGrenadePrefab = WeaponTests.Throwable<WeaponStaticShockGrenade>(0, 0).gameObject;
+            User(shock, new SpecialAbilityStaticShockData { _Duration = 2f }, 1).UseSpecialAbility(beside);
+            Assert.True(EngineLoop.RunUntil(() => InState(beside, "Stun"), 300));
+            Assert.True(EngineLoop.RunUntil(() => !InState(beside, "Stun"), 180));
+        }
+
+        // C28: the medic's coffee puts the coffee-shock buff on a living ally; coffee landing on an ally who died meanwhile does nothing.
+        [Fact]
+        public void CoffeeShockBuffsOnlyALivingAlly()
+        {
+            Battle();
+            Soldier ally = Spawn(Team.Friendly, 2, 1);
+            Soldier fallen = Spawn(Team.Friendly, 2, 2);
+            var coffee = Ability<SpecialAbilityCofeeShock>(Team.Friendly, false);
+            Set(coffee, "_CoffeeItemPrefab", WeaponTests.Throwable<WeaponCoffee>(0, 0));
+            User(coffee, new SpecialAbilityCoffeeShockData { _Duration = 2f }).UseSpecialAbility(ally);
+            Assert.True(EngineLoop.RunUntil(() => ally.ActionCentral.GetActiveAction<EffectOverTimeCoffeeShock>() != null, 300));
+
+            WeaponCoffee thrown = WeaponTests.Throwable<WeaponCoffee>(0, 2);
+            thrown.Throw(fallen, fallen.transform.position, 2f);
+            fallen.TakeDamage(500f);
+            Assert.True(EngineLoop.RunUntil(() => thrown == null, 300));
+            Assert.Null(fallen.ActionCentral.GetActiveAction<EffectOverTimeCoffeeShock>());
+        }
+
+        // C29: suppressive fire hits every enemy in the gunner's range: each is suppressed and bleeds damage for the ability's time.
+        [Fact]
+        public void SuppressHitsEveryEnemyInRange()
+        {
+            Battle();
+            Soldier first = Spawn(Team.Enemy, 2, 1);
+            Soldier second = Spawn(Team.Enemy, 3, 2);
+            Soldier away = Spawn(Team.Enemy, 5, 3);
+            var suppress = Ability<SpecialAbilitySuppress>(Team.Enemy, false);
+            Set(suppress, "_Duration", 1f);
+            Set(suppress, "_DamageMultiplier", 10f);
+            SoldierSpecialAbilityHandler gunner = User(suppress, new SoldierDataHandlerBase.SpecialAbilityDataBase());
+            WeaponTests.Gun<WeaponMachinegun>(gunner.Soldier.weaponHolder);
+
+            gunner.UseSpecialAbility(first);
+            Assert.True(EngineLoop.RunUntil(() => first.ActionCentral.GetActiveAction<EffectOverTimeSuppressed>() != null, 120));
+            Assert.NotNull(second.ActionCentral.GetActiveAction<EffectOverTimeSuppressed>());
+            Assert.Null(away.ActionCentral.GetActiveAction<EffectOverTimeSuppressed>());
+            EngineLoop.RunFrames(120);
+            Assert.Null(first.ActionCentral.GetActiveAction<EffectOverTimeSuppressed>());
+            Assert.Equal((20f, 70f, 100f), (first.Health.Value, second.Health.Value, away.Health.Value));
+        }
+
+        // C31: the gunner taunts an enemy, which may then aim at the gunner alone; the taunt spreads to the enemy turret near it.
+        [Fact]
+        public void TauntBindsTheEnemyAndSpreadsToATurret()
+        {
+            var data = ScriptableObject.CreateInstance<MachineGunnerDataHandler>();
+            Newtonsoft.Json.JsonConvert.PopulateObject("{ '_SoldierLevelData': [ { '_TauntAbilityData': { '_Duration': 3, '_SpreadTickDuration': 0.5, " +
+                "'_MaxSecondaryTaunts': 2, '_SpreadRange': 2 } } ] }", data);
+            var building = ScriptableObject.CreateInstance<MachineGunnerBuildingDataHandler>();
+            Set(building, "_BuildingLevel", 1);
+            Our.Grid grid = EmplacementTests.Battle(data, building);
+            Soldier enemy = Spawn(Team.Enemy, 3, 1);
+            Spawn(Team.Friendly, 1, 2);
+            TurretBase turret = TurretManager.SpawnTurret(EmplacementTests.TurretData<TurretMachinegunDataHandler>(typeof(TurretMachinegun)),
+                grid.Cells[4, 2].GetWorldPos(), Quaternion.identity, 1);
+            var taunt = Ability<SpecialAbilityTaunt>(Team.Enemy, false);
+            SoldierSpecialAbilityHandler gunner = User(taunt, data.GetSoldierLevelData(1)._TauntAbilityData);
+
+            gunner.UseSpecialAbility(enemy);
+            Assert.True(EngineLoop.RunUntil(() => enemy.ActionCentral.GetActiveAction<EffectOverTimeTaunted>() != null, 120));
+            Assert.Same(gunner.Soldier, enemy.ActionCentral.GetActiveAction<EffectOverTimeTaunted>().TauntedBy);
+            var targets = new System.Collections.Generic.List<Soldier>();
+            SoldierManager.Get().GetValidTargets(enemy, ref targets);
+            Assert.Equal(new[] { gunner.Soldier }, targets);
+            Assert.True(EngineLoop.RunUntil(() => turret.ActionCentral.GetActiveAction<EffectOverTimeTaunted>() != null, 120));
+        }
+
+        // D14: the shotgunner's air blast knocks its target flying to the free cell behind it; the rifleman's burst fire deals its set damage.
+        [Fact]
+        public void AirBlastAndBurstFireHitTheirTargets()
+        {
+            Our.Grid grid = Battle();
+            Soldier target = Spawn(Team.Enemy, 2, 1);
+            var blast = Ability<SpecialAbilityAirBlast>(Team.Enemy, false);
+            User(blast, new SpecialAbilityAirBlastData { _MaxTravelRange = 2 }).UseSpecialAbility(target);
+            Assert.True(EngineLoop.RunUntil(() => InState(target, "FlyingIdle"), 120));
+            Assert.True(EngineLoop.RunUntil(() => target.transform.position.x == -4f, 300));
+            Assert.Same(grid.GetCell(4, 1), target.LockedGridCell);
+
+            var burst = Ability<SpecialAbilityBurstFire>(Team.Enemy, false);
+            User(burst, new SpecialAbilityBurstFireData { _Damage = 30f }, 1).UseSpecialAbility(target);
+            Assert.True(EngineLoop.RunUntil(() => target.Health.Value < 100f, 300));
+            Assert.Equal(72f, target.Health.Value, 3);
         }
     }
 }
