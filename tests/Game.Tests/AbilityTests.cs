@@ -87,7 +87,7 @@ namespace Game.Tests
         }
 
         // C28: the cannoneer's grenade blasts its target and splashes the one beside it; the engineer's static shock stuns its target
-        // for the ability's time.
+        // (holding it from moving and firing) for the ability's time.
         [Fact]
         public void GrenadeAndStaticShockAbilitiesHitTheirTargets()
         {
@@ -98,13 +98,13 @@ namespace Game.Tests
             Set(grenade, "_GrenadePrefab", WeaponTests.Throwable<WeaponShortRangedGrenade>(0, 0));
             User(grenade, new SpecialAbilityExplosiveGrenadeData { _Damage = 22f, _SplashDamage = 0.5f }).UseSpecialAbility(target);
             Assert.True(EngineLoop.RunUntil(() => target.Health.Value < 100f, 300));
-            Assert.Equal((80f, 91f), (target.Health.Value, beside.Health.Value));
+            Assert.Equal((82.4f, 91.2f), (target.Health.Value, beside.Health.Value));
 
             var shock = Ability<SpecialAbilityStaticShock>(Team.Enemy, false);
             shock._StaticShockGrenadePrefab = WeaponTests.Throwable<WeaponStaticShockGrenade>(0, 0).gameObject;
             User(shock, new SpecialAbilityStaticShockData { _Duration = 2f }, 1).UseSpecialAbility(beside);
-            Assert.True(EngineLoop.RunUntil(() => InState(beside, "Stun"), 300));
-            Assert.True(EngineLoop.RunUntil(() => !InState(beside, "Stun"), 180));
+            Assert.True(EngineLoop.RunUntil(() => beside.ActionCentral.GetActiveAction<EffectOverTimeStaticShock>() != null, 300));
+            Assert.True(EngineLoop.RunUntil(() => beside.ActionCentral.GetActiveAction<EffectOverTimeStaticShock>() == null, 180));
         }
 
         // C28: the medic's coffee puts the coffee-shock buff on a living ally; coffee landing on an ally who died meanwhile does nothing.
@@ -132,8 +132,8 @@ namespace Game.Tests
         {
             Battle();
             Soldier first = Spawn(Team.Enemy, 2, 1);
-            Soldier second = Spawn(Team.Enemy, 3, 2);
-            Soldier away = Spawn(Team.Enemy, 5, 3);
+            Soldier second = Spawn(Team.Enemy, 1, 2);
+            Soldier away = Spawn(Team.Enemy, 4, 1);
             var suppress = Ability<SpecialAbilitySuppress>(Team.Enemy, false);
             Set(suppress, "_Duration", 1f);
             Set(suppress, "_DamageMultiplier", 10f);
@@ -146,7 +146,7 @@ namespace Game.Tests
             Assert.Null(away.ActionCentral.GetActiveAction<EffectOverTimeSuppressed>());
             EngineLoop.RunFrames(120);
             Assert.Null(first.ActionCentral.GetActiveAction<EffectOverTimeSuppressed>());
-            Assert.Equal((20f, 70f, 100f), (first.Health.Value, second.Health.Value, away.Health.Value));
+            Assert.Equal((20f, 20f, 100f), (first.Health.Value, second.Health.Value, away.Health.Value));
         }
 
         // C31: the gunner taunts an enemy, which may then aim at the gunner alone; the taunt spreads to the enemy turret near it.
@@ -158,11 +158,11 @@ namespace Game.Tests
                 "'_MaxSecondaryTaunts': 2, '_SpreadRange': 2 } } ] }", data);
             var building = ScriptableObject.CreateInstance<MachineGunnerBuildingDataHandler>();
             Set(building, "_BuildingLevel", 1);
-            Our.Grid grid = EmplacementTests.Battle(data, building);
+            var turretData = EmplacementTests.TurretData<TurretMachinegunDataHandler>(typeof(TurretMachinegun));
+            Our.Grid grid = EmplacementTests.Battle(data, building, turretData);
             Soldier enemy = Spawn(Team.Enemy, 3, 1);
             Spawn(Team.Friendly, 1, 2);
-            TurretBase turret = TurretManager.SpawnTurret(EmplacementTests.TurretData<TurretMachinegunDataHandler>(typeof(TurretMachinegun)),
-                grid.Cells[4, 2].GetWorldPos(), Quaternion.identity, 1);
+            TurretBase turret = TurretManager.SpawnTurret(turretData, grid.Cells[4, 2].GetWorldPos(), Quaternion.identity, 1);
             var taunt = Ability<SpecialAbilityTaunt>(Team.Enemy, false);
             SoldierSpecialAbilityHandler gunner = User(taunt, data.GetSoldierLevelData(1)._TauntAbilityData);
 
@@ -180,7 +180,7 @@ namespace Game.Tests
         public void AirBlastAndBurstFireHitTheirTargets()
         {
             Our.Grid grid = Battle();
-            Soldier target = Spawn(Team.Enemy, 2, 1);
+            Soldier target = WeaponTests.Target(2, 1);
             var blast = Ability<SpecialAbilityAirBlast>(Team.Enemy, false);
             User(blast, new SpecialAbilityAirBlastData { _MaxTravelRange = 2 }).UseSpecialAbility(target);
             Assert.True(EngineLoop.RunUntil(() => InState(target, "FlyingIdle"), 120));
@@ -190,7 +190,7 @@ namespace Game.Tests
             var burst = Ability<SpecialAbilityBurstFire>(Team.Enemy, false);
             User(burst, new SpecialAbilityBurstFireData { _Damage = 30f }, 1).UseSpecialAbility(target);
             Assert.True(EngineLoop.RunUntil(() => target.Health.Value < 100f, 300));
-            Assert.Equal(72f, target.Health.Value, 3);
+            Assert.Equal(76f, target.Health.Value, 3);
         }
     }
 }

@@ -113,7 +113,7 @@ namespace Game.Tests
                 "Cover>Heal:TriggerHealing", "Cover>Ability:TriggerAbility", "Move>Idle:TriggerIdle", "Move>Cover:TriggerCover",
                 "Move>Jump:TriggerJump", "Jump>Move:", "Shoot>Fire:TriggerFire", "Shoot>Idle:TriggerIdle", "Shoot>Move:TriggerMove",
                 "Shoot>Ability:TriggerAbility", "Fire>Idle:", "Fire>Idle:TriggerFireStop", "Heal>Idle:TriggerFinishHealing",
-                "Ability>Idle:", "Ability>Idle:TriggerFireStop", "Idle>Ability:TriggerSuppress", "Idle>Ability:TriggerTaunt", "Stun>Idle:TriggerIdle", "Stun>Cover:TriggerCover", "FlyingIdle>Idle:TriggerIdle",
+                "Ability>Idle:", "Ability>Idle:TriggerFireStop", "Shoot>Ability:TriggerSuppress", "Shoot>Ability:TriggerTaunt", "Stun>Idle:TriggerIdle", "Stun>Cover:TriggerCover", "FlyingIdle>Idle:TriggerIdle",
                 ">Stun:TriggerStun", ">FlyingIdle:TriggerFlyingIdle", ">DeathNormal:TriggerDeathNormal", ">DeathCover:TriggerDeathCover",
                 ">Win:TriggerWin", ">Lose:TriggerLose" })
             {

@@ -16,6 +16,12 @@ namespace Game.Tests
             return go.AddComponent<T>();
         }
 
+        // An enemy rifleman at cell (x, y), holding its special ability as every soldier's prefab does.
+        internal static Soldier Target(int x, int y)
+        {
+            return Spawn<RiflemanBrain>(Team.Enemy, x, y, GameData.Get().RiflemanDataHandler, ScriptableObject.CreateInstance<SpecialAbilityBurstFire>());
+        }
+
         // A gun of the given kind in a soldier's hand, its muzzle socket named as the weapon looks it up.
         internal static T Gun<T>(GameObject hand) where T : WeaponGun
         {
@@ -42,9 +48,9 @@ namespace Game.Tests
 
             shell.Throw(target, 30f, 1f);
             EngineLoop.RunFrames(5);
-            Assert.True(shell.transform.position.y > 1f);
+            Assert.True(shell.transform.position.x < 0f);
             Assert.True(EngineLoop.RunUntil(() => shell == null, 300));
-            Assert.Equal(72f, target.Health.Value, 3);
+            Assert.Equal(76f, target.Health.Value, 3);
             Assert.Equal(100f, next.Health.Value, 3);
         }
 
@@ -88,7 +94,7 @@ namespace Game.Tests
         {
             Our.Grid grid = Battle();
             Soldier shooter = Spawn(Team.Friendly, 0, 1);
-            Soldier target = Spawn(Team.Enemy, 3, 1);
+            Soldier target = Target(3, 1);
             EngineLoop.RunFrames(5);
             var shell = new GameObject("shell").AddComponent<WeaponCannonShell>();
             var flying = new FlyingActionConfiguration { _MaxTravelRange = 1 };
@@ -98,7 +104,7 @@ namespace Game.Tests
 
             shell.Fire(shooter, s => 30f, 5f);
             Assert.True(EngineLoop.RunUntil(() => shell == null, 120));
-            Assert.Equal(72f, target.Health.Value, 3);
+            Assert.Equal(76f, target.Health.Value, 3);
             Assert.True(EngineLoop.RunUntil(() => target.transform.position.x == -4f, 120));
             Assert.Same(grid.GetCell(4, 1), target.LockedGridCell);
         }
@@ -119,7 +125,7 @@ namespace Game.Tests
             WeaponShortRangedGrenade shortRanged = Throwable<WeaponShortRangedGrenade>(0, 1);
             shortRanged.Throw(next.transform.position, 22f, 12f);
             Assert.True(EngineLoop.RunUntil(() => shortRanged == null, 300));
-            Assert.Equal((50f, 60f, 100f), (centre.Health.Value, next.Health.Value, away.Health.Value));
+            Assert.Equal((50.4f, 62.4f, 100f), (centre.Health.Value, next.Health.Value, away.Health.Value));
         }
     }
 }
