@@ -23,11 +23,11 @@ namespace Game.Tests
             return engineer;
         }
 
-        // A soldier at cell (x, 1) holding the ability, given the ability's level data as its soldier type's data handler holds it.
-        static SoldierSpecialAbilityHandler User(SpecialAbilityBase ability, SoldierDataHandlerBase.SpecialAbilityDataBase data, int x = 0)
+        // A soldier (friendly unless told) at cell (x, 1) holding the ability, given the ability's level data as its soldier type's data handler holds it.
+        static SoldierSpecialAbilityHandler User(SpecialAbilityBase ability, SoldierDataHandlerBase.SpecialAbilityDataBase data, int x = 0, Team team = Team.Friendly)
         {
             data._Range = 3;
-            Soldier user = Spawn<RiflemanBrain>(Team.Friendly, x, 1, GameData.Get().RiflemanDataHandler, ability);
+            Soldier user = Spawn<RiflemanBrain>(team, x, 1, GameData.Get().RiflemanDataHandler, ability);
             var handler = user.GetComponent<SoldierSpecialAbilityHandler>();
             typeof(SpecialAbilityBase).GetProperty("SpecialAbilityDataBase").SetValue(handler.SpecialAbility, data);
             EngineLoop.RunFrames(5);
@@ -191,6 +191,22 @@ namespace Game.Tests
             User(burst, new SpecialAbilityBurstFireData { _Damage = 30f }, 1).UseSpecialAbility(target);
             Assert.True(EngineLoop.RunUntil(() => target.Health.Value < 100f, 300));
             Assert.Equal(76f, target.Health.Value, 3);
+        }
+
+        // C29, D14: a scatter shot at a cover hits the soldier sheltering behind it with the burst shot's extra damage.
+        [Fact]
+        public void ScatterShotHitsTheSoldierInCover()
+        {
+            Battle();
+            Cover cover = PlaceCover(3, 1);
+            Soldier sheltered = WeaponTests.Target(0, 1, Team.Friendly);
+            EngineLoop.RunFrames(5);
+            sheltered.Body.Brain.Impulses.MoveToCover();
+            Assert.True(EngineLoop.RunUntil(() => InState(sheltered, "Cover"), 600));
+
+            User(Ability<SpecialAbilityScatterShot>(Team.Friendly, true), new SoldierDataHandlerBase.SpecialAbilityDataBase(), 5, Team.Enemy).UseSpecialAbility(cover);
+            Assert.True(EngineLoop.RunUntil(() => sheltered.Health.Value < 100f, 120));
+            Assert.Equal(88f, sheltered.Health.Value, 3);
         }
     }
 }

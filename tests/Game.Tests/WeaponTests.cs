@@ -16,10 +16,10 @@ namespace Game.Tests
             return go.AddComponent<T>();
         }
 
-        // An enemy rifleman at cell (x, y), holding its special ability as every soldier's prefab does.
-        internal static Soldier Target(int x, int y)
+        // A rifleman (enemy unless told) at cell (x, y), holding its special ability as every soldier's prefab does.
+        internal static Soldier Target(int x, int y, Team team = Team.Enemy)
         {
-            return Spawn<RiflemanBrain>(Team.Enemy, x, y, GameData.Get().RiflemanDataHandler, ScriptableObject.CreateInstance<SpecialAbilityBurstFire>());
+            return Spawn<RiflemanBrain>(team, x, y, GameData.Get().RiflemanDataHandler, ScriptableObject.CreateInstance<SpecialAbilityBurstFire>());
         }
 
         // A gun of the given kind in a soldier's hand, its muzzle socket named as the weapon looks it up.
