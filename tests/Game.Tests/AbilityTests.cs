@@ -208,5 +208,20 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => sheltered.Health.Value < 100f, 120));
             Assert.Equal(88f, sheltered.Health.Value, 3);
         }
+
+        // D14: an air blast at a target with the grid's edge right behind it finds no cell to throw it to; the target stays on its cell.
+        [Fact]
+        public void AirBlastAgainstTheGridEdgeLeavesTheTargetInPlace()
+        {
+            Our.Grid grid = Battle();
+            Soldier target = WeaponTests.Target(5, 1);
+            var blast = User(Ability<SpecialAbilityAirBlast>(Team.Enemy, false), new SpecialAbilityAirBlastData { _MaxTravelRange = 2, _Cooldown = 5f }, 3);
+            blast.UseSpecialAbility(target);
+            EngineLoop.RunFrames(120);
+            Assert.True(blast.CurrentCooldown > 2f);
+            Assert.Equal(-5f, target.transform.position.x, 3);
+            Assert.Same(grid.GetCell(5, 1), target.CurrentGridCell);
+            Assert.False(InState(target, "FlyingIdle"));
+        }
     }
 }
