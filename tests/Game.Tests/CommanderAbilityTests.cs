@@ -200,7 +200,7 @@ namespace Game.Tests
             Assert.Equal(3f, CombatSceneController.Get().CurrentCommandPoints, 1);
         }
 
-        // D15: while the engineer's repair is the selected ability, the damaged friendly cover in its range shows the
+        // D15, A25: while the engineer's repair is the selected ability, the damaged friendly cover in its range shows the
         // targetable icon over it; tapping the icon repairs the cover, and with the selection over the icon hides.
         [Fact]
         public void TargetableCoverShowsItsIconAndTakesTheAbility()
