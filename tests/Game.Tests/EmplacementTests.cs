@@ -22,7 +22,7 @@ namespace Game.Tests
         }
 
         // Game data holding the handlers the emplacements read, made current and initialised by the save controller.
-        static GameData Data(params GameDataHandlerBase[] handlers)
+        internal static GameData Data(params GameDataHandlerBase[] handlers)
         {
             var data = ScriptableObject.CreateInstance<GameData>();
             Set(data, "_WorkshopBuildingDataHandler", ScriptableObject.CreateInstance<WorkshopBuildingDataHandler>());
@@ -95,7 +95,7 @@ namespace Game.Tests
             return data;
         }
 
-        static TrapMineDataHandler MineData(int commandPoints)
+        internal static TrapMineDataHandler MineData(int commandPoints)
         {
             var mine = ScriptableObject.CreateInstance<TrapMineDataHandler>();
             var level = new TrapMineDataHandler.TrapMineLevelData { _Damage = 40, _ExplosionDelaySeconds = 0.2f };
@@ -114,7 +114,7 @@ namespace Game.Tests
         }
 
         // The managers and scene objects of a combat scene, with its battle grid.
-        static Our.Grid Scene(int sizeX, int sizeY)
+        internal static Our.Grid Scene(int sizeX, int sizeY)
         {
             Create<CombatSceneDelegates>();
             Create<TrapManager>();
@@ -207,7 +207,7 @@ namespace Game.Tests
             Assert.Empty(TrapManager.Get().AllTraps);
         }
         // A cannon prefab (data id, level visuals, action central, audio) and its data: one level, needing power 5.
-        static TurretCannonDataHandler CannonData()
+        internal static TurretCannonDataHandler CannonData()
         {
             var cannon = ScriptableObject.CreateInstance<TurretCannonDataHandler>();
             var level = new TurretCannonDataHandler.TurretLevelData { _Damage = 30, _Health = 80, _CommandPointsCost = 2 };
@@ -226,7 +226,7 @@ namespace Game.Tests
         }
 
         // A generator prefab and its data: one level giving power 5 over a 3x3 range.
-        static BasicGeneratorDataHandler GeneratorData()
+        internal static BasicGeneratorDataHandler GeneratorData()
         {
             var generator = ScriptableObject.CreateInstance<BasicGeneratorDataHandler>();
             var level = new PowerGeneratorDataHandlerBase.PowerGeneratorLevelDataBase { _Power = 5, _RangeX = 3, _RangeY = 3, _Health = 50, _CommandPointsCost = 1 };
