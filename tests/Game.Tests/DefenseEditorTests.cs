@@ -10,20 +10,30 @@ namespace Game.Tests
 {
     public class DefenseEditorTests : EngineTest
     {
-        // The base's defense editor over a 5x3 grid: the base and editor controllers, the ground plane and the main
-        // camera looking straight down on the grid, and the event system.
+        // The base's defense editor over a 5x3 grid: the base and editor controllers (with the command points
+        // effect), the ground plane, the base camera looking straight down on the grid, and the event system.
         static Our.Grid Editor(params GameDataHandlerBase[] handlers)
         {
             Data(handlers);
             Create<MilitaryBaseController>();
-            Create<DefenseEditorController>();
+            var editor = Create<DefenseEditorController>();
+            Set(editor, "_EmplacementPickupParticles", Prefab("pickup_particles"));
+            CommandPointsEffect(editor);
             Our.Grid grid = Scene(5, 3);
             LayerMask.SetLayerName(8, "GroundPlane");
             new GameObject("Ground") { layer = 8 }.AddComponent<BoxCollider>().size = new Vector3(1000, 0.1f, 1000);
-            var camera = new GameObject("Main Camera") { tag = "MainCamera" };
-            camera.transform.position = new Vector3(-2f, 10f, 1f);
+            GameObject camera = Camera.main.gameObject;
+            camera.SetActive(false);
             camera.transform.rotation = Quaternion.Euler(90, 0, 0);
-            camera.AddComponent<Camera>();
+            var controller = camera.AddComponent<MilitaryBaseCameraController>();
+            System.Type modeType = typeof(MilitaryBaseCameraController).GetNestedType("CameraMode", System.Reflection.BindingFlags.NonPublic);
+            object mode = System.Activator.CreateInstance(modeType);
+            Set(mode, "_WorldMovementBounds", new Bounds(new Vector3(-2f, 0f, 1f), new Vector3(100f, 0f, 100f)));
+            var modes = (System.Collections.IList)System.Activator.CreateInstance(typeof(System.Collections.Generic.List<>).MakeGenericType(modeType));
+            modes.Add(mode);
+            Set(controller, "_MilitaryBaseBounds", modes);
+            Set(controller, "_DefenseBounds", mode);
+            camera.SetActive(true);
             Create<EventSystem>();
             return grid;
         }
@@ -76,6 +86,94 @@ namespace Game.Tests
             EngineLoop.RunFrames(1);
             Assert.True(popup.IsOpenedOrOpening);
             Assert.Single(TrapManager.Get().AllTraps);
+        }
+
+        // An emplacement prefab's arsenal button: the world anchor of the HUD button (its warnings and delete
+        // button) and the editor button with its range preview.
+        static GameObject ArsenalButton(GameObject prefab)
+        {
+            GameObject hud = Prefab("arsenal_button_hud", typeof(RectTransform));
+            foreach (string id in new[] { "wrong_placement_warning", "delete_button_visual", "no_energy_warning" })
+            {
+                new GameObject(id, typeof(RectTransform)).transform.SetParent(hud.transform);
+            }
+            hud.AddComponent<NewRequiredComponentsWithID>();
+            hud.AddComponent<DummyUIComponent>();
+            hud.AddComponent<ArsenalButtonHUDComponent>();
+            var button = new GameObject("arsenal_button");
+            button.transform.SetParent(prefab.transform);
+            Set(button.AddComponent<HUDWorldSpaceAnchor>(), "_UIPrefab", hud);
+            GameObject range = Prefab("range_visual");
+            Set(range.AddComponent<GridRangeMeshBuilder>(), "_RangeMaterial", new Material(Shader.Find("Standard")));
+            Set(button.AddComponent<HUDArsenalDefenseEditorButton>(), "_RangeVisualPrefab", range);
+            return button;
+        }
+
+        static DefenseEditorEmplacementInfoScreen InfoScreen()
+        {
+            return ScreenTests.AddScreen<DefenseEditorEmplacementInfoScreen>(ScreenTests.BuildRoot(), new[] { "info_level:Text", "info_health:Text", "info_damage:Text", "info_energy:Text",
+                "info_name:Text", "content_root", "left_anchor", "right_anchor", "close_screen_button:Button" }, typeof(NewRequiredComponentsWithID));
+        }
+
+        // C35, D24: a placed mine is picked up by dragging its button upwards, follows the pointer to another cell,
+        // warns when dragged off the grid and is deleted when dropped there.
+        [Fact]
+        public void PlacedMineIsPickedUpMovedAndDroppedOffTheGridToDelete()
+        {
+            var mine = MineData(1);
+            ArsenalButton(mine.SpawnPrefab);
+            Our.Grid grid = Editor(mine);
+            InfoScreen();
+            var trap = TrapManager.SpawnTrap(mine, grid.Cells[1, 1].GetWorldPos(), Quaternion.identity, 1);
+            EngineLoop.RunFrames(2);
+            var hud = HUDWorldSpaceAnchor.GetHudComponent<ArsenalButtonHUDComponent>(trap.transform.Find("arsenal_button").gameObject);
+
+            hud.OnPointerDown(Pointer(grid.Cells[1, 1].GetWorldPos()));
+            hud.OnDrag(Pointer(grid.Cells[1, 2].GetWorldPos()));
+            Assert.Equal(0, hud.AllowCameraDragProcessing());
+            hud.OnDrag(Pointer(grid.Cells[3, 2].GetWorldPos()));
+            EngineLoop.RunFrames(1);
+            Assert.True(grid.Cells[3, 2].HasTrap());
+            Assert.True(grid.Cells[1, 1].IsEmpty());
+
+            hud.OnDrag(Pointer(new Vector3(-2f, 0f, 6f)));
+            Assert.True(hud.transform.Find("wrong_placement_warning").gameObject.activeSelf);
+            hud.OnPointerUp(Pointer(new Vector3(-2f, 0f, 6f)));
+            EngineLoop.RunFrames(2);
+            Assert.True(trap == null);
+            Assert.Empty(TrapManager.Get().AllTraps);
+        }
+
+        // C37, D24: tapping a placed cannon opens the info popup with its level data and the power it has against
+        // the power it needs, shows its range and the delete button; tapping again deletes it.
+        [Fact]
+        public void TappedCannonShowsItsInfoAndASecondTapDeletesIt()
+        {
+            var cannon = CannonData();
+            ArsenalButton(cannon.SpawnPrefab);
+            Our.Grid grid = Editor(cannon);
+            Create<TurretManager>();
+            Create<PowerGeneratorManager>();
+            var info = InfoScreen();
+            var turret = TurretManager.SpawnTurret(cannon, grid.Cells[1, 1].GetWorldPos(), Quaternion.identity, 1);
+            EngineLoop.RunFrames(2);
+            var hud = HUDWorldSpaceAnchor.GetHudComponent<ArsenalButtonHUDComponent>(turret.transform.Find("arsenal_button").gameObject);
+            Assert.True(hud.transform.Find("no_energy_warning").gameObject.activeSelf);
+
+            hud.OnPointerDown(Pointer(grid.Cells[1, 1].GetWorldPos()));
+            hud.OnPointerUp(Pointer(grid.Cells[1, 1].GetWorldPos()));
+            EngineLoop.RunFrames(1);
+            Assert.True(info.IsOpenedOrOpening);
+            Assert.Equal("30", ScreenTests.Child<Text>(info, "info_damage").text);
+            Assert.Equal("0 / 5", ScreenTests.Child<Text>(info, "info_energy").text);
+            Assert.True(hud.transform.Find("delete_button_visual").gameObject.activeSelf);
+            Assert.NotNull(Object.FindObjectOfType<GridRangeMeshBuilder>());
+
+            hud.OnPointerDown(Pointer(grid.Cells[1, 1].GetWorldPos()));
+            hud.OnPointerUp(Pointer(grid.Cells[1, 1].GetWorldPos()));
+            EngineLoop.RunFrames(2);
+            Assert.True(turret == null);
+            Assert.False(info.IsOpenedOrOpening);
         }
     }
 }

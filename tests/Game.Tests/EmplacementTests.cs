@@ -331,7 +331,7 @@ namespace Game.Tests
 
         // The command-points effect prefab as the combat scene holds it: a world anchor whose HUD (points text and
         // background) plays under the HUD screen, seen by the main camera.
-        static void CommandPointsEffect(CombatSceneController scene)
+        internal static void CommandPointsEffect(CombatSceneController scene)
         {
             new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
             new GameObject("hud_screen", typeof(RectTransform)).AddComponent<Our.UI.HUDScreen>();
