@@ -175,5 +175,67 @@ namespace Game.Tests
             Assert.True(turret == null);
             Assert.False(info.IsOpenedOrOpening);
         }
+
+        // A spawn button prefab of the given type with its children.
+        static GameObject SpawnButton<T>(params string[] children) where T : DefenseEditorSpawnButtonBase
+        {
+            GameObject button = Node(children, typeof(Image), typeof(Button), typeof(NewRequiredComponentsWithID), typeof(T));
+            Set(button.GetComponent<T>(), "_EnergyIndicatingIcons", new System.Collections.Generic.List<Sprite> { null });
+            button.transform.SetParent(Prefab("buttons").transform.parent);
+            return button;
+        }
+
+        // D22: the edit screen lists a spawn button for each emplacement the player has built, each showing its
+        // command points, and its scroll button moves the list on.
+        [Fact]
+        public void EditScreenListsASpawnButtonPerEmplacement()
+        {
+            var handlers = new EmplacementDataHandlerBase[] { MineData(3), CannonData(), GeneratorData() };
+            Editor(handlers);
+            foreach (EmplacementDataHandlerBase handler in handlers)
+            {
+                Set(handler, "_CurrentLevel", 1); // built in the workshop
+            }
+            var screen = ScreenTests.AddScreen<DefenseEditorEditScreen>(ScreenTests.BuildRoot(), new[] { "SpawnButtonsScrollRect:ScrollRect", "LeftScrollButton:Button", "RightScrollButton:Button" }, typeof(NewRequiredComponentsWithID));
+            EngineLoop.RunFrames(1);
+            Set(screen, "_TrapButtonPrefab", SpawnButton<DefenseEditorSpawnButtonTrap>("CPText:Text", "UnitIcon:Image"));
+            Set(screen, "_TurretButtonPrefab", SpawnButton<DefenseEditorSpawnButtonTurret>("CPText:Text", "EnergyIndicator:Image", "UnitIcon:Image"));
+            Set(screen, "_PowerGeneratorButtonPrefab", SpawnButton<DefenseEditorSpawnButtonPowerGenerator>("CPText:Text", "UnitIcon:Image"));
+
+            screen.OpenScreen();
+            EngineLoop.RunFrames(1);
+            var buttons = screen.GetComponentsInChildren<DefenseEditorSpawnButtonBase>(true);
+            Assert.Equal(3, buttons.Length);
+            Assert.Equal(new[] { "1", "2", "3" }, System.Linq.Enumerable.OrderBy(System.Linq.Enumerable.Select(buttons, b => ScreenTests.Child<Text>(b, "CPText").text), t => t));
+
+            ScreenTests.Child<Button>(screen, "RightScrollButton").onClick.Invoke();
+            Assert.Equal(2f / 3f, ScreenTests.Child<ScrollRect>(screen, "SpawnButtonsScrollRect").horizontalNormalizedPosition, 3);
+        }
+
+        // D23: the status bar shows the command points left as they change, and its power map checkbox shows the
+        // cells the generators power.
+        [Fact]
+        public void StatusBarShowsPointsLeftAndTogglesThePowerMap()
+        {
+            var mine = MineData(4);
+            var generator = GeneratorData();
+            Our.Grid grid = Editor(mine, generator);
+            Create<PowerGeneratorManager>();
+            Set(grid.gameObject.AddComponent<GridVisualizationLayerEnergy>(), "_EnergyIndicators", new System.Collections.Generic.List<Sprite> { null });
+            EngineLoop.RunFrames(1);
+            var bar = ScreenTests.AddScreen<DefenseEditorStatusBarScreen>(ScreenTests.BuildRoot(), new[] { "command_points:Text", "power_map_checkbox:Toggle", "defense_editor_label:Text" }, typeof(NewRequiredComponentsWithID));
+            EngineLoop.RunFrames(1);
+            bar.OpenScreen();
+            EngineLoop.RunFrames(1);
+            Assert.Equal("10", ScreenTests.Child<Text>(bar, "command_points").text);
+
+            TrapManager.SpawnTrap(mine, grid.Cells[4, 0].GetWorldPos(), Quaternion.identity, 1);
+            PowerGeneratorManager.SpawnPowerGenerator(generator, grid.Cells[0, 0].GetWorldPos(), Quaternion.identity, 1);
+            EngineLoop.RunFrames(2);
+            Assert.Equal("5", ScreenTests.Child<Text>(bar, "command_points").text);
+
+            ScreenTests.Child<Toggle>(bar, "power_map_checkbox").isOn = true;
+            Assert.Equal(4, Shown(grid, "energy_visualizations"));
+        }
     }
 }

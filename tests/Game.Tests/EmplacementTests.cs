@@ -400,7 +400,7 @@ namespace Game.Tests
             Assert.True(cannon.IsAlive());
         }
 
-        static int Shown(Our.Grid grid, string layer)
+        internal static int Shown(Our.Grid grid, string layer)
         {
             int shown = 0;
             foreach (SpriteRenderer sprite in grid.transform.Find(layer).GetComponentsInChildren<SpriteRenderer>(true))
