@@ -423,6 +423,9 @@ namespace CloudServer
                 ["coins"] = IntOf(user, "PlayerData/SoftCurrency"),
                 ["scrap"] = IntOf(user, "PlayerData/Resources"),
                 ["grid"] = GridOf(user),
+                ["workshopBuildingLevel"] = IntOf(user, "Workshop/BuildingLevel"),
+                ["levels"] = new JsonObject(user.Save["_Data"].AsObject().Where(p => p.Key.StartsWith("Emplacement/") && p.Key.EndsWith("/Level"))
+                    .Select(p => KeyValuePair.Create(p.Key, p.Value.DeepClone()))),
             };
         }
 
