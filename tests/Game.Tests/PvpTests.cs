@@ -68,6 +68,7 @@ namespace Game.Tests
             Set(GameSaveController.Get(), "_UseOfflineSave", false); // the save read, the matches played online
             PlayerDataHandler player = GameData.Get().PlayerDataHandler;
             Set(ScreenTests.Get(player, "_FindNextOpponentPriceData"), "_BaseValue", 50);
+            typeof(PlayerDataHandler).GetMethod("SetMaxSoftCurrency", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(player, new object[] { new SoftCurrency(1000, 1000) });
             player.AddCoins(coins);
             Create<GameController>();
             Create<RateApplicationController>();
@@ -80,6 +81,8 @@ namespace Game.Tests
             preview.AddComponent<DefenseEditorPreviewOpponentScreen>();
             GameObject box = BootTests.Screen("MessageBoxScreen", "confirm_button:Button", "cancel_button:Button", "message_text:Text", "message_icon_image:Image");
             box.AddComponent<MessageBoxScreen>();
+            GameObject purchase = BootTests.Screen("GamePurchaseMessageBoxScreen", "animator:Animator", "header_label:Text", "message_label:Text", "item_icon:Image", "purchase_button:Button", "purchase_button_label:Text", "close_button:Button");
+            purchase.AddComponent<GamePurchaseMessageBoxScreen>();
             GameObject bar = BootTests.Screen("DefenseEditorStatusBarScreen", "command_points:Text", "power_map_checkbox:Toggle", "defense_editor_label:Text");
             bar.AddComponent<NewRequiredComponentsWithID>();
             bar.AddComponent<DefenseEditorStatusBarScreen>();
@@ -94,7 +97,7 @@ namespace Game.Tests
             status.AddComponent<PlayerStatusBarScreen>();
             GameObject settings = BootTests.Screen("SettingsScreen");
             settings.AddComponent<SettingsScreen>();
-            BootTests.Gui(preview, box, bar, edit, control, actions, status, settings).SetActive(true);
+            BootTests.Gui(preview, box, purchase, bar, edit, control, actions, status, settings).SetActive(true);
 
             Create<MilitaryBaseController>();
             Create<DefenseEditorController>();
@@ -175,6 +178,28 @@ namespace Game.Tests
             Assert.Equal(MilitaryBaseController.MilitaryBaseMode.BaseDefense, MilitaryBaseController.Get().BaseMode);
             Assert.Equal(150, GameData.Get().PlayerDataHandler.Coins);
             Assert.False(DefenseEditorPreviewOpponentScreen.Get().IsOpenedOrOpening);
+        }
+
+        // D25: the next opponent is bought for coins and found by a new matchmaking; cancelling goes back to the
+        // defense editor.
+        [Fact]
+        public void NextOpponentCostsCoinsAndCancelLeavesThePreview()
+        {
+            Base("TrapMine 2 1 ", 120);
+            var preview = DefenseEditorPreviewOpponentScreen.Get();
+            int found = 0;
+            MilitaryBaseController.Get().OnMatchmakingFinished += code => found++;
+            MilitaryBaseController.Get().BaseMode = MilitaryBaseController.MilitaryBaseMode.OpponentDefensePreview;
+            Assert.True(ScreenTests.Wait(() => preview.IsOpenedOrOpening && found == 1));
+            Assert.Equal("50", ScreenTests.Child<Text>(preview, "NextButtonPriceText").text);
+
+            ScreenTests.Child<Button>(preview, "NextOpponentButton").onClick.Invoke();
+            Assert.Equal(70, GameData.Get().PlayerDataHandler.Coins);
+            Assert.True(ScreenTests.Wait(() => found == 2));
+
+            ScreenTests.Child<Button>(preview, "CancelPreviewButton").onClick.Invoke();
+            Assert.True(ScreenTests.Wait(() => !preview.IsOpenedOrOpening));
+            Assert.Equal(MilitaryBaseController.MilitaryBaseMode.BaseDefense, MilitaryBaseController.Get().BaseMode);
         }
     }
 }
