@@ -115,7 +115,7 @@ namespace Game.Tests
             var preview = DefenseEditorPreviewOpponentScreen.Get();
 
             MilitaryBaseController.Get().BaseMode = MilitaryBaseController.MilitaryBaseMode.OpponentDefensePreview;
-            Assert.True(EngineLoop.RunUntil(() => preview.IsOpenedOrOpening, 300));
+            Assert.True(ScreenTests.Wait(() => preview.IsOpenedOrOpening));
             Assert.Equal("300", ScreenTests.Child<Text>(preview, "GainedCoinsText").text);
             EngineLoop.RunFrames(2);
             Assert.True(CombatSceneController.Get().ActiveGrid.Cells[2, 1].HasTrap());
