@@ -106,5 +106,145 @@ namespace Game.Tests
             Find(screen.transform.parent.gameObject, "MessageBoxScreen/confirm_button").GetComponent<Button>().onClick.Invoke();
             Assert.Same(missions[1], MissionController.Get().CurrentMissionData);
         }
+            static readonly string[] CardParts = { "mission_indicator_animator:Animator", "mission_name_label:Text", "mission_description_label:Text", "mission_duration_value_label:Text", "mission_required_scouts:Text" };
+
+        // A prefab (kept out of the scene under an inactive holder) with the given parts.
+        static GameObject Prefab(string name, params string[] parts)
+        {
+            var holder = new GameObject("prefabs");
+            holder.SetActive(false);
+            var prefab = Child(holder, name, typeof(RectTransform));
+            Parts(prefab, parts);
+            return prefab;
+        }
+
+        // The scrapyard (one mission slot, a premium one for 10 HC, four scouts) whose save holds a finished mission on its slot
+        // (its first reward as given), and its screen as the prefab holds it: the selected mission's card with its reward icons
+        // and start button, the available and ongoing mission lists (indicators from a prefab) and their sorter; 500 coins, 50 HC.
+        static BuildingScreenScrapyard ScrapyardScreen(ScrapyardBuildingDataHandler.ScoutMissionRewardType firstReward)
+        {
+            PlayerPrefs.SetString("Scrapyard/OngoingMission/0/MissionIndex", "0");
+            PlayerPrefs.SetString("Scrapyard/OngoingMission/0/ScrapyardLevel", "1");
+            PlayerPrefs.SetString("Scrapyard/OngoingMission/0/Timer", (DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 10).ToString());
+            var scrapyard = DataTests.Scrapyard();
+            var level = scrapyard._BuildingLevelData[0];
+            level._OngoingMisionSlotsCount = 1;
+            level._AvailableScoutsCount = 4;
+            level._ScoutMissionRewardProbability._Diamonds = 1;
+            scrapyard._ScoutMissions[0]._Reward1 = firstReward;
+            scrapyard._OngoingMissionsPremiumSlotData._PremiumSlotCostsHC.Add(10);
+            Set(scrapyard._OngoingMissionsPremiumSlotData, "_PremiumSlotCountObsolete", -1);
+            DataTests.Boot(500, 50, scrapyard);
+            DataTests.SoundManager();
+            Create<GameplayEventLogger>();
+            Create<ActionScheduler>();
+            var root = BaseUi();
+            UpgradeUi(root);
+            BuildingScreenTests.StatusBar(root);
+            BuildingScreenTests.CurrencyAnim(root);
+            var buttons = Screen<MilitaryBaseActionButtonsScreen>(root);
+            var screen = Screen<BuildingScreenScrapyard>(root, "building_name:Text", "building_info_button:Button", "close_screen_button:Button", "building_level_label:Text",
+                "building_image_gui:BuildingImageGui", "building_level_up_button:Button", "capacity_value_label:Text", "start_selected_mission_button:Button",
+                "start_selected_mission_button_label:Text", "mission_reward_indicators_parent:RectTransform", "available_missions:RectTransform", "ongoing_missions:RectTransform");
+            Set(screen, "_BuildingNameTextComponentID", "building_name");
+            Parts(screen.gameObject, CardParts);
+            var sorter = Child(screen.gameObject, "mission_list_sorter", typeof(RectTransform));
+            Child(sorter, "sorted_indicators_parent", typeof(RectTransform));
+            screen.gameObject.AddComponent<ScreenRequiredComponentsWithID>();
+            screen.gameObject.AddComponent<UpdateBlock>();
+            var icons = screen.gameObject.AddComponent<ScrapyardMissionRewardIconsConfig>();
+            var sprites = new Sprite[Enum.GetValues(typeof(ScrapyardBuildingDataHandler.ScoutMissionRewardType)).Length];
+            for (int i = 0; i < sprites.Length; i++) sprites[i] = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
+            Set(icons, "_RewardIcons", new SpriteArrayWrapper { _Data = sprites });
+            var rewards = screen.gameObject.AddComponent<ScrapyardScoutMissionRewardIndicators>();
+            Set(rewards, "_RewardIndicatorPrefab", Prefab("reward", "reward_image:Image", "reward_value_label:Text").AddComponent<ScrapyardScoutMissionRewardIndicator>());
+            Set(rewards, "_RandomRewardIndicatorPrefab", Prefab("random_reward", "reward_image:Image", "reward_value_label:Text", "reveal_reward_animator:Animator").AddComponent<ScrapyardScoutMissionRandomRewardIndicator>());
+            Set(rewards, "_CanRevealRewards", true);
+            screen.gameObject.AddComponent<BuildingScreenScrapyardSelectedMissionIndicator>();
+            var indicator = Prefab("mission", CardParts.Append("select_mission_button:Button").ToArray());
+            indicator.AddComponent<DynamicScreenComponent>();
+            indicator.AddComponent<BuildingScreenScrapyardMissionIndicator>();
+            foreach (var type in new[] { BuildingScreenScrapyardMissionIndicator.MissionType.Available, BuildingScreenScrapyardMissionIndicator.MissionType.Ongoing })
+            {
+                var list = screen.gameObject.AddComponent<BuildingScreenScrapyardMissionList>();
+                Set(list, "_MissionType", type);
+                Set(list, "_AvailableMissionIndicatorPrefab", indicator.GetComponent<BuildingScreenScrapyardMissionIndicator>());
+                Set(list, "_SlotIndicatorParentComponentID", type == BuildingScreenScrapyardMissionIndicator.MissionType.Available ? "available_missions" : "ongoing_missions");
+                var reference = Child(sorter, "mission_list_" + type).AddComponent<ComponentWithID>();
+                Set(reference, "_Component", list);
+                Set(reference, "_ID", "mission_list");
+            }
+            sorter.AddComponent<BuildingScreenScrapyardMissionListSorter>();
+            var building = Building<MilitaryBaseBuildingScrapyard>();
+            root.SetActive(true);
+            building.gameObject.SetActive(true);
+            EngineLoop.RunFrames(2);
+            buttons.OpenScreen();
+            EngineLoop.RunFrames(30);
+            screen.OpenScreen();
+            EngineLoop.RunFrames(30);
+            return screen;
+        }
+
+        static void Tap(BuildingScreenScrapyard screen, string list, string button)
+        {
+            Find(screen.gameObject, list).GetChild(0).Find(button).GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(1);
+        }
+
+        // A38: with the only mission slot taken, starting the selected mission offers a premium slot; bought for hard currency,
+        // the mission starts on it and its scouts leave.
+        [Fact]
+        public void ScrapyardBuysPremiumSlotAndStartsMission()
+        {
+            var screen = ScrapyardScreen(ScrapyardBuildingDataHandler.ScoutMissionRewardType.Coins);
+            GameData data = GameData.Get();
+            Tap(screen, "available_missions", "select_mission_button");
+            Assert.Equal(Localisation.Get().GetString("SCRAPYARD_START_MISSION"), Find(screen.gameObject, "start_selected_mission_button_label").GetComponent<Text>().text);
+
+            Find(screen.gameObject, "start_selected_mission_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(30);
+            DataTests.ConfirmPurchase();
+            Assert.Equal(40, data.PlayerDataHandler.HardCurrency);
+            Assert.Equal(2, data.ScrapyardDataHandler.GetOngoingScoutMissionSlotCount());
+
+            Tap(screen, "available_missions", "select_mission_button");
+            Find(screen.gameObject, "start_selected_mission_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.True(data.ScrapyardDataHandler.IsOngoingScoutMissionOnSlot(1));
+            Assert.Equal(0, data.ScrapyardDataHandler.AvailableScoutsCount);
+            Assert.Equal(Localisation.Get().GetString("SCRAPYARD_MISSION_IN_PROGRESS"), Find(screen.gameObject, "start_selected_mission_button_label").GetComponent<Text>().text);
+        }
+
+        // A38: a finished mission selected offers its rewards; collected, the coins and scrap are paid and fly to the status bar.
+        [Fact]
+        public void ScrapyardCollectsFinishedMissionRewards()
+        {
+            var screen = ScrapyardScreen(ScrapyardBuildingDataHandler.ScoutMissionRewardType.Coins);
+            GameData data = GameData.Get();
+            Tap(screen, "ongoing_missions", "select_mission_button");
+            Assert.Equal(Localisation.Get().GetString("SCRAPYARD_COLLECT_MISSION_REWARDS"), Find(screen.gameObject, "start_selected_mission_button_label").GetComponent<Text>().text);
+
+            Find(screen.gameObject, "start_selected_mission_button").GetComponent<Button>().onClick.Invoke();
+            Assert.Equal((560, 530), (data.PlayerDataHandler.Coins, data.PlayerDataHandler.Resources));
+            Assert.True(GainedCurrencyAnimScreen.Get().IsOpenedOrOpening);
+            Assert.False(data.ScrapyardDataHandler.IsOngoingScoutMissionOnSlot(0));
+        }
+
+        // B36: a finished mission's random reward is revealed on its card; until the reveal ends its rewards cannot be collected.
+        [Fact]
+        public void ScoutMissionRandomRewardIsRevealed()
+        {
+            var screen = ScrapyardScreen(ScrapyardBuildingDataHandler.ScoutMissionRewardType.Random);
+            Tap(screen, "ongoing_missions", "select_mission_button");
+            var random = Find(screen.gameObject, "mission_reward_indicators_parent").GetComponentInChildren<ScrapyardScoutMissionRandomRewardIndicator>();
+            Assert.True(random.IsRevealing);
+            Assert.False(Find(screen.gameObject, "start_selected_mission_button").GetComponent<Button>().interactable);
+
+            random.Anim_RevealFinished();
+            Assert.Equal(ScrapyardBuildingDataHandler.ScoutMissionRewardType.Diamonds, GameData.Get().ScrapyardDataHandler.GetOngoingMissionRevealedRewardTypes(0)[0]);
+            Assert.True(Find(screen.gameObject, "start_selected_mission_button").GetComponent<Button>().interactable);
+            Assert.Equal(Localisation.Get().GetString("SCRAPYARD_COLLECT_MISSION_REWARDS"), Find(screen.gameObject, "start_selected_mission_button_label").GetComponent<Text>().text);
+        }
     }
 }

@@ -513,7 +513,7 @@ namespace Game.Tests
 
         // The status bar with the hard currency and both soft currencies, the commander's avatar frame, and the settings and intelligence screens it checks;
         // returns its coins label.
-        static Text StatusBar(GameObject root)
+        internal static Text StatusBar(GameObject root)
         {
             MetaScreenTests.Settings(root.GetComponent<UIRoot>());
             ScreenTests.AddScreen<IntelligenceScreen>(root.GetComponent<UIRoot>(), new string[0]);
@@ -528,7 +528,7 @@ namespace Game.Tests
         }
 
         // The gained-currency screen with an indicator prefab (animator, scale and flight transitions) for each currency, three of each at most.
-        static GainedCurrencyAnimScreen CurrencyAnim(GameObject root)
+        internal static GainedCurrencyAnimScreen CurrencyAnim(GameObject root)
         {
             var screen = Screen<GainedCurrencyAnimScreen>(root, "indicators_parent:RectTransform");
             var indicator = Prefab("currency_indicator", "animator:Animator", "scale_transition:ScaleTransition", "position_transition:CombinedRectScreenTransition").AddComponent<GainedCurrencyAnimIndicator>();
