@@ -203,8 +203,6 @@ namespace Game.Tests
             Assert.Equal(Localisation.Get().GetString("SCRAPYARD_START_MISSION"), Find(screen.gameObject, "start_selected_mission_button_label").GetComponent<Text>().text);
 
             Find(screen.gameObject, "start_selected_mission_button").GetComponent<Button>().onClick.Invoke();
-            EngineLoop.RunFrames(30);
-            DataTests.ConfirmPurchase();
             Assert.Equal(40, data.PlayerDataHandler.HardCurrency);
             Assert.Equal(2, data.ScrapyardDataHandler.GetOngoingScoutMissionSlotCount());
 
@@ -245,6 +243,50 @@ namespace Game.Tests
             Assert.Equal(ScrapyardBuildingDataHandler.ScoutMissionRewardType.Diamonds, GameData.Get().ScrapyardDataHandler.GetOngoingMissionRevealedRewardTypes(0)[0]);
             Assert.True(Find(screen.gameObject, "start_selected_mission_button").GetComponent<Button>().interactable);
             Assert.Equal(Localisation.Get().GetString("SCRAPYARD_COLLECT_MISSION_REWARDS"), Find(screen.gameObject, "start_selected_mission_button_label").GetComponent<Text>().text);
+        }
+            // A36: the cover factory's screen offers a premium slot beside its two, priced in hard currency; bought,
+        // the factory has a third slot.
+        [Fact]
+        public void CoverFactoryBuysPremiumSlot()
+        {
+            var root = BuildingScreenTests.CoverUi();
+            Create<GameplayEventLogger>();
+            GameData data = GameData.Get();
+            var premium = (BuildingDataHandlerBase.PremiumSlotData)typeof(CoverInstituteBuildingDataHandler).GetField("_CoverCreatingPremiumSlotData", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(data.CoverBuildingDataHandler);
+            Set(premium, "_PremiumSlotCountObsolete", -1);
+            premium._PremiumSlotCostsHC.Add(10);
+            var screen = BuildingScreenTests.CoverFactoryScreen(root);
+            var slots = typeof(BuildingScreenCoverBuildCoversIndicatorManager).GetField("_CreatedCoversPromotedSlots", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(screen.GetComponent<BuildingScreenCoverBuildCoversIndicatorManager>());
+            Set(slots, "_PromotedPremiumSlotIndicatorPrefab", Prefab("premium_slot", "purchase_slot_button:Button", "purchase_slot_cost_hc_label:Text", "purchase_slot_parent:RectTransform").AddComponent<PromotedPremiumSlotIndicator>());
+            BuildingScreenTests.Open(root, screen);
+            Transform slot = Find(screen.gameObject, "unit_creation_slot_parent").GetComponentInChildren<PromotedPremiumSlotIndicator>().transform;
+            Assert.Equal("10", slot.Find("purchase_slot_cost_hc_label").GetComponent<Text>().text);
+
+            slot.Find("purchase_slot_button").GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(40, data.PlayerDataHandler.HardCurrency);
+            Assert.Equal(3, data.CoverBuildingDataHandler.CoverCreationSlotsDataHandler.GetCurrentSlotCount());
+        }
+
+        // A35: a cover's icon dragged (upwards) from its row onto the factory's second slot starts a cover there, for its coins.
+        [Fact]
+        public void DraggingCoverOntoSlotStartsItThere()
+        {
+            var root = BuildingScreenTests.CoverUi();
+            var screen = BuildingScreenTests.CoverFactoryScreen(root);
+            BuildingScreenTests.Open(root, screen);
+            GameData data = GameData.Get();
+            Find(screen.gameObject, "unit_creation_slot_parent").GetChild(1).position = new Vector3(200, 0, 0);
+            GameObject icon = Find(screen.gameObject, "unit_info_indicator_parent").GetChild(0).Find("unit_creation_start_by_drag").gameObject;
+
+            var pointer = new UnityEngine.EventSystems.PointerEventData(null) { position = Vector2.zero, delta = new Vector2(0, 10) };
+            UnityEngine.EventSystems.ExecuteEvents.Execute(icon, pointer, UnityEngine.EventSystems.ExecuteEvents.beginDragHandler);
+            pointer.position = new Vector2(200, 0);
+            UnityEngine.EventSystems.ExecuteEvents.Execute(icon, pointer, UnityEngine.EventSystems.ExecuteEvents.dragHandler);
+            UnityEngine.EventSystems.ExecuteEvents.Execute(icon, pointer, UnityEngine.EventSystems.ExecuteEvents.endDragHandler);
+
+            Assert.True(data.CoverBuildingDataHandler.IsCreatingCover(1));
+            Assert.False(data.CoverBuildingDataHandler.IsCreatingCover(0));
+            Assert.Equal(400, data.PlayerDataHandler.Coins);
         }
     }
 }

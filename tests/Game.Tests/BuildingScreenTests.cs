@@ -474,7 +474,7 @@ namespace Game.Tests
         }
 
         // The base UI on the cover factory's data (two slots; 1x1 covers, capacity 3, 600 s for 100 coins; 500 coins, 50 HC).
-        static GameObject CoverUi()
+        internal static GameObject CoverUi()
         {
             DataTests.CoverFactory();
             var root = BaseUi();
@@ -484,7 +484,7 @@ namespace Game.Tests
         }
 
         // Starts the scene: the base's buttons, then the given screens open.
-        static void Open(GameObject root, params BaseUnityUIScreen[] screens)
+        internal static void Open(GameObject root, params BaseUnityUIScreen[] screens)
         {
             root.SetActive(true);
             EngineLoop.RunFrames(2);
@@ -497,7 +497,7 @@ namespace Game.Tests
         static readonly string[] CoverParts = { "cover_animator:Animator", "cover_image:Image", "cover_name:Text", "cover_button:PressureButton", "created_covers_status:Text" };
 
         // The cover factory's screen as its prefab holds it: a row per cover type and a slot per cover in production (both from prefabs), the drag indicator.
-        static BuildingScreenCover CoverFactoryScreen(GameObject root, params string[] parts)
+        internal static BuildingScreenCover CoverFactoryScreen(GameObject root, params string[] parts)
         {
             var screen = Screen<BuildingScreenCover>(root, BuildingScreenIds.Concat(new[] { "capacity_text:Text", "unit_info_indicator_parent:RectTransform", "unit_creation_slot_parent:RectTransform" }).Concat(parts).ToArray());
             DragIndicator(screen.gameObject);
