@@ -26,11 +26,11 @@ namespace Game.Tests
         static readonly string[] MissionGuiParts = { "mission_name_label:Text", "animator:Animator" };
 
         // The HQ's screen on the base UI: a paged map holding one mission set with an indicator per mission (the second recommended
-        // for commander level 5), the message box and the mission controller; the base's buttons and then the screen open.
+        // for commander level 5, the third still locked), the message box and the mission controller; the base's buttons and then the screen open.
         static BuildingScreenHeadquarters Headquarters(out List<MissionConfiguration> missions)
         {
             missions = new List<MissionConfiguration>();
-            foreach (string id in new[] { "m1", "m2" })
+            foreach (string id in new[] { "m1", "m2", "m3" })
             {
                 var mission = new MissionConfiguration();
                 Set(mission, "_MissionID", id);
@@ -105,6 +105,18 @@ namespace Game.Tests
 
             Find(screen.transform.parent.gameObject, "MessageBoxScreen/confirm_button").GetComponent<Button>().onClick.Invoke();
             Assert.Same(missions[1], MissionController.Get().CurrentMissionData);
+        }
+
+        // D35: a locked mission can be selected on the map but not started: the start button says so and is refused.
+        [Fact]
+        public void LockedMissionCannotBeStarted()
+        {
+            var screen = Headquarters(out List<MissionConfiguration> missions);
+            Find(screen.gameObject, "map/content/act1/m3/indicator/mission_select_button").GetComponent<PressureButton>().onClick.Invoke();
+
+            Assert.Same(missions[2], screen.CurrentlySelectedMissionIndicator.GetCurrentMissionData());
+            Assert.False(Find(screen.gameObject, "start_mission_button").GetComponent<Button>().interactable);
+            Assert.Equal(Localisation.Get().GetString("HQ_START_MISSION_LOCKED"), Find(screen.gameObject, "start_mission_button_label").GetComponent<Text>().text);
         }
             static readonly string[] CardParts = { "mission_indicator_animator:Animator", "mission_name_label:Text", "mission_description_label:Text", "mission_duration_value_label:Text", "mission_required_scouts:Text" };
 
