@@ -19,6 +19,8 @@ namespace Game.Tests
         {
             var vaultData = UnbuiltVault(150);
             vaultData._BuildingLevelData[0]._BuildTime = 0;
+            Create<GameController>();
+            Create<RateApplicationController>();
             Create<MilitaryBaseController>();
             Create<PlayerDataController>();
             var root = UiRoot();
