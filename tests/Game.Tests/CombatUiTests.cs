@@ -152,7 +152,7 @@ namespace Game.Tests
             EngineLoop.RunFrames(2);
             Assert.True(selection.IsOpenedOrOpening);
             var card = System.Array.Find(selection.GetComponentsInChildren<ItemSelectionScreenBaseAvailableItemIndicator>(),
-                c => ((SpawnableUnitGuiData)ScreenTests.Get(c, "_IndicatedItemGuiData")).SpawnableUnit == GameData.Get().RiflemanDataHandler);
+                c => ReferenceEquals(((SpawnableUnitGuiData)ScreenTests.Get(c, "_IndicatedItemGuiData")).SpawnableUnit, GameData.Get().RiflemanDataHandler));
             Assert.Equal(2, selection.transform.Find("selected_items_slots_container").childCount);
 
             Child(card, "select_button").onClick.Invoke();
