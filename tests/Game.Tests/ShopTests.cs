@@ -158,7 +158,7 @@ namespace Game.Tests
         [Fact]
         public void ShopShowsArmySurplusCardAndItsDay()
         {
-            Shop(0, out MessageBoxScreen box, out _);
+            var player = Shop(0, out MessageBoxScreen box, out _);
             var root = Object.FindObjectOfType<UIRoot>();
             Create<Cloud>();
             Set(GameData.Get(), "_DynamicServerDataHandler", ScriptableObject.CreateInstance<DynamicServerDataHandler>());
@@ -210,6 +210,38 @@ namespace Game.Tests
             Assert.Equal("DAY 1/30", card.transform.Find("collecting_day_text").GetComponent<Text>().text);
             Assert.True(hud.transform.Find("collect_army_surplus_reward_indicator").gameObject.activeSelf);
 
+            // C45: a click on the HUD indicator pays the day's HC, flying to the status bar, and the indicator hides until the next day.
+            DataTests.SoundManager();
+            Create<GameplayEventLogger>();
+            root.gameObject.SetActive(false);
+            BuildingScreenTests.StatusBar(root.gameObject);
+            var anim = BuildingScreenTests.CurrencyAnim(root.gameObject);
+            root.gameObject.SetActive(true);
+            root.GetComponentInChildren<PlayerStatusBarScreen>().OpenScreen();
+            EngineLoop.RunFrames(2);
+            hud.GetComponent<ArmySurplusCollectRewardIndicator>().OnClickedOnIndicator();
+            EngineLoop.RunFrames(1);
+            Assert.Equal(135, player.HardCurrency);
+            Assert.True(anim.IsOpenedOrOpening);
+            Assert.False(hud.transform.Find("collect_army_surplus_reward_indicator").gameObject.activeSelf);
+        }
+
+        // C45: a pack started more than 30 days ago has ended: the HUD indicator stays hidden and a click pays nothing.
+        [Fact]
+        public void ExpiredArmySurplusPaysNothing()
+        {
+            var player = Shop(0, out _, out _);
+            Create<Cloud>();
+            Set(GameData.Get(), "_DynamicServerDataHandler", ScriptableObject.CreateInstance<DynamicServerDataHandler>());
+            GameSaveController.Get().SetDouble("ArmySurplusEffect/StartTime", GameDataTimer.GetServerTimestamp() - 31 * 86400);
+            GameData.Get().PurchaseDataHandler.InitializeNotRunning();
+            var hud = Prefab<ArmySurplusCollectRewardIndicator>(null, ("collect_army_surplus_reward_indicator", typeof(RectTransform)));
+            EngineLoop.RunFrames(2);
+            Assert.False(hud.transform.Find("collect_army_surplus_reward_indicator").gameObject.activeSelf);
+
+            hud.GetComponent<ArmySurplusCollectRewardIndicator>().OnClickedOnIndicator();
+            Assert.Equal(0, player.HardCurrency);
+            Assert.False(GameData.Get().PurchaseDataHandler._ArmySurplusShopItemDataHandler.IsRunning());
         }
 }
 }
