@@ -456,7 +456,7 @@ namespace CloudServer
             }
             return new JsonObject
             {
-                ["stars"] = won ? 3 : 0, ["coins"] = coins, ["scrap"] = scrap, ["vpoints"] = user.VictoryPoints,
+                ["stars"] = won ? 3 : 0, ["coins"] = coins, ["scrap"] = scrap, ["vpoints"] = points,
             };
         }
     }
