@@ -1,6 +1,7 @@
 using System.Text;
 using Newtonsoft.Json.Linq;
 using Our;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -32,6 +33,31 @@ namespace Game.Tests
             Assert.False(refused.FromJson(other.ToString()));
             Assert.Equal(0, refused.Count());
             Assert.False(refused.FromJson(""));
+        }
+
+        // A45: a timer keeps its end as a server timestamp in the save; loaded after that time has passed (the game closed
+        // meanwhile), the frame's timer update finishes it once; one still running counts down from the server clock.
+        [Fact]
+        public void TimersEndOnTheServerClockAcrossSaves()
+        {
+            DataTests.Boot(0, 0);
+            IGameSave save = GameSaveController.Get();
+            var running = new GameDataTimer();
+            running.StartTimer(600);
+            running.Save(save, "Running");
+            Assert.InRange(save.GetDouble("Running", 0) - GameDataTimer.GetServerTimestamp(), 599, 600);
+
+            save.SetDouble("Finished", GameDataTimer.GetServerTimestamp() - 5);
+            var finished = new GameDataTimer();
+            int reached = 0;
+            finished._OnReachZeroOnce = t => reached++;
+            finished.Load(save, "Finished");
+            EngineLoop.RunFrames(3);
+
+            Assert.Equal(1, reached);
+            Assert.True(finished.CanFinishTimedOperation);
+            Assert.InRange(running.CalcRemainingSeconds(), 598, 600);
+            Assert.False(running.CanFinishTimedOperation);
         }
 
         // B53: saves are obfuscated with a key bound to this device and decode back to the same bytes.
