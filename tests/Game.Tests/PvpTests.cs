@@ -47,7 +47,7 @@ namespace Game.Tests
         // in with its cloud save (with the given coins; the next opponent costs 50), the game and rate-me
         // controllers, the base's screens and the fade screen under the UI root, the base and editor controllers
         // over an 8x3 grid.
-        static TrapMineDataHandler Base(string defenderGrid, int coins)
+        internal static TrapMineDataHandler Base(string defenderGrid, int coins)
         {
             Create<App>();
             GCRetCode init = GCRetCode.ERROR;
@@ -124,7 +124,7 @@ namespace Game.Tests
 
         // The multiplayer combat scene: its controller over an 8x3 grid holding the defense, the gate to destroy,
         // the mission controller and the cloud session keeper.
-        static void CombatScene()
+        internal static void CombatScene()
         {
             var scene = new GameObject("combat");
             scene.AddComponent<ActionCentral>();
