@@ -26,8 +26,8 @@ namespace Game.Tests
         }
 
         // The base's control bar as its prefab holds it, in place of the childless one of PvpTests.Base: its buttons,
-        // their price labels, the defense editor controls' parent and the faded base controls. The childless bar's
-        // Start failed after waiting on the workshop: that wait goes with it.
+        // their price labels, the defense editor controls' parent and the faded base controls, with the scene's
+        // restrictive screens watcher. The childless bar's Start stopped after listening for the workshop: that goes too.
         static MilitaryBaseControllScreen Bar()
         {
             GameData.Get().WorkshopBuildingDataHandler._OnBuildingLevelChanged = null;
@@ -73,7 +73,6 @@ namespace Game.Tests
         [Fact]
         public void EditorSavesClearsAndAsksToSaveOnTheWayBack()
         {
-            Application.logMessageReceived += (m, st, t) => { if (t == LogType.Exception) System.Console.WriteLine("XX " + m + st); };
             TrapMineDataHandler mine = PvpTests.Base("", 100);
             var bar = Bar();
             Assert.False(ScreenTests.Child<Button>(bar, "DefenseMapButton").gameObject.activeSelf);
@@ -93,8 +92,8 @@ namespace Game.Tests
             Assert.Equal(MilitaryBaseController.MilitaryBaseMode.BaseDefense, MilitaryBaseController.Get().BaseMode);
             Press(MessageBoxScreen.Get(), "confirm_button");
             Assert.Equal("", GameSaveController.Get().GetString(DefenseGrid._DefenseGridEmplacementsSaveKey, "-"));
-            Assert.True(ScreenTests.Wait(() => MilitaryBaseController.Get().BaseMode == MilitaryBaseController.MilitaryBaseMode.MilitaryBase));
-            Assert.True(ScreenTests.Child<Button>(bar, "ShopButton").gameObject.activeSelf);
+            Assert.True(ScreenTests.Wait(() => ScreenTests.Child<Button>(bar, "ShopButton").gameObject.activeSelf));
+            Assert.Equal(MilitaryBaseController.MilitaryBaseMode.MilitaryBase, MilitaryBaseController.Get().BaseMode);
             Assert.False(ScreenTests.Child<Button>(bar, "SaveButton").gameObject.activeSelf);
         }
 
@@ -119,12 +118,16 @@ namespace Game.Tests
         public void StartPvpWithTooFewCoinsOffersThemAndStaysInTheEditor()
         {
             PvpTests.Base("TrapMine 2 1 ", 20);
+            object trade = ScreenTests.Get(GameData.Get().PlayerDataHandler, "_SoftCurrencyToHardCurrencyTradeConfig");
+            Set(trade, "_Coins", BaseScreenTests.Rate(10, 1));
+            Set(trade, "_Resources", BaseScreenTests.Rate(10, 1));
             var bar = Bar();
             EnterEditor(bar);
             Assert.Equal(Color.red, ScreenTests.Child<Text>(bar, "StartBattleButtonPrice").color);
 
             Press(bar, "StartBattleButton");
             Assert.True(GamePurchaseMessageBoxScreen.Get().IsOpenedOrOpening);
+            Assert.Equal("3", ScreenTests.Child<Text>(GamePurchaseMessageBoxScreen.Get(), "purchase_button_label").text);
             Press(GamePurchaseMessageBoxScreen.Get(), "close_button");
             Assert.Equal(20, GameData.Get().PlayerDataHandler.Coins);
             Assert.Equal(MilitaryBaseController.MilitaryBaseMode.BaseDefense, MilitaryBaseController.Get().BaseMode);
