@@ -420,8 +420,8 @@ namespace Game.Tests
             Assert.Empty(CoverManager.Get().AllCovers);
         }
 
-        // B17, C23: an enemy spawns at its team's spawn point off the grid, walks in to the free enemy cover point ahead of the
-        // friendly front, and is then found by range queries.
+        // B17, C23, C19: an enemy spawns at its team's spawn point off the grid, its brain's state machine walks it in to the free
+        // enemy cover point ahead of the friendly front, and it is then found by range queries.
         [Fact]
         public void EnemySpawnsAndAdvancesToCover()
         {
