@@ -552,7 +552,7 @@ namespace Game.Tests
         }
 
         // The flying currency lands: each indicator's animation ends.
-        static void Land(GainedCurrencyAnimScreen screen)
+        internal static void Land(GainedCurrencyAnimScreen screen)
         {
             foreach (var indicator in screen.GetComponentsInChildren<GainedCurrencyAnimIndicator>()) indicator.Animator_FinishAnimation();
             EngineLoop.RunFrames(30);

@@ -103,6 +103,49 @@ namespace Game.Tests
             Assert.Equal("Rex", Child<Text>(bar, "players_name_indicator").text);
         }
 
+        // C61: a finished workshop upgrade's experience flies from the workshop to the status bar, whose XP holds the old value until it lands.
+        [Fact]
+        public void UpgradeExperienceFliesToTheStatusBar()
+        {
+            var workshopData = ScriptableObject.CreateInstance<WorkshopBuildingDataHandler>();
+            workshopData._BuildingLevelData.Add(new WorkshopBuildingDataHandler.BuildingLevelData { _RequiredCommanderLevel = 1, _ProvidedExperience = 40, _BuildTime = 0 });
+            BaseScreenTests.UnbuiltVault(150, workshopData);
+            foreach (int required in new[] { 100, 200 }) GameData.Get().PlayerDataHandler._LevelData.Add(new PlayerDataHandler.LevelData { _RequiredExperiences = required });
+            DataTests.SoundManager();
+            Create<GameplayEventLogger>();
+            Create<GameController>();
+            Create<RateApplicationController>();
+            Create<MilitaryBaseController>();
+            Create<PlayerDataController>();
+            var root = BaseScreenTests.BaseUi();
+            BaseScreenTests.UpgradeUi(root);
+            BaseScreenTests.Screen<FadeScreen>(root);
+            BuildingScreenTests.StatusBar(root);
+            var anim = BuildingScreenTests.CurrencyAnim(root);
+            BaseScreenTests.Screen<BuildingScreenWorkshop>(root, "building_name:Text", "building_info_button:Button", "close_screen_button:Button", "building_level_label:Text", "building_image_gui:BuildingImageGui", "building_level_up_button:Button");
+            var workshop = BaseScreenTests.Building<MilitaryBaseBuildingWorkshop>();
+            root.SetActive(true);
+            workshop.gameObject.SetActive(true);
+            EngineLoop.RunFrames(2);
+            PlayerStatusBarScreen.Get().OpenScreen();
+            // The flying screen's Start makes its icons, and hides any flying then: it must have run before the first gain.
+            anim.OpenScreen();
+            EngineLoop.RunFrames(30);
+            anim.CloseScreen();
+            EngineLoop.RunFrames(30);
+            Text experience = root.transform.Find("status_bar/experience_indicator/experience_value_indicator").GetComponent<Text>();
+            Assert.Equal("0", experience.text);
+
+            workshopData.UpgradeBuilingLevel();
+            EngineLoop.RunFrames(3);
+            Assert.Equal(1, workshopData.BuildingLevel);
+            Assert.True(anim.IsOpenedOrOpening);
+            Assert.Equal("0", experience.text);
+            BuildingScreenTests.Land(anim);
+            Assert.Equal("40", experience.text);
+            Assert.False(anim.IsOpenedOrOpening);
+        }
+
         // The settings screen as its prefab holds it (inactive until built), with the given pages: (page type, child ids).
         internal static SettingsScreen Settings(UIRoot root, params (Type, string[])[] pages)
         {
