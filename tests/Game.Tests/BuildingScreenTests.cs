@@ -357,6 +357,18 @@ namespace Game.Tests
             return prefab.AddComponent<T>();
         }
 
+        // The tech tree screen as its prefab holds it: a row per level from a prefab, holding its items from prefabs.
+        internal static TechTreeScreen TechTree(GameObject root)
+        {
+            var screen = Screen<TechTreeScreen>(root, "level_indicator_parent:RectTransform", "indicators_scroll_rect:ScrollRect");
+            var tree = screen.gameObject.AddComponent<TechTreeIndicatorManager>();
+            Set(screen, "_TechTreeIndicatorManager", tree);
+            Set(tree, "_LevelIndicatorPrefab", TechTreePrefab<TechTreeLevelIndicator>("level_label", "items_parent"));
+            Set(tree, "_HardCurrencyItemPrefab", TechTreePrefab<TechTreeHardCurrencyItem>("description_text"));
+            Set(tree, "_BuildingItemPrefab", TechTreePrefab<TechTreeBuildingItem>("description_text"));
+            return screen;
+        }
+
         // A4, D37: the tech tree button opens the tech tree: a row per commander level, the current one marked, the first holding
         // the buildings it unlocks and the next the hard currency its level-up gives.
         [Fact]
@@ -367,12 +379,7 @@ namespace Game.Tests
             GameData data = DataTests.Boot(0, 0, workshop);
             data.VaultBuildingDataHandler._BuildingLevelData.Add(new VaultBuildingDataHandler.BuildingLevelData());
             var root = BaseUi();
-            var screen = Screen<TechTreeScreen>(root, "level_indicator_parent:RectTransform", "indicators_scroll_rect:ScrollRect");
-            var tree = screen.gameObject.AddComponent<TechTreeIndicatorManager>();
-            Set(screen, "_TechTreeIndicatorManager", tree);
-            Set(tree, "_LevelIndicatorPrefab", TechTreePrefab<TechTreeLevelIndicator>("level_label", "items_parent"));
-            Set(tree, "_HardCurrencyItemPrefab", TechTreePrefab<TechTreeHardCurrencyItem>("description_text"));
-            Set(tree, "_BuildingItemPrefab", TechTreePrefab<TechTreeBuildingItem>("description_text"));
+            var screen = TechTree(root);
             var menu = new GameObject("menu");
             Child(menu, "open_tech_tree_screen_button", typeof(RectTransform), typeof(Button));
             menu.AddComponent<OpenTechTreeScreenButton>();

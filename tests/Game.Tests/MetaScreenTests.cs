@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Our;
 using Our.UI;
 using Quanolix.Utility;
@@ -103,14 +104,16 @@ namespace Game.Tests
             Assert.Equal("Rex", Child<Text>(bar, "players_name_indicator").text);
         }
 
-        // C61: a finished workshop upgrade's experience flies from the workshop to the status bar, whose XP holds the old value until it lands.
-        [Fact]
-        public void UpgradeExperienceFliesToTheStatusBar()
+        // The base scene with a workshop whose upgrade (instant) gives the given experience, the status bar, the flying-currency screen and the given
+        // more screens, commander levels at 100 and 200 XP, each rewarded with 5 HC. The screens whose Start does their work (the flying screen makes
+        // its icons and hides any flying then; the level-up reward subscribes) have been opened once, so it has run before the first gain: the root
+        // closes its screens in its own Start, before theirs here.
+        static GameObject UpgradeScene(int experience, out WorkshopBuildingDataHandler workshopData, out GainedCurrencyAnimScreen anim, Func<GameObject, BaseUnityUIScreen> screens = null)
         {
-            var workshopData = ScriptableObject.CreateInstance<WorkshopBuildingDataHandler>();
-            workshopData._BuildingLevelData.Add(new WorkshopBuildingDataHandler.BuildingLevelData { _RequiredCommanderLevel = 1, _ProvidedExperience = 40, _BuildTime = 0 });
+            workshopData = ScriptableObject.CreateInstance<WorkshopBuildingDataHandler>();
+            workshopData._BuildingLevelData.Add(new WorkshopBuildingDataHandler.BuildingLevelData { _RequiredCommanderLevel = 1, _ProvidedExperience = experience, _BuildTime = 0 });
             BaseScreenTests.UnbuiltVault(150, workshopData);
-            foreach (int required in new[] { 100, 200 }) GameData.Get().PlayerDataHandler._LevelData.Add(new PlayerDataHandler.LevelData { _RequiredExperiences = required });
+            foreach (int required in new[] { 100, 200 }) GameData.Get().PlayerDataHandler._LevelData.Add(new PlayerDataHandler.LevelData { _RequiredExperiences = required, _LevelUpReward = new PlayerDataHandler.LevelUpReward { _HardCurrency = 5 } });
             DataTests.SoundManager();
             Create<GameplayEventLogger>();
             Create<GameController>();
@@ -121,18 +124,23 @@ namespace Game.Tests
             BaseScreenTests.UpgradeUi(root);
             BaseScreenTests.Screen<FadeScreen>(root);
             BuildingScreenTests.StatusBar(root);
-            var anim = BuildingScreenTests.CurrencyAnim(root);
+            anim = BuildingScreenTests.CurrencyAnim(root);
             BaseScreenTests.Screen<BuildingScreenWorkshop>(root, "building_name:Text", "building_info_button:Button", "close_screen_button:Button", "building_level_label:Text", "building_image_gui:BuildingImageGui", "building_level_up_button:Button");
-            var workshop = BaseScreenTests.Building<MilitaryBaseBuildingWorkshop>();
-            root.SetActive(true);
-            workshop.gameObject.SetActive(true);
-            EngineLoop.RunFrames(2);
-            PlayerStatusBarScreen.Get().OpenScreen();
-            // The flying screen's Start makes its icons, and hides any flying then: it must have run before the first gain.
-            anim.OpenScreen();
+            BaseUnityUIScreen more = screens?.Invoke(root);
+            BaseScreenTests.Screen<MilitaryBaseActionButtonsScreen>(root);
+            BaseScreenTests.Building<MilitaryBaseBuildingWorkshop>().gameObject.SetActive(true);
+            var started = more != null ? new BaseUnityUIScreen[] { anim, more } : new BaseUnityUIScreen[] { anim };
+            BuildingScreenTests.Open(root, started.Append(root.GetComponentInChildren<PlayerStatusBarScreen>(true)).ToArray());
+            foreach (BaseUnityUIScreen screen in started) screen.CloseScreen();
             EngineLoop.RunFrames(30);
-            anim.CloseScreen();
-            EngineLoop.RunFrames(30);
+            return root;
+        }
+
+        // C61: a finished workshop upgrade's experience flies from the workshop to the status bar, whose XP holds the old value until it lands.
+        [Fact]
+        public void UpgradeExperienceFliesToTheStatusBar()
+        {
+            var root = UpgradeScene(40, out WorkshopBuildingDataHandler workshopData, out GainedCurrencyAnimScreen anim);
             Text experience = root.transform.Find("status_bar/experience_indicator/experience_value_indicator").GetComponent<Text>();
             Assert.Equal("0", experience.text);
 
@@ -144,6 +152,51 @@ namespace Game.Tests
             BuildingScreenTests.Land(anim);
             Assert.Equal("40", experience.text);
             Assert.False(anim.IsOpenedOrOpening);
+        }
+
+        // C60: reaching level 2 opens its reward (a restrictive screen: the experience does not fly then); "Next" plays the reward animation, whose events pay the level's HC,
+        // flying to the status bar, and open the tech tree.
+        [Fact]
+        public void LevelUpRewardPaysHardCurrencyThenOpensTechTree()
+        {
+            LevelUpRewardScreen reward = null;
+            TechTreeScreen tree = null;
+            var root = UpgradeScene(140, out WorkshopBuildingDataHandler workshopData, out GainedCurrencyAnimScreen anim, r =>
+            {
+                reward = BaseScreenTests.Screen<LevelUpRewardScreen>(r, "next_button:Button", "hc_icon_explode_center_point:RectTransform", "previous_level_label:Text", "level_label:Text",
+                    "hc_reward_label:Text", "unlocked_building_label:Text", "unlocked_building_indicator:RectTransform", "animator:Animator");
+                var controller = new RuntimeAnimatorController();
+                controller.AddParameter("StartAnimation", AnimatorControllerParameterType.Trigger);
+                controller.AddState("idle");
+                var clip = new AnimationClip { length = 1f };
+                clip.AddEvent(new AnimationEvent { functionName = "Animator_BeginExplodeAnimation", time = 0.5f });
+                clip.AddEvent(new AnimationEvent { functionName = "Animator_OpenTechTree", time = 0.5f });
+                controller.AddState("reward", clip);
+                controller.AddTransition("idle", "reward", "StartAnimation");
+                var animator = reward.transform.Find("animator");
+                animator.GetComponent<Animator>().runtimeAnimatorController = controller;
+                animator.gameObject.AddComponent<LevelUpRewardScreenAnimatorProxy>();
+                tree = BuildingScreenTests.TechTree(r);
+                return reward;
+            });
+            Text hardCurrency = root.transform.Find("status_bar/hard_currency_indicator/currency_value_indicator").GetComponent<Text>();
+
+            workshopData.UpgradeBuilingLevel();
+            EngineLoop.RunFrames(3);
+            Assert.True(reward.IsOpenedOrOpening);
+            Assert.False(anim.IsOpenedOrOpening);
+            Assert.Equal("2", BaseScreenTests.Find(reward.gameObject, "level_label").GetComponent<Text>().text);
+            Assert.Equal("5", BaseScreenTests.Find(reward.gameObject, "hc_reward_label").GetComponent<Text>().text);
+
+            BaseScreenTests.Find(reward.gameObject, "next_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(60);
+            Assert.Equal(5, GameData.Get().PlayerDataHandler.HardCurrency);
+            Assert.True(tree.IsOpenedOrOpening);
+            Assert.False(reward.IsOpenedOrOpening);
+            Assert.True(anim.IsOpenedOrOpening);
+            Assert.Equal("0", hardCurrency.text);
+            BuildingScreenTests.Land(anim);
+            Assert.Equal("5", hardCurrency.text);
         }
 
         // The settings screen as its prefab holds it (inactive until built), with the given pages: (page type, child ids).
