@@ -25,10 +25,16 @@ namespace Game.Tests
             return go;
         }
 
-        // The meta scene with the commander's avatar frames as the game data holds them.
-        static UIRoot MetaScene(int hardCurrency, out PlayerDataHandler player)
+        // The component type an id names ("name:Type").
+        static Type UiType(string id)
         {
-            DataTests.Boot(0, hardCurrency);
+            return Type.GetType("UnityEngine.UI." + id.Split(':')[1] + ", UnityEngine") ?? Type.GetType("UnityEngine." + id.Split(':')[1] + ", UnityEngine");
+        }
+
+        // The meta scene with the commander's avatar frames as the game data holds them.
+        static UIRoot MetaScene(int hardCurrency, out PlayerDataHandler player, params ScriptableObject[] extra)
+        {
+            DataTests.Boot(0, hardCurrency, extra);
             player = GameData.Get().PlayerDataHandler;
             var frames = (System.Collections.IList)Get(player.CommanderProfilePictureHandler, "_ProfilePictureFramesList");
             object frame = Activator.CreateInstance(frames.GetType().GetGenericArguments()[0]);
@@ -88,20 +94,65 @@ namespace Game.Tests
 
         }
     
-        // B33: the status bar shows the player's HC and follows the commander's name.
+        // The shop as its prefab holds it (inactive until built), with its Army Surplus card (sold for real money as the store lists it).
+        static ShopScreen Shop(UIRoot root)
+        {
+            var skus = ScriptableObject.CreateInstance<SKUData>();
+            Set(skus, "_SKUs", new System.Collections.Generic.List<IAPManager.SKUItemData> { new IAPManager.SKUItemData { _SkuGameCode = "daily_rations_for_30_days", _DefaultRealMoneyCost = 4.99f } });
+            Set(Create<IAPManager>(), "_SkuData", skus);
+            var shop = Node(root.transform, "shop", typeof(RectTransform));
+            shop.SetActive(false);
+            foreach (string id in new[] { "close_screen_button:Button", "category_buttons_parent:RectTransform", "scroll_rect_with_items:ScrollRect", "item_buttons_parent:RectTransform" })
+                Node(shop.transform, id.Split(':')[0], UiType(id));
+            var card = Node(shop.transform, "army_surplus_card", typeof(RectTransform));
+            foreach (string id in new[] { "item_button:Button", "item_name_text:Text", "cost_indicator_parent:RectTransform", "reward_text:Text", "enable_when_running_parent:RectTransform",
+                "collecting_day_text:Text", "bonus_indicator_root:RectTransform", "bonus_indicator_percentage:Text", "best_value_indicator_root:RectTransform" })
+                Node(card.transform, id.Split(':')[0], UiType(id));
+            card.AddComponent<ShopScreenArmySurplusDataGui>();
+            var shopScreen = shop.AddComponent<ShopScreen>();
+            Set(shopScreen, "_ItemButtons", new System.Collections.Generic.List<ShopScreenItemButtom> { card.AddComponent<ShopScreenItemButtom>() });
+            var cost = Node(null, "cost", typeof(RectTransform));
+            Node(cost.transform, "value_text", typeof(Text));
+            Set(shopScreen, "_MoneyCostIndicatorPrefab", cost.AddComponent<ShopScreenMoneyCostIndicator>());
+            shop.SetActive(true);
+            return shopScreen;
+        }
+
+        // B33: the status bar shows the player's HC and follows the commander's name; its avatar opens the commander screen, listing the avatars
+        // (the rifleman's, in every frame), and its "+" opens the shop.
         [Fact]
         public void StatusBarShowsHardCurrencyAndName()
         {
-            var root = MetaScene(10, out PlayerDataHandler player);
+            var root = MetaScene(10, out PlayerDataHandler player, DataTests.Hospital().Append(DataTests.Handler<PurchaseDataHandler>()).Append(DataTests.Handler<DynamicServerDataHandler>()).ToArray());
+            Create<RestrictiveScreensWatcher>();
+            var buttons = AddScreen<MilitaryBaseActionButtonsScreen>(root, new string[0]);
             var bar = StatusBar(root, out Text hardCurrency, out _);
             Settings(root, (typeof(SettingsScreenPageMessage), MessagePage));
             AddScreen<IntelligenceScreen>(root, new string[0]);
+            var commander = AddScreen<CommanderScreen>(root, new[] { "player_avatar_icon:Image", "player_avatar_frame:Image", "close_button:Button", "close_area_button:Button", "rename_button:Button",
+                "player_name:Text", "player_level:Text", "rename_cost:Text", "rename_cost_info_root", "player_account_id:Text", "player_level_progress:Text", "avatar_scrollrect:ScrollRect", "avatar_scrollrect_items_root" });
+            var avatar = Node(null, "avatar", typeof(RectTransform));
+            foreach (string id in new[] { "avatar_button:Button", "avatar_icon:Image", "avatar_frame:Image", "selected_marker:RectTransform" })
+                Node(avatar.transform, id.Split(':')[0], UiType(id));
+            avatar.AddComponent<CommanderScreenAvatarButtonComponent>();
+            Set(commander, "_AvatarScrollItemPrefab", avatar);
+            var shopScreen = Shop(root);
             EngineLoop.RunFrames(2);
             bar.OpenScreen();
+            buttons.OpenScreen();
             EngineLoop.RunFrames(2);
             Assert.Equal("10", hardCurrency.text);
             player.SetUserName("Rex");
             Assert.Equal("Rex", Child<Text>(bar, "players_name_indicator").text);
+
+            Child<Button>(bar, "commander_screen_button").onClick.Invoke();
+            EngineLoop.RunFrames(2);
+            Assert.True(commander.IsOpenedOrOpening);
+            Assert.Equal(1, commander.transform.Find("avatar_scrollrect_items_root").childCount);
+            commander.CloseScreen();
+            Child<Button>(bar, "add_hard_currency_button").onClick.Invoke();
+            EngineLoop.RunFrames(2);
+            Assert.True(shopScreen.IsOpenedOrOpening);
         }
 
         // The base scene with a workshop whose upgrade (instant) gives the given experience, the status bar, the flying-currency screen and the given
