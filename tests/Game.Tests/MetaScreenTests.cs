@@ -79,11 +79,23 @@ namespace Game.Tests
             return bar.AddComponent<PlayerStatusBarScreen>();
         }
 
-        // D39: the coins indicator shows the coins, capped by the storage, and follows spending.
+        // D39: the coins indicator shows the coins, capped by the storage, and follows spending; the victory points follow the player's,
+        // and fade out (then hide) while a restrictive screen (the settings) is open, back when it closes.
         [Fact]
         public void StatusBarCoinsFollowThePlayersCoins()
         {
-            StatusBar(MetaScene(10, out PlayerDataHandler player), out _, out Text coins).OpenScreen();
+            var root = MetaScene(10, out PlayerDataHandler player);
+            Create<RestrictiveScreensWatcher>();
+            var bar = StatusBar(root, out _, out Text coins);
+            var victory = Node(bar.transform, "victory_points", typeof(RectTransform));
+            Text points = ValueIndicator(victory.transform, "victory_points_indicator");
+            var fade = Node(victory.transform, "victory_points_indicator_transition", typeof(CanvasGroup)).AddComponent<AlphaScreenTransition>();
+            fade.BeginValue = 0f;
+            victory.AddComponent<VictoryPointsIndicator>();
+            var settings = Settings(root, (typeof(SettingsScreenPageMessage), MessagePage));
+            AddScreen<IntelligenceScreen>(root, new string[0]);
+            EngineLoop.RunFrames(2);
+            bar.OpenScreen();
             EngineLoop.RunFrames(2);
             Assert.Equal("0", coins.text);
 
@@ -91,7 +103,23 @@ namespace Game.Tests
             Assert.Equal("1 000", coins.text);
             Assert.True(player.SpendCoins(400));
             Assert.Equal("600", coins.text);
+            player.UpdateVictoryPoints(12);
+            Assert.Equal("12", points.text);
 
+            settings.OpenScreen();
+            EngineLoop.RunFrames(90);
+            Assert.False(fade.gameObject.activeSelf);
+            settings.CloseScreen();
+            EngineLoop.RunFrames(90);
+            Assert.True(fade.gameObject.activeSelf);
+            Assert.Equal(1f, fade.CanvasGroup.alpha);
+            // Unloaded mid-fade, the fade's end reaches the indicator while the fade's canvas group still lives.
+            settings.OpenScreen();
+            EngineLoop.RunFrames(5);
+            var errors = BaseScreenTests.CaptureLog(LogType.Exception);
+            UnityEngine.Object.Destroy(victory);
+            EngineLoop.RunFrames(1);
+            Assert.Empty(errors);
         }
     
         // The shop as its prefab holds it (inactive until built), with its Army Surplus card (sold for real money as the store lists it).

@@ -52,7 +52,7 @@ namespace UnityEngine
                 m_GameObject.DestroyNow();
                 return;
             }
-            EngineLoop.DestroyComponent(this);
+            if (m_GameObject == null || !m_GameObject.m_Destroying) EngineLoop.DestroyComponent(this);
             m_GameObject?.m_Components.Remove(this);
             m_Destroyed = true;
         }

@@ -271,6 +271,7 @@ namespace UnityEngine
             m_Destroying = true;
             foreach (Transform child in m_Transform.m_Children.ToArray()) child.gameObject.DestroyNow();
             if (activeInHierarchy) EngineLoop.Deactivate(this);
+            foreach (Component c in m_Components.ToArray()) EngineLoop.DestroyComponent(c);     // every OnDestroy while its siblings still live, as in Unity
             foreach (Component c in m_Components.ToArray()) c.DestroyNow();
             if (m_Transform.m_Parent != null) m_Transform.m_Parent.m_Children.Remove(m_Transform);
             m_Destroyed = true;
