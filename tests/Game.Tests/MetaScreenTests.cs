@@ -147,7 +147,7 @@ namespace Game.Tests
         }
 
         // B33: the status bar shows the player's HC and follows the commander's name; its avatar opens the commander screen, listing the avatars
-        // (the rifleman's, in every frame), and its "+" opens the shop.
+        // (the rifleman's, in every frame), but not over a restrictive screen (the settings); its "+" opens the shop.
         [Fact]
         public void StatusBarShowsHardCurrencyAndName()
         {
@@ -155,7 +155,7 @@ namespace Game.Tests
             Create<RestrictiveScreensWatcher>();
             var buttons = AddScreen<MilitaryBaseActionButtonsScreen>(root, new string[0]);
             var bar = StatusBar(root, out Text hardCurrency, out _);
-            Settings(root, (typeof(SettingsScreenPageMessage), MessagePage));
+            var settings = Settings(root, (typeof(SettingsScreenPageMessage), MessagePage));
             AddScreen<IntelligenceScreen>(root, new string[0]);
             var commander = AddScreen<CommanderScreen>(root, new[] { "player_avatar_icon:Image", "player_avatar_frame:Image", "close_button:Button", "close_area_button:Button", "rename_button:Button",
                 "player_name:Text", "player_level:Text", "rename_cost:Text", "rename_cost_info_root", "player_account_id:Text", "player_level_progress:Text", "avatar_scrollrect:ScrollRect", "avatar_scrollrect_items_root" });
@@ -173,6 +173,11 @@ namespace Game.Tests
             player.SetUserName("Rex");
             Assert.Equal("Rex", Child<Text>(bar, "players_name_indicator").text);
 
+            settings.OpenScreen();
+            Child<Button>(bar, "commander_screen_button").onClick.Invoke();
+            EngineLoop.RunFrames(2);
+            Assert.False(commander.IsOpenedOrOpening);
+            settings.CloseScreen();
             Child<Button>(bar, "commander_screen_button").onClick.Invoke();
             EngineLoop.RunFrames(2);
             Assert.True(commander.IsOpenedOrOpening);
