@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Our;
 using Our.UI;
 using Quanolix.Utility;
@@ -24,10 +25,16 @@ namespace Game.Tests
             return go;
         }
 
-        // The meta scene with the commander's avatar frames as the game data holds them.
-        static UIRoot MetaScene(int hardCurrency, out PlayerDataHandler player)
+        // The component type an id names ("name:Type").
+        static Type UiType(string id)
         {
-            DataTests.Boot(0, hardCurrency);
+            return Type.GetType("UnityEngine.UI." + id.Split(':')[1] + ", UnityEngine") ?? Type.GetType("UnityEngine." + id.Split(':')[1] + ", UnityEngine");
+        }
+
+        // The meta scene with the commander's avatar frames as the game data holds them.
+        static UIRoot MetaScene(int hardCurrency, out PlayerDataHandler player, params ScriptableObject[] extra)
+        {
+            DataTests.Boot(0, hardCurrency, extra);
             player = GameData.Get().PlayerDataHandler;
             var frames = (System.Collections.IList)Get(player.CommanderProfilePictureHandler, "_ProfilePictureFramesList");
             object frame = Activator.CreateInstance(frames.GetType().GetGenericArguments()[0]);
@@ -72,11 +79,23 @@ namespace Game.Tests
             return bar.AddComponent<PlayerStatusBarScreen>();
         }
 
-        // D39: the coins indicator shows the coins, capped by the storage, and follows spending.
+        // D39: the coins indicator shows the coins, capped by the storage, and follows spending; the victory points follow the player's,
+        // and fade out (then hide) while a restrictive screen (the settings) is open, back when it closes.
         [Fact]
         public void StatusBarCoinsFollowThePlayersCoins()
         {
-            StatusBar(MetaScene(10, out PlayerDataHandler player), out _, out Text coins).OpenScreen();
+            var root = MetaScene(10, out PlayerDataHandler player);
+            Create<RestrictiveScreensWatcher>();
+            var bar = StatusBar(root, out _, out Text coins);
+            var victory = Node(bar.transform, "victory_points", typeof(RectTransform));
+            Text points = ValueIndicator(victory.transform, "victory_points_indicator");
+            var fade = Node(victory.transform, "victory_points_indicator_transition", typeof(CanvasGroup)).AddComponent<AlphaScreenTransition>();
+            fade.BeginValue = 0f;
+            victory.AddComponent<VictoryPointsIndicator>();
+            var settings = Settings(root, (typeof(SettingsScreenPageMessage), MessagePage));
+            AddScreen<IntelligenceScreen>(root, new string[0]);
+            EngineLoop.RunFrames(2);
+            bar.OpenScreen();
             EngineLoop.RunFrames(2);
             Assert.Equal("0", coins.text);
 
@@ -84,23 +103,184 @@ namespace Game.Tests
             Assert.Equal("1 000", coins.text);
             Assert.True(player.SpendCoins(400));
             Assert.Equal("600", coins.text);
+            player.UpdateVictoryPoints(12);
+            Assert.Equal("12", points.text);
 
+            settings.OpenScreen();
+            EngineLoop.RunFrames(90);
+            Assert.False(fade.gameObject.activeSelf);
+            settings.CloseScreen();
+            EngineLoop.RunFrames(90);
+            Assert.True(fade.gameObject.activeSelf);
+            Assert.Equal(1f, fade.CanvasGroup.alpha);
+            // Unloaded mid-fade, the fade's end reaches the indicator while the fade's canvas group still lives.
+            settings.OpenScreen();
+            EngineLoop.RunFrames(5);
+            var errors = BaseScreenTests.CaptureLog(LogType.Exception);
+            UnityEngine.Object.Destroy(victory);
+            EngineLoop.RunFrames(1);
+            Assert.Empty(errors);
         }
     
-        // B33: the status bar shows the player's HC and follows the commander's name.
+        // The shop as its prefab holds it (inactive until built), with its Army Surplus card (sold for real money as the store lists it).
+        static ShopScreen Shop(UIRoot root)
+        {
+            var skus = ScriptableObject.CreateInstance<SKUData>();
+            Set(skus, "_SKUs", new System.Collections.Generic.List<IAPManager.SKUItemData> { new IAPManager.SKUItemData { _SkuGameCode = "daily_rations_for_30_days", _DefaultRealMoneyCost = 4.99f } });
+            Set(Create<IAPManager>(), "_SkuData", skus);
+            var shop = Node(root.transform, "shop", typeof(RectTransform));
+            shop.SetActive(false);
+            foreach (string id in new[] { "close_screen_button:Button", "category_buttons_parent:RectTransform", "scroll_rect_with_items:ScrollRect", "item_buttons_parent:RectTransform" })
+                Node(shop.transform, id.Split(':')[0], UiType(id));
+            var card = Node(shop.transform, "army_surplus_card", typeof(RectTransform));
+            foreach (string id in new[] { "item_button:Button", "item_name_text:Text", "cost_indicator_parent:RectTransform", "reward_text:Text", "enable_when_running_parent:RectTransform",
+                "collecting_day_text:Text", "bonus_indicator_root:RectTransform", "bonus_indicator_percentage:Text", "best_value_indicator_root:RectTransform" })
+                Node(card.transform, id.Split(':')[0], UiType(id));
+            card.AddComponent<ShopScreenArmySurplusDataGui>();
+            var shopScreen = shop.AddComponent<ShopScreen>();
+            Set(shopScreen, "_ItemButtons", new System.Collections.Generic.List<ShopScreenItemButtom> { card.AddComponent<ShopScreenItemButtom>() });
+            var cost = Node(null, "cost", typeof(RectTransform));
+            Node(cost.transform, "value_text", typeof(Text));
+            Set(shopScreen, "_MoneyCostIndicatorPrefab", cost.AddComponent<ShopScreenMoneyCostIndicator>());
+            shop.SetActive(true);
+            return shopScreen;
+        }
+
+        // B33: the status bar shows the player's HC and follows the commander's name; its avatar opens the commander screen, listing the avatars
+        // (the rifleman's, in every frame), but not over a restrictive screen (the settings); its "+" opens the shop.
         [Fact]
         public void StatusBarShowsHardCurrencyAndName()
         {
-            var root = MetaScene(10, out PlayerDataHandler player);
+            var root = MetaScene(10, out PlayerDataHandler player, DataTests.Hospital().Append(DataTests.Handler<PurchaseDataHandler>()).Append(DataTests.Handler<DynamicServerDataHandler>()).ToArray());
+            Create<RestrictiveScreensWatcher>();
+            var buttons = AddScreen<MilitaryBaseActionButtonsScreen>(root, new string[0]);
             var bar = StatusBar(root, out Text hardCurrency, out _);
-            Settings(root, (typeof(SettingsScreenPageMessage), MessagePage));
+            var settings = Settings(root, (typeof(SettingsScreenPageMessage), MessagePage));
             AddScreen<IntelligenceScreen>(root, new string[0]);
+            var commander = AddScreen<CommanderScreen>(root, new[] { "player_avatar_icon:Image", "player_avatar_frame:Image", "close_button:Button", "close_area_button:Button", "rename_button:Button",
+                "player_name:Text", "player_level:Text", "rename_cost:Text", "rename_cost_info_root", "player_account_id:Text", "player_level_progress:Text", "avatar_scrollrect:ScrollRect", "avatar_scrollrect_items_root" });
+            var avatar = Node(null, "avatar", typeof(RectTransform));
+            foreach (string id in new[] { "avatar_button:Button", "avatar_icon:Image", "avatar_frame:Image", "selected_marker:RectTransform" })
+                Node(avatar.transform, id.Split(':')[0], UiType(id));
+            avatar.AddComponent<CommanderScreenAvatarButtonComponent>();
+            Set(commander, "_AvatarScrollItemPrefab", avatar);
+            var shopScreen = Shop(root);
             EngineLoop.RunFrames(2);
             bar.OpenScreen();
+            buttons.OpenScreen();
             EngineLoop.RunFrames(2);
             Assert.Equal("10", hardCurrency.text);
             player.SetUserName("Rex");
             Assert.Equal("Rex", Child<Text>(bar, "players_name_indicator").text);
+
+            settings.OpenScreen();
+            Child<Button>(bar, "commander_screen_button").onClick.Invoke();
+            EngineLoop.RunFrames(2);
+            Assert.False(commander.IsOpenedOrOpening);
+            settings.CloseScreen();
+            Child<Button>(bar, "commander_screen_button").onClick.Invoke();
+            EngineLoop.RunFrames(2);
+            Assert.True(commander.IsOpenedOrOpening);
+            Assert.Equal(1, commander.transform.Find("avatar_scrollrect_items_root").childCount);
+            commander.CloseScreen();
+            Child<Button>(bar, "add_hard_currency_button").onClick.Invoke();
+            EngineLoop.RunFrames(2);
+            Assert.True(shopScreen.IsOpenedOrOpening);
+        }
+
+        // The base scene with a workshop whose upgrade (instant) gives the given experience, the status bar, the flying-currency screen and the given
+        // more screens, commander levels at 100 and 200 XP, each rewarded with 5 HC. The screens whose Start does their work (the flying screen makes
+        // its icons and hides any flying then; the level-up reward subscribes) have been opened once, so it has run before the first gain: the root
+        // closes its screens in its own Start, before theirs here.
+        static GameObject UpgradeScene(int experience, out WorkshopBuildingDataHandler workshopData, out GainedCurrencyAnimScreen anim, Func<GameObject, BaseUnityUIScreen> screens = null)
+        {
+            workshopData = ScriptableObject.CreateInstance<WorkshopBuildingDataHandler>();
+            workshopData._BuildingLevelData.Add(new WorkshopBuildingDataHandler.BuildingLevelData { _RequiredCommanderLevel = 1, _ProvidedExperience = experience, _BuildTime = 0 });
+            BaseScreenTests.UnbuiltVault(150, workshopData);
+            foreach (int required in new[] { 100, 200 }) GameData.Get().PlayerDataHandler._LevelData.Add(new PlayerDataHandler.LevelData { _RequiredExperiences = required, _LevelUpReward = new PlayerDataHandler.LevelUpReward { _HardCurrency = 5 } });
+            DataTests.SoundManager();
+            Create<GameplayEventLogger>();
+            Create<GameController>();
+            Create<RateApplicationController>();
+            Create<MilitaryBaseController>();
+            Create<PlayerDataController>();
+            var root = BaseScreenTests.BaseUi();
+            BaseScreenTests.UpgradeUi(root);
+            BaseScreenTests.Screen<FadeScreen>(root);
+            BuildingScreenTests.StatusBar(root);
+            anim = BuildingScreenTests.CurrencyAnim(root);
+            BaseScreenTests.Screen<BuildingScreenWorkshop>(root, "building_name:Text", "building_info_button:Button", "close_screen_button:Button", "building_level_label:Text", "building_image_gui:BuildingImageGui", "building_level_up_button:Button");
+            BaseUnityUIScreen more = screens?.Invoke(root);
+            BaseScreenTests.Screen<MilitaryBaseActionButtonsScreen>(root);
+            BaseScreenTests.Building<MilitaryBaseBuildingWorkshop>().gameObject.SetActive(true);
+            var started = more != null ? new BaseUnityUIScreen[] { anim, more } : new BaseUnityUIScreen[] { anim };
+            BuildingScreenTests.Open(root, started.Append(root.GetComponentInChildren<PlayerStatusBarScreen>(true)).ToArray());
+            foreach (BaseUnityUIScreen screen in started) screen.CloseScreen();
+            EngineLoop.RunFrames(30);
+            return root;
+        }
+
+        // C61: a finished workshop upgrade's experience flies from the workshop to the status bar, whose XP holds the old value until it lands.
+        [Fact]
+        public void UpgradeExperienceFliesToTheStatusBar()
+        {
+            var root = UpgradeScene(40, out WorkshopBuildingDataHandler workshopData, out GainedCurrencyAnimScreen anim);
+            Text experience = root.transform.Find("status_bar/experience_indicator/experience_value_indicator").GetComponent<Text>();
+            Assert.Equal("0", experience.text);
+
+            workshopData.UpgradeBuilingLevel();
+            EngineLoop.RunFrames(3);
+            Assert.Equal(1, workshopData.BuildingLevel);
+            Assert.True(anim.IsOpenedOrOpening);
+            Assert.Equal("0", experience.text);
+            BuildingScreenTests.Land(anim);
+            Assert.Equal("40", experience.text);
+            Assert.False(anim.IsOpenedOrOpening);
+        }
+
+        // C60: reaching level 2 opens its reward (a restrictive screen: the experience does not fly then); "Next" plays the reward animation, whose events pay the level's HC,
+        // flying to the status bar, and open the tech tree.
+        [Fact]
+        public void LevelUpRewardPaysHardCurrencyThenOpensTechTree()
+        {
+            LevelUpRewardScreen reward = null;
+            TechTreeScreen tree = null;
+            var root = UpgradeScene(140, out WorkshopBuildingDataHandler workshopData, out GainedCurrencyAnimScreen anim, r =>
+            {
+                reward = BaseScreenTests.Screen<LevelUpRewardScreen>(r, "next_button:Button", "hc_icon_explode_center_point:RectTransform", "previous_level_label:Text", "level_label:Text",
+                    "hc_reward_label:Text", "unlocked_building_label:Text", "unlocked_building_indicator:RectTransform", "animator:Animator");
+                var controller = new RuntimeAnimatorController();
+                controller.AddParameter("StartAnimation", AnimatorControllerParameterType.Trigger);
+                controller.AddState("idle");
+                var clip = new AnimationClip { length = 1f };
+                clip.AddEvent(new AnimationEvent { functionName = "Animator_BeginExplodeAnimation", time = 0.5f });
+                clip.AddEvent(new AnimationEvent { functionName = "Animator_OpenTechTree", time = 0.5f });
+                controller.AddState("reward", clip);
+                controller.AddTransition("idle", "reward", "StartAnimation");
+                var animator = reward.transform.Find("animator");
+                animator.GetComponent<Animator>().runtimeAnimatorController = controller;
+                animator.gameObject.AddComponent<LevelUpRewardScreenAnimatorProxy>();
+                tree = BuildingScreenTests.TechTree(r);
+                return reward;
+            });
+            Text hardCurrency = root.transform.Find("status_bar/hard_currency_indicator/currency_value_indicator").GetComponent<Text>();
+
+            workshopData.UpgradeBuilingLevel();
+            EngineLoop.RunFrames(3);
+            Assert.True(reward.IsOpenedOrOpening);
+            Assert.False(anim.IsOpenedOrOpening);
+            Assert.Equal("2", BaseScreenTests.Find(reward.gameObject, "level_label").GetComponent<Text>().text);
+            Assert.Equal("5", BaseScreenTests.Find(reward.gameObject, "hc_reward_label").GetComponent<Text>().text);
+
+            BaseScreenTests.Find(reward.gameObject, "next_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(60);
+            Assert.Equal(5, GameData.Get().PlayerDataHandler.HardCurrency);
+            Assert.True(tree.IsOpenedOrOpening);
+            Assert.False(reward.IsOpenedOrOpening);
+            Assert.True(anim.IsOpenedOrOpening);
+            Assert.Equal("0", hardCurrency.text);
+            BuildingScreenTests.Land(anim);
+            Assert.Equal("5", hardCurrency.text);
         }
 
         // The settings screen as its prefab holds it (inactive until built), with the given pages: (page type, child ids).
