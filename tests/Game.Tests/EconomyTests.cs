@@ -36,8 +36,7 @@ namespace Game.Tests
             PlayerStatusBarScreen bar = MetaScreenTests.StatusBar(root, out _, out _);
             MetaScreenTests.CurrencyIndicator<PlayerStatusBarSoftCurrencyIndicatorBase>(bar.transform, "soft_currency_indicator", i => Set(i, "_SoftCurrencyType", SoftCurrencyType.Resources));
 
-            var icon = new GameObject("currency_icon", typeof(RectTransform));
-            icon.SetActive(false);
+            var icon = EmplacementTests.Prefab("currency_icon", typeof(RectTransform));
             Node(icon.transform, "animator", typeof(Animator));
             Node(icon.transform, "scale_transition", typeof(RectTransform), typeof(ScaleTransition));
             Node(icon.transform, "position_transition", typeof(RectTransform), typeof(CombinedRectScreenTransition));
