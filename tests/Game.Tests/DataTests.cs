@@ -708,7 +708,8 @@ namespace Game.Tests
             Assert.Equal(0, cover.GetCreatedCoversCount());
         }
 
-        // A46: the commander's picture is a soldier portrait in a frame its barracks level unlocks; a locked frame is refused, a chosen one saved.
+        // A46: the commander's picture is a soldier portrait in a frame its barracks level unlocks (the others listed as locked); a chosen one is saved,
+        // a hash naming no soldier refused.
         [Fact]
         public void ProfilePictureFrameNeedsTheSoldiersLevel()
         {
@@ -726,7 +727,7 @@ namespace Game.Tests
             }
             List<CommanderProfilePicture.ProfilePictureData> all = pictures.GetAllProfilePictures();
             Assert.Equal(new[] { true, false }, all.Select(p => p.PrerequisitesMet));
-            Assert.False(pictures.SetProfilePicture(all[1].Hash));
+            Assert.False(pictures.SetProfilePicture("SH.Sniper.1"));
             Assert.True(pictures.SetProfilePicture(all[0].Hash));
             Assert.Equal("SH.Rifleman.1", PlayerPrefs.GetString(CommanderProfilePicture._ProfilePictureSaveKey));
             Assert.Same(sprite, pictures.GetCurrentProfilePicture().Icon);

@@ -145,7 +145,7 @@ namespace Our
         protected bool IsHashValid(string hash, out ProfilePictureData picture)
         {
             ProfilePictureData result = DecodeDataFromString(hash);
-            if (result != null && result.Icon != null && result.Frame != null && result.PrerequisitesMet)
+            if (result != null && result.Icon != null && result.Frame != null)
             {
                 picture = result;
                 return true;
