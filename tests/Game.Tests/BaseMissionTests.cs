@@ -133,7 +133,8 @@ namespace Game.Tests
         // The scrapyard (one mission slot, a premium one for 10 HC, four scouts) whose save holds a finished mission on its slot
         // (its first reward as given), and its screen as the prefab holds it: the selected mission's card with its reward icons
         // and start button, the available and ongoing mission lists (indicators from a prefab) and their sorter; 500 coins, 50 HC.
-        static BuildingScreenScrapyard ScrapyardScreen(ScrapyardBuildingDataHandler.ScoutMissionRewardType firstReward)
+        // The screen opens with the first mission of the given list selected.
+        static BuildingScreenScrapyard ScrapyardScreen(ScrapyardBuildingDataHandler.ScoutMissionRewardType firstReward, string selected)
         {
             PlayerPrefs.SetString("Scrapyard/OngoingMission/0/MissionIndex", "0");
             PlayerPrefs.SetString("Scrapyard/OngoingMission/0/ScrapyardLevel", "1");
@@ -195,6 +196,7 @@ namespace Game.Tests
             EngineLoop.RunFrames(30);
             screen.OpenScreen();
             EngineLoop.RunFrames(30);
+            Tap(screen, selected, "select_mission_button");
             return screen;
         }
 
@@ -204,38 +206,40 @@ namespace Game.Tests
             EngineLoop.RunFrames(1);
         }
 
+        // The selected mission's start button on the scrapyard's card, and its label.
+        static Button StartButton(BuildingScreenScrapyard screen) { return Find(screen.gameObject, "start_selected_mission_button").GetComponent<Button>(); }
+        static string StartLabel(BuildingScreenScrapyard screen) { return Find(screen.gameObject, "start_selected_mission_button_label").GetComponent<Text>().text; }
+
         // A38: with the only mission slot taken, starting the selected mission offers a premium slot; bought for hard currency,
         // the mission starts on it and its scouts leave.
         [Fact]
         public void ScrapyardBuysPremiumSlotAndStartsMission()
         {
-            var screen = ScrapyardScreen(ScrapyardBuildingDataHandler.ScoutMissionRewardType.Coins);
+            var screen = ScrapyardScreen(ScrapyardBuildingDataHandler.ScoutMissionRewardType.Coins, "available_missions");
             GameData data = GameData.Get();
-            Tap(screen, "available_missions", "select_mission_button");
-            Assert.Equal(Localisation.Get().GetString("SCRAPYARD_START_MISSION"), Find(screen.gameObject, "start_selected_mission_button_label").GetComponent<Text>().text);
+            Assert.Equal(Localisation.Get().GetString("SCRAPYARD_START_MISSION"), StartLabel(screen));
 
-            Find(screen.gameObject, "start_selected_mission_button").GetComponent<Button>().onClick.Invoke();
+            StartButton(screen).onClick.Invoke();
             Assert.Equal(40, data.PlayerDataHandler.HardCurrency);
             Assert.Equal(2, data.ScrapyardDataHandler.GetOngoingScoutMissionSlotCount());
 
             Tap(screen, "available_missions", "select_mission_button");
-            Find(screen.gameObject, "start_selected_mission_button").GetComponent<Button>().onClick.Invoke();
+            StartButton(screen).onClick.Invoke();
             EngineLoop.RunFrames(1);
             Assert.True(data.ScrapyardDataHandler.IsOngoingScoutMissionOnSlot(1));
             Assert.Equal(0, data.ScrapyardDataHandler.AvailableScoutsCount);
-            Assert.Equal(Localisation.Get().GetString("SCRAPYARD_MISSION_IN_PROGRESS"), Find(screen.gameObject, "start_selected_mission_button_label").GetComponent<Text>().text);
+            Assert.Equal(Localisation.Get().GetString("SCRAPYARD_MISSION_IN_PROGRESS"), StartLabel(screen));
         }
 
         // A38: a finished mission selected offers its rewards; collected, the coins and scrap are paid and fly to the status bar.
         [Fact]
         public void ScrapyardCollectsFinishedMissionRewards()
         {
-            var screen = ScrapyardScreen(ScrapyardBuildingDataHandler.ScoutMissionRewardType.Coins);
+            var screen = ScrapyardScreen(ScrapyardBuildingDataHandler.ScoutMissionRewardType.Coins, "ongoing_missions");
             GameData data = GameData.Get();
-            Tap(screen, "ongoing_missions", "select_mission_button");
-            Assert.Equal(Localisation.Get().GetString("SCRAPYARD_COLLECT_MISSION_REWARDS"), Find(screen.gameObject, "start_selected_mission_button_label").GetComponent<Text>().text);
+            Assert.Equal(Localisation.Get().GetString("SCRAPYARD_COLLECT_MISSION_REWARDS"), StartLabel(screen));
 
-            Find(screen.gameObject, "start_selected_mission_button").GetComponent<Button>().onClick.Invoke();
+            StartButton(screen).onClick.Invoke();
             Assert.Equal((560, 530), (data.PlayerDataHandler.Coins, data.PlayerDataHandler.Resources));
             Assert.True(GainedCurrencyAnimScreen.Get().IsOpenedOrOpening);
             Assert.False(data.ScrapyardDataHandler.IsOngoingScoutMissionOnSlot(0));
@@ -245,16 +249,15 @@ namespace Game.Tests
         [Fact]
         public void ScoutMissionRandomRewardIsRevealed()
         {
-            var screen = ScrapyardScreen(ScrapyardBuildingDataHandler.ScoutMissionRewardType.Random);
-            Tap(screen, "ongoing_missions", "select_mission_button");
+            var screen = ScrapyardScreen(ScrapyardBuildingDataHandler.ScoutMissionRewardType.Random, "ongoing_missions");
             var random = Find(screen.gameObject, "mission_reward_indicators_parent").GetComponentInChildren<ScrapyardScoutMissionRandomRewardIndicator>();
             Assert.True(random.IsRevealing);
-            Assert.False(Find(screen.gameObject, "start_selected_mission_button").GetComponent<Button>().interactable);
+            Assert.False(StartButton(screen).interactable);
 
             random.Anim_RevealFinished();
             Assert.Equal(ScrapyardBuildingDataHandler.ScoutMissionRewardType.Diamonds, GameData.Get().ScrapyardDataHandler.GetOngoingMissionRevealedRewardTypes(0)[0]);
-            Assert.True(Find(screen.gameObject, "start_selected_mission_button").GetComponent<Button>().interactable);
-            Assert.Equal(Localisation.Get().GetString("SCRAPYARD_COLLECT_MISSION_REWARDS"), Find(screen.gameObject, "start_selected_mission_button_label").GetComponent<Text>().text);
+            Assert.True(StartButton(screen).interactable);
+            Assert.Equal(Localisation.Get().GetString("SCRAPYARD_COLLECT_MISSION_REWARDS"), StartLabel(screen));
         }
             // A36: the cover factory's screen offers a premium slot beside its two, priced in hard currency; bought,
         // the factory has a third slot.

@@ -125,6 +125,39 @@ namespace Game.Tests
             return go.AddComponent<T>();
         }
 
+        static readonly string[] Card = { "animator:Animator", "name_label:Text", "icon_image:Image", "level_label:Text" };
+
+        // The base UI running with the given building, its buttons open.
+        static GameObject RunningBase<T>() where T : MilitaryBaseBuildingBase
+        {
+            var root = BaseUi();
+            UpgradeUi(root);
+            var buttons = Screen<MilitaryBaseActionButtonsScreen>(root);
+            var building = Building<T>();
+            root.SetActive(true);
+            building.gameObject.SetActive(true);
+            EngineLoop.RunFrames(2);
+            buttons.OpenScreen();
+            EngineLoop.RunFrames(30);
+            return root;
+        }
+
+        // A building's upgrade screen under an inactive holder, named, with the given children ("name:Type"), the upgrade card's parts
+        // on the named one and the coins indicator of its cost (returned).
+        static T UpgradeScreen<T, TCard>(string card, out GameObject coins, params string[] children) where T : Component where TCard : Component
+        {
+            var holder = new GameObject("holder", typeof(RectTransform));
+            holder.SetActive(false);
+            var screen = Screen<T>(holder, new[] { "building_name:Text", "building_info_button:Button", "close_screen_button:Button", "building_level_label:Text",
+                "building_image_gui:BuildingImageGui", "building_level_up_button:Button" }.Concat(children).ToArray());
+            Set(screen, "_BuildingNameTextComponentID", "building_name");
+            Part<TCard>(Find(screen.gameObject, card).gameObject, Card);
+            coins = Child(Find(screen.gameObject, "upgrade_cost_currency_gui").gameObject, "coins_value_indicator", typeof(RectTransform));
+            Part<IntegerValueIndicatorWithStatusAndIconUI>(coins, "animator:Animator", "value_label:Text", "icon:RectTransform");
+            Find(screen.gameObject, "upgrade_cost_currency_gui").gameObject.AddComponent<CurrencyValuesGUI>();
+            return screen;
+        }
+
         // D32: the workshop's screen puts its first emplacement on the card: name, next level, upgrade cost; the card's
         // upgrade button starts the upgrade and pays the coins.
         [Fact]
@@ -137,31 +170,14 @@ namespace Game.Tests
             GameSaveController.Get().SetInt(workshop.BuildingLevelSaveKey, 1);
             typeof(BuildingDataHandlerBase).GetMethod("InitializeBuildingLevel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(workshop, null);
             cannon.Initialize();
-            var root = BaseUi();
-            UpgradeUi(root);
-            var buttons = Screen<MilitaryBaseActionButtonsScreen>(root);
-            var building = Building<MilitaryBaseBuildingWorkshop>();
-            root.SetActive(true);
-            building.gameObject.SetActive(true);
-            EngineLoop.RunFrames(2);
-            buttons.OpenScreen();
-            EngineLoop.RunFrames(30);
+            var root = RunningBase<MilitaryBaseBuildingWorkshop>();
             // The screen joins the running UI whole, so its parts start before it first opens (as the scene orders the UI root's start last).
-            var holder = new GameObject("holder", typeof(RectTransform));
-            holder.SetActive(false);
-            var screen = Screen<BuildingScreenWorkshop>(holder, "building_name:Text", "building_info_button:Button", "close_screen_button:Button", "building_level_label:Text",
-                "building_image_gui:BuildingImageGui", "building_level_up_button:Button", "emplacement_indicator_parent:RectTransform", "upgrade_emplacement_gui_data:RectTransform",
+            var screen = UpgradeScreen<BuildingScreenWorkshop, EmplacementGuiData>("upgrade_emplacement_gui_data", out GameObject coins, "emplacement_indicator_parent:RectTransform", "upgrade_emplacement_gui_data:RectTransform",
                 "upgrade_cost_currency_gui:RectTransform", "emplacement_property_indicator:RectTransform");
-            Set(screen, "_BuildingNameTextComponentID", "building_name");
-            string[] card = { "animator:Animator", "name_label:Text", "icon_image:Image", "level_label:Text" };
-            Part<EmplacementGuiData>(Find(screen.gameObject, "upgrade_emplacement_gui_data").gameObject, card);
-            var coins = Child(Find(screen.gameObject, "upgrade_cost_currency_gui").gameObject, "coins_value_indicator", typeof(RectTransform));
-            Part<IntegerValueIndicatorWithStatusAndIconUI>(coins, "animator:Animator", "value_label:Text", "icon:RectTransform");
-            Find(screen.gameObject, "upgrade_cost_currency_gui").gameObject.AddComponent<CurrencyValuesGUI>();
             Part<EmplacementPropertyStatusIndicator>(Find(screen.gameObject, "emplacement_property_indicator").gameObject, "property_value_label:Text", "property_value_change_label:Text", "property_value_progress_image:Image");
-            Part<EmplacementGuiDataExtendedWithUpgrade>(screen.gameObject, card.Concat(new[] { "next_level_label:Text", "description_label:Text", "upgrade_button:Button" }).ToArray());
+            Part<EmplacementGuiDataExtendedWithUpgrade>(screen.gameObject, Card.Concat(new[] { "next_level_label:Text", "description_label:Text", "upgrade_button:Button" }).ToArray());
             var indicators = screen.gameObject.AddComponent<BuildingScreenWorkshopEmplacementIndicators>();
-            Set(indicators, "_IndicatorPrefab", Prefab(card.Concat(new[] { "button:Button" }).ToArray(), typeof(EmplacementIndicator)).GetComponent<EmplacementIndicator>());
+            Set(indicators, "_IndicatorPrefab", Prefab(Card.Concat(new[] { "button:Button" }).ToArray(), typeof(EmplacementIndicator)).GetComponent<EmplacementIndicator>());
             screen.transform.SetParent(root.transform, false);
             EngineLoop.RunFrames(2);
 
@@ -184,31 +200,14 @@ namespace Game.Tests
         {
             PlayerPrefs.SetString("Arsenal/BuildingLevel", "1");
             UnbuiltVault(500, DataTests.Arsenal());
-            var root = BaseUi();
-            UpgradeUi(root);
-            var buttons = Screen<MilitaryBaseActionButtonsScreen>(root);
-            var building = Building<MilitaryBaseBuildingArsenal>();
-            root.SetActive(true);
-            building.gameObject.SetActive(true);
-            EngineLoop.RunFrames(2);
-            buttons.OpenScreen();
-            EngineLoop.RunFrames(30);
+            var root = RunningBase<MilitaryBaseBuildingArsenal>();
             // The screen joins the running UI whole, so its parts start before it first opens (as the scene orders the UI root's start last).
-            var holder = new GameObject("holder", typeof(RectTransform));
-            holder.SetActive(false);
-            var screen = Screen<BuildingScreenArsenal>(holder, "building_name:Text", "building_info_button:Button", "close_screen_button:Button", "building_level_label:Text",
-                "building_image_gui:BuildingImageGui", "building_level_up_button:Button", "commander_ability_indicator_parent:RectTransform", "upgrade_commander_ability_gui_data:RectTransform",
+            var screen = UpgradeScreen<BuildingScreenArsenal, CommanderAbilityGuiData>("upgrade_commander_ability_gui_data", out GameObject coins, "commander_ability_indicator_parent:RectTransform", "upgrade_commander_ability_gui_data:RectTransform",
                 "upgrade_cost_currency_gui:RectTransform", "upgrade_duration_indicator_parent:RectTransform", "upgrade_in_progress_indicator_parent:RectTransform", "ability_property_indicator:RectTransform");
-            Set(screen, "_BuildingNameTextComponentID", "building_name");
-            string[] card = { "animator:Animator", "name_label:Text", "icon_image:Image", "level_label:Text" };
-            Part<CommanderAbilityGuiData>(Find(screen.gameObject, "upgrade_commander_ability_gui_data").gameObject, card);
-            var coins = Child(Find(screen.gameObject, "upgrade_cost_currency_gui").gameObject, "coins_value_indicator", typeof(RectTransform));
-            Part<IntegerValueIndicatorWithStatusAndIconUI>(coins, "animator:Animator", "value_label:Text", "icon:RectTransform");
-            Find(screen.gameObject, "upgrade_cost_currency_gui").gameObject.AddComponent<CurrencyValuesGUI>();
             Part<CommanderAbilityPropertyStatusIndicator>(Find(screen.gameObject, "ability_property_indicator").gameObject, "property_value_label:Text", "property_value_change_label:Text", "property_value_progress_image:Image");
-            Part<CommanderAbilityGuiDataExtendedWithUpgradeButton>(screen.gameObject, card.Concat(new[] { "next_level_label:Text", "description_label:Text", "upgrade_button:Button", "upgrade_duration_text:Text" }).ToArray());
+            Part<CommanderAbilityGuiDataExtendedWithUpgradeButton>(screen.gameObject, Card.Concat(new[] { "next_level_label:Text", "description_label:Text", "upgrade_button:Button", "upgrade_duration_text:Text" }).ToArray());
             var indicators = screen.gameObject.AddComponent<CommanderAbilitiesIndicators>();
-            Set(indicators, "_IndicatorPrefab", Prefab(card.Concat(new[] { "button:Button" }).ToArray(), typeof(CommanderAbilityIndicator)).GetComponent<CommanderAbilityIndicator>());
+            Set(indicators, "_IndicatorPrefab", Prefab(Card.Concat(new[] { "button:Button" }).ToArray(), typeof(CommanderAbilityIndicator)).GetComponent<CommanderAbilityIndicator>());
             Set(indicators, "_EmptyIndicatorPrefab", EmplacementTests.Prefab("empty_slot").transform);
             screen.transform.SetParent(root.transform, false);
             EngineLoop.RunFrames(2);

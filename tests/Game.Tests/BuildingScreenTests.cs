@@ -241,8 +241,7 @@ namespace Game.Tests
         // The hospital's screen with its unit list (an indicator per soldier type, made from its prefab) and the drag indicator, on the base UI.
         static BuildingScreenHospital HospitalScreen(GameObject root)
         {
-            var screen = Screen<BuildingScreenHospital>(root, "building_info_button:Button", "close_screen_button:Button", "building_level_label:Text", "building_image_gui:BuildingImageGui",
-                "building_level_up_button:Button", "unit_info_indicator_parent:RectTransform");
+            var screen = Screen<BuildingScreenHospital>(root, BuildingScreenIds.Append("unit_info_indicator_parent:RectTransform").ToArray());
             DragIndicator(screen.gameObject);
             var holder = new GameObject("prefabs");
             holder.SetActive(false);
@@ -256,23 +255,25 @@ namespace Game.Tests
             return screen;
         }
 
+        // The base UI on the hospital's data (500 coins, 50 HC) with the given riflemen injured, its buttons and the hospital's screen.
+        static BuildingScreenHospital HospitalUi(int injured, out GameObject root)
+        {
+            GameData data = DataTests.Boot(500, 50, DataTests.Hospital());
+            DataTests.SoundManager();
+            data.RiflemanDataHandler.Debug_InjureSoldiers(injured);
+            root = BaseUi();
+            UpgradeUi(root);
+            Screen<MilitaryBaseActionButtonsScreen>(root);
+            return HospitalScreen(root);
+        }
+
         // A32: in the hospital's screen a tap on the injured riflemen lays one in a bed for its coins, and the count of those waiting drops.
         [Fact]
         public void HospitalTapHealsOneInjuredSoldier()
         {
-            GameData data = DataTests.Boot(500, 50, DataTests.Hospital());
-            DataTests.SoundManager();
-            data.RiflemanDataHandler.Debug_InjureSoldiers(2);
-            var root = BaseUi();
-            UpgradeUi(root);
-            var buttons = Screen<MilitaryBaseActionButtonsScreen>(root);
-            var screen = HospitalScreen(root);
-            root.SetActive(true);
-            EngineLoop.RunFrames(2);
-            buttons.OpenScreen();
-            EngineLoop.RunFrames(30);
-            screen.OpenScreen();
-            EngineLoop.RunFrames(30);
+            var screen = HospitalUi(2, out GameObject root);
+            GameData data = GameData.Get();
+            Open(root, screen);
             Transform rifleman = Find(screen.gameObject, "unit_info_indicator_parent").GetChild(0);
             Assert.Equal("2", rifleman.Find("injured_not_healed_soldiers_count_label").GetComponent<Text>().text);
 
@@ -287,24 +288,14 @@ namespace Game.Tests
         [Fact]
         public void HospitalHealsAllInjuredForHardCurrency()
         {
-            GameData data = DataTests.Boot(500, 50, DataTests.Hospital());
-            DataTests.SoundManager();
-            data.RiflemanDataHandler.Debug_InjureSoldiers(2);
-            var root = BaseUi();
-            UpgradeUi(root);
-            var buttons = Screen<MilitaryBaseActionButtonsScreen>(root);
-            var screen = HospitalScreen(root);
+            var screen = HospitalUi(2, out GameObject root);
+            GameData data = GameData.Get();
             foreach (string id in new[] { "instant_heal_all_hc_label", "speed_up_healing_hc_label", "boost_button_text", "remaining_boost_text_1", "remaining_boost_text_2", "boost_description_text" }) Child(screen.gameObject, id, typeof(RectTransform), typeof(Text));
             foreach (string id in new[] { "instant_heal_all_hc_button", "instant_heal_all_by_watching_ads_button", "speed_up_healing_hc_button", "speed_up_healing_by_watching_ads_button", "boost_button" }) Child(screen.gameObject, id, typeof(RectTransform), typeof(Button));
             foreach (string id in new[] { "enable_on_instant_heal_mode", "enable_on_speed_up_healing_mode", "enable_on_boost_active", "enable_on_boost_inactive" }) Child(screen.gameObject, id, typeof(RectTransform));
             Child(screen.gameObject, "boost_remaining_time_indicator_image", typeof(RectTransform), typeof(Image));
             screen.gameObject.AddComponent<BuildingScreenHospitalHealAllGui>();
-            root.SetActive(true);
-            EngineLoop.RunFrames(2);
-            buttons.OpenScreen();
-            EngineLoop.RunFrames(30);
-            screen.OpenScreen();
-            EngineLoop.RunFrames(30);
+            Open(root, screen);
             data.HospitalDataHandler.StartHealingSoldier(data.RiflemanDataHandler);
             data.HospitalDataHandler.StartHealingSoldier(data.RiflemanDataHandler);
             EngineLoop.RunFrames(1);
@@ -326,15 +317,12 @@ namespace Game.Tests
             GameData data = DataTests.Boot(500, 50);
             var root = BaseUi();
             UpgradeUi(root);
-            var buttons = Screen<MilitaryBaseActionButtonsScreen>(root);
-            var screen = Screen<BuildingScreenArsenal>(root, "building_info_button:Button", "close_screen_button:Button", "building_level_label:Text", "building_image_gui:BuildingImageGui", "building_level_up_button:Button");
+            Screen<MilitaryBaseActionButtonsScreen>(root);
+            var screen = Screen<BuildingScreenArsenal>(root, BuildingScreenIds);
             var badge = new GameObject("arsenal_badge");
             Child(badge, "available_upgrades_indicator");
             var indicator = badge.AddComponent<ArsenalAvailableUpgradesIndicator>();
-            root.SetActive(true);
-            EngineLoop.RunFrames(2);
-            buttons.OpenScreen();
-            EngineLoop.RunFrames(30);
+            Open(root);
             Assert.True(data.ArsenalBuildingDataHandler.CanStartAbilityUpgrade());
             Assert.True(Find(badge, "available_upgrades_indicator").gameObject.activeSelf);
 
@@ -446,19 +434,9 @@ namespace Game.Tests
         [Fact]
         public void CoverScreenShowsItsCapacity()
         {
-            DataTests.CoverFactory();
-            var root = BaseUi();
-            UpgradeUi(root);
-            var buttons = Screen<MilitaryBaseActionButtonsScreen>(root);
-            var screen = Screen<BuildingScreenCover>(root, "building_info_button:Button", "close_screen_button:Button", "building_level_label:Text", "building_image_gui:BuildingImageGui",
-                "building_level_up_button:Button", "capacity_text:Text");
-            root.SetActive(true);
-            EngineLoop.RunFrames(2);
-            buttons.OpenScreen();
-            EngineLoop.RunFrames(30);
-
-            screen.OpenScreen();
-            EngineLoop.RunFrames(30);
+            var root = CoverUi();
+            var screen = Screen<BuildingScreenCover>(root, BuildingScreenIds.Append("capacity_text:Text").ToArray());
+            Open(root, screen);
             Assert.Equal("2", Find(screen.gameObject, "capacity_text").GetComponent<Text>().text);
         }
 
@@ -565,6 +543,15 @@ namespace Game.Tests
             EngineLoop.RunFrames(30);
         }
 
+        // Starts the scene with the status bar (its coins label returned) and the gained-currency screen, and the given screen open.
+        static Text OpenWithStatusBar(GameObject root, BaseUnityUIScreen screen, out GainedCurrencyAnimScreen anim)
+        {
+            Text coins = StatusBar(root);
+            anim = CurrencyAnim(root);
+            Open(root, screen, root.GetComponentInChildren<PlayerStatusBarScreen>(true));
+            return coins;
+        }
+
         // A34: the 1x1 cover screen shows how many covers its building holds; its factory button closes it and opens the cover factory.
         [Fact]
         public void CoverScreenShowsCapacityAndOpensFactory()
@@ -588,9 +575,7 @@ namespace Game.Tests
         {
             var root = CoverUi();
             var screen = CoverFactoryScreen(root);
-            Text coins = StatusBar(root);
-            var anim = CurrencyAnim(root);
-            Open(root, screen, root.GetComponentInChildren<PlayerStatusBarScreen>(true));
+            Text coins = OpenWithStatusBar(root, screen, out GainedCurrencyAnimScreen anim);
             GameData data = GameData.Get();
             data.CoverBuildingDataHandler.CreateCover(data.Cover1x1DataHandler);
             EngineLoop.RunFrames(1);
@@ -764,20 +749,13 @@ namespace Game.Tests
         [Fact]
         public void HospitalBedCancelRefundsCoinsAnimated()
         {
-            GameData data = DataTests.Boot(500, 50, DataTests.Hospital());
-            DataTests.SoundManager();
-            data.RiflemanDataHandler.Debug_InjureSoldiers(1);
-            var root = BaseUi();
-            UpgradeUi(root);
-            Screen<MilitaryBaseActionButtonsScreen>(root);
-            var screen = HospitalScreen(root);
+            var screen = HospitalUi(1, out GameObject root);
+            GameData data = GameData.Get();
             Part(screen.gameObject, "unit_creation_slot_parent:RectTransform");
             var bed = Prefab("bed", "soldier_animator:Animator", "soldier_name_label:Text", "soldier_icon:Image", "soldier_button:Button", "remaining_time_label:Text", "instant_heal_button:Button",
                 "activate_when_healed:RectTransform", "deactivate_when_healed:RectTransform", "healing_progress_image:Image", "inversed_healing_progress_image:Image");
             Set(screen.gameObject.AddComponent<BuildingScreenHospitalHealedSoldiers>(), "_HealedSoldierIndicatorPrefab", bed.AddComponent<BuildingScreenHospitalHealedSoldierIndicator>());
-            Text coins = StatusBar(root);
-            var anim = CurrencyAnim(root);
-            Open(root, screen, root.GetComponentInChildren<PlayerStatusBarScreen>(true));
+            Text coins = OpenWithStatusBar(root, screen, out GainedCurrencyAnimScreen anim);
             data.HospitalDataHandler.StartHealingSoldier(data.RiflemanDataHandler);
             EngineLoop.RunFrames(1);
             Transform slot = Find(screen.gameObject, "unit_creation_slot_parent").GetChild(0);
