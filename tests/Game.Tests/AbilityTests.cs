@@ -34,16 +34,23 @@ namespace Game.Tests
             return handler;
         }
 
+        // A battle with a cover 30 below full health at cell (x, 1), a friendly soldier behind it, and the engineer holding the repair ability.
+        static SoldierSpecialAbilityHandler Repair(int x, out Cover cover)
+        {
+            Battle();
+            cover = PlaceCover(x, 1);
+            Spawn(Team.Friendly, x + 1, 1);
+            SoldierSpecialAbilityHandler repair = Engineer(Ability<SpecialAbilityRepair>(Team.Friendly, true)).GetComponent<SoldierSpecialAbilityHandler>();
+            cover.TakeDamage(30f);
+            return repair;
+        }
+
         // D13, C30: the engineer repairs a friendly cover in range: it pays the ability's CP, plays the ability animation,
         // whose event makes the cover whole, and the ability then cools down.
         [Fact]
         public void EngineerRepairsFriendlyCoverForCommandPoints()
         {
-            Battle();
-            Cover cover = PlaceCover(3, 1);
-            Spawn(Team.Friendly, 4, 1);
-            SoldierSpecialAbilityHandler repair = Engineer(Ability<SpecialAbilityRepair>(Team.Friendly, true)).GetComponent<SoldierSpecialAbilityHandler>();
-            cover.TakeDamage(30f);
+            SoldierSpecialAbilityHandler repair = Repair(3, out Cover cover);
 
             repair.UseSpecialAbility(cover);
             Assert.Equal(18f, CombatSceneController.Get().CurrentCommandPoints, 1);
@@ -56,11 +63,7 @@ namespace Game.Tests
         [Fact]
         public void AbilityOutOfRangeIsRefused()
         {
-            Battle();
-            Cover cover = PlaceCover(4, 1);
-            Spawn(Team.Friendly, 5, 1);
-            SoldierSpecialAbilityHandler repair = Engineer(Ability<SpecialAbilityRepair>(Team.Friendly, true)).GetComponent<SoldierSpecialAbilityHandler>();
-            cover.TakeDamage(30f);
+            SoldierSpecialAbilityHandler repair = Repair(4, out Cover cover);
 
             Assert.False(repair.CanTarget(cover));
             repair.UseSpecialAbility(cover);
