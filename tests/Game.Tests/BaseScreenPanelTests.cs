@@ -280,7 +280,7 @@ namespace Game.Tests
             EngineLoop.RunFrames(30);
             card.SetData(new ScrapyardBuildingDataHandler.ScoutMissionData { _MissionNameLocKey = "SOLDIER_STATUS_ELITE", _MissionDuration = 90, _RequiredScoutsCount = 3 });
 
-            Assert.Equal(Localisation.Get().GetString("SCRAPYARD_BUILDING_CAPACITY_VALUE", 2, 2), Find(screen.gameObject, "capacity_value_label").GetComponent<Text>().text);
+            Assert.Equal("2/2 scouts", Find(screen.gameObject, "capacity_value_label").GetComponent<Text>().text);
             Assert.Equal(Localisation.Get().GetString("SOLDIER_STATUS_ELITE"), Find(card.gameObject, "mission_name_label").GetComponent<Text>().text);
             Assert.Equal(TimeUtils.FormatStaticTime(90 * 60), Find(card.gameObject, "mission_duration_value_label").GetComponent<Text>().text);
             Assert.Equal("3", Find(card.gameObject, "mission_required_scouts").GetComponent<Text>().text);

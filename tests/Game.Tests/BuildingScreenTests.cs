@@ -451,7 +451,7 @@ namespace Game.Tests
         }
 
         // A prefab with the given parts, kept out of the scene under an inactive holder.
-        static GameObject Prefab(string name, params string[] parts)
+        internal static GameObject Prefab(string name, params string[] parts)
         {
             var holder = new GameObject("prefabs");
             holder.SetActive(false);

@@ -199,7 +199,7 @@ namespace Game.Tests
             Child(selection, "next_button").onClick.Invoke();
             EngineLoop.RunFrames(1);
             Assert.True(box.IsOpenedOrOpening);
-            Assert.Equal("POPUP_QUESTION_03", box.transform.Find("message_text").GetComponent<Text>().text);
+            Assert.Equal(Localisation.Get().GetString("POPUP_QUESTION_03"), box.transform.Find("message_text").GetComponent<Text>().text);
             Assert.NotEqual(CombatSceneController.MissionState.Running, CombatSceneController.Get().CurrentMissionState);
         }
 

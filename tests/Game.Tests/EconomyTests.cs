@@ -120,7 +120,7 @@ namespace Game.Tests
             SoftCurrency stored = data.ScrapyardDataHandler.CalcCurrentlyGeneratedResources();
             Assert.Equal((300, 150), (stored._Coins, stored._Resources));
             Assert.True(SimpleMessagePopup.Get().IsOpenedOrOpening);
-            Assert.Equal("CURRENCY_MAXIMUM_CAPACITY_REACHED", SimpleMessagePopup.Get().transform.Find("message_text").GetComponent<Text>().text);
+            Assert.Equal(Localisation.Get().GetString("CURRENCY_MAXIMUM_CAPACITY_REACHED"), SimpleMessagePopup.Get().transform.Find("message_text").GetComponent<Text>().text);
         }
 
         // B31: the bought rations pay their HC once per server day, shown flying to the status bar; a second collect the same day pays nothing.

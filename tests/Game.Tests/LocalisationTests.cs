@@ -1,6 +1,8 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using Our;
+using Our.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -57,6 +59,22 @@ namespace Game.Tests
             Assert.Equal("Beende in 2:00", new LocalisedString("2nd_star_objective").Format("2:00"));
             Assert.Equal("NOKEY", Localisation.Get().GetString("NOKEY", 1));
             Assert.True(new LocalisedString().IsEmpty);
+        }
+
+        // A slot the cover factory's next level brings tells, in English, the factory's name and the level it needs.
+        [Fact]
+        public void LockedSlotWarningKeepsBuildingNameAndLevel()
+        {
+            var root = BuildingScreenTests.CoverUi();
+            ((IList)ScreenTests.Get(GameData.Get().CoverBuildingDataHandler, "_BuildingLevelData")).Add(new CoverInstituteBuildingDataHandler.BuildingLevelData { _CreatingCoverSlotsCapacity = 3 });
+            var screen = BuildingScreenTests.CoverFactoryScreen(root);
+            ScreenTests.Set(ScreenTests.Get(screen.GetComponent<BuildingScreenCoverBuildCoversIndicatorManager>(), "_CreatedCoversPromotedSlots"), "_PromotedLevelUpSlotIndicatorPrefab",
+                BuildingScreenTests.Prefab("level_slot", "animator:Animator", "level_label:Text", "unlock_info_button:Button").AddComponent<PromotedLevelUpSlotIndicator>());
+            BuildingScreenTests.Open(root, screen);
+
+            root.GetComponentInChildren<PromotedLevelUpSlotIndicator>().transform.Find("unlock_info_button").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.Equal("This slot needs Cover Factory level 2!", root.transform.Find("SimpleMessagePopup/message_text").GetComponent<Text>().text);
         }
     }
 }

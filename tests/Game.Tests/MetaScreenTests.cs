@@ -353,7 +353,7 @@ namespace Game.Tests
 
             EngineLoop.RunUntil(() => settings.GetPage<SettingsScreenPageMessage>().IsOpened, 1200);
             Assert.False(display.IsOpened);
-            Assert.Equal("DEVICE_LINK_FAILED_EXPIRED", Child<Text>(settings.GetPage<SettingsScreenPageMessage>(), "warning_text").text);
+            Assert.Equal("The code has expired. A code is valid for 0 minutes.", Child<Text>(settings.GetPage<SettingsScreenPageMessage>(), "warning_text").text);
         }
     
         // The news list the studio serves, in a folder the web messages setting points at; "old" was read in an earlier run.

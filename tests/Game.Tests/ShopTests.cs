@@ -199,7 +199,7 @@ namespace Game.Tests
             EngineLoop.RunFrames(1);
             Child<Button>(box, "confirm_button").onClick.Invoke();
             EngineLoop.RunFrames(1);
-            Assert.Equal("IAP_NOT_INITIALIZED", Child<Text>(box, "message_text").text);
+            Assert.Equal(Localisation.Get().GetString("IAP_NOT_INITIALIZED"), Child<Text>(box, "message_text").text);
             Assert.False(GameData.Get().PurchaseDataHandler._ArmySurplusShopItemDataHandler.IsRunning());
 
             // Bought (the store is stood in by the saved start of the pack), it runs on its first day.
