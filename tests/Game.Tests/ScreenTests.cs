@@ -356,12 +356,27 @@ namespace Game.Tests
             Assert.False(rename.IsOpenedOrOpening);
         }
 
-        // A1, B35: with no quests from the server the button and its badge hide; pressing it opens the screen counting a day down, final rewards locked.
+        // A1, B35, C43: the player's day of quests comes from the server: the button's badge counts the finished quest, the screen
+        // counts down to the next day, and the finished quest's reward is paid once, also after the data is loaded again.
         [Fact]
-        public void DailyQuestsButtonOpensScreenWithCountdown()
+        public void DailyQuestsFromServerShownAndRewardPaidOnce()
         {
-            var root = BuildRoot();
-            Create<DailyQuests>();
+            using var server = new CloudServer.Server();
+            server.Start();
+            Environment.SetEnvironmentVariable(QuanolixCloud.ServerSetting, server.Address);
+            var root = BuildMetaScene(0, out PlayerDataHandler player);
+            Create<GameplayEventLogger>();
+            GCRetCode init = GCRetCode.ERROR, signIn = GCRetCode.ERROR, stored = GCRetCode.ERROR;
+            Create<Cloud>().Initalise(code => init = code);
+            Assert.True(Wait(() => init == GCRetCode.INITIALISED));
+            CloudUserRequest.CreateOrAuthenticate(GCLogInType.DEVICEID, "quests-device", null, code => signIn = code);
+            Assert.True(Wait(() => signIn == GCRetCode.OK));
+            var day = new DailyQuestsData { _NextQuestsTimestamp = GameDataTimer.GetServerTimestamp() + 86400 + 5400, _ClaimedFinalRewardsMask = 0, _FinalRewardHC = 10, _Quests = new[] {
+                new DailyQuestsData.QuestData { _ID = 1, _ActionCount = 3, _ActionCountTotal = 3, _RewardType = SoftCurrencyType.Coins, _RewardValue = 50 },
+                new DailyQuestsData.QuestData { _ID = 2, _ActionCount = 1, _ActionCountTotal = 5, _RewardType = SoftCurrencyType.Coins, _RewardValue = 80 } } };
+            CloudDataRequest.SetUserData("DailyQuests", day.ToJson(), (key, code) => stored = code);
+            Assert.True(Wait(() => stored == GCRetCode.OK));
+            var quests = Create<DailyQuests>();
             var screenObject = new GameObject("daily_quests", typeof(RectTransform));
             screenObject.transform.SetParent(root.transform, false);
             foreach (var id in new[] { ("close_button", typeof(Button)), ("animator", typeof(Animator)), ("double_reward_button", typeof(Button)), ("remaining_time_to_reset", typeof(Text)) })
@@ -377,24 +392,24 @@ namespace Game.Tests
             foreach (var id in new[] { ("open_daily_quests_screen_button", typeof(Button)), ("available_rewards_count_text", typeof(Text)), ("enable_on_available_rewards", typeof(RectTransform)) })
                 new GameObject(id.Item1, id.Item2).transform.SetParent(buttonObject.transform, false);
             buttonObject.AddComponent<OpenDailyQuestsScreenButton>();
-            EngineLoop.RunFrames(2);
-            Assert.Equal("0", buttonObject.transform.Find("available_rewards_count_text").GetComponent<Text>().text);
-            Assert.False(buttonObject.transform.Find("enable_on_available_rewards").gameObject.activeSelf);
-
+            Assert.True(Wait(() => quests.IsDailyQuestDataAvailable()));
             var button = buttonObject.transform.Find("open_daily_quests_screen_button");
-            Assert.False(button.gameObject.activeSelf);
-
+            Assert.True(button.gameObject.activeSelf);
+            Assert.Equal("1", buttonObject.transform.Find("available_rewards_count_text").GetComponent<Text>().text);
             button.GetComponent<Button>().onClick.Invoke();
             EngineLoop.RunFrames(2);
             Assert.True(screen.IsOpenedOrOpening);
-            Assert.Equal("1d 0h", Child<Text>(screen, "remaining_time_to_reset").text);
+            Assert.Equal("1d 1h", Child<Text>(screen, "remaining_time_to_reset").text);
             Assert.Equal(2, screenObject.GetComponentsInChildren<DailyQuestsRewardBoxGUI>().Length);
-            Assert.False(box.transform.Find("claim_button").GetComponent<Button>().interactable);
 
-            Child<Button>(screen, "close_button").onClick.Invoke();
-            Assert.False(screen.IsOpenedOrOpening);
+            Assert.Equal(50, quests.ClaimQuestReward(1)._Coins);
+            Assert.Equal(0, quests.ClaimQuestReward(2)._Coins);
+            Assert.Equal("0", buttonObject.transform.Find("available_rewards_count_text").GetComponent<Text>().text);
+            quests.SetDataHandler(new DailyQuestsServerDataHander());
+            Assert.True(Wait(() => quests.IsDailyQuestDataAvailable()));
+            Assert.Equal(0, quests.ClaimQuestReward(1)._Coins);
+            Assert.Equal(50, player.Coins);
         }
-    
 
         // B42: the app status shows the client version and "offline"; signed in, it shows the cloud user ID when shown again.
         [Fact]
