@@ -244,6 +244,29 @@ namespace Game.Tests
         }
     
 
+        // A44, B27: the shipped game data holds the handlers, the offline save initializes them all, and the campaign,
+        // holding every mission the code names, opens one mission after another from the intro on.
+        [Fact]
+        public void ShippedGameDataInitializesAndItsCampaignUnlocksFromIntro()
+        {
+            var data = Resources.Load<GameData>("GameData/game_data");
+            string[] economy = { "_MissionDatabaseHandler", "_HeadquartersBuildingDataHandler", "_HospitalDataHandler", "_ScrapyardDataHandler", "_ArsenalBuildingDataHandler",
+                "_WorkshopBuildingDataHandler", "_VaultBuildingDataHandler", "_PlayerDataHandler", "_PurchaseDataHandler", "_GateDataHandler", "_DynamicServerDataHandler" };
+            Assert.Empty(economy.Where(f => typeof(GameData).GetField(f, Any).GetValue(data) == null));
+            new GameObject("App").AddComponent<App>().gameObject.AddComponent<GameSaveController>();
+            Assert.True(data.DataInitialized);
+
+            List<MissionConfiguration> campaign = data.MissionDatabaseHandler._MissionSets.SelectMany(s => s._MissionConfigurationList).ToList();
+            Assert.Equal("intro", campaign[0].MissionID);
+            Assert.Subset(campaign.Select(m => m.MissionID).ToHashSet(), new HashSet<string> { "intro", "1.1", "1.4", "1.5" });
+            Assert.True(campaign.Last().IsLocked);
+            foreach (MissionConfiguration mission in campaign)
+            {
+                Assert.False(mission.IsLocked);
+                mission.SetPlayerStarResult(1);
+            }
+        }
+
         // C51: the offline save restores a JSON dump from SaveData/ into the save and writes the loaded values back out as a dump.
         [Fact]
         public void OfflineSaveLoadsAndWritesDumps()
