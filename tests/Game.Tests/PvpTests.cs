@@ -180,6 +180,20 @@ namespace Game.Tests
             Assert.False(DefenseEditorPreviewOpponentScreen.Get().IsOpenedOrOpening);
         }
 
+        // A27: with the offline save, matchmaking picks its opponents from the shipped debug saves, each with a defense.
+        [Fact]
+        public void OfflineMatchmakingFindsAShippedDebugOpponent()
+        {
+            Resources.Load<GameData>("GameData/game_data");
+            Create<App>().gameObject.AddComponent<GameSaveController>();
+            GCRetCode result = GCRetCode.ERROR;
+            System.Collections.Generic.List<CloudMatchmakingPlayer> found = null;
+            CloudMultiplayer.Get().FindOpponents((code, players) => (result, found) = (code, players));
+            Assert.Equal(GCRetCode.OK, result);
+            Assert.All(found, p => Assert.Contains(p.PlayerName, new[] { "Rook", "Vale" }));
+            Assert.All(found, p => Assert.NotEmpty(p.DefenseGrid));
+        }
+
         // D25: the next opponent is bought for coins and found by a new matchmaking; cancelling goes back to the
         // defense editor.
         [Fact]
