@@ -250,11 +250,15 @@ namespace Game.Tests
         public void ShippedGameDataInitializesAndItsCampaignUnlocksFromIntro()
         {
             var data = Resources.Load<GameData>("GameData/game_data");
+            // The economy handlers (the combat ones are written beside them in the same file).
             string[] economy = { "_MissionDatabaseHandler", "_HeadquartersBuildingDataHandler", "_HospitalDataHandler", "_ScrapyardDataHandler", "_ArsenalBuildingDataHandler",
                 "_WorkshopBuildingDataHandler", "_VaultBuildingDataHandler", "_PlayerDataHandler", "_PurchaseDataHandler", "_GateDataHandler", "_DynamicServerDataHandler" };
-            Assert.Empty(economy.Where(f => typeof(GameData).GetField(f, Any).GetValue(data) == null));
+            Assert.DoesNotContain(economy, f => typeof(GameData).GetField(f, Any).GetValue(data) == null);
+            var errors = new List<string>();
+            Application.logMessageReceived += (message, stack, type) => { if (type != LogType.Log && type != LogType.Warning) errors.Add(message); };
             new GameObject("App").AddComponent<App>().gameObject.AddComponent<GameSaveController>();
             Assert.True(data.DataInitialized);
+            Assert.Empty(errors);
 
             List<MissionConfiguration> campaign = data.MissionDatabaseHandler._MissionSets.SelectMany(s => s._MissionConfigurationList).ToList();
             Assert.Equal("intro", campaign[0].MissionID);
