@@ -250,10 +250,7 @@ namespace Game.Tests
         public void ShippedGameDataInitializesAndItsCampaignUnlocksFromIntro()
         {
             var data = Resources.Load<GameData>("GameData/game_data");
-            // The economy handlers (the combat ones are written beside them in the same file).
-            string[] economy = { "_MissionDatabaseHandler", "_HeadquartersBuildingDataHandler", "_HospitalDataHandler", "_ScrapyardDataHandler", "_ArsenalBuildingDataHandler",
-                "_WorkshopBuildingDataHandler", "_VaultBuildingDataHandler", "_PlayerDataHandler", "_PurchaseDataHandler", "_GateDataHandler", "_DynamicServerDataHandler" };
-            Assert.DoesNotContain(economy, f => typeof(GameData).GetField(f, Any).GetValue(data) == null);
+            Assert.DoesNotContain(typeof(GameData).GetFields(Any).Where(f => typeof(GameDataHandlerBase).IsAssignableFrom(f.FieldType)), f => f.GetValue(data) == null);
             var errors = new List<string>();
             Application.logMessageReceived += (message, stack, type) => { if (type != LogType.Log && type != LogType.Warning) errors.Add(message); };
             new GameObject("App").AddComponent<App>().gameObject.AddComponent<GameSaveController>();
