@@ -277,7 +277,7 @@ namespace UnityEngine
                 if (go.m_Destroyed || !go.activeInHierarchy) continue;
                 foreach (Component c in go.m_Components.ToArray())
                 {
-                    if (c is MonoBehaviour b && b.m_Awoken && b.m_Enabled && !b.m_Destroyed) CallMethod(b, message, arg);
+                    if (c is MonoBehaviour b && b.m_Awoken && !b.m_Destroyed) CallMethod(b, message, arg);
                 }
             }
         }

@@ -197,6 +197,7 @@ namespace UnityEngine
             s_Touches.Clear();
             s_ScrollFrame = -1;
             mousePosition = Vector3.zero;
+            touchSupported = false;
         }
 
         public static void ResetInputAxes()
