@@ -1,3 +1,4 @@
+using System.Collections;
 using System.IO;
 using UnityEngine;
 
@@ -32,6 +33,13 @@ namespace Our
 				Debug.LogWarning(TAG + "Expansion files not found in " + OBBPath);
 				return;
 			}
+			StartCoroutine(DataReady());
+		}
+
+		// Answers on the next frame, as a finished download does.
+		private IEnumerator DataReady()
+		{
+			yield return null;
 			Debug.Log(TAG + "Game data ready.");
 			if (_OnDataReady != null)
 				_OnDataReady();
