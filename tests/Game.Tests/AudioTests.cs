@@ -4,6 +4,7 @@ using Our.UI;
 using Quanolix.Utility;
 using UnityEngine;
 using UnityEngine.Audio;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -21,6 +22,7 @@ namespace Game.Tests
             T manager = go.AddComponent<T>();
             PlatformTests.Set(manager, "_MasterMixer", new AudioMixer());
             PlatformTests.Set(manager, "_MaxSpcificSoundLimit", 1);
+            if (manager is TCSoundManager) PlatformTests.Set(manager, "_GuiSoundSourcePrefab", new GameObject("gui_audio", typeof(AudioSource), typeof(SharedAudioSource)));
             go.SetActive(true);
 
             var prefab = new GameObject("shot_prefab");
@@ -152,7 +154,8 @@ namespace Game.Tests
             Assert.Empty(manager.SceneAudio.GetComponentsInChildren<Sound>());
         }
 
-        // A56/B39: the saved settings are read at start; the settings toggles switch music and sounds and save them.
+        // A56/B39: the saved settings are read at start; a button pressed and released in one frame plays the click sound;
+        // the settings toggles switch music and sounds and save them.
         [Fact]
         public void SoundTogglesAreKeptInPlayerPrefs()
         {
@@ -160,6 +163,14 @@ namespace Game.Tests
             TCSoundManager manager = CreateSoundManager<TCSoundManager>();
             Assert.False(manager.GetMusicEnabled());
             Assert.Equal(0f, manager.GetMusicVolume());
+
+            GestureTests.UIObject<Button>(GestureTests.InputScene(), new Vector2(300, 300), new Vector2(100, 50));
+            EventSystem.current.gameObject.AddComponent<DefaultUISoundModule>();
+            SceneAudioSettings.Get().Soundbanks[0].Clips.Add("button_click", AudioClip.Create("button_click", 0.1f));
+            EngineLoop.Step();
+            Input.Click(new Vector2(300, 300));
+            EngineLoop.Step();
+            Assert.Equal("button_click", manager.GuiAudioSource.GetComponent<AudioSource>().lastOneShot.name);
 
             var widget = new GameObject("SoundSettingsWidget");
             new GameObject("music_toggle", typeof(Toggle)).transform.SetParent(widget.transform, false);

@@ -174,6 +174,11 @@ namespace Our
                 }
             }
 
+            if (_OnPointerEventProcessed != null)
+            {
+                _OnPointerEventProcessed(pointerEvent);
+            }
+
             if (released)
             {
                 ExecuteEvents.Execute(pointerEvent.pointerPress, pointerEvent, ExecuteEvents.pointerUpHandler);
@@ -206,11 +211,6 @@ namespace Our
 
                 ExecuteEvents.ExecuteHierarchy(pointerEvent.pointerEnter, pointerEvent, ExecuteEvents.pointerExitHandler);
                 pointerEvent.pointerEnter = null;
-            }
-
-            if (_OnPointerEventProcessed != null)
-            {
-                _OnPointerEventProcessed(pointerEvent);
             }
         }
 
