@@ -27,6 +27,7 @@ namespace CloudServer
             public List<JsonObject> DefenseHistory = new List<JsonObject>();
             public int VictoryPoints;
             public uint Opponent;
+            public DateTime BattleStart;
         }
 
         private class Session
@@ -50,6 +51,9 @@ namespace CloudServer
 
         /// <summary>A session left unused this long expires.</summary>
         public TimeSpan SessionLifetime { get; set; } = TimeSpan.FromMinutes(30);
+
+        /// <summary>How long a battle may run: the client's PlayerDataHandler._DefenseBattleTimeSeconds (180), which it never sends.</summary>
+        public TimeSpan BattleTimeLimit { get; set; } = TimeSpan.FromSeconds(180);
 
         /// <summary>Port 0 takes a free one.</summary>
         public Server(int port = 0)
@@ -357,13 +361,16 @@ namespace CloudServer
                 case 4: // NewGame
                     user.Save = null;
                     return new JsonObject();
-                case 5: // GetPostAuthInfo
+                case 5: // GetPostAuthInfo: refused, for the time it may still take, while another player's battle against this base runs
+                {
+                    double wait = _Users.Values.Where(u => u.Opponent == user.Uid).Select(u => (u.BattleStart + BattleTimeLimit - DateTime.UtcNow).TotalSeconds).DefaultIfEmpty(0).Max();
                     return new JsonObject
                     {
-                        ["gamePermitted"] = true,
+                        ["gamePermitted"] = wait <= 0,
                         ["dhistory"] = new JsonArray(user.DefenseHistory.Select(h => (JsonNode)h.DeepClone()).ToArray()),
-                        ["waitTime"] = 240,
+                        ["waitTime"] = (int)Math.Ceiling(Math.Max(0, wait)),
                     };
+                }
                 case 6: // RefreshLBGlobalVictoryPoints: the leaderboard, as LeaderboardEntry fields
                     return new JsonArray(_Users.Values.OrderByDescending(u => u.VictoryPoints).Take(100)
                         .Select((u, i) => (JsonNode)new JsonObject { ["_UserID"] = u.Uid.ToString(), ["_UserName"] = u.Name, ["_Rank"] = i + 1, ["_Score"] = u.VictoryPoints, ["_IsMe"] = u == user }).ToArray());
@@ -434,15 +441,25 @@ namespace CloudServer
             if (data["start"] != null)
             {
                 user.Opponent = (uint)data["start"];
+                user.BattleStart = DateTime.UtcNow;
                 return new JsonObject();
             }
 
+            // The client's report: its lootable objects (turrets, generators) and how many were destroyed, the gate's damage in
+            // percent. A won battle loots the destroyed share of the defender's coins and scrap, the gate counting as one more
+            // object by its damage, out of its whole stock ("max", the result screen's looted percent); three stars when the
+            // gate fell (the client's "vault looted"), two when half or more was destroyed, else one.
             bool won = (bool)data["finish"];
+            JsonNode report = data["data"];
+            double gate = Reported(report, "gatedmg") / 100;
+            double share = Math.Clamp((Reported(report, "dstrcount") + gate) / (Reported(report, "objcount") + 1), 0, 1);
             User defender;
             _Users.TryGetValue(user.Opponent, out defender);
             user.Opponent = 0;
-            int coins = won && defender != null ? IntOf(defender, "PlayerData/SoftCurrency") : 0;
-            int scrap = won && defender != null ? IntOf(defender, "PlayerData/Resources") : 0;
+            int stockCoins = defender != null ? IntOf(defender, "PlayerData/SoftCurrency") : 0;
+            int stockScrap = defender != null ? IntOf(defender, "PlayerData/Resources") : 0;
+            int coins = won ? (int)(stockCoins * share) : 0;
+            int scrap = won ? (int)(stockScrap * share) : 0;
             int points = won ? 2 : 0;
             user.VictoryPoints += points;
             if (defender != null)
@@ -456,8 +473,14 @@ namespace CloudServer
             }
             return new JsonObject
             {
-                ["stars"] = won ? 3 : 0, ["coins"] = coins, ["scrap"] = scrap, ["vpoints"] = points,
+                ["stars"] = !won ? 0 : gate >= 1 ? 3 : share >= 0.5 ? 2 : 1, ["coins"] = coins, ["scrap"] = scrap, ["vpoints"] = points,
+                ["max"] = stockCoins + stockScrap,
             };
+        }
+
+        private static double Reported(JsonNode report, string key)
+        {
+            return report is JsonObject && report[key] != null ? report[key].GetValue<double>() : 0;
         }
     }
 }

@@ -305,8 +305,8 @@ namespace Game.Tests
             Assert.False(File.Exists(saves.GetComponent<QuanolixCloudGameSaveClient>().GetLocalSavePath(false)));
         }
 
-        // C53: another commander's saved defense is found by matchmaking; a won match against it brings its coins
-        // and the victory points.
+        // C53: another commander's saved defense is found by matchmaking; a won match destroying all of it brings its
+        // coins and the victory points.
         [Fact]
         public void MatchmakingFindsOpponentAndEndsWonMatch()
         {
@@ -330,7 +330,8 @@ namespace Game.Tests
             CloudMultiplayer.Get().StartGame(opponent, code => started = code);
             Assert.True(Wait(() => started == GCRetCode.OK));
             JObject result = null;
-            CloudMultiplayer.Get().EndGame(CloudMultiplayer.Result.Win, null, (code, data) => result = (JObject)data);
+            JObject report = new JObject { ["objcount"] = 1, ["dstrcount"] = 1, ["gatedmg"] = 100, ["time"] = 60f };
+            CloudMultiplayer.Get().EndGame(CloudMultiplayer.Result.Win, report, (code, data) => result = (JObject)data);
             Assert.True(Wait(() => result != null));
             CloudMultiplayer.BattleResult battle = CloudMultiplayer.BattleResult.CreateFromJSON(result);
             Assert.Equal(500, battle.coins);

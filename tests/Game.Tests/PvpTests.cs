@@ -29,17 +29,17 @@ namespace Game.Tests
             _Server.Dispose();
         }
 
-        static void Send(CloudGameMessage.Type type, object data)
+        internal static void Send(CloudGameMessage.Type type, object data)
         {
             GCRetCode result = GCRetCode.ERROR;
             new CloudGameMessage(type, data, (t, code, d) => result = code).Send();
             Assert.True(ScreenTests.Wait(() => result == GCRetCode.OK));
         }
 
-        static void SignIn(string device)
+        internal static void SignIn(string id, GCLogInType type = GCLogInType.DEVICEID)
         {
             GCRetCode result = GCRetCode.ERROR;
-            CloudUserRequest.CreateOrAuthenticate(GCLogInType.DEVICEID, device, null, code => result = code);
+            CloudUserRequest.CreateOrAuthenticate(type, id, null, code => result = code);
             Assert.True(ScreenTests.Wait(() => result == GCRetCode.OK));
         }
 
@@ -142,8 +142,8 @@ namespace Game.Tests
         }
 
         // D25, A28: the battle button starts the match with the previewed defender and fades to the multiplayer
-        // combat scene, which lays out the defender's mine; the battle won is reported and the server's result
-        // brings the defender's coins.
+        // combat scene, which lays out the defender's mine; the battle won with the gate destroyed is reported and the
+        // server's result brings all the defender's coins (it has no lootable object).
         [Fact]
         public void BattleAgainstThePreviewedOpponentIsReportedWon()
         {
@@ -160,10 +160,11 @@ namespace Game.Tests
             Assert.False(combat.IsEvaluationOnly);
             Assert.True(combat.ActiveGrid.Cells[2, 1].HasTrap());
 
+            DestroyGateObjective.Get().GetComponent<DestructableObjective>().TakeDamage(100);
             typeof(MultiplayerCombatSceneController).GetMethod("OnMissionEnd", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
                 .Invoke(combat, new object[] { MissionEndAction.Create(new EndGameResult { EndState = EndGameResult.EndGameState.PlayerWon }) });
             Assert.True(ScreenTests.Wait(() => combat.ServerBattleResult != null));
-            Assert.Equal(300, combat.ServerBattleResult.coins);
+            Assert.Equal((300, 3), (combat.ServerBattleResult.coins, combat.ServerBattleResult.stars));
         }
 
         // A27: when matchmaking finds nobody with a defense, a warning says so, the base goes back to the defense

@@ -77,7 +77,8 @@ namespace Game.Tests
             Assert.Equal(0, mission.GetPlayerStarResult());
         }
 
-        // B25: after a PvP battle won against the previewed defender, the result screen shows the server's stars and grants its loot and victory points.
+        // B25: after a PvP battle won against the previewed defender, the result screen shows the server's stars and grants its loot and victory points,
+        // both from the battle's report: its one lootable object destroyed and the gate half destroyed, three quarters of the defender's 300 coins, two stars.
         [Fact]
         public void PvpResultShowsAndGrantsTheServersResult()
         {
@@ -99,16 +100,19 @@ namespace Game.Tests
             ScreenTests.Child<Button>(DefenseEditorPreviewOpponentScreen.Get(), "StartBattleButton").onClick.Invoke();
             Assert.True(ScreenTests.Wait(() => MultiplayerCombatSceneController.Get() != null));
             EngineLoop.RunFrames(2);
+            MultiplayerCombatSceneController.Get().OnLootableEmplacementObjectAdded();
+            MultiplayerCombatSceneController.Get().OnLootableEmplacementObjectDestroyed();
+            DestroyGateObjective.Get().GetComponent<DestructableObjective>().TakeDamage(50);
 
             typeof(MultiplayerCombatSceneController).GetMethod("OnMissionEnd", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
                 .Invoke(MultiplayerCombatSceneController.Get(), new object[] { MissionEndAction.Create(new EndGameResult { EndState = EndGameResult.EndGameState.PlayerWon }) });
             Assert.True(ScreenTests.Wait(() => screen.IsOpenedOrOpening));
             Animator animator = screen.transform.Find("animator").GetComponent<Animator>();
             Assert.True(animator.GetBool("is_multiplayer"));
-            Assert.Equal(3, animator.GetInteger("star_count"));
+            Assert.Equal(2, animator.GetInteger("star_count"));
             Assert.False(screen.transform.Find("restart_button").gameObject.activeSelf);
             PlayerDataHandler player = GameData.Get().PlayerDataHandler;
-            Assert.Equal((400, 2), (player.Coins, player.VictoryPoints));
+            Assert.Equal((325, 2), (player.Coins, player.VictoryPoints));
         }
     }
 }
