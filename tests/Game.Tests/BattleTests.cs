@@ -274,13 +274,13 @@ namespace Game.Tests
             return soldier.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state);
         }
 
-        // B16, C22, D9: ordered to a cell, the soldier walks the grid path there (animator in Move), then stands idle on it.
+        // B16, C22, D9: ordered to a cell one frame after it spawned (the order is carried out in the frame it leaves its spawn
+        // state), the soldier walks the grid path there (animator in Move), then stands idle on it.
         [Fact]
         public void SoldierWalksTheGridPathToItsCell()
         {
             Our.Grid grid = Battle();
             Soldier soldier = Spawn(Team.Friendly, 0, 1);
-            EngineLoop.RunFrames(5);
             soldier.Body.Brain.Impulses.MoveTo(grid.GetCell(3, 2));
             EngineLoop.RunFrames(10);
             Assert.True(InState(soldier, "Move"));

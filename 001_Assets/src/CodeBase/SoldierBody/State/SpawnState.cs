@@ -34,6 +34,8 @@ namespace Our {
 			} else {
 				GridUtils.PlaceSoldier(Soldier, Soldier.transform.position);
 			}
+			// The cell it was placed on, before an order given meanwhile is carried out this frame.
+			Soldier.UpdateCurrentCell();
 		}
 
 		public GridCell FindBestCellToMoveTo() {

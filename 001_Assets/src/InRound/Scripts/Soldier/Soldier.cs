@@ -153,7 +153,7 @@ namespace Our
             UpdateCurrentCell();
         }
 
-        void UpdateCurrentCell()
+        public void UpdateCurrentCell()
         {
             if (Body.Brain.MoveAction != null && Body.Brain.MoveAction.Active)
             {
