@@ -446,9 +446,9 @@ namespace CloudServer
             }
 
             // The client's report: its lootable objects (turrets, generators) and how many were destroyed, the gate's damage in
-            // percent. A won battle loots the destroyed share of the defender's coins and scrap, the gate counting as one more
-            // object by its damage, out of its whole stock ("max", the result screen's looted percent); three stars when the
-            // gate fell (the client's "vault looted"), two when half or more was destroyed, else one.
+            // percent, the battle's time (not needed). A won battle loots the destroyed share of the defender's coins and scrap,
+            // the gate counting as one more object by its damage, out of its whole stock ("max", the result screen's looted
+            // percent); three stars when the gate fell (the client's "vault looted"), two when half or more was destroyed, else one.
             bool won = (bool)data["finish"];
             JsonNode report = data["data"];
             double gate = Reported(report, "gatedmg") / 100;
