@@ -40,7 +40,6 @@ public class CloudGameMessage {
 		MatchData = Battle,
 		ClearMatchHistory = ClearDefenseHistory,
 		POST_AUTH = GetPostAuthInfo,
-		PURCHASER = Ping,
     }
 
 	// -------------------------------------------------------------
