@@ -561,7 +561,7 @@ namespace Our
 
                         if(!int.TryParse(changeString, out changeInLocalizedCurrency))
                         {
-                            changeInLocalizedCurrency = (int) (itemData._DefaultRealMoneyCost * 100f);
+                            changeInLocalizedCurrency = Mathf.RoundToInt(itemData._DefaultRealMoneyCost * 100f);
                             currencyString = "USD";
                         }
                     }
@@ -576,7 +576,7 @@ namespace Our
             {
                 foreach(GameplayEventLoggerClient logger in _ActiveGameplayEventLoggerClients)
                 {
-                    logger.SendRealMoneySpent(purchasedItemSKU, (int)(itemData._DefaultRealMoneyCost * 100f), "USD", "Diamonds", itemData.FullHardCurrencyReward);
+                    logger.SendRealMoneySpent(purchasedItemSKU, Mathf.RoundToInt(itemData._DefaultRealMoneyCost * 100f), "USD", "Diamonds", itemData.FullHardCurrencyReward);
                 }
             }
         }

@@ -84,7 +84,7 @@ namespace Our
                 _OnStartViewingAd();
             }
 
-            currentAdService.Show(adType, OnAdFinished);
+            currentAdService.Show(adType, OnAdFinished + RaiseOnAdViewingFinished);
         }
 
         public bool IsShowing
