@@ -254,6 +254,8 @@ public class SoomlaClient : IAPClientInterface
 			//If we could not load any local receipts, create a new one
 			_PurchaseVerificationHandler = new CloudReceiptVerificationHandler ();
 		}
+
+		_PurchaseVerificationHandler.ReTrySendingAllReceipts ();
 	}
 	
 	protected override void OnUserLoggedOut()

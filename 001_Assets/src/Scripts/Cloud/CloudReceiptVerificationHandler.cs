@@ -24,6 +24,7 @@ namespace Our
 
 
 		public void VerifyReceipt(CloudIAPReceiptData receipt, IAPClientInterface.PurchaseResult callback){
+			this.AddReceipt(receipt);
 			SendVerificationRequestToCloud(receipt, ProcessVerificationCallback(receipt, (item, result) => 
 			{ 
 				if(callback != null){
@@ -52,7 +53,7 @@ namespace Our
 						{
 							if(this.receipts.Contains(receipt))
 							{
-								this.receipts.Remove(receipt);
+								this.RemoveReceipt(receipt);
 							}
 						}
 					});
