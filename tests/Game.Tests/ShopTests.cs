@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using DalviVex;
 using Our;
 using Our.UI;
@@ -30,40 +31,6 @@ namespace Game.Tests
             popup = AddScreen<SimpleMessagePopup>(root, new[] { "message_text:Text" });
             EngineLoop.RunFrames(2);
             return player;
-        }
-
-        // B29, B30: a coin pack sized to half the storage asks first, then adds the coins and spends its HC price.
-        [Fact]
-        public void CoinPackIsBoughtForHardCurrencyAfterConfirm()
-        {
-            var player = Shop(20, out MessageBoxScreen box, out SimpleMessagePopup popup);
-            var pack = new ShopItemRelativeSCForHC(0.5f, SoftCurrencyType.Coins);
-            Assert.Equal(500, (int)pack.Reward);
-            Assert.Equal(5, (int)pack.ItemCost);
-
-            GameData.Get().PurchaseDataHandler.MakePurchase(pack);
-            EngineLoop.RunFrames(1);
-            Assert.True(box.IsOpenedOrOpening);
-            Assert.Equal(20, player.HardCurrency);
-
-            Child<Button>(box, "confirm_button").onClick.Invoke();
-            Assert.Equal(500, player.Coins);
-            Assert.Equal(15, player.HardCurrency);
-            Assert.False(popup.IsOpenedOrOpening);
-        }
-
-        // B29: without enough HC the purchase is refused with a warning; nothing is asked or spent.
-        [Fact]
-        public void PurchaseWithoutEnoughHardCurrencyIsRefused()
-        {
-            var player = Shop(2, out MessageBoxScreen box, out SimpleMessagePopup popup);
-
-            GameData.Get().PurchaseDataHandler.MakePurchase(new ShopItemRelativeSCForHC(0.5f, SoftCurrencyType.Coins));
-            EngineLoop.RunFrames(1);
-            Assert.True(popup.IsOpenedOrOpening);
-            Assert.False(box.IsOpenedOrOpening);
-            Assert.Equal(0, player.Coins);
-            Assert.Equal(2, player.HardCurrency);
         }
 
         static GameObject Node(Transform parent, string name, params System.Type[] types)
@@ -153,13 +120,10 @@ namespace Game.Tests
             return go;
         }
 
-        // C44, C45: the shop opens on the Resources category with the Army Surplus card; with no store it can't be bought;
-        // once running, the card shows its day and the HUD indicator offers the day's HC.
-        [Fact]
-        public void ShopShowsArmySurplusCardAndItsDay()
+        // The shop screen as its prefab holds it under the UI root: its categories (Resources, Packages), the cost indicators,
+        // and a card made in the editor for each item, the Army Surplus pack's and the given packs' (sold for HC).
+        static ShopScreen BuildShop(out GameObject card, params ShopItemRelativeSCForHC[] packs)
         {
-            var player = Shop(0, out MessageBoxScreen box, out _);
-            var root = Object.FindObjectOfType<UIRoot>();
             Create<Cloud>();
             Set(GameData.Get(), "_DynamicServerDataHandler", ScriptableObject.CreateInstance<DynamicServerDataHandler>());
             var skus = ScriptableObject.CreateInstance<SKUData>();
@@ -167,20 +131,67 @@ namespace Game.Tests
             Set(Create<IAPManager>(), "_SkuData", skus);
             var screenObject = new GameObject("shop", typeof(RectTransform));
             screenObject.SetActive(false);
-            screenObject.transform.SetParent(root.transform, false);
+            screenObject.transform.SetParent(Object.FindObjectOfType<UIRoot>().transform, false);
             foreach (var id in new[] { ("close_screen_button", typeof(Button)), ("category_buttons_parent", typeof(RectTransform)), ("scroll_rect_with_items", typeof(ScrollRect)) }) Node(screenObject.transform, id.Item1, id.Item2);
             var items = Node(screenObject.transform, "item_buttons_parent");
-            var card = Prefab<ShopScreenArmySurplusDataGui>(items.transform, ("item_button", typeof(Button)), ("item_name_text", typeof(Text)), ("cost_indicator_parent", typeof(RectTransform)),
-                ("reward_text", typeof(Text)), ("enable_when_running_parent", typeof(RectTransform)), ("collecting_day_text", typeof(Text)), ("bonus_indicator_root", typeof(RectTransform)),
-                ("bonus_indicator_percentage", typeof(Text)), ("best_value_indicator_root", typeof(RectTransform)));
-            card.AddComponent<ShopScreenItemButtom>();
+            var parts = new[] { ("item_button", typeof(Button)), ("item_name_text", typeof(Text)), ("cost_indicator_parent", typeof(RectTransform)), ("reward_text", typeof(Text)),
+                ("bonus_indicator_root", typeof(RectTransform)), ("bonus_indicator_percentage", typeof(Text)), ("best_value_indicator_root", typeof(RectTransform)) };
+            card = Prefab<ShopScreenArmySurplusDataGui>(items.transform, parts.Concat(new[] { ("enable_when_running_parent", typeof(RectTransform)), ("collecting_day_text", typeof(Text)) }).ToArray());
             Set(card.GetComponent<ShopScreenArmySurplusDataGui>(), "_CollectingDayString", new LocalisedString("DAY {0}/{1}"));
+            var cards = new List<GameObject> { card };
+            foreach (var pack in packs) cards.Add(Prefab<ShopScreenImmediateResourceDataGui>(items.transform, parts));
             var shop = screenObject.AddComponent<ShopScreen>();
-            Set(shop, "_ItemButtons", new List<ShopScreenItemButtom> { card.GetComponent<ShopScreenItemButtom>() });
+            Set(shop, "_ItemButtons", cards.ConvertAll(c => c.AddComponent<ShopScreenItemButtom>()));
+            Set(shop, "_ItemDataRelativeSCForHC", new List<ShopItemRelativeSCForHC>(packs));
             Set(shop, "_MoneyCostIndicatorPrefab", Prefab<ShopScreenMoneyCostIndicator>(null, ("value_text", typeof(Text))).GetComponent<ShopScreenMoneyCostIndicator>());
+            Set(shop, "_HardCurrencyCostIndicatorPrefab", Prefab<ShopScreenHardCurrencyCostIndicator>(null, ("value_text", typeof(Text))).GetComponent<ShopScreenHardCurrencyCostIndicator>());
             Set(shop, "_CategoryButtonPrefab", Prefab<ShopScreenCategoryButton>(null, ("animator", typeof(Animator)), ("image", typeof(Image)), ("new_items_count_text", typeof(Text)), ("button", typeof(Button))).GetComponent<ShopScreenCategoryButton>());
             Set(shop, "_ShopScreenCategoryButtonsData", new List<ShopScreenCategoryButton.Data> { new ShopScreenCategoryButton.Data { _Category = ShopItemCategory.Resources }, new ShopScreenCategoryButton.Data { _Category = ShopItemCategory.Packages } });
             screenObject.SetActive(true);
+            return shop;
+        }
+
+        // C44, B29, B30: the shop shows a coin pack sized to half the storage (amount, HC cost); a click asks first, and the confirm
+        // adds the coins and spends the HC; once the HC left is short of its price, a click is refused with the warning, asking nothing.
+        [Fact]
+        public void ShopSellsCoinPackForHardCurrency()
+        {
+            var player = Shop(7, out MessageBoxScreen box, out SimpleMessagePopup popup);
+            var shop = BuildShop(out _, new ShopItemRelativeSCForHC(0.5f, SoftCurrencyType.Coins));
+            EngineLoop.RunFrames(2);
+            shop.OpenScreen();
+            EngineLoop.RunFrames(2);
+            var card = shop.GetComponentInChildren<ShopScreenImmediateResourceDataGui>().transform;
+            Assert.True(card.gameObject.activeSelf);
+            Assert.Equal("500", Child<Text>(card, "reward_text").text);
+            Assert.Equal("5", card.GetComponentInChildren<ShopScreenHardCurrencyCostIndicator>().GetComponentInChildren<Text>().text);
+            Assert.False(card.Find("bonus_indicator_root").gameObject.activeSelf);
+
+            Child<Button>(card, "item_button").onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.True(box.IsOpenedOrOpening);
+            Assert.Equal(7, player.HardCurrency);
+            Child<Button>(box, "confirm_button").onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.Equal((500, 2), (player.Coins, player.HardCurrency));
+            Assert.False(popup.IsOpenedOrOpening);
+
+            Child<Button>(card, "item_button").onClick.Invoke();
+            EngineLoop.RunFrames(1);
+            Assert.True(popup.IsOpenedOrOpening);
+            Assert.False(box.IsOpenedOrOpening);
+            Assert.Equal((500, 2), (player.Coins, player.HardCurrency));
+        }
+
+        // C44, C45: the shop opens on the Resources category with the Army Surplus card; with no store it can't be bought;
+        // once running, the card shows its day and the HUD indicator offers the day's HC.
+        [Fact]
+        public void ShopShowsArmySurplusCardAndItsDay()
+        {
+            var player = Shop(0, out MessageBoxScreen box, out _);
+            var root = Object.FindObjectOfType<UIRoot>();
+            var shop = BuildShop(out GameObject card);
+            var screenObject = shop.gameObject;
             var hud = Prefab<ArmySurplusCollectRewardIndicator>(null, ("collect_army_surplus_reward_indicator", typeof(RectTransform)));
             EngineLoop.RunFrames(2);
 
