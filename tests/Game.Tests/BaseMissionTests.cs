@@ -143,7 +143,7 @@ namespace Game.Tests
             var level = scrapyard._BuildingLevelData[0];
             level._OngoingMisionSlotsCount = 1;
             level._AvailableScoutsCount = 4;
-            level._ScoutMissionRewardProbability._Diamonds = 1;
+            level._ScoutMissionRewardProbability = new ScrapyardBuildingDataHandler.ScoutMissionRewardProbability { _Diamonds = 1 };
             scrapyard._ScoutMissions[0]._Reward1 = firstReward;
             scrapyard._OngoingMissionsPremiumSlotData._PremiumSlotCostsHC.Add(10);
             Set(scrapyard._OngoingMissionsPremiumSlotData, "_PremiumSlotCountObsolete", -1);

@@ -354,6 +354,7 @@ namespace Game.Tests
             Set(tree, "_LevelIndicatorPrefab", TechTreePrefab<TechTreeLevelIndicator>("level_label", "items_parent"));
             Set(tree, "_HardCurrencyItemPrefab", TechTreePrefab<TechTreeHardCurrencyItem>("description_text"));
             Set(tree, "_BuildingItemPrefab", TechTreePrefab<TechTreeBuildingItem>("description_text"));
+            Set(tree, "_EmplacementItemPrefab", TechTreePrefab<TechTreeEmplacementItem>("description_text"));
             return screen;
         }
 

@@ -33,23 +33,6 @@ namespace Game.Tests
 
         internal static SoftCurrency Sc(int coins, int resources) { return new SoftCurrency { _Coins = coins, _Resources = resources }; }
 
-        // A line from 0 to `max` input mapped onto 0 to `out` output: the time/soft currency to hard currency price.
-        static CurrencyConversionData Price(int max, int output)
-        {
-            var data = new CurrencyConversionData();
-            Set(data, "_Plateaus", new List<CurrencyConversionData.Plateau> { new CurrencyConversionData.Plateau(max, output) });
-            return data;
-        }
-
-        static HeadquartersBuildingDataHandler.BuildingLevelData HqLevel(int buildTime, int coins, int storage)
-        {
-            return new HeadquartersBuildingDataHandler.BuildingLevelData
-            {
-                _BuildTime = buildTime, _ProvidedExperience = 10, _SoftCurrencyStorage = Sc(storage, storage), _CommandPoints = 10,
-                _StandardUpgradeCostConfig = new BuildingDataHandlerBase.SoftCurrencyPurchaseCostConfiguration(Sc(coins, 0))
-            };
-        }
-
         // A screen as its prefab holds it, under the UI root: children named by its component ids.
         internal static T Screen<T>(params string[] ids) where T : Component
         {
@@ -66,67 +49,22 @@ namespace Game.Tests
             return go.AddComponent<T>();
         }
 
-        // The arsenal with its three commander abilities, two levels each (the first unlocked with arsenal level 1).
+        // The shipped arsenal: its three commander abilities, two levels each (the first unlocked with arsenal level 1).
         internal static ArsenalBuildingDataHandler Arsenal()
         {
-            return Handler<ArsenalBuildingDataHandler>(a =>
-            {
-                a._BuildingLevelData = new List<ArsenalBuildingDataHandler.BuildingLevelData> { new ArsenalBuildingDataHandler.BuildingLevelData() };
-                var handlers = new List<CommanderAbilityDataHandler>();
-                foreach (FieldInfo field in typeof(ArsenalBuildingDataHandler.CommanderAbilitiesData).GetFields())
-                {
-                    var ability = (CommanderAbilityDataBase)Activator.CreateInstance(field.FieldType);
-                    var levels = (System.Collections.IList)field.FieldType.GetField("_AbilityLevelData").GetValue(ability);
-                    for (int level = 1; level <= 2; level++)
-                    {
-                        var levelData = (CommanderAbilityDataBase.AbilityLevelDataBase)Activator.CreateInstance(levels.GetType().GetGenericArguments()[0]);
-                        levelData._RequiredArsenalBuildingLevel = 1;
-                        levelData._UpgradeTime = 600;
-                        levelData._ProvidedExperience = 5;
-                        levelData._StandardUpgradeCostConfig._SoftCurrencyCost = Sc(100, 0);
-                        levels.Add(levelData);
-                    }
-                    field.SetValue(a._CommanderAbilitiesData, ability);
-                    handlers.Add(new CommanderAbilityDataHandler(ability.GameDataID));
-                }
-                object wrapper = typeof(ArsenalBuildingDataHandler).GetField("_CommanderAbilityDataHandlers", Any).GetValue(a);
-                Set(wrapper, "_Data", handlers.ToArray());
-            });
+            return Resources.Load<GameData>("GameData/game_data").ArsenalBuildingDataHandler;
         }
 
-        // The game data asset as the game loads it (its handlers set, then OnEnable), the save on the App's object.
+        // The shipped game data as the game loads it, the player starting with the given currency and any handler given in its
+        // place (then OnEnable); the save on the App's object, with the HQ and the arsenal at level 1.
         internal static GameData Boot(int coins, int hardCurrency, params ScriptableObject[] extra)
         {
             Set(typeof(GameDataBase), "_Instance", null);
-            var data = ScriptableObject.CreateInstance<GameData>();
-            var player = Handler<PlayerDataHandler>(p =>
+            GameData data = GameData.Get();
+            data.PlayerDataHandler._StartValues = new PlayerDataHandler.StartValues { _HardCurrency = hardCurrency, _SoftCurrency = Sc(coins, coins) };
+            foreach (ScriptableObject handler in extra)
             {
-                p._StartValues = new PlayerDataHandler.StartValues { _HardCurrency = hardCurrency, _SoftCurrency = Sc(coins, coins) };
-                p._LevelData = new List<PlayerDataHandler.LevelData>
-                {
-                    new PlayerDataHandler.LevelData(), new PlayerDataHandler.LevelData { _RequiredExperiences = 20, _LevelUpReward = new PlayerDataHandler.LevelUpReward { _HardCurrency = 5 } }
-                };
-                p._PlayerRenameCostData = new List<int> { 0, 50 };
-                Set(p, "_MissionRewards", new PlayerDataHandler.MissionRewards { _EndlessXpPerHpKilledCoeficient = 2, _EndlessScPerHpKilledCoeficient = 3 });
-                Set(p, "_TimeToHardCurrencyTradeConfig", Price(3600, 60));
-                Set(p, "_CreationTimeToHardCurrencyTradeConfig", Price(3600, 30));
-                object trade = Activator.CreateInstance(typeof(PlayerDataHandler).GetField("_SoftCurrencyToHardCurrencyTradeConfig", Any).FieldType, true);
-                Set(trade, "_Coins", Price(1000, 10));
-                Set(trade, "_Resources", Price(1000, 10));
-                Set(p, "_SoftCurrencyToHardCurrencyTradeConfig", trade);
-            });
-            var handlers = new List<ScriptableObject>
-            {
-                player,
-                Handler<HeadquartersBuildingDataHandler>(h => h._BuildingLevelData = new List<HeadquartersBuildingDataHandler.BuildingLevelData> { HqLevel(0, 0, 1000), HqLevel(600, 300, 2000) }),
-                Handler<VaultBuildingDataHandler>(),
-                Arsenal(),
-            };
-            handlers.AddRange(extra);
-            foreach (ScriptableObject handler in handlers)
-            {
-                FieldInfo field = typeof(GameData).GetFields(Any).First(f => f.FieldType == handler.GetType());
-                field.SetValue(data, handler);
+                typeof(GameData).GetFields(Any).First(f => f.FieldType == handler.GetType()).SetValue(data, handler);
             }
             typeof(GameData).GetMethod("OnEnable", Any).Invoke(data, null);
 
@@ -189,7 +127,7 @@ namespace Game.Tests
             EngineLoop.Step();
             Assert.Equal(2, ability.CurrentLevel);
             Assert.Equal(40, data.PlayerDataHandler.HardCurrency);
-            Assert.Equal(30, data.PlayerDataHandler.Experience);
+            Assert.Equal(40, data.PlayerDataHandler.Experience);
         }
     
 
@@ -197,16 +135,8 @@ namespace Game.Tests
         [Fact]
         public void MissionUnlockChainAndStarRewards()
         {
-            var missions = new List<MissionConfiguration>();
-            for (int i = 1; i <= 4; i++)
-            {
-                var mission = new MissionConfiguration();
-                Set(mission, "_MissionID", "m" + i);
-                mission.RewardPool._Coins = 1000;
-                missions.Add(mission);
-            }
-            var database = Handler<MissionDatabaseHandler>(d => d._MissionSets = new List<MissionConfigurationSet> { new MissionConfigurationSet { _MissionConfigurationList = missions } });
-            GameData data = Boot(0, 0, database);
+            GameData data = Boot(0, 0);
+            List<MissionConfiguration> missions = data.MissionDatabaseHandler._MissionSets[0]._MissionConfigurationList.Take(4).ToList();
 
             Assert.Equal(new[] { false, false, true, true }, missions.Select(m => m.IsLocked));
             Assert.Equal(3, missions[1].CalcStarCountForTime(25));
@@ -291,22 +221,14 @@ namespace Game.Tests
             Assert.False(save.LoadGameSaveDump("missing"));
         }
 
-        // A rifleman barracks at level 1 with its soldiers (capacity 4, heal 60 s for 100 coins) and a two-bed hospital.
+        // The shipped rifleman barracks at level 1 with its soldiers (capacity 5, heal 60 s for 100 coins) and two-bed hospital, in the given speed-up mode.
         internal static ScriptableObject[] Hospital(HospitalBuildingDataHandler.HealingSpeedUpMode mode = HospitalBuildingDataHandler.HealingSpeedUpMode.InstantHeal)
         {
             PlayerPrefs.SetString("Hospital/BuildingLevel", "1");
             PlayerPrefs.SetString("Rifleman/BuildingLevel", "1");
-            var hospital = Handler<HospitalBuildingDataHandler>(h => Newtonsoft.Json.JsonConvert.PopulateObject(
-                "{ '_BuildingLevelData': [ { '_HealCapacity': 2, '_InstantHealAllDiscount': 1.0 } ]," +
-                "  '_HealingPremiumSlotData': { '_PremiumSlotCountObsolete': -1, '_PremiumSlotCostsHC': [ 10 ] } }", h));
-            Set(hospital, "_DefaultHealingSpeedUpMode", mode);
-            return new ScriptableObject[]
-            {
-                hospital,
-                Handler<RiflemanBuildingDataHandler>(b => Newtonsoft.Json.JsonConvert.PopulateObject("{ '_BuildingLevelData': [ {} ] }", b)),
-                Handler<RiflemanDataHandler>(r => Newtonsoft.Json.JsonConvert.PopulateObject(
-                    "{ '_SoldierLevelData': [ { '_SoldierCapacity': 4, '_HealTime': 60, '_HealCost': { '_SoftCurrencyCost': { '_Coins': 100 } } } ] }", r)),
-            };
+            GameData data = GameData.Get();
+            Set(data.HospitalDataHandler, "_DefaultHealingSpeedUpMode", mode);
+            return new ScriptableObject[] { data.HospitalDataHandler, data.RiflemanBuildingDataHandler, data.RiflemanDataHandler };
         }
 
         // C8: an injured soldier takes a bed for coins, cancelling refunds half; a bed heals at once for hard currency.
@@ -334,28 +256,13 @@ namespace Game.Tests
             Assert.Equal(49, data.PlayerDataHandler.HardCurrency);
         }
 
-        // The cover factory at level 1 (two slots, half refunded) with 1x1 covers (capacity 3, 600 s for 100 coins) and the sound manager.
+        // The shipped cover factory at level 1 (two slots, half refunded) with 1x1 covers (capacity 3, 600 s for 100 coins) and the sound manager.
         internal static GameData CoverFactory(HospitalBuildingDataHandler.HealingSpeedUpMode mode = HospitalBuildingDataHandler.HealingSpeedUpMode.InstantHeal)
         {
             PlayerPrefs.SetString("Cover/BuildingLevel", "1");
             PlayerPrefs.SetString("Cover1x1/BuildingLevel", "1");
-            var handlers = new List<ScriptableObject>(Hospital(mode))
-            {
-                Handler<CoverInstituteBuildingDataHandler>(f => Newtonsoft.Json.JsonConvert.PopulateObject(
-                    "{ '_BuildingLevelData': [ {} ], '_CoverCanceledRelativeRefund': 0.5 }", f)),
-                Handler<Cover1x1BuildingDataHandler>(b => b._BuildingLevelData.Add(new Cover1x1BuildingDataHandler.BuildingLevelData())),
-                Handler<Cover1x2BuildingDataHandler>(b => b._BuildingLevelData.Add(new Cover1x2BuildingDataHandler.BuildingLevelData())),
-                Handler<Cover1x3BuildingDataHandler>(b => b._BuildingLevelData.Add(new Cover1x3BuildingDataHandler.BuildingLevelData())),
-            };
-            foreach (Type cover in new[] { typeof(Cover1x1DataHandler), typeof(Cover1x2DataHandler), typeof(Cover1x3DataHandler) })
-            {
-                var handler = ScriptableObject.CreateInstance(cover);
-                Newtonsoft.Json.JsonConvert.PopulateObject(
-                    "{ '_CoverLevelData': [ { '_CoverCapacity': 3, '_TimeToCreateCover': 600, '_CreateCoverCost': { '_SoftCurrencyCost': { '_Coins': 100 } } } ] }", handler);
-                handlers.Add(handler);
-            }
             Set(typeof(CoverDataHandlerHelper), "_CoverDataHandlerList", null);
-            GameData data = Boot(500, 50, handlers.ToArray());
+            GameData data = Boot(500, 50, Hospital(mode));
             SoundManager();
             return data;
         }
@@ -470,8 +377,8 @@ namespace Game.Tests
             Assert.Equal(new[] { 1000f, 1000f, 10f }, hq.GetGUIProperties(1).Select(p => p._Value));
             BuildingUpgradeGUIProperty[] rows = hq.GetUpgradeGUIProperties(2).ToArray();
             Assert.Equal(4, rows.Length);
-            Assert.Equal((1000f, 2000f, 2000f), (rows[0]._PreviousLevelBaseValue, rows[0]._CurrentLevelBaseValue, rows[0]._MaxLevelBaseValue));
-            Assert.Equal(10f, rows[3]._CurrentLevelBaseValue);
+            Assert.Equal((1000f, 2000f, 4000f), (rows[0]._PreviousLevelBaseValue, rows[0]._CurrentLevelBaseValue, rows[0]._MaxLevelBaseValue));
+            Assert.Equal(20f, rows[3]._CurrentLevelBaseValue);
         }
 
         // B55: the engineer barracks at level 2 size the engineers by their level; the skill tree opens at its skills' level and unlocks once, saved.
@@ -479,13 +386,11 @@ namespace Game.Tests
         public void EngineerBarracksUnlockSkillTreeAtItsSkillsLevel()
         {
             PlayerPrefs.SetString("Engineer/BuildingLevel", "2");
-            var engineer = Handler<EngineerDataHandler>(e => Newtonsoft.Json.JsonConvert.PopulateObject(
-                "{ '_SoldierLevelData': [ { '_SoldierCapacity': 2 }, { '_SoldierCapacity': 3 } ] }", e));
+            var engineer = GameData.Get().EngineerDataHandler;
             var skills = (List<SoldierSkillDataHandlerBase>)typeof(SoldierDataHandlerBase).GetField("_BaseSoldierSkills", Any).GetValue(engineer);
             skills.Add(new SoldierSkillDataHandlerBase { _MinLevelToUnlock = 2 });
             skills.Add(new SoldierSkillDataHandlerBase { _MinLevelToUnlock = 2 });
-            var barracks = Handler<EngineerBuildingDataHandler>(b => b._BuildingLevelData.AddRange(new[] { new EngineerBuildingDataHandler.BuildingLevelData(), new EngineerBuildingDataHandler.BuildingLevelData() }));
-            GameData data = Boot(0, 0, new List<ScriptableObject>(Hospital()) { barracks, engineer }.ToArray());
+            GameData data = Boot(0, 0, engineer);
             Assert.Equal(3, data.EngineerDataHandler.SoldierCapacity);
             ContentLockDataHandler skillTreeLock = data.EngineerBuildingDataHandler.SkillTreeLockDataHandler;
             Assert.Equal(2, skillTreeLock.UnlockLevel);
@@ -525,11 +430,11 @@ namespace Game.Tests
             HeadquartersBuildingDataHandler hq = data.HeadquartersBuildingDataHandler;
             hq.UpgradeBuilingLevel();
             Assert.True(hq.IsUpgrading);
-            Assert.Equal(200, data.PlayerDataHandler.Coins);
+            Assert.Equal((0, 300), (data.PlayerDataHandler.Coins, data.PlayerDataHandler.Resources));
             hq.InstantFinishUpgrade();
             EngineLoop.Step();
             Assert.Equal(2, hq.BuildingLevel);
-            Assert.Equal(40, data.PlayerDataHandler.HardCurrency);
+            Assert.Equal(49, data.PlayerDataHandler.HardCurrency);
             Assert.Equal(2000, data.PlayerDataHandler.MaxCoins);
             Assert.Equal("2", PlayerPrefs.GetString("Headquarters/BuildingLevel"));
         }
@@ -539,10 +444,7 @@ namespace Game.Tests
         public void ContentLockOpensWhenItsBuildingReachesTheLevel()
         {
             ScriptableObject[] handlers = Hospital();
-            ((RiflemanBuildingDataHandler)handlers[1])._BuildingLevelData.Add(new RiflemanBuildingDataHandler.BuildingLevelData { _BuildTime = 60 });
-            var skills = (List<SoldierSkillDataHandlerBase>)typeof(SoldierDataHandlerBase).GetField("_BaseSoldierSkills", Any).GetValue(handlers[2]);
-            skills.Add(new SoldierSkillDataHandlerBase { _MinLevelToUnlock = 2 });
-            Newtonsoft.Json.JsonConvert.PopulateObject("{ '_SoldierLevelData': [ { '_SoldierCapacity': 5 } ] }", handlers[2]);
+            ((List<SoldierSkillDataHandlerBase>)typeof(SoldierDataHandlerBase).GetField("_BaseSoldierSkills", Any).GetValue(handlers[2])).Add(new SoldierSkillDataHandlerBase { _MinLevelToUnlock = 2 });
             GameData data = Boot(500, 50, handlers);
             BaseScene();
             ContentLockDataHandler skillTreeLock = data.RiflemanBuildingDataHandler.SkillTreeLockDataHandler;
@@ -560,26 +462,11 @@ namespace Game.Tests
             Assert.True(skillTreeLock.IsUnlocked);
         }
 
-        // The scrapyard at level 1 (two mission slots, three scouts, 120 coins and 60 scrap an hour) with two 30-minute missions.
+        // The shipped scrapyard at level 1 (two mission slots, three scouts, 120 coins and 60 scrap an hour) with two 30-minute missions.
         internal static ScrapyardBuildingDataHandler Scrapyard()
         {
             PlayerPrefs.SetString("Scrapyard/BuildingLevel", "1");
-            return Handler<ScrapyardBuildingDataHandler>(s =>
-            {
-                s._BuildingLevelData.Add(new ScrapyardBuildingDataHandler.BuildingLevelData
-                {
-                    _OngoingMisionSlotsCount = 2, _AvailableScoutsCount = 3, _AvailableLongMissionCount = 1,
-                    _SoftCurrencyMissionRewardPerHour = Sc(120, 60), _MaxGeneratedSoftCurrency = Sc(600, 300)
-                });
-                for (int i = 0; i < 2; i++)
-                {
-                    s._ScoutMissions.Add(new ScrapyardBuildingDataHandler.ScoutMissionData
-                    {
-                        _MissionDuration = 30, _RequiredScoutsCount = 2, _LevelRangeToUnlock = new IntRange(1, 5),
-                        _Reward1 = ScrapyardBuildingDataHandler.ScoutMissionRewardType.Coins, _Reward2 = ScrapyardBuildingDataHandler.ScoutMissionRewardType.Scrap
-                    });
-                }
-            });
+            return GameData.Get().ScrapyardDataHandler;
         }
 
         // C6: a mission the save holds as finished pays its coins and scrap and frees its scouts; too few free scouts refuse a start.
@@ -608,7 +495,7 @@ namespace Game.Tests
         public void GameDataRegistryReinitializesFromTheSave()
         {
             GameData data = Boot(1500, 0);
-            Assert.Equal(3, data.GetBuildingDataHandlersCount());
+            Assert.Equal(16, data.GetBuildingDataHandlersCount());
             Assert.Same(data.PlayerDataHandler, data.GetDataHandler<PlayerDataHandler>("PlayerData"));
             GameSaveController.Get().SetInt("Headquarters/BuildingLevel", 2);
             data.InitializeGameData();
@@ -628,35 +515,27 @@ namespace Game.Tests
             Assert.Equal(data.AllDataHandlers.Count - 1, hashes.Count);
             Assert.DoesNotContain("PlayerData", hashes.Keys);
             Assert.Equal(hq.ComputeHash(), hashes[hq.GameDataTypeID]);
-            Assert.True(GameDataHandlerBase.PopulateFromJson(hq, hq.ToJson().Replace("\"_BuildTime\": 600", "\"_BuildTime\": 900")));
+            Assert.True(GameDataHandlerBase.PopulateFromJson(hq, hq.ToJson().Replace("\"_BuildTime\": 60,", "\"_BuildTime\": 900,")));
             Assert.Equal(900, hq.TimeToUpgradeToNextLevel);
             Assert.NotEqual(hashes[hq.GameDataTypeID], hq.ComputeHash());
             Assert.False(GameDataHandlerBase.PopulateFromJson(hq, ""));
         }
-            // The workshop at level 1 (of two) and a mine at level 1 whose level 2 needs workshop 1 and level 3 workshop 2 (600 s, 100 coins each).
-        static ScriptableObject[] Workshop()
+        // The workshop at level 1 (of two) and the mine at level 1, whose level 2 needs workshop 1 (600 s, 100 coins) and an added level 3 workshop 2.
+        static GameData Workshop(int coins, int hardCurrency)
         {
             PlayerPrefs.SetString("Workshop/BuildingLevel", "1");
             PlayerPrefs.SetString("Emplacement/TrapMine/Level", "1");
-            var levels = new List<TrapMineDataHandler.TrapMineLevelData>();
-            for (int level = 1; level <= 3; level++)
-            {
-                var data = new TrapMineDataHandler.TrapMineLevelData { _RequiredWorkshopBuildingLevel = Math.Max(1, level - 1), _UpgradeTime = 600 };
-                data._UpgradeCost._SoftCurrencyCost = Sc(level > 1 ? 100 : 0, 0);
-                levels.Add(data);
-            }
-            return new ScriptableObject[]
-            {
-                Handler<WorkshopBuildingDataHandler>(w => w._BuildingLevelData.AddRange(new[] { new WorkshopBuildingDataHandler.BuildingLevelData(), new WorkshopBuildingDataHandler.BuildingLevelData() })),
-                Handler<TrapMineDataHandler>(m => Set(m, "_TrapLevelData", levels)),
-            };
+            GameData data = Boot(coins, hardCurrency);
+            ((List<TrapMineDataHandler.TrapMineLevelData>)typeof(TrapMineDataHandler).GetField("_TrapLevelData", Any).GetValue(data.TrapMineDataHandler))
+                .Add(new TrapMineDataHandler.TrapMineLevelData { _RequiredWorkshopBuildingLevel = 2 });
+            return data;
         }
 
         // A40: an emplacement upgrades in the workshop for coins on a timer, finishes for hard currency; the next level waits for the workshop's.
         [Fact]
         public void WorkshopUpgradesEmplacementUntilWorkshopLevelLocksIt()
         {
-            GameData data = Boot(500, 50, Workshop());
+            GameData data = Workshop(500, 50);
             TrapMineDataHandler mine = data.TrapMineDataHandler;
             Assert.True(mine.Upgrade());
             Assert.True(data.WorkshopBuildingDataHandler.IsEmplacementUpgrading());
@@ -673,18 +552,18 @@ namespace Game.Tests
         [Fact]
         public void WorkshopListsItsEmplacements()
         {
-            GameData data = Boot(0, 0, Workshop());
+            GameData data = Workshop(0, 0);
             WorkshopBuildingDataHandler workshop = data.WorkshopBuildingDataHandler;
-            Assert.Equal(new EmplacementDataHandlerBase[] { data.TrapMineDataHandler }, workshop.EmplacementList);
-            Assert.Empty(workshop.TurrentList);
-            Assert.Same(data.TrapMineDataHandler, workshop.FindEmplacementUnlockedOnLevel(1));
+            Assert.Equal(data.AllDataHandlers.Values.OfType<EmplacementDataHandlerBase>(), workshop.EmplacementList);
+            Assert.Equal(workshop.EmplacementList.OfType<TurretDataHandlerBase>(), workshop.TurrentList);
+            Assert.Same(data.TurretMachinegunDataHandler, workshop.FindEmplacementUnlockedOnLevel(1));
             Assert.True(workshop.CanStartEmplacementUpgrade());
         }
             // B31: the 30-day rations, once bought, can be collected today and not bought again while running; a save whose days are over clears them.
         [Fact]
         public void ArmySurplusRunsItsDaysAndExpires()
         {
-            GameData data = Boot(0, 0, Handler<PurchaseDataHandler>(), Handler<DynamicServerDataHandler>());
+            GameData data = Boot(0, 0);
             ArmySurplusShopItemDataHandler rations = data.PurchaseDataHandler._ArmySurplusShopItemDataHandler;
             Assert.True(rations.ExecutePurchase());
             Assert.False(rations.ExecutePurchase());
@@ -700,19 +579,17 @@ namespace Game.Tests
         [Fact]
         public void SoldierStatsTakeBuildingBonusesAndInjuriesPersist()
         {
-            ScriptableObject[] handlers = Hospital();
-            ((HospitalBuildingDataHandler)handlers[0]).GetBuildingLevelData(1)._TroopHPBonus = 0.5f;
-            SoldierDataHandlerBase.SoldierLevelDataBase level = ((RiflemanDataHandler)handlers[2]).GetSoldierLevelDataBase(1);
-            (level._SoldierHealth, level._SoldierDamage) = (100, 40);
-            GameData data = Boot(0, 0, handlers);
+            GameData data = Boot(0, 0, Hospital());
+            data.HospitalDataHandler.GetBuildingLevelData(1)._TroopHPBonus = 0.5f;
+            data.RiflemanDataHandler.GetSoldierLevelDataBase(1)._SoldierDamage = 40;
             data.ArsenalBuildingDataHandler._BuildingLevelData[0]._TroopDamageBonus = 0.25f;
             data.RiflemanDataHandler.OnSoldierInjured();
             data.ReinitializeGameData();
             RiflemanDataHandler rifleman = data.RiflemanDataHandler;
             Assert.Equal((150, 50), (rifleman.CurrentSoldierProperties._Health, rifleman.CurrentSoldierProperties._Damage));
-            Assert.Equal((1, 3), (rifleman.InjuredSoldiers, rifleman.HealthySoldiers));
+            Assert.Equal((1, 4), (rifleman.InjuredSoldiers, rifleman.HealthySoldiers));
             rifleman.Debug_InjureSoldiers(10);
-            Assert.Equal(4, rifleman.InjuredSoldiers);
+            Assert.Equal(5, rifleman.InjuredSoldiers);
         }
 
         // A42: created covers count in the save against the cover's capacity, those in the factory too; the factory's HP bonus raises them; the count stays at or above zero.
@@ -727,7 +604,7 @@ namespace Game.Tests
             Assert.Equal("2", PlayerPrefs.GetString(cover.GetCreatedCoversCountSaveKey()));
             data.CoverBuildingDataHandler.CurrentBuildingData._CoverHPBonus = 0.5f;
             cover.OnCoverFactoryPropertiesUpdated();
-            Assert.Equal(150f, cover.GetMaxHealth);
+            Assert.Equal(75f, cover.GetMaxHealth);
             cover.ChangeCreatedCoversCount(-5);
             Assert.Equal(0, cover.GetCreatedCoversCount());
         }
@@ -741,18 +618,11 @@ namespace Game.Tests
             Sprite sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
             Set(data.RiflemanDataHandler, "_SoldierStandardSprite", sprite);
             CommanderProfilePicture pictures = data.PlayerDataHandler.CommanderProfilePictureHandler;
-            var frames = (System.Collections.IList)typeof(CommanderProfilePicture).GetField("_ProfilePictureFramesList", Any).GetValue(pictures);
-            for (int level = 1; level <= 2; level++)
-            {
-                object frame = Activator.CreateInstance(frames.GetType().GetGenericArguments()[0]);
-                Set(frame, "_Icon", sprite);
-                Set(frame, "_AvailableFromLevel", level);
-                frames.Add(frame);
-            }
+            foreach (object frame in (System.Collections.IList)typeof(CommanderProfilePicture).GetField("_ProfilePictureFramesList", Any).GetValue(pictures)) Set(frame, "_Icon", sprite);
             List<CommanderProfilePicture.ProfilePictureData> all = pictures.GetAllProfilePictures();
-            Assert.Equal(new[] { true, false }, all.Select(p => p.PrerequisitesMet));
+            Assert.Equal(new[] { true, false }, all.Where(p => p.Hash.StartsWith("SH.Rifleman.")).Select(p => p.PrerequisitesMet));
             Assert.False(pictures.SetProfilePicture("SH.Sniper.1"));
-            Assert.True(pictures.SetProfilePicture(all[0].Hash));
+            Assert.True(pictures.SetProfilePicture("SH.Rifleman.1"));
             Assert.Equal("SH.Rifleman.1", PlayerPrefs.GetString(CommanderProfilePicture._ProfilePictureSaveKey));
             Assert.Same(sprite, pictures.GetCurrentProfilePicture().Icon);
         }

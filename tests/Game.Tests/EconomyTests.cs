@@ -22,11 +22,6 @@ namespace Game.Tests
         // the settings and intelligence screens it checks, the flying-icons screen with its icon prefab, the floating-numbers screen with its number prefab and the warning popup.
         internal static void CurrencyScreens()
         {
-            var frames = (System.Collections.IList)typeof(CommanderProfilePicture).GetField("_ProfilePictureFramesList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .GetValue(GameData.Get().PlayerDataHandler.CommanderProfilePictureHandler);
-            object frame = Activator.CreateInstance(frames.GetType().GetGenericArguments()[0]);
-            Set(frame, "_AvailableFromLevel", 0);
-            frames.Add(frame);
             SoundManager();
             Create<GameplayEventLogger>();
             UIRoot root = UIRoot.Get();
@@ -127,7 +122,7 @@ namespace Game.Tests
         [Fact]
         public void ArmySurplusPaysOncePerDay()
         {
-            GameData data = Boot(0, 0, Handler<PurchaseDataHandler>(), Handler<DynamicServerDataHandler>());
+            GameData data = Boot(0, 0);
             CurrencyScreens();
             ArmySurplusShopItemDataHandler rations = data.PurchaseDataHandler._ArmySurplusShopItemDataHandler;
             rations.ExecutePurchase();
@@ -142,12 +137,8 @@ namespace Game.Tests
         [Fact]
         public void GratitudeRewardIsClaimedOnce()
         {
-            var mission = new MissionConfiguration();
-            Set(mission, "_MissionID", "1.4");
-            var database = Handler<MissionDatabaseHandler>(d => d._MissionSets = new List<MissionConfigurationSet> { new MissionConfigurationSet { _MissionConfigurationList = new List<MissionConfiguration> { mission } } });
-            GameData data = Boot(0, 0, database);
-            data.PlayerDataHandler._GrattitudeReward = new PlayerDataHandler.GrattitudeReward { _Coins = 100, _Resources = 50, _HardCurrency = 10 };
-            mission.SetPlayerStarResult(1);
+            GameData data = Boot(0, 0);
+            data.MissionDatabaseHandler.FindMissionData("1.4").SetPlayerStarResult(1);
             BaseScene();
             SoundManager();
             Create<GameplayEventLogger>();
@@ -157,7 +148,7 @@ namespace Game.Tests
 
             popup.transform.Find("claim_button").GetComponent<Button>().onClick.Invoke();
             Assert.False(popup.IsOpenedOrOpening);
-            Assert.Equal((100, 50, 10), (data.PlayerDataHandler.Coins, data.PlayerDataHandler.Resources, data.PlayerDataHandler.HardCurrency));
+            Assert.Equal((500, 500, 10), (data.PlayerDataHandler.Coins, data.PlayerDataHandler.Resources, data.PlayerDataHandler.HardCurrency));
             Assert.Equal("1", PlayerPrefs.GetString("GrattitudeRewardClaimed"));
             UnityEngine.Object.Destroy(MilitaryBaseController.Get().gameObject);
             EngineLoop.Step();

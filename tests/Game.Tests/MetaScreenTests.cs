@@ -181,7 +181,7 @@ namespace Game.Tests
             Child<Button>(bar, "commander_screen_button").onClick.Invoke();
             EngineLoop.RunFrames(2);
             Assert.True(commander.IsOpenedOrOpening);
-            Assert.Equal(1, commander.transform.Find("avatar_scrollrect_items_root").childCount);
+            Assert.Equal(18, commander.transform.Find("avatar_scrollrect_items_root").childCount);
             commander.CloseScreen();
             Child<Button>(bar, "add_hard_currency_button").onClick.Invoke();
             EngineLoop.RunFrames(2);

@@ -281,21 +281,11 @@ namespace Game.Tests
             Assert.False(mainPage.IsOpened);
         }
 
-        // The game data asset as Resources holds it: the player's handler, made current as loading the asset does.
+        // The shipped game data as the game loads it: the player's handler, starting with the given HC and no coins.
         internal static PlayerDataHandler BuildPlayerData(int hardCurrency)
         {
-            var data = Resources.Load<GameData>("GameData/game_data");
-            var player = ScriptableObject.CreateInstance<PlayerDataHandler>();
-            player._StartValues._HardCurrency = hardCurrency;
-            Set(data, "_PlayerDataHandler", player);
-            Set(data, "_VaultBuildingDataHandler", ScriptableObject.CreateInstance<VaultBuildingDataHandler>());
-            var arsenal = ScriptableObject.CreateInstance<ArsenalBuildingDataHandler>();
-            Set(Get(arsenal, "_CommanderAbilityDataHandlers"), "_Data", new CommanderAbilityDataHandler[0]);
-            arsenal._CommanderAbilitiesData = new ArsenalBuildingDataHandler.CommanderAbilitiesData { _ExplosiveBarrage = new CommanderAbilityDataExplosiveBarrage(), _Sabotage = new CommanderAbilityDataSabotage(), _FieldRepairs = new CommanderAbilityDataFieldRepairs() };
-            Set(data, "_ArsenalBuildingDataHandler", arsenal);
-            Set(data, "_PurchaseDataHandler", ScriptableObject.CreateInstance<PurchaseDataHandler>());
-            typeof(GameDataBase).GetField("_Instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
-            typeof(GameData).GetMethod("OnEnable", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(data, null);
+            PlayerDataHandler player = GameData.Get().PlayerDataHandler;
+            player._StartValues = new PlayerDataHandler.StartValues { _HardCurrency = hardCurrency, _SoftCurrency = new SoftCurrency() };
             return player;
         }
 
@@ -329,7 +319,7 @@ namespace Game.Tests
             server.Start();
             Environment.SetEnvironmentVariable(QuanolixCloud.ServerSetting, server.Address);
             var root = BuildMetaScene(20, out PlayerDataHandler player);
-            player._PlayerRenameCostData.Add(5);
+            player._PlayerRenameCostData[0] = 5;
             GCRetCode init = GCRetCode.ERROR;
             Create<Cloud>().Initalise(code => init = code);
             Assert.True(Wait(() => init == GCRetCode.INITIALISED));

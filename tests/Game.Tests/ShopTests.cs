@@ -17,15 +17,10 @@ namespace Game.Tests
             ClearGameData();
         }
 
-        // The meta scene with the confirm box and the warning popup; coins trade for HC at 100 to 1.
+        // The meta scene with the confirm box and the warning popup; the shipped data trades coins for HC at 100 to 1.
         static PlayerDataHandler Shop(int hardCurrency, out MessageBoxScreen box, out SimpleMessagePopup popup)
         {
             var root = BuildMetaScene(hardCurrency, out PlayerDataHandler player);
-            var coins = new CurrencyConversionData();
-            Set(coins, "_Plateaus", new List<CurrencyConversionData.Plateau> { new CurrencyConversionData.Plateau(100000, 1000) });
-            object trade = Get(player, "_SoftCurrencyToHardCurrencyTradeConfig");
-            Set(trade, "_Coins", coins);
-            Set(trade, "_Resources", coins);
             box = AddScreen<MessageBoxScreen>(root, new[] { "confirm_button:Button", "cancel_button:Button", "message_text:Text", "message_icon_image:Image" });
             popup = AddScreen<SimpleMessagePopup>(root, new[] { "message_text:Text" });
             EngineLoop.RunFrames(2);
@@ -161,7 +156,6 @@ namespace Game.Tests
             var player = Shop(0, out MessageBoxScreen box, out _);
             var root = Object.FindObjectOfType<UIRoot>();
             Create<Cloud>();
-            Set(GameData.Get(), "_DynamicServerDataHandler", ScriptableObject.CreateInstance<DynamicServerDataHandler>());
             var skus = ScriptableObject.CreateInstance<SKUData>();
             Set(skus, "_SKUs", new List<IAPManager.SKUItemData> { new IAPManager.SKUItemData { _SkuGameCode = "daily_rations_for_30_days", _DefaultRealMoneyCost = 4.99f } });
             Set(Create<IAPManager>(), "_SkuData", skus);
@@ -232,7 +226,6 @@ namespace Game.Tests
         {
             var player = Shop(0, out _, out _);
             Create<Cloud>();
-            Set(GameData.Get(), "_DynamicServerDataHandler", ScriptableObject.CreateInstance<DynamicServerDataHandler>());
             GameSaveController.Get().SetDouble("ArmySurplusEffect/StartTime", GameDataTimer.GetServerTimestamp() - 31 * 86400);
             GameData.Get().PurchaseDataHandler.InitializeNotRunning();
             var hud = Prefab<ArmySurplusCollectRewardIndicator>(null, ("collect_army_surplus_reward_indicator", typeof(RectTransform)));
