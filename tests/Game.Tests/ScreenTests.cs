@@ -300,12 +300,6 @@ namespace Game.Tests
             return root;
         }
 
-        public override void Dispose()
-        {
-            base.Dispose();
-            ClearGameData();
-        }
-
         internal static void ClearGameData()
         {
             typeof(GameDataBase).GetField("_Instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);

@@ -11,12 +11,6 @@ namespace Game.Tests
 {
     public class ShopTests : EngineTest
     {
-        public override void Dispose()
-        {
-            base.Dispose();
-            ClearGameData();
-        }
-
         // The meta scene with the confirm box and the warning popup; the shipped data trades coins for HC at 100 to 1.
         static PlayerDataHandler Shop(int hardCurrency, out MessageBoxScreen box, out SimpleMessagePopup popup)
         {
