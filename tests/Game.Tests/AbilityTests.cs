@@ -53,7 +53,7 @@ namespace Game.Tests
             SoldierSpecialAbilityHandler repair = Repair(3, out Cover cover);
 
             repair.UseSpecialAbility(cover);
-            Assert.Equal(18f, CombatSceneController.Get().CurrentCommandPoints, 1);
+            Assert.Equal(8f, CombatSceneController.Get().CurrentCommandPoints, 1);
             Assert.True(EngineLoop.RunUntil(() => cover.Health == 50f, 60));
             Assert.True(repair.CurrentCooldown > 4f);
             Assert.False(repair.IsReady());
@@ -69,7 +69,7 @@ namespace Game.Tests
             repair.UseSpecialAbility(cover);
             EngineLoop.RunFrames(60);
             Assert.Equal(20f, cover.Health, 3);
-            Assert.Equal(20f, CombatSceneController.Get().CurrentCommandPoints, 3);
+            Assert.Equal(10f, CombatSceneController.Get().CurrentCommandPoints, 3);
             Assert.True(repair.IsReady());
         }
 
@@ -156,18 +156,14 @@ namespace Game.Tests
         [Fact]
         public void TauntBindsTheEnemyAndSpreadsToATurret()
         {
-            var data = ScriptableObject.CreateInstance<MachineGunnerDataHandler>();
-            Newtonsoft.Json.JsonConvert.PopulateObject("{ '_SoldierLevelData': [ { '_TauntAbilityData': { '_Duration': 3, '_SpreadTickDuration': 0.5, " +
-                "'_MaxSecondaryTaunts': 2, '_SpreadRange': 2 } } ] }", data);
-            var building = ScriptableObject.CreateInstance<MachineGunnerBuildingDataHandler>();
-            Set(building, "_BuildingLevel", 1);
+            PlayerPrefs.SetString(GameData.Get().MachineGunnerBuildingDataHandler.BuildingLevelSaveKey, "1");
             var turretData = EmplacementTests.TurretData<TurretMachinegunDataHandler>(typeof(TurretMachinegun));
-            Our.Grid grid = EmplacementTests.Battle(data, building, turretData);
+            Our.Grid grid = EmplacementTests.Battle(turretData);
             Soldier enemy = Spawn(Team.Enemy, 3, 1);
             Spawn(Team.Friendly, 1, 2);
             TurretBase turret = TurretManager.SpawnTurret(turretData, grid.Cells[4, 2].GetWorldPos(), Quaternion.identity, 1);
             var taunt = Ability<SpecialAbilityTaunt>(Team.Enemy, false);
-            SoldierSpecialAbilityHandler gunner = User(taunt, data.GetSoldierLevelData(1)._TauntAbilityData);
+            SoldierSpecialAbilityHandler gunner = User(taunt, GameData.Get().MachineGunnerDataHandler.GetSoldierLevelData(1)._TauntAbilityData);
 
             gunner.UseSpecialAbility(enemy);
             Assert.True(EngineLoop.RunUntil(() => enemy.ActionCentral.GetActiveAction<EffectOverTimeTaunted>() != null, 120));

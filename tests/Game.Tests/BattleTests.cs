@@ -29,36 +29,17 @@ namespace Game.Tests
             return handler;
         }
 
-        // A small battle: a 6x4 grid of unit cells in a combat scene, the managers units register with, and game data
-        // holding one rifleman level (100 health, 10 damage at 1..3 cells, armor 2, double damage while moving).
+        // A small battle: a 6x4 grid of unit cells in a combat scene, the managers units register with, and the shipped game data
+        // with the rifleman, medic and 1x1 cover built at level 1 (rifleman: 100 health, 10 damage at 1..3 cells, armor 2,
+        // double damage while moving).
         internal static Our.Grid Battle()
         {
-            var data = ScriptableObject.CreateInstance<GameData>();
-            Set(typeof(GameDataBase), "_Instance", data);
-            Set(Data<RiflemanBuildingDataHandler>(data, "_RiflemanBuildingDataHandler"), "_BuildingLevel", 1);
-            Data<HospitalBuildingDataHandler>(data, "_HospitalDataHandler");
-            Data<ArsenalBuildingDataHandler>(data, "_ArsenalBuildingDataHandler");
-            var rifleman = Data<RiflemanDataHandler>(data, "_RiflemanDataHandler",
-                "{ '_SoldierLevelData': [ { '_SoldierCapacity': 5, '_SoldierHealth': 100, '_SoldierDamage': 10, '_CommandPointsCost': 3," +
-                "    '_BurstFireAbilityData': { '_Range': 3, '_Cooldown': 5, '_CommandPointsCost': 2 } } ]," +
-                "  '_SoldierBaseProperties': { '_Armor': 2, '_DamageTakenWhileMoving': 2.0, '_DamageOverDistance': { '_MinRange': 1, '_List': [1.0, 1.0, 0.5] } } }");
-            typeof(SoldierDataHandlerBase).GetMethod("UpdateLevelBasedValues", Any).Invoke(rifleman, null);
-            Set(Data<MedicBuildingDataHandler>(data, "_MedicBuildingDataHandler"), "_BuildingLevel", 1);
-            var medic = Data<MedicDataHandler>(data, "_MedicDataHandler",
-                "{ '_SoldierLevelData': [ { '_SoldierHealth': 100, '_HealingPerTick': 5, '_HealingTickDelaySecs': 0.5 } ]," +
-                "  '_SoldierBaseProperties': { '_DamageOverDistance': { '_MinRange': 1, '_List': [1.0, 1.0] } } }");
-            typeof(SoldierDataHandlerBase).GetMethod("UpdateLevelBasedValues", Any).Invoke(medic, null);
-
-            Set(Data<Cover1x1BuildingDataHandler>(data, "_Cover1x1BuildingDataHandler"), "_BuildingLevel", 1);
-            Data<CoverInstituteBuildingDataHandler>(data, "_CoverBuildingDataHandler");
-            var cover = Data<Cover1x1DataHandler>(data, "_Cover1x1DataHandler", "{ '_CoverLevelData': [ { '_MaxHealth': 50, '_Armor': 0 } ] }");
-            typeof(CoverDataHandlerBase).GetMethod("UpdateLevelBasedValues", Any).Invoke(cover, null);
-
-            // The offline save wakes as the scene's would (presetting its instance made its Awake destroy it as a duplicate);
-            // the handlers join the registry after it, so its Awake keeps the levels set here.
+            var data = (GameData)GameDataBase.Get();
+            foreach (BuildingDataHandlerBase building in new BuildingDataHandlerBase[] { data.RiflemanBuildingDataHandler, data.MedicBuildingDataHandler, data.Cover1x1BuildingDataHandler })
+                PlayerPrefs.SetString(building.BuildingLevelSaveKey, "1");
+            // The offline save wakes as the scene's would and initialises the game data from the save.
             if (Quanolix.Utility.App.Get() == null) Create<Quanolix.Utility.App>();
             Create<GameSaveController>();
-            typeof(GameData).GetMethod("InitSelf", Any).Invoke(data, null);
 
             // What the boot kept with DontDestroyOnLoad: the app, its cloud front, the ads and the cloud game controller.
             var boot = new GameObject("boot", typeof(ThreadingHelper));

@@ -111,9 +111,6 @@ namespace Game.Tests
         [Fact]
         public void BaseCameraZoomsAndPansWithinBounds()
         {
-            var data = ScriptableObject.CreateInstance<GameData>();
-            typeof(GameData).GetField("_PlayerDataHandler", Any).SetValue(data, ScriptableObject.CreateInstance<PlayerDataHandler>());
-            typeof(GameDataBase).GetField("_Instance", Any).SetValue(null, data);
             Create<Quanolix.Utility.App>();
             Create<GameSaveController>();
             Create<MilitaryBaseController>();

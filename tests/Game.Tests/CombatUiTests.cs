@@ -113,16 +113,11 @@ namespace Game.Tests
         }
 
         // A pre-battle selection screen (units or commander abilities) as its prefab holds it: the card, selected card, slot and
-        // empty slot prefabs it fills its lists from, an empty promoted-slot config, and HQ/Arsenal data allowing two item types at level 1.
+        // empty slot prefabs it fills its lists from, an empty promoted-slot config, and the HQ and arsenal built (two item types each).
         internal static T Selection<T, TCard>(UIRoot root) where T : ItemSelectionScreenBase where TCard : GuiDataComponentBase
         {
-            GameData data = GameData.Get();
-            Set(Data<HeadquartersBuildingDataHandler>(data, "_HeadquartersBuildingDataHandler", "{ '_BuildingLevelData': [ { '_MaxUnitTypesInBattle': 2 } ] }"), "_BuildingLevel", 1);
-            var arsenal = Data<ArsenalBuildingDataHandler>(data, "_ArsenalBuildingDataHandler", "{ '_BuildingLevelData': [ { '_MaxAbilityTypesInBattle': 2 } ] }");
-            Set(arsenal, "_BuildingLevel", 1);
-            Set(ScreenTests.Get(arsenal, "_CommanderAbilityDataHandlers"), "_Data", new CommanderAbilityDataHandler[0]);
-            typeof(GameData).GetMethod("InitSelf", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(data, null);
-
+            Set(GameData.Get().HeadquartersBuildingDataHandler, "_BuildingLevel", 1);
+            Set(GameData.Get().ArsenalBuildingDataHandler, "_BuildingLevel", 1);
             var screen = ScreenTests.AddScreen<T>(root, new[] { "next_button:Button", "close_button:Button", "available_items_container", "animated_available_items_container",
                 "selected_items_slots_container", "selected_items_indicators_container", "selected_items_scroll_rect:ScrollRect" });
             var card = Widget<ItemSelectionScreenBaseAvailableItemIndicator>(null, ("indicated_item_gui_data", typeof(TCard)), ("select_button", typeof(Button)));

@@ -1,4 +1,3 @@
-using Newtonsoft.Json;
 using Our;
 using Our.UI;
 using UnityEngine;
@@ -11,22 +10,13 @@ namespace Game.Tests
 {
     public class CommanderAbilityTests : EngineTest
     {
-        // The arsenal's three commander abilities, each bought to level 1 in the save: a barrage of 30 damage (half as
-        // splash) for 5 CP, repairs of 25 for 4 CP and a sabotage of 2 s for 3 CP, all over the 3x3 cells around the centre.
+        // The arsenal's three commander abilities of the shipped data, each bought to level 1 in the save: a barrage of 50 damage
+        // (half as splash), repairs of 50 and a sabotage of 5 s, each for 3 CP on its one cell.
         static void CommanderData()
         {
             ArsenalBuildingDataHandler arsenal = GameData.Get().ArsenalBuildingDataHandler;
-            string range = "'_RechargeTime': 10, '_AbilityRangeX': 3, '_AbilityRangeY': 3, ";
-            JsonConvert.PopulateObject("{ '_ExplosiveBarrage': { '_AbilityLevelData': [ { '_AbilityProperties': { " + range + "'_CommandPointsCost': 5, '_Damage': 30, '_RelativeSplashDamage': 0.5 } } ] }," +
-                "'_FieldRepairs': { '_AbilityLevelData': [ { '_AbilityProperties': { " + range + "'_CommandPointsCost': 4, '_AmountOfRepairedHitpoints': 25 } } ] }," +
-                "'_Sabotage': { '_AbilityLevelData': [ { '_AbilityProperties': { " + range + "'_CommandPointsCost': 3, '_DisableDuration': 2 } } ] } }", arsenal._CommanderAbilitiesData);
-            var handlers = new System.Collections.Generic.List<CommanderAbilityDataHandler>();
             foreach (CommanderAbilityDataBase ability in arsenal._CommanderAbilitiesData.GetAbilityDataList())
-            {
                 GameSaveController.Get().SetInt("Arsenal/Abilities/" + ability.GameDataID + "/Level", 1);
-                handlers.Add(new CommanderAbilityDataHandler(ability.GameDataID));
-            }
-            arsenal.CommanderAbilityDataHandlers._Data = handlers.ToArray();
             typeof(ArsenalBuildingDataHandler).GetMethod("Initialize_CommanderAbilities", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(arsenal, null);
             Create<ActionScheduler>();
         }
@@ -63,8 +53,8 @@ namespace Game.Tests
             EngineLoop.RunFrames(60);
             Assert.Equal(100f, first.Health.Value, 3);
             EngineLoop.RunFrames(60);
-            Assert.Equal(76f, first.Health.Value, 3);
-            Assert.Equal(88f, next.Health.Value, 3);
+            Assert.Equal(60f, first.Health.Value, 3);
+            Assert.Equal(80f, next.Health.Value, 3);
             Assert.Equal(100f, away.Health.Value, 3);
         }
 
@@ -91,15 +81,15 @@ namespace Game.Tests
             Our.Grid grid = Battle();
             CommanderData();
             Cover near = PlaceCover(2, 1);
-            Cover far = PlaceCover(5, 1);
+            Cover far = PlaceCover(3, 1);
             near.TakeDamage(30f);
             far.TakeDamage(30f);
 
             var repairs = Object.Instantiate(Ability<CommanderAbilityFieldRepairs>()).GetComponent<CommanderSpecialAbilityBase>();
-            repairs.transform.position = grid.GetCell(3, 1).GetWorldPos();
+            repairs.transform.position = grid.GetCell(2, 1).GetWorldPos();
             repairs.Execute();
             EngineLoop.RunFrames(3);
-            Assert.Equal(45f, near.Health, 3);
+            Assert.Equal(50f, near.Health, 3);
             Assert.Equal(20f, far.Health, 3);
         }
 
@@ -118,7 +108,7 @@ namespace Game.Tests
             EngineLoop.RunFrames(3);
             Assert.NotNull(turret.ActionCentral.GetActiveAction<EffectOverTimeStaticShock>());
             Assert.True(turret.GetComponent<Animator>().GetBool("TriggerNoPower"));
-            EngineLoop.RunFrames(130);
+            EngineLoop.RunFrames(310);
             Assert.Null(turret.ActionCentral.GetActiveAction<EffectOverTimeStaticShock>());
         }
 
@@ -171,16 +161,16 @@ namespace Game.Tests
             Cover cover = PlaceCover(2, 1);
             cover.TakeDamage(30f);
             var button = Button(Ability<CommanderAbilityFieldRepairs>());
-            Assert.Equal("4", button.transform.Find("cp_cost").GetComponent<Text>().text);
+            Assert.Equal("3", button.transform.Find("cp_cost").GetComponent<Text>().text);
 
             DragOnto(button, grid.GetCell(2, 1));
             EngineLoop.RunFrames(3);
-            Assert.Equal(45f, cover.Health, 3);
-            Assert.Equal(16f, CombatSceneController.Get().CurrentCommandPoints, 1);
+            Assert.Equal(50f, cover.Health, 3);
+            Assert.Equal(7f, CombatSceneController.Get().CurrentCommandPoints, 1);
 
             DragOnto(button, grid.GetCell(2, 1));
             EngineLoop.RunFrames(3);
-            Assert.Equal(16f, CombatSceneController.Get().CurrentCommandPoints, 1);
+            Assert.Equal(7f, CombatSceneController.Get().CurrentCommandPoints, 1);
         }
 
         // D16: with fewer command points than the ability costs the button can't be pressed: nothing is cast, nothing spent.
@@ -192,12 +182,12 @@ namespace Game.Tests
             Cover cover = PlaceCover(2, 1);
             cover.TakeDamage(30f);
             var button = Button(Ability<CommanderAbilityFieldRepairs>());
-            CombatSceneController.Get().DecreaseCommandPoints(17);
+            CombatSceneController.Get().DecreaseCommandPoints(8);
 
             DragOnto(button, grid.GetCell(2, 1));
             EngineLoop.RunFrames(3);
             Assert.Equal(20f, cover.Health, 3);
-            Assert.Equal(3f, CombatSceneController.Get().CurrentCommandPoints, 1);
+            Assert.Equal(2f, CombatSceneController.Get().CurrentCommandPoints, 1);
         }
 
         // D15, A25: while the engineer's repair is the selected ability, the damaged friendly cover in its range shows the

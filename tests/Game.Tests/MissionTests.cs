@@ -79,11 +79,6 @@ namespace Game.Tests
         public void MissionRunsFromFlythroughToResultScreen()
         {
             Battle();
-            var headquarters = ScriptableObject.CreateInstance<HeadquartersBuildingDataHandler>();
-            headquarters._BuildingLevelData.Add(new HeadquartersBuildingDataHandler.BuildingLevelData { _CommandPoints = 10 });
-            typeof(HeadquartersBuildingDataHandler).GetMethod("UpdateLevelBasedValues", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(headquarters, null);
-            Set(GameData.Get(), "_HeadquartersBuildingDataHandler", headquarters);
-            Set(GameData.Get(), "_PlayerDataHandler", ScriptableObject.CreateInstance<PlayerDataHandler>());
             Set(GameSaveController.Get(), "_SaveTimer", System.Activator.CreateInstance(typeof(GameSaveController).GetNestedType("SaveTimer", System.Reflection.BindingFlags.NonPublic), new object[] { null }));
             var camera = new GameObject("combat camera", typeof(Camera));
             camera.SetActive(false);

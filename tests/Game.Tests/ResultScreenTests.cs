@@ -15,9 +15,7 @@ namespace Game.Tests
         {
             var root = ScreenTests.BuildRoot();
             Battle();
-            player = Data<PlayerDataHandler>(GameData.Get(), "_PlayerDataHandler");
-            Data<MissionDatabaseHandler>(GameData.Get(), "_MissionDatabaseHandler");
-            Data<VaultBuildingDataHandler>(GameData.Get(), "_VaultBuildingDataHandler");
+            player = GameData.Get().PlayerDataHandler;
             Create<CloudGameController>();
             Create<Cloud>();
             Create<GameController>();
@@ -56,7 +54,7 @@ namespace Game.Tests
             EngineLoop.RunUntil(() => screen.IsOpenedOrOpening, 300);
             Assert.True(screen.transform.Find("third_star_animator").GetComponent<Animator>().GetBool("star_gained"));
             Assert.Equal(3, screen.transform.Find("animator").GetComponent<Animator>().GetInteger("star_count"));
-            Assert.Equal((400, 50), (player.Coins, player.Resources));
+            Assert.Equal((900, 550), (player.Coins, player.Resources));
             Assert.Equal(3, mission.GetPlayerStarResult());
         }
 
@@ -73,7 +71,7 @@ namespace Game.Tests
             ObjectiveManager.Get().MissionEnded(false);
             EngineLoop.RunUntil(() => screen.IsOpenedOrOpening, 300);
             Assert.False(screen.transform.Find("first_star_animator").GetComponent<Animator>().GetBool("star_gained"));
-            Assert.Equal(0, player.Coins);
+            Assert.Equal(500, player.Coins);
             Assert.Equal(0, mission.GetPlayerStarResult());
         }
 

@@ -97,9 +97,6 @@ namespace Game.Tests
         public void WaitForClickAcceptsOnlyTheHighlightedButton()
         {
             AddScreen<TutorialScreen>(BuildMetaScene(0, out _), new string[0]);
-            // Neither the hospital nor the cover factory is built yet.
-            Set(GameData.Get(), "_HospitalDataHandler", ScriptableObject.CreateInstance<HospitalBuildingDataHandler>());
-            Set(GameData.Get(), "_CoverBuildingDataHandler", ScriptableObject.CreateInstance<CoverInstituteBuildingDataHandler>());
             Transform canvas = GestureTests.InputScene();
             var deploy = GestureTests.UIObject<TutorialImportantButtonUIComponent>(canvas, new Vector2(100, 100), new Vector2(80, 80));
             deploy.ID = "deploy";
