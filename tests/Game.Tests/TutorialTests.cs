@@ -8,12 +8,6 @@ namespace Game.Tests
 {
     public class TutorialTests : EngineTest
     {
-        public override void Dispose()
-        {
-            base.Dispose();
-            ClearGameData();
-        }
-
         static T Action<T>(GameObject flow) where T : TutorialActionBase
         {
             var go = new GameObject(typeof(T).Name);
