@@ -8,12 +8,6 @@ namespace Game.Tests
 {
     public class TutorialTests : EngineTest
     {
-        public override void Dispose()
-        {
-            base.Dispose();
-            ClearGameData();
-        }
-
         static T Action<T>(GameObject flow) where T : TutorialActionBase
         {
             var go = new GameObject(typeof(T).Name);
@@ -97,9 +91,6 @@ namespace Game.Tests
         public void WaitForClickAcceptsOnlyTheHighlightedButton()
         {
             AddScreen<TutorialScreen>(BuildMetaScene(0, out _), new string[0]);
-            // Neither the hospital nor the cover factory is built yet.
-            Set(GameData.Get(), "_HospitalDataHandler", ScriptableObject.CreateInstance<HospitalBuildingDataHandler>());
-            Set(GameData.Get(), "_CoverBuildingDataHandler", ScriptableObject.CreateInstance<CoverInstituteBuildingDataHandler>());
             Transform canvas = GestureTests.InputScene();
             var deploy = GestureTests.UIObject<TutorialImportantButtonUIComponent>(canvas, new Vector2(100, 100), new Vector2(80, 80));
             deploy.ID = "deploy";
