@@ -46,18 +46,10 @@ namespace Game.Tests
             return screen;
         }
 
-        // The player's workshop reaching level 1.
-        static void BuildWorkshop()
-        {
-            WorkshopBuildingDataHandler workshop = GameData.Get().WorkshopBuildingDataHandler;
-            workshop._BuildingLevelData.Add(new WorkshopBuildingDataHandler.BuildingLevelData { _RequiredCommanderLevel = 1 });
-            typeof(BuildingDataHandlerBase).GetProperty("BuildingLevel").SetValue(workshop, 1);
-        }
-
         // The workshop built, the defense editor button shows and a press on it enters the editor once the fade is over.
         static void EnterEditor(MilitaryBaseControllScreen bar)
         {
-            BuildWorkshop();
+            typeof(BuildingDataHandlerBase).GetProperty("BuildingLevel").SetValue(GameData.Get().WorkshopBuildingDataHandler, 1);
             Press(bar, "DefenseMapButton");
             Assert.True(ScreenTests.Wait(() => ScreenTests.Child<RectTransform>(bar, "DefenseEditorUIParent").gameObject.activeSelf));
         }
@@ -118,16 +110,13 @@ namespace Game.Tests
         public void StartPvpWithTooFewCoinsOffersThemAndStaysInTheEditor()
         {
             PvpTests.Base("TrapMine 2 1 ", 20);
-            object trade = ScreenTests.Get(GameData.Get().PlayerDataHandler, "_SoftCurrencyToHardCurrencyTradeConfig");
-            Set(trade, "_Coins", BaseScreenTests.Rate(10, 1));
-            Set(trade, "_Resources", BaseScreenTests.Rate(10, 1));
             var bar = Bar();
             EnterEditor(bar);
             Assert.Equal(Color.red, ScreenTests.Child<Text>(bar, "StartBattleButtonPrice").color);
 
             Press(bar, "StartBattleButton");
             Assert.True(GamePurchaseMessageBoxScreen.Get().IsOpenedOrOpening);
-            Assert.Equal("3", ScreenTests.Child<Text>(GamePurchaseMessageBoxScreen.Get(), "purchase_button_label").text);
+            Assert.Equal("1", ScreenTests.Child<Text>(GamePurchaseMessageBoxScreen.Get(), "purchase_button_label").text);
             Press(GamePurchaseMessageBoxScreen.Get(), "close_button");
             Assert.Equal(20, GameData.Get().PlayerDataHandler.Coins);
             Assert.Equal(MilitaryBaseController.MilitaryBaseMode.BaseDefense, MilitaryBaseController.Get().BaseMode);
@@ -141,7 +130,6 @@ namespace Game.Tests
         {
             TrapMineDataHandler mine = PvpTests.Base("", 100);
             EngineLoop.RegisterScene(2, "combat_multiplayer", PvpTests.CombatScene);
-            typeof(PlayerDataHandler).GetMethod("SetHardCurrency", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(GameData.Get().PlayerDataHandler, new object[] { 3 });
             var bar = Bar();
             EnterEditor(bar);
             Assert.Equal("1", ScreenTests.Child<Text>(bar, "EvaluateBattleButtonPrice").text);
@@ -150,7 +138,7 @@ namespace Game.Tests
             Press(bar, "SaveButton");
 
             Press(bar, "EvaluateButton");
-            Assert.Equal(2, GameData.Get().PlayerDataHandler.HardCurrency);
+            Assert.Equal(49, GameData.Get().PlayerDataHandler.HardCurrency);
             Assert.True(ScreenTests.Wait(() => MultiplayerCombatSceneController.Get() != null));
             EngineLoop.RunFrames(2);
             Assert.True(MultiplayerCombatSceneController.Get().IsEvaluationOnly);

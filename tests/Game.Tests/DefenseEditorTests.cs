@@ -12,9 +12,9 @@ namespace Game.Tests
     {
         // The base's defense editor over a 5x3 grid: the base and editor controllers (with the command points
         // effect), the ground plane, the base camera looking straight down on the grid, and the event system.
-        static Our.Grid Editor(params GameDataHandlerBase[] handlers)
+        static Our.Grid Editor()
         {
-            Data(handlers);
+            Data();
             Create<MilitaryBaseController>();
             var editor = Create<DefenseEditorController>();
             Set(editor, "_EmplacementPickupParticles", Prefab("pickup_particles"));
@@ -65,8 +65,9 @@ namespace Game.Tests
         [Fact]
         public void TrapDraggedFromItsButtonIsPlacedUntilPointsRunOut()
         {
-            var mine = MineData(6);
-            Our.Grid grid = Editor(mine);
+            var mine = MineData();
+            mine.GetEmplacementLevelData(1)._CommandPointsCost = 6;
+            Our.Grid grid = Editor();
             var popup = ScreenTests.AddScreen<SimpleMessagePopup>(ScreenTests.BuildRoot(), new[] { "message_text:Text" });
             var button = Node(new[] { "CPText:Text", "UnitIcon:Image" }, typeof(Image), typeof(Button), typeof(NewRequiredComponentsWithID), typeof(DefenseEditorSpawnButtonTrap)).GetComponent<DefenseEditorSpawnButtonTrap>();
             EngineLoop.RunFrames(1);
@@ -120,9 +121,9 @@ namespace Game.Tests
         [Fact]
         public void PlacedMineIsPickedUpMovedAndDroppedOffTheGridToDelete()
         {
-            var mine = MineData(1);
+            var mine = MineData();
             ArsenalButton(mine.SpawnPrefab);
-            Our.Grid grid = Editor(mine);
+            Our.Grid grid = Editor();
             InfoScreen();
             var trap = TrapManager.SpawnTrap(mine, grid.Cells[1, 1].GetWorldPos(), Quaternion.identity, 1);
             EngineLoop.RunFrames(2);
@@ -151,7 +152,7 @@ namespace Game.Tests
         {
             var cannon = CannonData();
             ArsenalButton(cannon.SpawnPrefab);
-            Our.Grid grid = Editor(cannon);
+            Our.Grid grid = Editor();
             Create<TurretManager>();
             Create<PowerGeneratorManager>();
             var info = InfoScreen();
@@ -164,7 +165,7 @@ namespace Game.Tests
             hud.OnPointerUp(Pointer(grid.Cells[1, 1].GetWorldPos()));
             EngineLoop.RunFrames(1);
             Assert.True(info.IsOpenedOrOpening);
-            Assert.Equal("30", ScreenTests.Child<Text>(info, "info_damage").text);
+            Assert.Equal("20", ScreenTests.Child<Text>(info, "info_damage").text);
             Assert.Equal("0 / 5", ScreenTests.Child<Text>(info, "info_energy").text);
             Assert.True(hud.transform.Find("delete_button_visual").gameObject.activeSelf);
             Assert.NotNull(Object.FindObjectOfType<GridRangeMeshBuilder>());
@@ -190,8 +191,8 @@ namespace Game.Tests
         [Fact]
         public void EditScreenListsASpawnButtonPerEmplacement()
         {
-            var handlers = new EmplacementDataHandlerBase[] { MineData(3), CannonData(), GeneratorData() };
-            Editor(handlers);
+            var handlers = new EmplacementDataHandlerBase[] { MineData(), CannonData(), GeneratorData() };
+            Editor();
             foreach (EmplacementDataHandlerBase handler in handlers)
             {
                 Set(handler, "_CurrentLevel", 1); // built in the workshop
@@ -217,9 +218,9 @@ namespace Game.Tests
         [Fact]
         public void StatusBarShowsPointsLeftAndTogglesThePowerMap()
         {
-            var mine = MineData(4);
+            var mine = MineData();
             var generator = GeneratorData();
-            Our.Grid grid = Editor(mine, generator);
+            Our.Grid grid = Editor();
             Create<PowerGeneratorManager>();
             Set(grid.gameObject.AddComponent<GridVisualizationLayerEnergy>(), "_EnergyIndicators", new System.Collections.Generic.List<Sprite> { null });
             EngineLoop.RunFrames(1);
@@ -232,7 +233,7 @@ namespace Game.Tests
             TrapManager.SpawnTrap(mine, grid.Cells[4, 0].GetWorldPos(), Quaternion.identity, 1);
             PowerGeneratorManager.SpawnPowerGenerator(generator, grid.Cells[0, 0].GetWorldPos(), Quaternion.identity, 1);
             EngineLoop.RunFrames(2);
-            Assert.Equal("5", ScreenTests.Child<Text>(bar, "command_points").text);
+            Assert.Equal("6", ScreenTests.Child<Text>(bar, "command_points").text);
 
             ScreenTests.Child<Toggle>(bar, "power_map_checkbox").isOn = true;
             Assert.Equal(4, Shown(grid, "energy_visualizations"));

@@ -21,24 +21,12 @@ namespace Game.Tests
             info.SetValue(target, value);
         }
 
-        // Game data holding the handlers the emplacements read, made current and initialised by the save controller.
-        internal static GameData Data(params GameDataHandlerBase[] handlers)
+        // The shipped game data, made current and initialised by the save controller.
+        internal static GameData Data()
         {
-            var data = ScriptableObject.CreateInstance<GameData>();
-            Set(data, "_WorkshopBuildingDataHandler", ScriptableObject.CreateInstance<WorkshopBuildingDataHandler>());
-            var headquarters = ScriptableObject.CreateInstance<HeadquartersBuildingDataHandler>();
-            headquarters._BuildingLevelData.Add(new HeadquartersBuildingDataHandler.BuildingLevelData { _CommandPoints = 10 });
-            Set(data, "_HeadquartersBuildingDataHandler", headquarters);
-            foreach (GameDataHandlerBase handler in handlers)
-            {
-                Set(data, "_" + handler.GetType().Name, handler);
-            }
-            typeof(GameDataBase).GetField("_Instance", Any).SetValue(null, data);
-            typeof(GameData).GetMethod("InitSelf", Any).Invoke(data, null);
-            Set(data, "_PlayerDataHandler", ScriptableObject.CreateInstance<PlayerDataHandler>()); // its defaults, left uninitialised
             Create<App>();
             Create<GameSaveController>();
-            return data;
+            return GameData.Get();
         }
 
         // A prefab: an object under an inactive holder, so it stays out of the scene until instantiated.
@@ -56,11 +44,11 @@ namespace Game.Tests
         }
 
         // An emplacement's data and enemy soldiers in one battle: the rifleman battle of the battle tests with the
-        // given handlers looked up by id, and the managers emplacements register with.
+        // given handlers looked up by id, the shipped workshop, and the managers emplacements register with.
         internal static Our.Grid Battle(params GameDataHandlerBase[] handlers)
         {
             Our.Grid grid = BattleTests.Battle();
-            Set(GameData.Get(), "_WorkshopBuildingDataHandler", ScriptableObject.CreateInstance<WorkshopBuildingDataHandler>());
+            Set(GameData.Get(), "_WorkshopBuildingDataHandler", Resources.Load<GameData>("GameData/game_data").WorkshopBuildingDataHandler);
             foreach (GameDataHandlerBase handler in handlers)
             {
                 Set(GameData.Get(), "_" + handler.GetType().Name, handler);
@@ -73,14 +61,12 @@ namespace Game.Tests
             return grid;
         }
 
-        // A turret's data, one level of 20 damage and 80 health over 1..5 cells (or the reach given) needing no power (json adds to the
-        // level and base properties), and its prefab: the parts every turret holds, an animator whose shot clip
-        // fires once, and the turret component of the given type, its fields still to be set.
-        internal static T TurretData<T>(System.Type turret, string level = "", string properties = "", string reach = "1, 1, 1, 1, 1") where T : TurretDataHandlerBase
+        // A turret's shipped data (json sets values on its first level) and its prefab: the parts every turret holds,
+        // an animator whose shot clip fires once, and the turret component of the given type, its fields still to be set.
+        internal static T TurretData<T>(System.Type turret, string level = "") where T : TurretDataHandlerBase
         {
-            var data = ScriptableObject.CreateInstance<T>();
-            JsonConvert.PopulateObject("{ '_TurretLevelData': [ { '_Damage': 20, '_Health': 80" + level + " } ], '_TurretBaseProperties': " +
-                "{ '_RequiredPowerLevel': 0, '_DamageOverDistance': { '_MinRange': 1, '_List': [" + reach + "] }" + properties + " } }", data);
+            var data = GameData.Get().GetDataHandler<T>(turret.Name);
+            JsonConvert.PopulateObject("{" + level.TrimStart(',') + "}", data.GetEmplacementLevelData(1));
             GameObject prefab = Prefab(turret.Name, typeof(LevelBasedVisualBuilder), typeof(ActionCentral), typeof(AudioHandler), typeof(SharedAudioSource), typeof(Animator));
             var clip = new AnimationClip();
             clip.AddEvent(new AnimationEvent { functionName = "Animator_Fire" });
@@ -90,26 +76,19 @@ namespace Game.Tests
             prefab.GetComponent<Animator>().runtimeAnimatorController = controller;
             Set(prefab.AddComponent(turret), "_TurretDataHandlerID", data.GameDataTypeID);
             Set(data, "_SpawnPrefab", prefab);
-            Set(data, "_LevelIcons", new LevelSprites());
-            Set(data, "_LevelBigImages", new LevelSprites());
             return data;
         }
 
-        internal static TrapMineDataHandler MineData(int commandPoints)
+        // The shipped mine's data and its prefab: the trap with its level sprite.
+        internal static TrapMineDataHandler MineData()
         {
-            var mine = ScriptableObject.CreateInstance<TrapMineDataHandler>();
-            var level = new TrapMineDataHandler.TrapMineLevelData { _Damage = 40, _ExplosionDelaySeconds = 0.2f };
-            level._CommandPointsCost = commandPoints;
-            Set(mine, "_TrapLevelData", new List<TrapMineDataHandler.TrapMineLevelData> { level });
-            GameObject prefab = Prefab("mine");
-            prefab.AddComponent<TrapMine>();
+            TrapMineDataHandler mine = GameData.Get().TrapMineDataHandler;
+            GameObject prefab = Prefab("mine", typeof(TrapMine));
             var visual = new GameObject("SpriteVisualLevel");
             visual.transform.SetParent(prefab.transform);
             visual.AddComponent<SpriteVisualLevel>();
             visual.AddComponent<SpriteRenderer>();
             Set(mine, "_SpawnPrefab", prefab);
-            Set(mine, "_LevelIcons", new LevelSprites());
-            Set(mine, "_LevelBigImages", new LevelSprites());
             return mine;
         }
 
@@ -135,8 +114,8 @@ namespace Game.Tests
         [Fact]
         public void MineSpawnsOnItsCellAndExplodesWhenShot()
         {
-            var mineData = MineData(3);
-            Data(mineData);
+            var mineData = MineData();
+            Data();
             var grid = Scene(5, 3);
             var listener = new TrapListener();
             TrapManager.Get().AddListener(listener);
@@ -160,8 +139,8 @@ namespace Game.Tests
         [Fact]
         public void DefenseEditorSpendsCommandPointsPerEmplacement()
         {
-            var mineData = MineData(4);
-            Data(mineData);
+            var mineData = MineData();
+            Data();
             Create<MilitaryBaseController>();
             Create<DefenseEditorController>();
             var grid = Scene(5, 3);
@@ -169,12 +148,14 @@ namespace Game.Tests
             var editor = DefenseEditorController.Get();
             Assert.Equal(10f, editor.CurrentCommandPoints);
 
-            TrapManager.SpawnTrap(mineData, grid.Cells[0, 0].GetWorldPos(), Quaternion.identity, 1);
-            TrapManager.SpawnTrap(mineData, grid.Cells[1, 0].GetWorldPos(), Quaternion.identity, 1);
+            for (int x = 0; x < 3; x++)
+            {
+                TrapManager.SpawnTrap(mineData, grid.Cells[x, 0].GetWorldPos(), Quaternion.identity, 1);
+            }
             EngineLoop.RunFrames(1);
-            Assert.Equal(2f, editor.CurrentCommandPoints);
+            Assert.Equal(1f, editor.CurrentCommandPoints);
 
-            TrapManager.SpawnTrap(mineData, grid.Cells[2, 0].GetWorldPos(), Quaternion.identity, 1);
+            TrapManager.SpawnTrap(mineData, grid.Cells[3, 0].GetWorldPos(), Quaternion.identity, 1);
             EngineLoop.RunFrames(1);
             Assert.Equal(0f, editor.CurrentCommandPoints);
         }
@@ -184,8 +165,8 @@ namespace Game.Tests
         [Fact]
         public void DefenseLayoutSavesAndLoadsBack()
         {
-            var mineData = MineData(1);
-            Data(mineData);
+            var mineData = MineData();
+            Data();
             var grid = Scene(8, 3);
             grid.gameObject.AddComponent<DefenseGrid>();
             TrapManager.SpawnTrap(mineData, grid.Cells[2, 1].GetWorldPos(), Quaternion.identity, 1);
@@ -206,41 +187,28 @@ namespace Game.Tests
             EngineLoop.RunFrames(1);
             Assert.Empty(TrapManager.Get().AllTraps);
         }
-        // A cannon prefab (data id, level visuals, action central, audio) and its data: one level, needing power 5.
+        // The shipped cannon's data, here needing power 5, and its prefab (data id, level visuals, action central, audio).
         internal static TurretCannonDataHandler CannonData()
         {
-            var cannon = ScriptableObject.CreateInstance<TurretCannonDataHandler>();
-            var level = new TurretCannonDataHandler.TurretLevelData { _Damage = 30, _Health = 80, _CommandPointsCost = 2 };
-            Set(cannon, "_TurretLevelData", new List<TurretCannonDataHandler.TurretLevelData> { level });
-            Set(cannon, "_TurretBaseProperties", new TurretDataHandlerBase.TurretBasePropertiesData { _RequiredPowerLevel = 5 });
-            GameObject prefab = Prefab("cannon");
-            prefab.AddComponent<LevelBasedVisualBuilder>();
-            prefab.AddComponent<ActionCentral>();
-            prefab.AddComponent<AudioHandler>();
-            prefab.AddComponent<Animator>();
+            TurretCannonDataHandler cannon = GameData.Get().TurretCannonDataHandler;
+            ((TurretDataHandlerBase.TurretBasePropertiesData)ScreenTests.Get(cannon, "_TurretBaseProperties"))._RequiredPowerLevel = 5;
+            GameObject prefab = Prefab("cannon", typeof(LevelBasedVisualBuilder), typeof(ActionCentral), typeof(AudioHandler), typeof(Animator));
             Set(prefab.AddComponent<TurretCannon>(), "_TurretDataHandlerID", "TurretCannon");
             Set(cannon, "_SpawnPrefab", prefab);
-            Set(cannon, "_LevelIcons", new LevelSprites());
-            Set(cannon, "_LevelBigImages", new LevelSprites());
             return cannon;
         }
 
-        // A generator prefab and its data: one level giving power 5 over a 3x3 range.
+        // The shipped generator's data (power 5 over a 3x3 range) and its prefab.
         internal static BasicGeneratorDataHandler GeneratorData()
         {
-            var generator = ScriptableObject.CreateInstance<BasicGeneratorDataHandler>();
-            var level = new PowerGeneratorDataHandlerBase.PowerGeneratorLevelDataBase { _Power = 5, _RangeX = 3, _RangeY = 3, _Health = 50, _CommandPointsCost = 1 };
-            Set(generator, "_PowerGeneratorLevelData", new List<PowerGeneratorDataHandlerBase.PowerGeneratorLevelDataBase> { level });
-            GameObject prefab = Prefab("generator");
-            prefab.AddComponent<SpriteVisualLevelController>();
+            BasicGeneratorDataHandler generator = GameData.Get().BasicGeneratorDataHandler;
+            GameObject prefab = Prefab("generator", typeof(SpriteVisualLevelController));
             var visual = new GameObject("SpriteVisualLevel");
             visual.transform.SetParent(prefab.transform);
             visual.AddComponent<SpriteVisualLevel>();
             visual.AddComponent<SpriteRenderer>();
             Set(prefab.AddComponent<PowerGeneratorBase>(), "_PowerGeneratorDataID", "BasicGenerator");
             Set(generator, "_SpawnPrefab", prefab);
-            Set(generator, "_LevelIcons", new LevelSprites());
-            Set(generator, "_LevelBigImages", new LevelSprites());
             return generator;
         }
 
@@ -251,7 +219,7 @@ namespace Game.Tests
         {
             var cannonData = CannonData();
             var generatorData = GeneratorData();
-            Data(cannonData, generatorData);
+            Data();
             Create<MilitaryBaseController>();
             Create<DefenseEditorController>();
             Create<TurretManager>();
@@ -288,14 +256,8 @@ namespace Game.Tests
         [Fact]
         public void MudTrapOccupiesItsCell()
         {
-            var mud = ScriptableObject.CreateInstance<TrapMudDataHandler>();
-            Set(mud, "_TrapLevelData", new List<TrapMudDataHandler.TrapMudLevelData> { new TrapMudDataHandler.TrapMudLevelData { _CommandPointsCost = 1 } });
-            GameObject prefab = Prefab("mud");
-            prefab.AddComponent<TrapMud>();
-            Set(mud, "_SpawnPrefab", prefab);
-            Set(mud, "_LevelIcons", new LevelSprites());
-            Set(mud, "_LevelBigImages", new LevelSprites());
-            Data(mud);
+            TrapMudDataHandler mud = Data().TrapMudDataHandler;
+            Set(mud, "_SpawnPrefab", Prefab("mud", typeof(TrapMud)));
             var grid = Scene(4, 3);
 
             var trap = TrapManager.SpawnTrap(mud, grid.Cells[1, 2].GetWorldPos(), Quaternion.identity, 1);
@@ -311,7 +273,7 @@ namespace Game.Tests
         public void GridOverlaysShowEnergyCellsAndRangeOutline()
         {
             var generatorData = GeneratorData();
-            Data(generatorData);
+            Data();
             Create<PowerGeneratorManager>();
             var grid = Scene(5, 5);
             var energy = grid.gameObject.AddComponent<GridVisualizationLayerEnergy>();
@@ -351,15 +313,15 @@ namespace Game.Tests
         [Fact]
         public void RemovedTrapRefundsCommandPointsThroughTheEffect()
         {
-            var mineData = MineData(4);
-            Data(mineData);
+            var mineData = MineData();
+            Data();
             Create<MilitaryBaseController>();
             var editor = Create<DefenseEditorController>();
             CommandPointsEffect(editor);
             var grid = Scene(5, 3);
             var trap = TrapManager.SpawnTrap(mineData, grid.Cells[1, 1].GetWorldPos(), Quaternion.identity, 1);
             EngineLoop.RunFrames(2);
-            Assert.Equal(6f, editor.CurrentCommandPoints);
+            Assert.Equal(7f, editor.CurrentCommandPoints);
 
             trap.DestroyTrapImmediate();
             EngineLoop.RunFrames(1);
@@ -380,7 +342,7 @@ namespace Game.Tests
             line.AddComponent<MeshFilter>();
             line.AddComponent<PowerLine>();
             Set(generatorData.SpawnPrefab.GetComponent<PowerGeneratorBase>(), "_PowerLinePrefab", line);
-            Data(cannonData, generatorData);
+            Data();
             Create<TurretManager>();
             Create<PowerGeneratorManager>();
             var grid = Scene(5, 3);

@@ -60,16 +60,11 @@ namespace Game.Tests
             CloudUserRequest.LogOut(code => logout = code);
             Assert.True(ScreenTests.Wait(() => logout == GCRetCode.OK));
             SignIn("attacker");
-            TrapMineDataHandler mine = MineData(1);
+            TrapMineDataHandler mine = MineData();
             Object.DontDestroyOnLoad(mine.SpawnPrefab.transform.parent.gameObject); // an asset, outliving scenes
-            var gate = ScriptableObject.CreateInstance<GateDataHandler>();
-            Newtonsoft.Json.JsonConvert.PopulateObject("{ '_GateLevelData': [ { '_Health': 100 } ] }", gate);
-            Data(mine, gate, ScriptableObject.CreateInstance<VaultBuildingDataHandler>());
+            GameData.Get().PlayerDataHandler._StartValues._SoftCurrency._Coins = coins;
+            Data();
             Set(GameSaveController.Get(), "_UseOfflineSave", false); // the save read, the matches played online
-            PlayerDataHandler player = GameData.Get().PlayerDataHandler;
-            Set(ScreenTests.Get(player, "_FindNextOpponentPriceData"), "_BaseValue", 50);
-            typeof(PlayerDataHandler).GetMethod("SetMaxSoftCurrency", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(player, new object[] { new SoftCurrency(1000, 1000) });
-            player.AddCoins(coins);
             Create<GameController>();
             Create<RateApplicationController>();
             Create<GamePurchaseManager>();

@@ -1,5 +1,4 @@
 using System.Reflection;
-using Newtonsoft.Json;
 using Our;
 using UnityEngine;
 using Xunit;
@@ -85,7 +84,7 @@ namespace Game.Tests
         [Fact]
         public void MachinegunTurnsAndDamagesAndSlowsItsTarget()
         {
-            var data = TurretData<TurretMachinegunDataHandler>(typeof(TurretMachinegun), "", ", '_TargetMovementSpeedOverride': 0.5");
+            var data = TurretData<TurretMachinegunDataHandler>(typeof(TurretMachinegun));
             var prefab = data.SpawnPrefab.GetComponent<TurretMachinegun>();
             Part(prefab, "_MuzzleObject", Part(prefab, "_RotationRoot"));
             Set(prefab, "_TrailEffect", new EffectsManager.TrailEffectProperties { _Material = new Material((Shader)null) });
@@ -103,7 +102,7 @@ namespace Game.Tests
         [Fact]
         public void MortarShellBurstsOnTheTargetsCellAndReloads()
         {
-            var data = TurretData<TurretMortarDataHandler>(typeof(TurretMortar), ", '_ProjectileTravelSpeed': 1, '_SplashDamageCoefficient': 0.5");
+            var data = TurretData<TurretMortarDataHandler>(typeof(TurretMortar));
             var prefab = data.SpawnPrefab.GetComponent<TurretMortar>();
             Part(prefab, "_ShellSpawnPoint", Part(prefab, "_RotationRoot"));
             Set(prefab, "_ShellPrefab", Prefab("shell", typeof(WeaponMortarShell)).GetComponent<WeaponMortarShell>());
@@ -123,8 +122,7 @@ namespace Game.Tests
         [Fact]
         public void ZapperChainJumpsToTheNextSoldier()
         {
-            var data = TurretData<TurretZapperDataHandler>(typeof(TurretZapper), "",
-                ", '_SecondaryAttackPhases': [ { '_MaxTargetCellDistance': 1, '_PhaseDelaySeconds': 0.1, '_DamageModifier': 0.5 } ]");
+            var data = TurretData<TurretZapperDataHandler>(typeof(TurretZapper));
             var prefab = data.SpawnPrefab.GetComponent<TurretZapper>();
             Part(prefab, "_RotationRoot");
             Part(prefab, "_MuzzleObject");
@@ -153,7 +151,7 @@ namespace Game.Tests
         [Fact]
         public void BarricadeStunsSoldiersInRangeThenRecharges()
         {
-            var data = TurretData<TurretBarricadeDataHandler>(typeof(TurretBarricade), ", '_DurationActive': 1, '_DurationRecharge': 1", "", "1");
+            var data = TurretData<TurretBarricadeDataHandler>(typeof(TurretBarricade));
             var grid = Battle(data);
             Soldier near = BattleTests.Spawn(Team.Enemy, 2, 1);
             Soldier far = BattleTests.Spawn(Team.Enemy, 5, 1);
@@ -176,14 +174,11 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => brain.IsStunned, 120));
         }
 
-        // The acid pool's data: one level burning 10 a second for 3 seconds, and its prefab.
+        // The shipped acid pool's data (burning 10 a second for 3 seconds) and its prefab.
         static TrapAcidLobberDataHandler AcidPoolData()
         {
-            var pool = ScriptableObject.CreateInstance<TrapAcidLobberDataHandler>();
-            JsonConvert.PopulateObject("{ '_TrapLevelData': [ { '_Damage': 10, '_Duration': 3, '_DamageTickDuration': 1 } ] }", pool);
+            TrapAcidLobberDataHandler pool = GameData.Get().TrapAcidLobberDataHandler;
             Set(pool, "_SpawnPrefab", Prefab("acid_pool", typeof(TrapAcidLobber)));
-            Set(pool, "_LevelIcons", new LevelSprites());
-            Set(pool, "_LevelBigImages", new LevelSprites());
             return pool;
         }
 
@@ -193,7 +188,7 @@ namespace Game.Tests
         public void AcidLobberLeavesAnAcidPoolOnTheTargetsCell()
         {
             var pool = AcidPoolData();
-            var data = TurretData<TurretAcidLobberDataHandler>(typeof(TurretAcidLobber), ", '_ProjectileTravelSpeed': 1");
+            var data = TurretData<TurretAcidLobberDataHandler>(typeof(TurretAcidLobber));
             var prefab = data.SpawnPrefab.GetComponent<TurretAcidLobber>();
             Part(prefab, "_ShellSpawnPoint", Part(prefab, "_RotationRoot"));
             Set(prefab, "_ShellPrefab", Prefab("acid_shell", typeof(WeaponAcidLobberShell)).GetComponent<WeaponAcidLobberShell>());
