@@ -44,7 +44,7 @@ namespace Game.Tests
         }
 
         // The military base scene on the cloud: a defender whose saved layout (if any) holds a mine, the attacker signed
-        // in with its cloud save (with the given coins; the next opponent costs 50), the game and rate-me
+        // in with its cloud save (starting with the given coins; the next opponent costs 50), the game and rate-me
         // controllers, the base's screens and the fade screen under the UI root, the base and editor controllers
         // over an 8x3 grid.
         internal static TrapMineDataHandler Base(string defenderGrid, int coins)
@@ -179,8 +179,7 @@ namespace Game.Tests
         [Fact]
         public void OfflineMatchmakingFindsAShippedDebugOpponent()
         {
-            Resources.Load<GameData>("GameData/game_data");
-            Create<App>().gameObject.AddComponent<GameSaveController>();
+            Data();
             GCRetCode result = GCRetCode.ERROR;
             System.Collections.Generic.List<CloudMatchmakingPlayer> found = null;
             CloudMultiplayer.Get().FindOpponents((code, players) => (result, found) = (code, players));
