@@ -44,7 +44,7 @@ namespace Game.Tests
         }
 
         // The military base scene on the cloud: a defender whose saved layout (if any) holds a mine, the attacker signed
-        // in with its cloud save (with the given coins; the next opponent costs 50), the game and rate-me
+        // in with its cloud save (starting with the given coins; the next opponent costs 50), the game and rate-me
         // controllers, the base's screens and the fade screen under the UI root, the base and editor controllers
         // over an 8x3 grid.
         internal static TrapMineDataHandler Base(string defenderGrid, int coins)
@@ -60,16 +60,11 @@ namespace Game.Tests
             CloudUserRequest.LogOut(code => logout = code);
             Assert.True(ScreenTests.Wait(() => logout == GCRetCode.OK));
             SignIn("attacker");
-            TrapMineDataHandler mine = MineData(1);
+            TrapMineDataHandler mine = MineData();
             Object.DontDestroyOnLoad(mine.SpawnPrefab.transform.parent.gameObject); // an asset, outliving scenes
-            var gate = ScriptableObject.CreateInstance<GateDataHandler>();
-            Newtonsoft.Json.JsonConvert.PopulateObject("{ '_GateLevelData': [ { '_Health': 100 } ] }", gate);
-            Data(mine, gate, ScriptableObject.CreateInstance<VaultBuildingDataHandler>());
+            GameData.Get().PlayerDataHandler._StartValues._SoftCurrency._Coins = coins;
+            Data();
             Set(GameSaveController.Get(), "_UseOfflineSave", false); // the save read, the matches played online
-            PlayerDataHandler player = GameData.Get().PlayerDataHandler;
-            Set(ScreenTests.Get(player, "_FindNextOpponentPriceData"), "_BaseValue", 50);
-            typeof(PlayerDataHandler).GetMethod("SetMaxSoftCurrency", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(player, new object[] { new SoftCurrency(1000, 1000) });
-            player.AddCoins(coins);
             Create<GameController>();
             Create<RateApplicationController>();
             Create<GamePurchaseManager>();
@@ -185,8 +180,7 @@ namespace Game.Tests
         [Fact]
         public void OfflineMatchmakingFindsAShippedDebugOpponent()
         {
-            Resources.Load<GameData>("GameData/game_data");
-            Create<App>().gameObject.AddComponent<GameSaveController>();
+            Data();
             GCRetCode result = GCRetCode.ERROR;
             System.Collections.Generic.List<CloudMatchmakingPlayer> found = null;
             CloudMultiplayer.Get().FindOpponents((code, players) => (result, found) = (code, players));
