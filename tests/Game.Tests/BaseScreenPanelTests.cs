@@ -163,13 +163,10 @@ namespace Game.Tests
         [Fact]
         public void WorkshopCardShowsEmplacementAndUpgradesIt()
         {
-            var workshop = ScriptableObject.CreateInstance<WorkshopBuildingDataHandler>();
-            workshop._BuildingLevelData.Add(new WorkshopBuildingDataHandler.BuildingLevelData { _RequiredCommanderLevel = 1 });
-            var cannon = EmplacementTests.TurretData<TurretCannonDataHandler>(typeof(TurretCannon), ", '_RequiredWorkshopBuildingLevel': 1, '_UpgradeTime': 60, '_UpgradeCost': { '_SoftCurrencyCost': { '_Coins': 100 } }");
-            UnbuiltVault(150, workshop, cannon);
-            GameSaveController.Get().SetInt(workshop.BuildingLevelSaveKey, 1);
-            typeof(BuildingDataHandlerBase).GetMethod("InitializeBuildingLevel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(workshop, null);
-            cannon.Initialize();
+            PlayerPrefs.SetString("Workshop/BuildingLevel", "1");
+            PlayerPrefs.SetString("Emplacement/TurretMachinegun/Level", "1");
+            UnbuiltVault(150);
+            var machineGun = GameData.Get().TurretMachinegunDataHandler;
             var root = RunningBase<MilitaryBaseBuildingWorkshop>();
             // The screen joins the running UI whole, so its parts start before it first opens (as the scene orders the UI root's start last).
             var screen = UpgradeScreen<BuildingScreenWorkshop, EmplacementGuiData>("upgrade_emplacement_gui_data", out GameObject coins, "emplacement_indicator_parent:RectTransform", "upgrade_emplacement_gui_data:RectTransform",
@@ -183,12 +180,12 @@ namespace Game.Tests
 
             screen.OpenScreen();
             EngineLoop.RunFrames(30);
-            Assert.Equal(cannon.EmplacementName, Find(screen.gameObject, "name_label").GetComponent<Text>().text);
-            Assert.Equal("1", Find(screen.gameObject, "next_level_label").GetComponent<Text>().text);
+            Assert.Equal(machineGun.EmplacementName, Find(screen.gameObject, "name_label").GetComponent<Text>().text);
+            Assert.Equal("2", Find(screen.gameObject, "next_level_label").GetComponent<Text>().text);
             Assert.Equal("100", coins.transform.Find("value_label").GetComponent<Text>().text);
 
             Find(screen.gameObject, "upgrade_button").GetComponent<Button>().onClick.Invoke();
-            Assert.True(cannon.IsUpgrading());
+            Assert.True(machineGun.IsUpgrading());
             Assert.Equal(50, GameData.Get().PlayerDataHandler.Coins);
         }
     
@@ -199,7 +196,7 @@ namespace Game.Tests
         public void ArsenalCardShowsAbilityAndUpgradesIt()
         {
             PlayerPrefs.SetString("Arsenal/BuildingLevel", "1");
-            UnbuiltVault(500, DataTests.Arsenal());
+            UnbuiltVault(500);
             var root = RunningBase<MilitaryBaseBuildingArsenal>();
             // The screen joins the running UI whole, so its parts start before it first opens (as the scene orders the UI root's start last).
             var screen = UpgradeScreen<BuildingScreenArsenal, CommanderAbilityGuiData>("upgrade_commander_ability_gui_data", out GameObject coins, "commander_ability_indicator_parent:RectTransform", "upgrade_commander_ability_gui_data:RectTransform",

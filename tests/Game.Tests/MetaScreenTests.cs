@@ -188,16 +188,14 @@ namespace Game.Tests
             Assert.True(shopScreen.IsOpenedOrOpening);
         }
 
-        // The base scene with a workshop whose upgrade (instant) gives the given experience, the status bar, the flying-currency screen and the given
-        // more screens, commander levels at 100 and 200 XP, each rewarded with 5 HC. The screens whose Start does their work (the flying screen makes
+        // The base scene with the workshop (its upgrade instant), the status bar, the flying-currency screen and the given more screens. The screens whose Start does their work (the flying screen makes
         // its icons and hides any flying then; the level-up reward subscribes) have been opened once, so it has run before the first gain: the root
         // closes its screens in its own Start, before theirs here.
-        static GameObject UpgradeScene(int experience, out WorkshopBuildingDataHandler workshopData, out GainedCurrencyAnimScreen anim, Func<GameObject, BaseUnityUIScreen> screens = null)
+        static GameObject UpgradeScene(out WorkshopBuildingDataHandler workshopData, out GainedCurrencyAnimScreen anim, Func<GameObject, BaseUnityUIScreen> screens = null)
         {
-            workshopData = ScriptableObject.CreateInstance<WorkshopBuildingDataHandler>();
-            workshopData._BuildingLevelData.Add(new WorkshopBuildingDataHandler.BuildingLevelData { _RequiredCommanderLevel = 1, _ProvidedExperience = experience, _BuildTime = 0 });
-            BaseScreenTests.UnbuiltVault(150, workshopData);
-            foreach (int required in new[] { 100, 200 }) GameData.Get().PlayerDataHandler._LevelData.Add(new PlayerDataHandler.LevelData { _RequiredExperiences = required, _LevelUpReward = new PlayerDataHandler.LevelUpReward { _HardCurrency = 5 } });
+            BaseScreenTests.UnbuiltVault(150);
+            workshopData = GameData.Get().WorkshopBuildingDataHandler;
+            workshopData._BuildingLevelData[0]._BuildTime = 0;
             DataTests.SoundManager();
             Create<GameplayEventLogger>();
             Create<GameController>();
@@ -220,11 +218,11 @@ namespace Game.Tests
             return root;
         }
 
-        // C61: a finished workshop upgrade's experience flies from the workshop to the status bar, whose XP holds the old value until it lands.
+        // C61: a finished workshop upgrade's experience flies from the workshop to the status bar, whose XP holds the upgrade's 10 back until it lands.
         [Fact]
         public void UpgradeExperienceFliesToTheStatusBar()
         {
-            var root = UpgradeScene(40, out WorkshopBuildingDataHandler workshopData, out GainedCurrencyAnimScreen anim);
+            var root = UpgradeScene(out WorkshopBuildingDataHandler workshopData, out GainedCurrencyAnimScreen anim);
             Text experience = root.transform.Find("status_bar/experience_indicator/experience_value_indicator").GetComponent<Text>();
             Assert.Equal("0", experience.text);
 
@@ -232,9 +230,9 @@ namespace Game.Tests
             EngineLoop.RunFrames(3);
             Assert.Equal(1, workshopData.BuildingLevel);
             Assert.True(anim.IsOpenedOrOpening);
-            Assert.Equal("0", experience.text);
+            Assert.Equal("100", experience.text);
             BuildingScreenTests.Land(anim);
-            Assert.Equal("40", experience.text);
+            Assert.Equal("110", experience.text);
             Assert.False(anim.IsOpenedOrOpening);
         }
 
@@ -245,7 +243,7 @@ namespace Game.Tests
         {
             LevelUpRewardScreen reward = null;
             TechTreeScreen tree = null;
-            var root = UpgradeScene(140, out WorkshopBuildingDataHandler workshopData, out GainedCurrencyAnimScreen anim, r =>
+            var root = UpgradeScene(out WorkshopBuildingDataHandler workshopData, out GainedCurrencyAnimScreen anim, r =>
             {
                 reward = BaseScreenTests.Screen<LevelUpRewardScreen>(r, "next_button:Button", "hc_icon_explode_center_point:RectTransform", "previous_level_label:Text", "level_label:Text",
                     "hc_reward_label:Text", "unlocked_building_label:Text", "unlocked_building_indicator:RectTransform", "animator:Animator");
@@ -274,13 +272,13 @@ namespace Game.Tests
 
             BaseScreenTests.Find(reward.gameObject, "next_button").GetComponent<Button>().onClick.Invoke();
             EngineLoop.RunFrames(60);
-            Assert.Equal(5, GameData.Get().PlayerDataHandler.HardCurrency);
+            Assert.Equal(55, GameData.Get().PlayerDataHandler.HardCurrency);
             Assert.True(tree.IsOpenedOrOpening);
             Assert.False(reward.IsOpenedOrOpening);
             Assert.True(anim.IsOpenedOrOpening);
-            Assert.Equal("0", hardCurrency.text);
+            Assert.Equal("50", hardCurrency.text);
             BuildingScreenTests.Land(anim);
-            Assert.Equal("5", hardCurrency.text);
+            Assert.Equal("55", hardCurrency.text);
         }
 
         // The settings screen as its prefab holds it (inactive until built), with the given pages: (page type, child ids).
