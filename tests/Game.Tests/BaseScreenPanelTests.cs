@@ -251,13 +251,10 @@ namespace Game.Tests
         [Fact]
         public void ScoutMissionCardShowsMission()
         {
-            var scrapyard = ScriptableObject.CreateInstance<ScrapyardBuildingDataHandler>();
-            Set(scrapyard, "_BuildingLevelData", new System.Collections.Generic.List<ScrapyardBuildingDataHandler.BuildingLevelData> { new ScrapyardBuildingDataHandler.BuildingLevelData { _RequiredCommanderLevel = 1, _AvailableScoutsCount = 2 } });
-            UnbuiltVault(0, scrapyard);
+            PlayerPrefs.SetString("Scrapyard/BuildingLevel", "1");
+            UnbuiltVault(0);
             var root = BaseUi();
             UpgradeUi(root);
-            GameSaveController.Get().SetInt(scrapyard.BuildingLevelSaveKey, 1);
-            typeof(BuildingDataHandlerBase).GetMethod("InitializeBuildingLevel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(scrapyard, null);
             var buttons = Screen<MilitaryBaseActionButtonsScreen>(root);
             var screen = Screen<BuildingScreenScrapyard>(root, "building_name:Text", "building_info_button:Button", "close_screen_button:Button", "building_level_label:Text",
                 "building_image_gui:BuildingImageGui", "building_level_up_button:Button", "capacity_value_label:Text", "mission_card:RectTransform");
@@ -277,7 +274,7 @@ namespace Game.Tests
             EngineLoop.RunFrames(30);
             card.SetData(new ScrapyardBuildingDataHandler.ScoutMissionData { _MissionNameLocKey = "SOLDIER_STATUS_ELITE", _MissionDuration = 90, _RequiredScoutsCount = 3 });
 
-            Assert.Equal("2/2 scouts", Find(screen.gameObject, "capacity_value_label").GetComponent<Text>().text);
+            Assert.Equal("3/3 scouts", Find(screen.gameObject, "capacity_value_label").GetComponent<Text>().text);
             Assert.Equal(Localisation.Get().GetString("SOLDIER_STATUS_ELITE"), Find(card.gameObject, "mission_name_label").GetComponent<Text>().text);
             Assert.Equal(TimeUtils.FormatStaticTime(90 * 60), Find(card.gameObject, "mission_duration_value_label").GetComponent<Text>().text);
             Assert.Equal("3", Find(card.gameObject, "mission_required_scouts").GetComponent<Text>().text);

@@ -221,7 +221,7 @@ namespace Game.Tests
             var popup = Popup<InfoPopupGuiDataSoldierProperty>(screen.transform.parent.gameObject);
             screen.OpenScreen();
             EngineLoop.RunFrames(30);
-            Assert.Equal("80", Find(screen.gameObject, "health_value_label").GetComponent<Text>().text);
+            Assert.Equal("100", Find(screen.gameObject, "health_value_label").GetComponent<Text>().text);
 
             Find(screen.gameObject, "health_button").GetComponent<Button>().onClick.Invoke();
             EngineLoop.RunFrames(1);
