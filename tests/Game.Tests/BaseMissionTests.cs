@@ -25,22 +25,16 @@ namespace Game.Tests
 
         static readonly string[] MissionGuiParts = { "mission_name_label:Text", "animator:Animator" };
 
-        // The HQ's screen on the base UI: a paged map holding one mission set with an indicator per mission (the second recommended
-        // for commander level 5, the third still locked), the message box and the mission controller; the base's buttons and then the screen open.
+        // The HQ's screen on the base UI: a paged map holding the shipped campaign with an indicator per mission (the first two open, the second
+        // recommended here for commander level 5, the third still locked), the message box and the mission controller; the base's buttons and then the screen open.
         static BuildingScreenHeadquarters Headquarters(out List<MissionConfiguration> missions)
         {
-            missions = new List<MissionConfiguration>();
-            foreach (string id in new[] { "m1", "m2", "m3" })
-            {
-                var mission = new MissionConfiguration();
-                Set(mission, "_MissionID", id);
-                Set(mission, "_SceneName", id + "_scene");
-                Set(mission, "_MissionName", new LocalisedString("SOLDIER_STATUS_ELITE"));
-                missions.Add(mission);
-            }
+            var database = Resources.Load<GameData>("GameData/game_data").MissionDatabaseHandler;
+            MissionConfigurationSet set = database._MissionSets[0];
+            missions = set._MissionConfigurationList;
+            Set(missions[0], "_MissionName", new LocalisedString("MISSION_1_NAME"));
             Set(missions[1], "_RecommendedPlayerLevel", 5);
-            var set = new MissionConfigurationSet { _MissionSetID = "act1", _MissionConfigurationList = missions };
-            DataTests.Boot(0, 0, DataTests.Handler<MissionDatabaseHandler>(d => d._MissionSets = new List<MissionConfigurationSet> { set }));
+            DataTests.Boot(0, 0, database);
             Create<MissionController>();
             var root = BaseUi();
             UpgradeUi(root);
@@ -53,7 +47,7 @@ namespace Game.Tests
             var map = Child(screen.gameObject, "map", typeof(RectTransform));
             var content = Child(map, "content", typeof(RectTransform));
             Set(map.AddComponent<PagingScrollRect>(), "_Content", content.GetComponent<RectTransform>());
-            var setUi = Child(content, "act1", typeof(RectTransform));
+            var setUi = Child(content, set._MissionSetID, typeof(RectTransform));
             var setReference = new MissionSetReference { MissionSet = set };
             foreach (MissionConfiguration mission in missions)
             {
@@ -80,14 +74,14 @@ namespace Game.Tests
         {
             var screen = Headquarters(out List<MissionConfiguration> missions);
             Assert.Same(missions[0], screen.CurrentlySelectedMissionIndicator.GetCurrentMissionData());
-            Assert.Equal(Localisation.Get().GetString("SOLDIER_STATUS_ELITE"), Find(screen.gameObject, "mission_name_label").GetComponent<Text>().text);
+            Assert.Equal(Localisation.Get().GetString("MISSION_1_NAME"), Find(screen.gameObject, "mission_name_label").GetComponent<Text>().text);
             Assert.Equal(Localisation.Get().GetString("HQ_START_MISSION_UNLOCKED"), Find(screen.gameObject, "start_mission_button_label").GetComponent<Text>().text);
 
-            Find(screen.gameObject, "map/content/act1/m1/indicator/mission_select_button").GetComponent<PressureButton>().onClick.Invoke();
+            Find(screen.gameObject, "map/content/campaign/intro/indicator/mission_select_button").GetComponent<PressureButton>().onClick.Invoke();
             Find(screen.gameObject, "start_mission_button").GetComponent<Button>().onClick.Invoke();
 
             Assert.Same(missions[0], MissionController.Get().CurrentMissionData);
-            Assert.Equal("m1", GameData.Get().MissionDatabaseHandler.LastPlayedMissionID);
+            Assert.Equal("intro", GameData.Get().MissionDatabaseHandler.LastPlayedMissionID);
         }
 
         // D35: starting a mission recommended for a higher commander level warns first; it starts only once the player confirms.
@@ -95,7 +89,7 @@ namespace Game.Tests
         public void UnderLevelMissionStartsOnlyAfterWarning()
         {
             var screen = Headquarters(out List<MissionConfiguration> missions);
-            Find(screen.gameObject, "map/content/act1/m2/indicator/mission_select_button").GetComponent<PressureButton>().onClick.Invoke();
+            Find(screen.gameObject, "map/content/campaign/1.1/indicator/mission_select_button").GetComponent<PressureButton>().onClick.Invoke();
             Assert.Same(missions[1], screen.CurrentlySelectedMissionIndicator.GetCurrentMissionData());
 
             Find(screen.gameObject, "start_mission_button").GetComponent<Button>().onClick.Invoke();
@@ -112,7 +106,7 @@ namespace Game.Tests
         public void LockedMissionCannotBeStarted()
         {
             var screen = Headquarters(out List<MissionConfiguration> missions);
-            Find(screen.gameObject, "map/content/act1/m3/indicator/mission_select_button").GetComponent<PressureButton>().onClick.Invoke();
+            Find(screen.gameObject, "map/content/campaign/1.2/indicator/mission_select_button").GetComponent<PressureButton>().onClick.Invoke();
 
             Assert.Same(missions[2], screen.CurrentlySelectedMissionIndicator.GetCurrentMissionData());
             Assert.False(Find(screen.gameObject, "start_mission_button").GetComponent<Button>().interactable);
@@ -130,7 +124,7 @@ namespace Game.Tests
             return prefab;
         }
 
-        // The scrapyard (one mission slot, a premium one for 10 HC, four scouts) whose save holds a finished mission on its slot
+        // The shipped scrapyard (here with one mission slot, four scouts and diamonds as the random reward; a premium slot for 10 HC) whose save holds a finished mission on its slot
         // (its first reward as given), and its screen as the prefab holds it: the selected mission's card with its reward icons
         // and start button, the available and ongoing mission lists (indicators from a prefab) and their sorter; 500 coins, 50 HC.
         // The screen opens with the first mission of the given list selected.
@@ -139,14 +133,13 @@ namespace Game.Tests
             PlayerPrefs.SetString("Scrapyard/OngoingMission/0/MissionIndex", "0");
             PlayerPrefs.SetString("Scrapyard/OngoingMission/0/ScrapyardLevel", "1");
             PlayerPrefs.SetString("Scrapyard/OngoingMission/0/Timer", (DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 10).ToString());
-            var scrapyard = DataTests.Scrapyard();
+            PlayerPrefs.SetString("Scrapyard/BuildingLevel", "1");
+            var scrapyard = Resources.Load<GameData>("GameData/game_data").ScrapyardDataHandler;
             var level = scrapyard._BuildingLevelData[0];
             level._OngoingMisionSlotsCount = 1;
             level._AvailableScoutsCount = 4;
-            level._ScoutMissionRewardProbability._Diamonds = 1;
+            level._ScoutMissionRewardProbability = new ScrapyardBuildingDataHandler.ScoutMissionRewardProbability { _Diamonds = 1 };
             scrapyard._ScoutMissions[0]._Reward1 = firstReward;
-            scrapyard._OngoingMissionsPremiumSlotData._PremiumSlotCostsHC.Add(10);
-            Set(scrapyard._OngoingMissionsPremiumSlotData, "_PremiumSlotCountObsolete", -1);
             DataTests.Boot(500, 50, scrapyard);
             DataTests.SoundManager();
             Create<GameplayEventLogger>();
