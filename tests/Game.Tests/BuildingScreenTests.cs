@@ -86,7 +86,6 @@ namespace Game.Tests
         public void InfoOnBuildingShowsItsProperties()
         {
             var vaultData = UnbuiltVault(150);
-            vaultData._BuildingLevelData[0]._SoftCurrencyStorage._Coins = 500;
             var root = BaseUi();
             UpgradeUi(root);
             var buttons = Screen<MilitaryBaseActionButtonsScreen>(root);
@@ -108,7 +107,7 @@ namespace Game.Tests
             Assert.Equal("1", Find(screen.gameObject, "level_text").GetComponent<Text>().text);
             var rows = Find(screen.gameObject, "status_parent").GetComponentsInChildren<MilitaryBaseBuildingPropertyGUI>();
             Assert.Equal(4, rows.Length);
-            Assert.Equal("500", Find(rows[0].gameObject, "property_value_text").GetComponent<Text>().text);
+            Assert.Equal("1000", Find(rows[0].gameObject, "property_value_text").GetComponent<Text>().text);
             Assert.False(MilitaryBaseBuildingActions.Get().IsOpenedOrOpening);
 
             Find(screen.gameObject, "close_button").GetComponent<Button>().onClick.Invoke();

@@ -151,7 +151,8 @@ namespace Game.Tests
         [Fact]
         public void StatusBarShowsHardCurrencyAndName()
         {
-            var root = MetaScene(10, out PlayerDataHandler player, DataTests.Hospital().Append(DataTests.Handler<PurchaseDataHandler>()).Append(DataTests.Handler<DynamicServerDataHandler>()).ToArray());
+            var shipped = Resources.Load<GameData>("GameData/game_data");
+            var root = MetaScene(10, out PlayerDataHandler player, shipped.HospitalDataHandler, shipped.RiflemanBuildingDataHandler, shipped.RiflemanDataHandler, shipped.PurchaseDataHandler, shipped.DynamicServerDataHandler);
             Create<RestrictiveScreensWatcher>();
             var buttons = AddScreen<MilitaryBaseActionButtonsScreen>(root, new string[0]);
             var bar = StatusBar(root, out Text hardCurrency, out _);
@@ -420,13 +421,11 @@ namespace Game.Tests
             Assert.Equal(0, PlayerPrefs.GetInt("WebMessages: new", 1));
         }
     
-        // The base scene's rating pieces: mission 1.5 in the data, the rate controller and its popup (both layouts' buttons).
+        // The base scene's rating pieces: the shipped campaign (its mission 1.5 given), the rate controller and its popup (both layouts' buttons).
         static RateUsPopupScreen RateScene(out MissionConfiguration mission)
         {
-            mission = new MissionConfiguration();
-            Set(mission, "_MissionID", "1.5");
-            var database = ScriptableObject.CreateInstance<MissionDatabaseHandler>();
-            database._MissionSets = new System.Collections.Generic.List<MissionConfigurationSet> { new MissionConfigurationSet { _MissionConfigurationList = new System.Collections.Generic.List<MissionConfiguration> { mission } } };
+            var database = Resources.Load<GameData>("GameData/game_data").MissionDatabaseHandler;
+            mission = database._MissionSets[0]._MissionConfigurationList.First(m => m.MissionID == "1.5");
             DataTests.Boot(0, 0, database);
             Create<GameController>();
             Create<RateApplicationController>();
