@@ -361,10 +361,8 @@ namespace Game.Tests
         [Fact]
         public void TechTreeButtonOpensTreeByCommanderLevel()
         {
-            var workshop = ScriptableObject.CreateInstance<WorkshopBuildingDataHandler>();
-            workshop._BuildingLevelData.Add(new WorkshopBuildingDataHandler.BuildingLevelData { _RequiredCommanderLevel = 1 });
-            GameData data = DataTests.Boot(0, 0, workshop);
-            data.VaultBuildingDataHandler._BuildingLevelData.Add(new VaultBuildingDataHandler.BuildingLevelData());
+            var shipped = Resources.Load<GameData>("GameData/game_data");
+            DataTests.Boot(0, 0, shipped.WorkshopBuildingDataHandler, shipped.VaultBuildingDataHandler);
             var root = BaseUi();
             var screen = TechTree(root);
             var menu = new GameObject("menu");
@@ -381,7 +379,7 @@ namespace Game.Tests
             Assert.True(rows.GetChild(0).Find("current_graphic").gameObject.activeSelf);
             Assert.True(rows.GetChild(1).Find("locked_graphic").gameObject.activeSelf);
             var buildings = rows.GetChild(0).Find("items_parent").GetComponentsInChildren<TechTreeBuildingItem>().Select(i => i.transform.Find("description_text").GetComponent<Text>().text);
-            Assert.Contains(workshop.BuildingName, buildings);
+            Assert.Contains(shipped.WorkshopBuildingDataHandler.BuildingName, buildings);
             Assert.Equal("5", rows.GetChild(1).Find("items_parent").GetComponentInChildren<TechTreeHardCurrencyItem>().transform.Find("description_text").GetComponent<Text>().text);
         }
     
