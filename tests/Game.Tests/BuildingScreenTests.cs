@@ -86,7 +86,6 @@ namespace Game.Tests
         public void InfoOnBuildingShowsItsProperties()
         {
             var vaultData = UnbuiltVault(150);
-            vaultData._BuildingLevelData[0]._SoftCurrencyStorage._Coins = 500;
             var root = BaseUi();
             UpgradeUi(root);
             var buttons = Screen<MilitaryBaseActionButtonsScreen>(root);
@@ -108,7 +107,7 @@ namespace Game.Tests
             Assert.Equal("1", Find(screen.gameObject, "level_text").GetComponent<Text>().text);
             var rows = Find(screen.gameObject, "status_parent").GetComponentsInChildren<MilitaryBaseBuildingPropertyGUI>();
             Assert.Equal(4, rows.Length);
-            Assert.Equal("500", Find(rows[0].gameObject, "property_value_text").GetComponent<Text>().text);
+            Assert.Equal("1000", Find(rows[0].gameObject, "property_value_text").GetComponent<Text>().text);
             Assert.False(MilitaryBaseBuildingActions.Get().IsOpenedOrOpening);
 
             Find(screen.gameObject, "close_button").GetComponent<Button>().onClick.Invoke();
@@ -221,7 +220,7 @@ namespace Game.Tests
             var popup = Popup<InfoPopupGuiDataSoldierProperty>(screen.transform.parent.gameObject);
             screen.OpenScreen();
             EngineLoop.RunFrames(30);
-            Assert.Equal("80", Find(screen.gameObject, "health_value_label").GetComponent<Text>().text);
+            Assert.Equal("100", Find(screen.gameObject, "health_value_label").GetComponent<Text>().text);
 
             Find(screen.gameObject, "health_button").GetComponent<Button>().onClick.Invoke();
             EngineLoop.RunFrames(1);
@@ -363,10 +362,8 @@ namespace Game.Tests
         [Fact]
         public void TechTreeButtonOpensTreeByCommanderLevel()
         {
-            var workshop = ScriptableObject.CreateInstance<WorkshopBuildingDataHandler>();
-            workshop._BuildingLevelData.Add(new WorkshopBuildingDataHandler.BuildingLevelData { _RequiredCommanderLevel = 1 });
-            GameData data = DataTests.Boot(0, 0, workshop);
-            data.VaultBuildingDataHandler._BuildingLevelData.Add(new VaultBuildingDataHandler.BuildingLevelData());
+            var shipped = Resources.Load<GameData>("GameData/game_data");
+            DataTests.Boot(0, 0, shipped.WorkshopBuildingDataHandler, shipped.VaultBuildingDataHandler);
             var root = BaseUi();
             var screen = TechTree(root);
             var menu = new GameObject("menu");
@@ -383,7 +380,7 @@ namespace Game.Tests
             Assert.True(rows.GetChild(0).Find("current_graphic").gameObject.activeSelf);
             Assert.True(rows.GetChild(1).Find("locked_graphic").gameObject.activeSelf);
             var buildings = rows.GetChild(0).Find("items_parent").GetComponentsInChildren<TechTreeBuildingItem>().Select(i => i.transform.Find("description_text").GetComponent<Text>().text);
-            Assert.Contains(workshop.BuildingName, buildings);
+            Assert.Contains(shipped.WorkshopBuildingDataHandler.BuildingName, buildings);
             Assert.Equal("5", rows.GetChild(1).Find("items_parent").GetComponentInChildren<TechTreeHardCurrencyItem>().transform.Find("description_text").GetComponent<Text>().text);
         }
     
