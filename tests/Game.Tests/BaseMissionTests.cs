@@ -32,7 +32,6 @@ namespace Game.Tests
             var database = Resources.Load<GameData>("GameData/game_data").MissionDatabaseHandler;
             MissionConfigurationSet set = database._MissionSets[0];
             missions = set._MissionConfigurationList;
-            Set(missions[0], "_MissionName", new LocalisedString("MISSION_1_NAME"));
             Set(missions[1], "_RecommendedPlayerLevel", 5);
             DataTests.Boot(0, 0, database);
             Create<MissionController>();
@@ -74,7 +73,7 @@ namespace Game.Tests
         {
             var screen = Headquarters(out List<MissionConfiguration> missions);
             Assert.Same(missions[0], screen.CurrentlySelectedMissionIndicator.GetCurrentMissionData());
-            Assert.Equal(Localisation.Get().GetString("MISSION_1_NAME"), Find(screen.gameObject, "mission_name_label").GetComponent<Text>().text);
+            Assert.Equal("Boot Camp", Find(screen.gameObject, "mission_name_label").GetComponent<Text>().text);
             Assert.Equal(Localisation.Get().GetString("HQ_START_MISSION_UNLOCKED"), Find(screen.gameObject, "start_mission_button_label").GetComponent<Text>().text);
 
             Find(screen.gameObject, "map/content/campaign/intro/indicator/mission_select_button").GetComponent<PressureButton>().onClick.Invoke();
