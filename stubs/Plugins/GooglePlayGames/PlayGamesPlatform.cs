@@ -1,4 +1,4 @@
-// Stand-in for the Google Play Games plugin (GooglePlayGames: PlayGamesPlatform, OurUtils.Logger): a sign-in service where no player is signed in until the device holds an account (AddAccount) and Authenticate is called; it keeps the achievements and scores reported for the signed-in player.
+// Stand-in for the Google Play Games plugin (GooglePlayGames: PlayGamesPlatform, OurUtils.Logger): a sign-in service where no player is signed in until the device holds an account (AddAccount) and Authenticate is called; it keeps the achievements reported for the signed-in player.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -14,7 +14,6 @@ namespace GooglePlayGames
         public UserState state { get; internal set; }
         public Texture2D image { get { return null; } }
         internal readonly Dictionary<string, double> _Achievements = new Dictionary<string, double>();
-        internal readonly Dictionary<string, long> _Scores = new Dictionary<string, long>();
     }
 
     public class PlayGamesLocalUser : PlayGamesUserProfile, ILocalUser
@@ -107,18 +106,6 @@ namespace GooglePlayGames
                 double reached;
                 _LocalUser._Account._Achievements.TryGetValue(achievementID, out reached);
                 _LocalUser._Account._Achievements[achievementID] = Math.Max(reached, progress);
-            }
-            callback?.Invoke(signedIn);
-        }
-
-        /// <summary>Records the signed-in player's best score on the board; refused when nobody is signed in.</summary>
-        public void ReportScore(long score, string board, Action<bool> callback)
-        {
-            bool signedIn = _LocalUser.authenticated;
-            if (signedIn)
-            {
-                long best;
-                _LocalUser._Account._Scores[board] = _LocalUser._Account._Scores.TryGetValue(board, out best) ? Math.Max(best, score) : score;
             }
             callback?.Invoke(signedIn);
         }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Social: by default a sign-in service that is never available (the local user stays unauthenticated, every request reports false); a plugin set as Active serves the local user and the reports instead.
+// Stand-in for Unity's Social: by default a sign-in service that is never available (the local user stays unauthenticated, every request reports false); a plugin set as Active serves the local user and the achievement reports instead.
 using System;
 using UnityEngine.SocialPlatforms;
 
@@ -27,12 +27,6 @@ namespace UnityEngine
         public static ISocialPlatform Active { get; set; }
 
         public static ILocalUser localUser { get { return Active != null ? Active.localUser : s_LocalUser; } }
-
-        public static void ReportScore(long score, string board, Action<bool> callback)
-        {
-            if (Active != null) Active.ReportScore(score, board, callback);
-            else callback?.Invoke(false);
-        }
 
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
