@@ -1,3 +1,4 @@
+using System.Linq;
 using Our;
 using UnityEngine;
 using Xunit;
@@ -152,16 +153,17 @@ namespace Game.Tests
             Assert.Equal((20f, 20f, 100f), (first.Health.Value, second.Health.Value, away.Health.Value));
         }
 
-        // C31: the gunner taunts an enemy, which may then aim at the gunner alone; the taunt spreads to the enemy turret near it.
+        // C31: the gunner taunts an enemy, which may then aim at the gunner alone; the taunt spreads to as many enemy turrets near it
+        // as the shipped level data's maximum of secondary taunts (2), and no further.
         [Fact]
-        public void TauntBindsTheEnemyAndSpreadsToATurret()
+        public void TauntBindsTheEnemyAndSpreadsToTurrets()
         {
             PlayerPrefs.SetString(GameData.Get().MachineGunnerBuildingDataHandler.BuildingLevelSaveKey, "1");
             var turretData = EmplacementTests.TurretData<TurretMachinegunDataHandler>(typeof(TurretMachinegun));
             Our.Grid grid = EmplacementTests.Battle(turretData);
             Soldier enemy = Spawn(Team.Enemy, 3, 1);
             Spawn(Team.Friendly, 1, 2);
-            TurretBase turret = TurretManager.SpawnTurret(turretData, grid.Cells[4, 2].GetWorldPos(), Quaternion.identity, 1);
+            var turrets = new[] { grid.Cells[4, 2], grid.Cells[5, 1], grid.Cells[4, 3] }.Select(c => TurretManager.SpawnTurret(turretData, c.GetWorldPos(), Quaternion.identity, 1)).ToArray();
             var taunt = Ability<SpecialAbilityTaunt>(Team.Enemy, false);
             SoldierSpecialAbilityHandler gunner = User(taunt, GameData.Get().MachineGunnerDataHandler.GetSoldierLevelData(1)._TauntAbilityData);
 
@@ -171,7 +173,9 @@ namespace Game.Tests
             var targets = new System.Collections.Generic.List<Soldier>();
             SoldierManager.Get().GetValidTargets(enemy, ref targets);
             Assert.Equal(new[] { gunner.Soldier }, targets);
-            Assert.True(EngineLoop.RunUntil(() => turret.ActionCentral.GetActiveAction<EffectOverTimeTaunted>() != null, 120));
+            var taunted = new System.Collections.Generic.HashSet<TurretBase>();
+            EngineLoop.RunUntil(() => { taunted.UnionWith(turrets.Where(t => t.ActionCentral.GetActiveAction<EffectOverTimeTaunted>() != null)); return false; }, 240);
+            Assert.Equal(2, taunted.Count);
         }
 
         // D14: the shotgunner's air blast knocks its target flying to the free cell behind it; the rifleman's burst fire deals its set damage.

@@ -13,10 +13,13 @@ namespace Game.Tests
 {
     public class BuildingScreenTests : EngineTest
     {
-        // B3: the building shows its level's visual and the "affordable" badge; building it shows the upgrading visual, and when the timer ends the next level's.
+        // B3, A31: the building shows its level's visual and the "affordable" badge; building it shows the upgrading visual, and when the timer ends the next level's.
+        // The save's 90 XP (HQ at level 2, six turrets) and the vault's 10 reach commander level 2: the storage adds the vault's level 1 to the HQ's.
         [Fact]
         public void BuildingVisualFollowsItsUpgrade()
         {
+            PlayerPrefs.SetString("Headquarters/BuildingLevel", "2");
+            TurretsInSave();
             var vaultData = UnbuiltVault(150);
             vaultData._BuildingLevelData[0]._BuildTime = 0;
             Create<GameController>();
@@ -39,6 +42,7 @@ namespace Game.Tests
 
             EngineLoop.RunFrames(3);
             Assert.Equal(1, vaultData.BuildingLevel);
+            Assert.Equal((2, 3000), (GameData.Get().PlayerDataHandler.Level, GameData.Get().PlayerDataHandler.MaxSoftCurrency._Coins));
             Assert.True(vault.UpgradeLevels[1].Visual.activeSelf);
             Assert.False(Find(vault.gameObject, "BuildingNotifyComponent").gameObject.activeSelf);
         }
@@ -376,7 +380,7 @@ namespace Game.Tests
             EngineLoop.RunFrames(30);
             Assert.True(screen.IsOpenedOrOpening);
             Transform rows = Find(screen.gameObject, "level_indicator_parent");
-            Assert.Equal(2, rows.childCount);
+            Assert.Equal(5, rows.childCount);
             Assert.True(rows.GetChild(0).Find("current_graphic").gameObject.activeSelf);
             Assert.True(rows.GetChild(1).Find("locked_graphic").gameObject.activeSelf);
             var buildings = rows.GetChild(0).Find("items_parent").GetComponentsInChildren<TechTreeBuildingItem>().Select(i => i.transform.Find("description_text").GetComponent<Text>().text);

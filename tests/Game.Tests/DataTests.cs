@@ -439,10 +439,11 @@ namespace Game.Tests
             Assert.Equal("2", PlayerPrefs.GetString("Headquarters/BuildingLevel"));
         }
 
-        // A47: the barracks' skill tree stays locked below its level; the barracks reaching it announces it can be unlocked.
+        // A47: the barracks' skill tree stays locked below its level; the barracks reaching it (commander level 2 from the save's 100 XP) announces it can be unlocked.
         [Fact]
         public void ContentLockOpensWhenItsBuildingReachesTheLevel()
         {
+            BaseScreenTests.TurretsInSave();
             ScriptableObject[] handlers = Hospital();
             ((List<SoldierSkillDataHandlerBase>)typeof(SoldierDataHandlerBase).GetField("_BaseSoldierSkills", Any).GetValue(handlers[2])).Add(new SoldierSkillDataHandlerBase { _MinLevelToUnlock = 2 });
             GameData data = Boot(500, 50, handlers);

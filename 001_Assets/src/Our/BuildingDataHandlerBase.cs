@@ -85,9 +85,9 @@ namespace Our
 					int oldBuildingLevel = _BuildingLevel;
 
 					_BuildingLevel = value;
-					this.ExperienceSourceChanged();
 
 					UpdateLevelBasedValues();
+					this.ExperienceSourceChanged();
 					OnBuildingLevelChanged();
 
 					if (_OnBuildingLevelChanged != null)

@@ -63,7 +63,7 @@ namespace Our
 
             _DurationLeft -= _CachedTauntData._SpreadTickDuration;
 
-            if ((_DurationLeft >= _CachedTauntData._SpreadTickDuration) && _TauntedTargets.Count < _CachedTauntData._MaxSecondaryTaunts)
+            if ((_DurationLeft >= _CachedTauntData._SpreadTickDuration) && _TauntedTargets.Count <= _CachedTauntData._MaxSecondaryTaunts)
             {
                 Invoke("SpreadTaunt", _CachedTauntData._SpreadTickDuration);
             }
