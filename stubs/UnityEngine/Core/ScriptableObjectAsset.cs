@@ -80,14 +80,14 @@ namespace UnityEngine
             protected override JsonObjectContract CreateObjectContract(Type objectType)
             {
                 JsonObjectContract contract = base.CreateObjectContract(objectType);
-                if (typeof(ScriptableObject).IsAssignableFrom(objectType)) contract.Converter = NestedConverter;
+                if (typeof(ScriptableObject).IsAssignableFrom(objectType) || objectType == typeof(Sprite)) contract.Converter = NestedConverter;
                 return contract;
             }
 
             static readonly JsonConverter NestedConverter = new NestedScriptableObjectConverter();
         }
 
-        /// <summary>A ScriptableObject referenced from another one is written in place in the file.</summary>
+        /// <summary>A ScriptableObject referenced from another one is written in place in the file; a Sprite by its name (no art is shipped: a blank Sprite of that name).</summary>
         class NestedScriptableObjectConverter : JsonConverter
         {
             public override bool CanWrite { get { return false; } }
@@ -97,6 +97,7 @@ namespace UnityEngine
             public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
             {
                 if (reader.TokenType == JsonToken.Null) return null;
+                if (objectType == typeof(Sprite)) { Sprite sprite = Sprite.Create(null, new Rect(), Vector2.zero); sprite.name = (string)reader.Value; return sprite; }
                 return Create(JObject.Load(reader), objectType);
             }
         }
