@@ -496,17 +496,12 @@ namespace Game.Tests
             return screen;
         }
 
-        // The status bar with the hard currency and both soft currencies, the commander's avatar frame, and the settings and intelligence screens it checks;
+        // The status bar with the hard currency and both soft currencies, the commander's avatar, and the settings and intelligence screens it checks;
         // returns its coins label.
         internal static Text StatusBar(GameObject root)
         {
             MetaScreenTests.Settings(root.GetComponent<UIRoot>());
             ScreenTests.AddScreen<IntelligenceScreen>(root.GetComponent<UIRoot>(), new string[0]);
-            object pictures = GameData.Get().PlayerDataHandler.CommanderProfilePictureHandler;
-            var frames = (System.Collections.IList)pictures.GetType().GetField("_ProfilePictureFramesList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pictures);
-            object frame = Activator.CreateInstance(frames.GetType().GetGenericArguments()[0]);
-            Set(frame, "_AvailableFromLevel", 0);
-            frames.Add(frame);
             var bar = MetaScreenTests.StatusBar(root.GetComponent<UIRoot>(), out _, out Text coins);
             MetaScreenTests.CurrencyIndicator<PlayerStatusBarSoftCurrencyIndicatorBase>(bar.transform, "soft_currency_indicator", i => Set(i, "_SoftCurrencyType", SoftCurrencyType.Resources));
             return coins;

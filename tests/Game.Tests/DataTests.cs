@@ -609,22 +609,22 @@ namespace Game.Tests
             Assert.Equal(0, cover.GetCreatedCoversCount());
         }
 
-        // A46: the commander's picture is a soldier portrait in a frame its barracks level unlocks (the others listed as locked); a chosen one is saved,
-        // a hash naming no soldier refused.
+        // A46: the commander's picture is a soldier portrait in a frame its barracks level unlocks (the others listed as locked), the rifleman's
+        // in the level-0 frame until one is chosen; a chosen one is saved, a hash naming no soldier refused.
         [Fact]
         public void ProfilePictureFrameNeedsTheSoldiersLevel()
         {
             GameData data = Boot(0, 0, Hospital());
-            Sprite sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
-            Set(data.RiflemanDataHandler, "_SoldierStandardSprite", sprite);
+            var errors = BaseScreenTests.CaptureLog(LogType.Error);
             CommanderProfilePicture pictures = data.PlayerDataHandler.CommanderProfilePictureHandler;
-            foreach (object frame in (System.Collections.IList)typeof(CommanderProfilePicture).GetField("_ProfilePictureFramesList", Any).GetValue(pictures)) Set(frame, "_Icon", sprite);
+            Assert.Equal(0, pictures.GetCurrentProfilePicture().AvailableAtLevel);
             List<CommanderProfilePicture.ProfilePictureData> all = pictures.GetAllProfilePictures();
-            Assert.Equal(new[] { true, false }, all.Where(p => p.Hash.StartsWith("SH.Rifleman.")).Select(p => p.PrerequisitesMet));
+            Assert.Equal(new[] { true, true, false }, all.Where(p => p.Hash.StartsWith("SH.Rifleman.")).Select(p => p.PrerequisitesMet));
             Assert.False(pictures.SetProfilePicture("SH.Sniper.1"));
             Assert.True(pictures.SetProfilePicture("SH.Rifleman.1"));
             Assert.Equal("SH.Rifleman.1", PlayerPrefs.GetString(CommanderProfilePicture._ProfilePictureSaveKey));
-            Assert.Same(sprite, pictures.GetCurrentProfilePicture().Icon);
+            Assert.Same(data.RiflemanDataHandler.SoldierStandardSprite, pictures.GetCurrentProfilePicture().Icon);
+            Assert.Equal(new[] { "CommanderProfilePicture: Profile picture hash is wrong!" }, errors);
         }
 
         // D30: while a commander ability upgrades, the arsenal's HUD bar shows its progress and time left; it hides when none upgrades.

@@ -31,15 +31,11 @@ namespace Game.Tests
             return Type.GetType("UnityEngine.UI." + id.Split(':')[1] + ", UnityEngine") ?? Type.GetType("UnityEngine." + id.Split(':')[1] + ", UnityEngine");
         }
 
-        // The meta scene with the commander's avatar frames as the game data holds them.
+        // The meta scene on the booted game data.
         static UIRoot MetaScene(int hardCurrency, out PlayerDataHandler player, params ScriptableObject[] extra)
         {
             DataTests.Boot(0, hardCurrency, extra);
             player = GameData.Get().PlayerDataHandler;
-            var frames = (System.Collections.IList)Get(player.CommanderProfilePictureHandler, "_ProfilePictureFramesList");
-            object frame = Activator.CreateInstance(frames.GetType().GetGenericArguments()[0]);
-            Set(frame, "_AvailableFromLevel", 0);
-            frames.Add(frame);
             return UIRoot.Get();
         }
 
@@ -146,11 +142,12 @@ namespace Game.Tests
             return shopScreen;
         }
 
-        // B33: the status bar shows the player's HC and follows the commander's name; its avatar opens the commander screen, listing the avatars
-        // (the rifleman's, in every frame), but not over a restrictive screen (the settings); its "+" opens the shop.
+        // B33, C58: the status bar shows the player's HC and follows the commander's name; its avatar opens the commander screen, listing the avatars
+        // (each soldier's, in every frame), but not over a restrictive screen (the settings); a picked avatar is saved and shown; its "+" opens the shop.
         [Fact]
         public void StatusBarShowsHardCurrencyAndName()
         {
+            var errors = BaseScreenTests.CaptureLog(LogType.Error);
             var shipped = Resources.Load<GameData>("GameData/game_data");
             var root = MetaScene(10, out PlayerDataHandler player, shipped.HospitalDataHandler, shipped.RiflemanBuildingDataHandler, shipped.RiflemanDataHandler, shipped.PurchaseDataHandler, shipped.DynamicServerDataHandler);
             Create<RestrictiveScreensWatcher>();
@@ -183,6 +180,11 @@ namespace Game.Tests
             EngineLoop.RunFrames(2);
             Assert.True(commander.IsOpenedOrOpening);
             Assert.Equal(18, commander.transform.Find("avatar_scrollrect_items_root").childCount);
+            var medic = commander.GetComponentsInChildren<CommanderScreenAvatarButtonComponent>().First(a => a.AvatarHash == "SH.Medic.0");
+            Child<Button>(medic, "avatar_button").onClick.Invoke();
+            Assert.Equal("SH.Medic.0", PlayerPrefs.GetString(CommanderProfilePicture._ProfilePictureSaveKey));
+            Assert.Same(GameData.Get().MedicDataHandler.SoldierStandardSprite, Child<Image>(commander, "player_avatar_icon").sprite);
+            Assert.DoesNotContain(errors, e => e.StartsWith("Commander"));
             commander.CloseScreen();
             Child<Button>(bar, "add_hard_currency_button").onClick.Invoke();
             EngineLoop.RunFrames(2);
