@@ -100,6 +100,7 @@ namespace Game.Tests
             var data = EmplacementTests.TurretData<TurretCannonDataHandler>(typeof(TurretCannon));
             Our.Grid grid = EmplacementTests.Battle(data);
             CommanderData();
+            EmplacementTests.Generator(grid);
             var turret = TurretManager.SpawnTurret(data, grid.Cells[1, 1].GetWorldPos(), Quaternion.identity, 1);
             Assert.True(EngineLoop.RunUntil(() => turret.GetComponent<Animator>().GetBool("TriggerIdle"), 10));
             turret.SendMessage("OnScriptStateEnter", 1); // the animator's idle state notifies the turret

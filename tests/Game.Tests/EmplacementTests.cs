@@ -187,11 +187,10 @@ namespace Game.Tests
             EngineLoop.RunFrames(1);
             Assert.Empty(TrapManager.Get().AllTraps);
         }
-        // The shipped cannon's data, here needing power 5, and its prefab (data id, level visuals, action central, audio).
+        // The shipped cannon's data (it needs power 5) and its prefab (data id, level visuals, action central, audio).
         internal static TurretCannonDataHandler CannonData()
         {
             TurretCannonDataHandler cannon = GameData.Get().TurretCannonDataHandler;
-            ((TurretDataHandlerBase.TurretBasePropertiesData)ScreenTests.Get(cannon, "_TurretBaseProperties"))._RequiredPowerLevel = 5;
             GameObject prefab = Prefab("cannon", typeof(LevelBasedVisualBuilder), typeof(ActionCentral), typeof(AudioHandler), typeof(Animator));
             Set(prefab.AddComponent<TurretCannon>(), "_TurretDataHandlerID", "TurretCannon");
             Set(cannon, "_SpawnPrefab", prefab);
@@ -210,6 +209,12 @@ namespace Game.Tests
             Set(prefab.AddComponent<PowerGeneratorBase>(), "_PowerGeneratorDataID", "BasicGenerator");
             Set(generator, "_SpawnPrefab", prefab);
             return generator;
+        }
+
+        // The shipped generator at cell (0, 0) of a battle, powering a turret at (1, 1).
+        internal static void Generator(Our.Grid grid)
+        {
+            PowerGeneratorManager.SpawnPowerGenerator(GeneratorData(), grid.Cells[0, 0].GetWorldPos(), Quaternion.identity, 1);
         }
 
         // D1, B19, B20: a turret spawned from its data registers and takes its cell and stays idle unpowered; a

@@ -53,6 +53,7 @@ namespace Game.Tests
             var grid = Battle(data);
             Soldier behind = BattleTests.Spawn(Team.Enemy, 0, 1);
             Soldier front = BattleTests.Spawn(Team.Enemy, 4, 1);
+            Generator(grid);
             var cannon = TurretManager.SpawnTurret(data, grid.Cells[1, 1].GetWorldPos(), Quaternion.LookRotation(Vector3.left), 1);
 
             ToShot(cannon);
@@ -68,6 +69,7 @@ namespace Game.Tests
             var data = CannonData();
             var grid = Battle(data);
             BattleTests.Spawn(Team.Enemy, 4, 1);
+            Generator(grid);
             var cannon = TurretManager.SpawnTurret(data, grid.Cells[1, 1].GetWorldPos(), Quaternion.LookRotation(Vector3.left), 1);
             TurretManager.SpawnTurret(data, grid.Cells[3, 1].GetWorldPos(), Quaternion.LookRotation(Vector3.left), 1);
             var animator = cannon.GetComponent<Animator>();
@@ -137,6 +139,7 @@ namespace Game.Tests
             BattleTests.Set(typeof(CombatCameraController), "_Instance", camera.AddComponent<CombatCameraController>());
             Soldier target = BattleTests.Spawn(Team.Enemy, 4, 1);
             Soldier next = BattleTests.Spawn(Team.Enemy, 5, 1);
+            Generator(grid);
             var zapper = TurretManager.SpawnTurret(data, grid.Cells[1, 1].GetWorldPos(), Quaternion.identity, 1);
 
             ToShot(zapper);
