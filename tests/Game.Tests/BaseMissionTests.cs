@@ -259,9 +259,6 @@ namespace Game.Tests
             var root = BuildingScreenTests.CoverUi();
             Create<GameplayEventLogger>();
             GameData data = GameData.Get();
-            var premium = (BuildingDataHandlerBase.PremiumSlotData)typeof(CoverInstituteBuildingDataHandler).GetField("_CoverCreatingPremiumSlotData", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(data.CoverBuildingDataHandler);
-            Set(premium, "_PremiumSlotCountObsolete", -1);
-            premium._PremiumSlotCostsHC.Add(10);
             var screen = BuildingScreenTests.CoverFactoryScreen(root);
             var slots = typeof(BuildingScreenCoverBuildCoversIndicatorManager).GetField("_CreatedCoversPromotedSlots", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(screen.GetComponent<BuildingScreenCoverBuildCoversIndicatorManager>());
             Set(slots, "_PromotedPremiumSlotIndicatorPrefab", Prefab("premium_slot", "purchase_slot_button:Button", "purchase_slot_cost_hc_label:Text", "purchase_slot_parent:RectTransform").AddComponent<PromotedPremiumSlotIndicator>());
