@@ -123,23 +123,16 @@ namespace Game.Tests
             return prefab;
         }
 
-        // The shipped scrapyard (here with one mission slot, four scouts and diamonds as the random reward; a premium slot for 10 HC) whose save holds a finished mission on its slot
-        // (its first reward as given), and its screen as the prefab holds it: the selected mission's card with its reward icons
+        // The shipped scrapyard at level 1 (two mission slots, six scouts; a premium slot for 10 HC) whose save holds the given shipped mission finished on its
+        // first slot, and its screen as the prefab holds it: the selected mission's card with its reward icons
         // and start button, the available and ongoing mission lists (indicators from a prefab) and their sorter; 500 coins, 50 HC.
         // The screen opens with the first mission of the given list selected.
-        static BuildingScreenScrapyard ScrapyardScreen(ScrapyardBuildingDataHandler.ScoutMissionRewardType firstReward, string selected)
+        static BuildingScreenScrapyard ScrapyardScreen(int mission, string selected)
         {
-            PlayerPrefs.SetString("Scrapyard/OngoingMission/0/MissionIndex", "0");
+            PlayerPrefs.SetString("Scrapyard/OngoingMission/0/MissionIndex", mission.ToString());
             PlayerPrefs.SetString("Scrapyard/OngoingMission/0/ScrapyardLevel", "1");
             PlayerPrefs.SetString("Scrapyard/OngoingMission/0/Timer", (DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 10).ToString());
-            PlayerPrefs.SetString("Scrapyard/BuildingLevel", "1");
-            var scrapyard = Resources.Load<GameData>("GameData/game_data").ScrapyardDataHandler;
-            var level = scrapyard._BuildingLevelData[0];
-            level._OngoingMisionSlotsCount = 1;
-            level._AvailableScoutsCount = 4;
-            level._ScoutMissionRewardProbability = new ScrapyardBuildingDataHandler.ScoutMissionRewardProbability { _Diamonds = 1 };
-            scrapyard._ScoutMissions[0]._Reward1 = firstReward;
-            DataTests.Boot(500, 50, scrapyard);
+            DataTests.Boot(500, 50, DataTests.Scrapyard());
             DataTests.SoundManager();
             Create<GameplayEventLogger>();
             Create<ActionScheduler>();
@@ -202,32 +195,42 @@ namespace Game.Tests
         static Button StartButton(BuildingScreenScrapyard screen) { return Find(screen.gameObject, "start_selected_mission_button").GetComponent<Button>(); }
         static string StartLabel(BuildingScreenScrapyard screen) { return Find(screen.gameObject, "start_selected_mission_button_label").GetComponent<Text>().text; }
 
-        // A38: with the only mission slot taken, starting the selected mission offers a premium slot; bought for hard currency,
-        // the mission starts on it and its scouts leave.
+        // A38: the selected mission starts on the free slot and another takes its place in the list; with both slots taken, starting offers a
+        // premium slot; bought for hard currency, the next mission starts on it and the last scouts leave, so the next one is refused for want of scouts.
         [Fact]
         public void ScrapyardBuysPremiumSlotAndStartsMission()
         {
-            var screen = ScrapyardScreen(ScrapyardBuildingDataHandler.ScoutMissionRewardType.Coins, "available_missions");
-            GameData data = GameData.Get();
+            var screen = ScrapyardScreen(0, "available_missions");
+            ScrapyardBuildingDataHandler scrapyard = GameData.Get().ScrapyardDataHandler;
             Assert.Equal(Localisation.Get().GetString("SCRAPYARD_START_MISSION"), StartLabel(screen));
-
+            var started = scrapyard.GetAvailableScoutMissionData(0);
             StartButton(screen).onClick.Invoke();
-            Assert.Equal(40, data.PlayerDataHandler.HardCurrency);
-            Assert.Equal(2, data.ScrapyardDataHandler.GetOngoingScoutMissionSlotCount());
+            EngineLoop.RunFrames(1);
+            Assert.Same(started, scrapyard.GetOngoingScoutMissionData(1));
+
+            Tap(screen, "available_missions", "select_mission_button");
+            Assert.Equal(Localisation.Get().GetString("SCRAPYARD_START_MISSION"), StartLabel(screen));
+            StartButton(screen).onClick.Invoke();
+            Assert.Equal(40, GameData.Get().PlayerDataHandler.HardCurrency);
+            Assert.Equal(3, scrapyard.GetOngoingScoutMissionSlotCount());
 
             Tap(screen, "available_missions", "select_mission_button");
             StartButton(screen).onClick.Invoke();
             EngineLoop.RunFrames(1);
-            Assert.True(data.ScrapyardDataHandler.IsOngoingScoutMissionOnSlot(1));
-            Assert.Equal(0, data.ScrapyardDataHandler.AvailableScoutsCount);
+            Assert.True(scrapyard.IsOngoingScoutMissionOnSlot(2));
+            Assert.Equal(0, scrapyard.AvailableScoutsCount);
             Assert.Equal(Localisation.Get().GetString("SCRAPYARD_MISSION_IN_PROGRESS"), StartLabel(screen));
+
+            Tap(screen, "available_missions", "select_mission_button");
+            Assert.Equal(Localisation.Get().GetString("SCRAPYARD_START_MISSION_NOT_ENOUGH_SCOUTS"), StartLabel(screen));
+            Assert.False(StartButton(screen).interactable);
         }
 
         // A38: a finished mission selected offers its rewards; collected, the coins and scrap are paid and fly to the status bar.
         [Fact]
         public void ScrapyardCollectsFinishedMissionRewards()
         {
-            var screen = ScrapyardScreen(ScrapyardBuildingDataHandler.ScoutMissionRewardType.Coins, "ongoing_missions");
+            var screen = ScrapyardScreen(0, "ongoing_missions");
             GameData data = GameData.Get();
             Assert.Equal(Localisation.Get().GetString("SCRAPYARD_COLLECT_MISSION_REWARDS"), StartLabel(screen));
 
@@ -241,13 +244,14 @@ namespace Game.Tests
         [Fact]
         public void ScoutMissionRandomRewardIsRevealed()
         {
-            var screen = ScrapyardScreen(ScrapyardBuildingDataHandler.ScoutMissionRewardType.Random, "ongoing_missions");
+            var screen = ScrapyardScreen(2, "ongoing_missions");
             var random = Find(screen.gameObject, "mission_reward_indicators_parent").GetComponentInChildren<ScrapyardScoutMissionRandomRewardIndicator>();
             Assert.True(random.IsRevealing);
             Assert.False(StartButton(screen).interactable);
 
             random.Anim_RevealFinished();
-            Assert.Equal(ScrapyardBuildingDataHandler.ScoutMissionRewardType.Diamonds, GameData.Get().ScrapyardDataHandler.GetOngoingMissionRevealedRewardTypes(0)[0]);
+            Assert.Contains(GameData.Get().ScrapyardDataHandler.GetOngoingMissionRevealedRewardTypes(0)[0], new[] { ScrapyardBuildingDataHandler.ScoutMissionRewardType.Coins,
+                ScrapyardBuildingDataHandler.ScoutMissionRewardType.Scrap, ScrapyardBuildingDataHandler.ScoutMissionRewardType.Diamonds });
             Assert.True(StartButton(screen).interactable);
             Assert.Equal(Localisation.Get().GetString("SCRAPYARD_COLLECT_MISSION_REWARDS"), StartLabel(screen));
         }

@@ -272,12 +272,12 @@ namespace Game.Tests
 
             screen.OpenScreen();
             EngineLoop.RunFrames(30);
-            card.SetData(new ScrapyardBuildingDataHandler.ScoutMissionData { _MissionNameLocKey = "SOLDIER_STATUS_ELITE", _MissionDuration = 90, _RequiredScoutsCount = 3 });
+            card.SetData(GameData.Get().ScrapyardDataHandler._ScoutMissions[0]);
 
-            Assert.Equal("3/3 scouts", Find(screen.gameObject, "capacity_value_label").GetComponent<Text>().text);
-            Assert.Equal(Localisation.Get().GetString("SOLDIER_STATUS_ELITE"), Find(card.gameObject, "mission_name_label").GetComponent<Text>().text);
-            Assert.Equal(TimeUtils.FormatStaticTime(90 * 60), Find(card.gameObject, "mission_duration_value_label").GetComponent<Text>().text);
-            Assert.Equal("3", Find(card.gameObject, "mission_required_scouts").GetComponent<Text>().text);
+            Assert.Equal("6/6 scouts", Find(screen.gameObject, "capacity_value_label").GetComponent<Text>().text);
+            Assert.Equal("Scrap run", Find(card.gameObject, "mission_name_label").GetComponent<Text>().text);
+            Assert.Equal(TimeUtils.FormatStaticTime(30 * 60), Find(card.gameObject, "mission_duration_value_label").GetComponent<Text>().text);
+            Assert.Equal("2", Find(card.gameObject, "mission_required_scouts").GetComponent<Text>().text);
         }
     }
 }

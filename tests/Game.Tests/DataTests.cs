@@ -462,32 +462,40 @@ namespace Game.Tests
             Assert.True(skillTreeLock.IsUnlocked);
         }
 
-        // The shipped scrapyard at level 1 (two mission slots, three scouts, 120 coins and 60 scrap an hour) with two 30-minute missions.
+        // The shipped scrapyard at level 1 (two mission slots, six scouts, 120 coins and 60 scrap an hour; its first mission takes 30 minutes).
         internal static ScrapyardBuildingDataHandler Scrapyard()
         {
             PlayerPrefs.SetString("Scrapyard/BuildingLevel", "1");
             return GameData.Get().ScrapyardDataHandler;
         }
 
-        // C6: a mission the save holds as finished pays its coins and scrap and frees its scouts; too few free scouts refuse a start.
+        // C6: at level 2 (three slots, eight scouts, two missions listed) each mission started takes a free slot for its time and another takes
+        // its place in the list; with no slot free a start is refused; a mission the save holds as finished pays its coins and scrap and frees its scouts.
         [Fact]
         public void ScrapyardMissionPaysRewardsAndFreesItsScouts()
         {
             PlayerPrefs.SetString("Scrapyard/OngoingMission/0/MissionIndex", "0");
             PlayerPrefs.SetString("Scrapyard/OngoingMission/0/ScrapyardLevel", "1");
             PlayerPrefs.SetString("Scrapyard/OngoingMission/0/Timer", (DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 10).ToString());
-            GameData data = Boot(500, 50, Scrapyard());
+            PlayerPrefs.SetString("Scrapyard/BuildingLevel", "2");
+            GameData data = Boot(500, 50);
             SoundManager();
+            Create<GameplayEventLogger>();
             ScrapyardBuildingDataHandler scrapyard = data.ScrapyardDataHandler;
             EngineLoop.Step();
-            Assert.Equal(1, scrapyard.AvailableScoutsCount);
-            Assert.Equal(-1, scrapyard.StartScoutMission(0));
+            Assert.Equal(6, scrapyard.AvailableScoutsCount);
+            for (int slot = 1; slot < 3; slot++)
+            {
+                var mission = scrapyard.GetAvailableScoutMissionData(0);
+                Assert.Equal(slot, scrapyard.StartScoutMission(0));
+                Assert.Equal(mission.MissionDurationSecs, scrapyard.GetOngoingScoutMissionTimer(slot).GetRemainingTimeSecons(), 0);
+                Assert.All(new[] { scrapyard.GetAvailableScoutMissionData(0), scrapyard.GetAvailableScoutMissionData(1) }, m => Assert.False(m == null || scrapyard.IsMissionOngoing(m)));
+            }
+            Assert.Equal(2, scrapyard.AvailableScoutsCount);
+            Assert.Equal(-1, scrapyard.StartScoutMission(1));
             scrapyard.CollectRewardsFromMission(0);
             Assert.Equal((560, 530), (data.PlayerDataHandler.Coins, data.PlayerDataHandler.Resources));
-            Assert.Equal(3, scrapyard.AvailableScoutsCount);
-            int slot = scrapyard.StartScoutMission(0);
-            Assert.Equal(1800f, scrapyard.GetOngoingScoutMissionTimer(slot).GetRemainingTimeSecons(), 0);
-            Assert.Equal(1, scrapyard.AvailableScoutsCount);
+            Assert.Equal(4, scrapyard.AvailableScoutsCount);
         }
 
         // A44: the registry holds the handlers by kind; re-initializing reads levels anew from the save; a second initialize is refused.

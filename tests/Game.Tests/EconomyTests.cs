@@ -76,10 +76,7 @@ namespace Game.Tests
 
         static GameData ScrapyardScene(int currency)
         {
-            ScrapyardBuildingDataHandler scrapyard = Scrapyard();
-            Set(typeof(ScrapyardBuildingDataHandler).GetField("_CollectedIndicatorConfig", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(scrapyard),
-                "_Data", new[] { new ShortTermNumberIndicator.NumberConfig { _DisplayPlusSign = true }, new ShortTermNumberIndicator.NumberConfig { _DisplayPlusSign = true } });
-            GameData data = Boot(currency, 0, scrapyard);
+            GameData data = Boot(currency, 0, Scrapyard());
             CurrencyScreens();
             return data;
         }
