@@ -131,10 +131,10 @@ namespace Game.Tests
             return row.AddComponent<SkillLevelDataIndicatorUI>();
         }
 
-        // The barracks' screen with its skill tree part, as its prefab holds it: the selection panel, the stat change labels and the row and timer prefabs.
-        static BuildingScreenRiffleman SkillTreeBarracks()
+        // The barracks (at the given level) with its skill tree part, as its prefab holds it: the selection panel, the stat change labels and the row and timer prefabs.
+        static BuildingScreenRiffleman SkillTreeBarracks(int level)
         {
-            return Barracks(typeof(SoldierBuildingScreenSkillTreeUI), s =>
+            return Barracks(typeof(SoldierBuildingScreenSkillTreeUI), level: level, prepare: s =>
             {
                 foreach (string child in new[] { "skill_tree_parent:RectTransform", "selected_skill_name_label:Text", "selected_skill_description_label:Text", "change_skill_button_label:Text",
                     "change_skill_button:Button", "change_skill_cost_label:Text", "button_animator:Animator", "health_value_change_label:Text", "damage_value_change_label:Text",
@@ -154,28 +154,27 @@ namespace Game.Tests
             });
         }
 
-        // B7, D38: the barracks' skill tree: a row per skill level; a skill selected shows its name, price and the soldier's stat change;
-        // bought, it is active and the coins are spent; its pair then offers a retrain that takes its time.
+        // B7, D38: the barracks' skill tree at level 2: a row for the shipped skill pair; a skill selected shows its name, price and the soldier's
+        // stat change; bought, it is active and the coins are spent; its pair then offers a retrain that takes its time.
         [Fact]
         public void SkillTreeBuysAndRetrainsSkill()
         {
-            var screen = SkillTreeBarracks();
+            var screen = SkillTreeBarracks(2);
             var rifleman = GameData.Get().RiflemanDataHandler;
-            ((SoldierSkillDataHandlerBase)rifleman.SkillTree.LevelSkillList[0]._SkillA)._SoldierPropertiesModifiers._HealthModifier._AbsoluteValueModifier = 10;
-            GameData.Get().PlayerDataHandler.AddCoins(100);
+            GameData.Get().PlayerDataHandler.AddCoins(250);
             screen.OpenScreen();
             EngineLoop.RunFrames(30);
             Transform row = Find(screen.gameObject, "skill_tree_parent").GetChild(0);
-            Assert.Equal("1", row.Find("level_indicator_label").GetComponent<Text>().text);
+            Assert.Equal("2", row.Find("level_indicator_label").GetComponent<Text>().text);
 
             row.Find("skill_a_button").GetComponent<Button>().onClick.Invoke();
-            Assert.Equal(Localisation.Get().GetString("SKILL_A"), Find(screen.gameObject, "selected_skill_name_label").GetComponent<Text>().text);
-            Assert.Equal("30", Find(screen.gameObject, "change_skill_cost_label").GetComponent<Text>().text);
+            Assert.Equal("Toughness", Find(screen.gameObject, "selected_skill_name_label").GetComponent<Text>().text);
+            Assert.Equal("100", Find(screen.gameObject, "change_skill_cost_label").GetComponent<Text>().text);
             Assert.Equal("+10", Find(screen.gameObject, "health_value_change_label").GetComponent<Text>().text);
             Find(screen.gameObject, "change_skill_button").GetComponent<Button>().onClick.Invoke();
             EngineLoop.RunFrames(1);
             Assert.True(rifleman.SkillTree.LevelSkillList[0]._SkillA.IsActivated);
-            Assert.Equal(70, GameData.Get().PlayerDataHandler.CurrentSoftCurrency._Coins);
+            Assert.Equal(150, GameData.Get().PlayerDataHandler.CurrentSoftCurrency._Coins);
 
             row.Find("skill_b_button").GetComponent<Button>().onClick.Invoke();
             Assert.Equal(Localisation.Get().GetString("RETRAIN_SKILL"), Find(screen.gameObject, "change_skill_button_label").GetComponent<Text>().text);
@@ -384,13 +383,13 @@ namespace Game.Tests
             Assert.Equal("5", rows.GetChild(1).Find("items_parent").GetComponentInChildren<TechTreeHardCurrencyItem>().transform.Find("description_text").GetComponent<Text>().text);
         }
     
-        // B7: a skill the barracks' level has not reached is refused: selecting it warns with the level it needs and offers no purchase.
+        // B7: a skill the barracks' level has not reached (level 1, the shipped pair opening at 2) is refused: selecting it warns with the level
+        // it needs and offers no purchase.
         [Fact]
         public void LockedSkillWarnsAndCannotBeBought()
         {
-            var screen = SkillTreeBarracks();
+            var screen = SkillTreeBarracks(1);
             var rifleman = GameData.Get().RiflemanDataHandler;
-            rifleman.SkillTree.LevelSkillList[0]._SkillA._MinLevelToUnlock = 2;
             GameData.Get().PlayerDataHandler.AddCoins(100);
             screen.OpenScreen();
             EngineLoop.RunFrames(30);
@@ -458,10 +457,10 @@ namespace Game.Tests
             return prefab;
         }
 
-        // The base UI on the cover factory's data (two slots; 1x1 covers, capacity 3, 600 s for 100 coins; 500 coins, 50 HC).
-        internal static GameObject CoverUi()
+        // The base UI on the cover factory's data (two slots; 1x1 covers at the given level, at 1 capacity 3, 600 s for 100 coins; 500 coins, 50 HC).
+        internal static GameObject CoverUi(int coverLevel = 1)
         {
-            DataTests.CoverFactory();
+            DataTests.CoverFactory(coverLevel: coverLevel);
             var root = BaseUi();
             UpgradeUi(root);
             Screen<MilitaryBaseActionButtonsScreen>(root);
@@ -627,26 +626,24 @@ namespace Game.Tests
             return screen;
         }
 
-        // B10: the 1x1 cover screen's status shows the stock and free capacity; the elite status (open with the covers' first skill, from level 1)
-        // is bought for hard currency, and its institute button opens the cover factory.
+        // B10: the 1x1 cover screen's status shows the stock and free capacity; at level 2, where the covers' skills open, the elite status
+        // is bought for its shipped hard-currency price, and its institute button opens the cover factory.
         [Fact]
         public void CoverStatusBuysEliteStatusAndOpensInstitute()
         {
-            var root = CoverUi();
+            var root = CoverUi(2);
             var factory = Screen<BuildingScreenCover>(root, BuildingScreenIds.Append("capacity_text:Text").ToArray());
             var screen = CoverStatusScreen(root);
-            var cover = GameData.Get().Cover1x1DataHandler;
-            ((List<CoverSkillDataHandlerBase>)typeof(CoverDataHandlerBase).GetField("_CoverSkillList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(cover)).Add(new CoverSkillDataHandlerBase { _MinLevelToUnlock = 1 });
-            typeof(CoverDataHandlerBase).GetMethod("InitializeSkillTree", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(cover, null);
             // The base scene's root prepares its screens (the boot's purchase box root is not the scene's).
             typeof(UIRoot).GetField("_Instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             Open(root, screen);
-            Assert.Equal(("0", "3", "Standard"), (Find(screen.gameObject, "covers_in_stock_count_value_label").GetComponent<Text>().text,
+            Assert.Equal(("0", "4", "Standard"), (Find(screen.gameObject, "covers_in_stock_count_value_label").GetComponent<Text>().text,
                 Find(screen.gameObject, "free_capacity_text").GetComponent<Text>().text, Find(screen.gameObject, "status_label").GetComponent<Text>().text));
 
             Find(screen.gameObject, "purchase_elite_status_button").GetComponent<Button>().onClick.Invoke();
             EngineLoop.RunFrames(30);
             Assert.True(GameData.Get().Cover1x1DataHandler.SkillTree.EliteStatusUnlocked);
+            Assert.Equal(40, GameData.Get().PlayerDataHandler.HardCurrency);
             Assert.Equal("Elite", Find(screen.gameObject, "status_label").GetComponent<Text>().text);
 
             Find(screen.gameObject, "open_cover_institute_screen_button").GetComponent<Button>().onClick.Invoke();

@@ -256,11 +256,11 @@ namespace Game.Tests
             Assert.Equal(49, data.PlayerDataHandler.HardCurrency);
         }
 
-        // The shipped cover factory at level 1 (two slots, half refunded) with 1x1 covers (capacity 3, 600 s for 100 coins) and the sound manager.
-        internal static GameData CoverFactory(HospitalBuildingDataHandler.HealingSpeedUpMode mode = HospitalBuildingDataHandler.HealingSpeedUpMode.InstantHeal)
+        // The shipped cover factory at level 1 (two slots, half refunded) with 1x1 covers at the given level (at 1 capacity 3, 600 s for 100 coins) and the sound manager.
+        internal static GameData CoverFactory(HospitalBuildingDataHandler.HealingSpeedUpMode mode = HospitalBuildingDataHandler.HealingSpeedUpMode.InstantHeal, int coverLevel = 1)
         {
             PlayerPrefs.SetString("Cover/BuildingLevel", "1");
-            PlayerPrefs.SetString("Cover1x1/BuildingLevel", "1");
+            PlayerPrefs.SetString("Cover1x1/BuildingLevel", coverLevel.ToString());
             Set(typeof(CoverDataHandlerHelper), "_CoverDataHandlerList", null);
             GameData data = Boot(500, 50, Hospital(mode));
             SoundManager();
@@ -381,16 +381,12 @@ namespace Game.Tests
             Assert.Equal(20f, rows[3]._CurrentLevelBaseValue);
         }
 
-        // B55: the engineer barracks at level 2 size the engineers by their level; the skill tree opens at its skills' level and unlocks once, saved.
+        // B55: the engineer barracks at level 2 size the engineers by their level; the skill tree opens at its shipped skills' level and unlocks once, saved.
         [Fact]
         public void EngineerBarracksUnlockSkillTreeAtItsSkillsLevel()
         {
             PlayerPrefs.SetString("Engineer/BuildingLevel", "2");
-            var engineer = GameData.Get().EngineerDataHandler;
-            var skills = (List<SoldierSkillDataHandlerBase>)typeof(SoldierDataHandlerBase).GetField("_BaseSoldierSkills", Any).GetValue(engineer);
-            skills.Add(new SoldierSkillDataHandlerBase { _MinLevelToUnlock = 2 });
-            skills.Add(new SoldierSkillDataHandlerBase { _MinLevelToUnlock = 2 });
-            GameData data = Boot(0, 0, engineer);
+            GameData data = Boot(0, 0);
             Assert.Equal(3, data.EngineerDataHandler.SoldierCapacity);
             ContentLockDataHandler skillTreeLock = data.EngineerBuildingDataHandler.SkillTreeLockDataHandler;
             Assert.Equal(2, skillTreeLock.UnlockLevel);
@@ -443,9 +439,7 @@ namespace Game.Tests
         [Fact]
         public void ContentLockOpensWhenItsBuildingReachesTheLevel()
         {
-            ScriptableObject[] handlers = Hospital();
-            ((List<SoldierSkillDataHandlerBase>)typeof(SoldierDataHandlerBase).GetField("_BaseSoldierSkills", Any).GetValue(handlers[2])).Add(new SoldierSkillDataHandlerBase { _MinLevelToUnlock = 2 });
-            GameData data = Boot(500, 50, handlers);
+            GameData data = Boot(500, 50, Hospital());
             BaseScene();
             ContentLockDataHandler skillTreeLock = data.RiflemanBuildingDataHandler.SkillTreeLockDataHandler;
             bool announced = false;
