@@ -54,9 +54,6 @@ namespace Game.Tests
         {
             var screen = Barracks(null);
             var popup = Popup(screen.transform.parent.gameObject, typeof(InfoPopupGuiDataSoldierSpecialization), "specialization_type_label:Text", "properties_parent:RectTransform");
-            var ability = GameData.Get().RiflemanDataHandler._SpecialAbilityGuiData;
-            ability._Header = new LocalisedString("SOLDIER_STATUS_ELITE");
-            ability._SpecializationType = new LocalisedString("SOLDIER_STATUS_STANDARD");
             foreach (string label in new[] { "selected_skill_name_label", "selected_skill_description_label", "change_skill_button_label", "change_skill_cost_label", "health_value_change_label",
                 "damage_value_change_label", "armor_value_change_label", "movement_speed_value_change_label", "range_value_change_label", "command_points_value_change_label" })
             {
@@ -76,11 +73,11 @@ namespace Game.Tests
             Find(screen.gameObject, "specialization_a_button").GetComponent<Button>().onClick.Invoke();
             EngineLoop.RunFrames(30);
 
-            Assert.Equal(Localisation.Get().GetString("SOLDIER_STATUS_ELITE"), Find(screen.gameObject, "selected_skill_name_label").GetComponent<Text>().text);
+            Assert.Equal("Burst Fire", Find(screen.gameObject, "selected_skill_name_label").GetComponent<Text>().text);
             Assert.False(Find(screen.gameObject, "change_skill_button").GetComponent<Button>().interactable);
             Assert.Equal("", Find(screen.gameObject, "health_value_change_label").GetComponent<Text>().text);
             Assert.True(popup.IsOpenedOrOpening);
-            Assert.Equal(Localisation.Get().GetString("SOLDIER_STATUS_STANDARD"), Find(popup.gameObject, "data_component/specialization_type_label").GetComponent<Text>().text);
+            Assert.Equal("Attack", Find(popup.gameObject, "data_component/specialization_type_label").GetComponent<Text>().text);
         }
 
         // An info button on the base UI, its general popup data with the given header key and popup id.

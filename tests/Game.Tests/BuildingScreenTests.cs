@@ -84,7 +84,7 @@ namespace Game.Tests
             return screen;
         }
 
-        // B5, C2: Info on the vault opens the info screen with its name, level and a row per property (storage and protection), the coin storage first;
+        // B5, C2: Info on the vault opens the info screen with its name, level, description and a row per property (storage and protection), the coin storage first;
         // the action bar hides while that restrictive screen is open and comes back for the still selected building when it closes.
         [Fact]
         public void InfoOnBuildingShowsItsProperties()
@@ -109,6 +109,7 @@ namespace Game.Tests
             Assert.True(screen.IsOpenedOrOpening);
             Assert.Equal(vaultData.BuildingName, Find(screen.gameObject, "building_name_text").GetComponent<Text>().text);
             Assert.Equal("1", Find(screen.gameObject, "level_text").GetComponent<Text>().text);
+            Assert.Equal("Stores more coins and scrap and keeps part of them safe from raids.", Find(screen.gameObject, "description_text").GetComponent<Text>().text);
             var rows = Find(screen.gameObject, "status_parent").GetComponentsInChildren<MilitaryBaseBuildingPropertyGUI>();
             Assert.Equal(4, rows.Length);
             Assert.Equal("1000", Find(rows[0].gameObject, "property_value_text").GetComponent<Text>().text);

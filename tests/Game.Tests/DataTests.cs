@@ -663,7 +663,7 @@ namespace Game.Tests
             Assert.Equal(UnityGuiUtils.GetFormattedTimeString(449), shown.Find("time_remaining_special").GetComponent<UnityEngine.UI.Text>().text);
         }
 
-        // D36: a watched ad starts the hospital's healing boost: while it runs a soldier heals in 70% of the time.
+        // D36: the hospital's boost offer names itself and its bonus; the watched ad starts the boost: while it runs a soldier heals in 70% of the time.
         [Fact]
         public void WatchedAdBoostsHealingTime()
         {
@@ -679,6 +679,9 @@ namespace Game.Tests
                 Supersonic.Agent.ProvideAd(true);
                 UnitCreationBoostDataHandler boost = data.HospitalDataHandler.HealingBoost;
                 boost.ActivateBoost();
+                Transform box = GamePurchaseMessageBoxScreen.Get().transform;
+                Assert.Equal(("Healing boost", "Watch a short video to heal faster for a while?", "+30% for 30 min"),
+                    (box.Find("header_label").GetComponent<UnityEngine.UI.Text>().text, box.Find("message_label").GetComponent<UnityEngine.UI.Text>().text, box.Find("purchase_button_label").GetComponent<UnityEngine.UI.Text>().text));
                 ConfirmPurchase();
                 Assert.True(boost.IsBoostActive());
                 Assert.False(boost.CanActivateBoost());
