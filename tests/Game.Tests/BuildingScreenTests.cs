@@ -258,10 +258,10 @@ namespace Game.Tests
             return screen;
         }
 
-        // The base UI on the hospital's data (500 coins, 50 HC) with the given riflemen injured, its buttons and the hospital's screen.
-        static BuildingScreenHospital HospitalUi(int injured, out GameObject root)
+        // The base UI on the hospital's data (500 coins, 50 HC, the save's speed-up mode) with the given riflemen injured, its buttons and the hospital's screen.
+        static BuildingScreenHospital HospitalUi(int injured, out GameObject root, HospitalBuildingDataHandler.HealingSpeedUpMode mode = HospitalBuildingDataHandler.HealingSpeedUpMode.InstantHeal)
         {
-            GameData data = DataTests.Boot(500, 50, DataTests.Hospital());
+            GameData data = DataTests.Boot(500, 50, DataTests.Hospital(mode));
             DataTests.SoundManager();
             data.RiflemanDataHandler.Debug_InjureSoldiers(injured);
             root = BaseUi();
@@ -287,18 +287,25 @@ namespace Game.Tests
             Assert.Equal("1", rifleman.Find("injured_not_healed_soldiers_count_label").GetComponent<Text>().text);
         }
     
-        // A33: the hospital's heal-all panel prices finishing all beds in hard currency; bought after the purchase box, no soldier is left injured.
-        [Fact]
-        public void HospitalHealsAllInjuredForHardCurrency()
+        // The hospital's screen with its heal-all panel, opened, in the save's speed-up mode.
+        static BuildingScreenHospital HealAllUi(HospitalBuildingDataHandler.HealingSpeedUpMode mode)
         {
-            var screen = HospitalUi(2, out GameObject root);
-            GameData data = GameData.Get();
+            var screen = HospitalUi(2, out GameObject root, mode);
             foreach (string id in new[] { "instant_heal_all_hc_label", "speed_up_healing_hc_label", "boost_button_text", "remaining_boost_text_1", "remaining_boost_text_2", "boost_description_text" }) Child(screen.gameObject, id, typeof(RectTransform), typeof(Text));
             foreach (string id in new[] { "instant_heal_all_hc_button", "instant_heal_all_by_watching_ads_button", "speed_up_healing_hc_button", "speed_up_healing_by_watching_ads_button", "boost_button" }) Child(screen.gameObject, id, typeof(RectTransform), typeof(Button));
             foreach (string id in new[] { "enable_on_instant_heal_mode", "enable_on_speed_up_healing_mode", "enable_on_boost_active", "enable_on_boost_inactive" }) Child(screen.gameObject, id, typeof(RectTransform));
             Child(screen.gameObject, "boost_remaining_time_indicator_image", typeof(RectTransform), typeof(Image));
             screen.gameObject.AddComponent<BuildingScreenHospitalHealAllGui>();
             Open(root, screen);
+            return screen;
+        }
+
+        // A33: the hospital's heal-all panel prices finishing all beds in hard currency; bought after the purchase box, no soldier is left injured.
+        [Fact]
+        public void HospitalHealsAllInjuredForHardCurrency()
+        {
+            var screen = HealAllUi(HospitalBuildingDataHandler.HealingSpeedUpMode.InstantHeal);
+            GameData data = GameData.Get();
             data.HospitalDataHandler.StartHealingSoldier(data.RiflemanDataHandler);
             data.HospitalDataHandler.StartHealingSoldier(data.RiflemanDataHandler);
             EngineLoop.RunFrames(1);
@@ -311,6 +318,17 @@ namespace Game.Tests
             DataTests.ConfirmPurchase();
             Assert.Equal(0, data.RiflemanDataHandler.InjuredSoldiers);
             Assert.Equal(50 - cost, data.PlayerDataHandler.HardCurrency);
+        }
+
+        // On the shipped data the speed-up mode is the save's: with reduce-time the heal-all panel and the cover institute offer the speed-up, not the instant heal.
+        [Fact]
+        public void SavedReduceTimeModeOffersSpeedUpNotInstantHeal()
+        {
+            var screen = HealAllUi(HospitalBuildingDataHandler.HealingSpeedUpMode.ReduceHealTime);
+            Assert.True(Find(screen.gameObject, "enable_on_speed_up_healing_mode").gameObject.activeSelf);
+            Assert.False(Find(screen.gameObject, "enable_on_instant_heal_mode").gameObject.activeSelf);
+            Assert.True(GameData.Get().CoverBuildingDataHandler.CanReduceCoverCreationTimeMode());
+            Assert.False(GameData.Get().CoverBuildingDataHandler.CanInstantCreateCoverMode());
         }
     
         // A39: the base's arsenal badge shows while a commander ability can be upgraded, and hides while one upgrades; a tap on it opens the arsenal's screen.

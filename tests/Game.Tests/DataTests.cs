@@ -221,13 +221,13 @@ namespace Game.Tests
             Assert.False(save.LoadGameSaveDump("missing"));
         }
 
-        // The shipped rifleman barracks at level 1 with its soldiers (capacity 5, heal 60 s for 100 coins) and two-bed hospital, in the given speed-up mode.
+        // The shipped rifleman barracks at level 1 with its soldiers (capacity 5, heal 60 s for 100 coins) and two-bed hospital, the save holding the given speed-up mode.
         internal static ScriptableObject[] Hospital(HospitalBuildingDataHandler.HealingSpeedUpMode mode = HospitalBuildingDataHandler.HealingSpeedUpMode.InstantHeal)
         {
             PlayerPrefs.SetString("Hospital/BuildingLevel", "1");
             PlayerPrefs.SetString("Rifleman/BuildingLevel", "1");
+            PlayerPrefs.SetString("Hospital/HealingSpeedUpMode", ((int)mode).ToString());
             GameData data = GameData.Get();
-            Set(data.HospitalDataHandler, "_DefaultHealingSpeedUpMode", mode);
             return new ScriptableObject[] { data.HospitalDataHandler, data.RiflemanBuildingDataHandler, data.RiflemanDataHandler };
         }
 
