@@ -208,13 +208,14 @@ namespace Game.Tests
             Assert.NotNull(lobber.GetComponentInChildren<WeaponAcidLobberShell>(true));
         }
 
-        // A6: an acid pool burns the soldier on its cell every tick; a second pool on the cell replaces the first,
-        // and the pool dries up after its duration.
+        // A6: an acid pool burns the soldier on its cell every tick (once as it steps in, however long the battle has run);
+        // a second pool on the cell replaces the first, and the pool dries up after its duration.
         [Fact]
         public void AcidPoolBurnsAndReplacesTheOldestAndDriesUp()
         {
             var pool = AcidPoolData();
             var grid = Battle(pool);
+            EngineLoop.RunFrames(90);
             Soldier soldier = BattleTests.Spawn(Team.Enemy, 3, 1);
             var first = TrapManager.SpawnTrap(pool, grid.Cells[3, 1].GetWorldPos(), Quaternion.identity, 1);
             EngineLoop.RunFrames(2);

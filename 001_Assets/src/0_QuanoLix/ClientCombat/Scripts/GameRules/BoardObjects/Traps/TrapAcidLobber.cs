@@ -116,7 +116,9 @@ namespace Our
 			public float _LastDamageInflictTime;
 
 			public AcidTrapTarget (IDamageReceiver target, float timeFound) : base (target, timeFound)
-			{}
+			{
+				_LastDamageInflictTime = timeFound;
+			}
 		}
 	}
 }
