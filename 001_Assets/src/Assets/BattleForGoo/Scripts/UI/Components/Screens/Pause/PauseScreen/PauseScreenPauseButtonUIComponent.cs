@@ -6,14 +6,12 @@ namespace Our.UI
     {
         // ATTRIBUTES ----------------------
         private const string TAG = "PauseScreenPauseButtonUIComponent: ";
-
-        private bool _ScreenEnabled;
         // ATTRIBUTES ......................
 
         // OPERATIONS -----------------------
         public void OnClick()
         {
-            if (_ScreenEnabled)
+            if (PauseScreen.Get().CurrentScreenState == ScreenState.Opened)
             {
                 PauseScreen.Get().CloseScreen();
             } // if
