@@ -154,7 +154,8 @@ namespace Game.Tests
             Assert.Empty(manager.SceneAudio.GetComponentsInChildren<Sound>());
         }
 
-        // A56/B39: the saved settings are read at start; a button pressed and released in one frame plays the click sound;
+        // A56/B39: the saved settings are read at start; a button pressed and released in one frame plays the click sound,
+        // and again when it is touched a second time;
         // the settings toggles switch music and sounds and save them.
         [Fact]
         public void SoundTogglesAreKeptInPlayerPrefs()
@@ -171,6 +172,12 @@ namespace Game.Tests
             Input.Click(new Vector2(300, 300));
             EngineLoop.Step();
             Assert.Equal("button_click", manager.GuiAudioSource.GetComponent<AudioSource>().lastOneShot.name);
+            Input.touchSupported = true;
+            Input.TouchDown(0, new Vector2(300, 300));
+            EngineLoop.Step();
+            Input.TouchUp(0);
+            EngineLoop.Step();
+            Assert.Equal(2, manager.GuiAudioSource.GetComponent<AudioSource>().oneShotCount);
 
             var widget = new GameObject("SoundSettingsWidget");
             new GameObject("music_toggle", typeof(Toggle)).transform.SetParent(widget.transform, false);

@@ -11,6 +11,7 @@ namespace Our
 		private const string TAG = "DefaultUISoundModule: ";
 
 		private GameObject _LastPointerPressObject = null;
+		private float _LastPointerPressTime = 0.0f;
 
 		[SerializeField]
 		protected string _DefaultButtonPressSoundID = "button_click";
@@ -30,10 +31,11 @@ namespace Our
 
 		private void OnPointerEventProcessed(PointerEventData pointerEvent) {
 			if (pointerEvent.pointerPress != null) {
-				if (pointerEvent.pointerPress == _LastPointerPressObject) {
+				if (pointerEvent.pointerPress == _LastPointerPressObject && pointerEvent.clickTime == _LastPointerPressTime) {
 					return;
 				}
 				_LastPointerPressObject = pointerEvent.pointerPress;
+				_LastPointerPressTime = pointerEvent.clickTime;
 
 				DefaultUISoundOverride soundComponent = 
 					pointerEvent.pointerPress.GetComponent<DefaultUISoundOverride>();
