@@ -446,8 +446,8 @@ namespace Our
 			int oldEmplacementLevel = this.CurrentLevel;
 			int newEmplacementLevel = this.CurrentLevel + 1;
 
-			this.CurrentLevel = newEmplacementLevel;
-			GameSaveController.Get().SetInt( this.GetCurrentLevelSaveKey(), this.CurrentLevel );
+			this._CurrentLevel = this._CurrentLevel + 1;
+			GameSaveController.Get().SetInt( this.GetCurrentLevelSaveKey(), this._CurrentLevel );
 
 			this.UpdateLevelBasedValues();
 			this.ExperienceSourceChanged();
