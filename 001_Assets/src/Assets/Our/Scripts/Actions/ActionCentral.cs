@@ -235,9 +235,18 @@ public class ActionCentral: UnityEngine.MonoBehaviour
                 action.Update();
             }
 
+            int index = _ActiveActions.LastIndexOf(action, Mathf.Min(i, _ActiveActions.Count - 1));
+            if (index >= 0)
+            {
+                i = index;
+            }
+
             if (action.Finished)
             {
-                _ActiveActions.RemoveAt(i);
+                if (index >= 0)
+                {
+                    _ActiveActions.RemoveAt(index);
+                }
                 i--;
             }
         }
