@@ -22,7 +22,7 @@ public abstract class AnimationState<T> where T : AnimationController<T>
 
 	protected bool IsNextAnimatorState(int layer, int nameHash)
 	{
-		return Animator.GetNextAnimatorStateInfo(0).fullPathHash == nameHash;
+		return Animator.GetNextAnimatorStateInfo(layer).fullPathHash == nameHash;
 	}
 	
 	protected bool IsCurrentAnimatorState(int layer, int nameHash)
