@@ -101,7 +101,7 @@ public abstract class AnimationStateVolatile<T> : AnimationState<T> where T : An
 				{
 					if (nextTransitionState.OnRequest(action))
 					{
-						nextConcreteState = (AnimationStateVolatile<T>)nextTransitionState.NextState as AnimationStateVolatile<T>;
+						nextConcreteState = nextTransitionState.NextState as AnimationStateVolatile<T>;
 					}
 				}
 				
