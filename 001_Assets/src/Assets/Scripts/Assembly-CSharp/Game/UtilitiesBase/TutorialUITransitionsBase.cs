@@ -43,6 +43,12 @@ namespace Our
 		//		Initialization and de-initialization
 		//----------------------------------------------
 
+		// Applies configured delay to the first transition
+		void Start()
+		{
+			_TransitionDuration = -_Delay;
+		}
+
 		// Sets default state
 		protected virtual void OnEnable()
 		{
