@@ -38,7 +38,7 @@ namespace Our
 				case TouchPhase.Ended:
 				case TouchPhase.Canceled:
 					EndTouch( input );
-					break;
+					return;
 				}
 
 				bool pressureOk = input.pressure >= MinimumPressure;
@@ -74,10 +74,10 @@ namespace Our
 
 		private void EndTouch( Touch touch )
 		{
+			_PressureHoldTime = 0;
 			if ( _IsPressureTouchActive )
 			{
 				_IsPressureTouchActive = false;
-				_PressureHoldTime = 0;
 				if ( _OnTouchEnd != null )
 					_OnTouchEnd( this, touch );
 			}
