@@ -50,6 +50,11 @@ namespace Our
 
 		protected override void OnDisable()
 		{
+			if (_UIPrefabInstance != null)
+			{
+				UnityEngine.Object.Destroy(_UIPrefabInstance);
+				_UIPrefabInstance = null;
+			}
 			base.OnDisable();
 		}
 	}
