@@ -337,7 +337,7 @@ namespace Game.Tests
         }
 
         // C34: a generator connects to the turret it powers by a power line; shot down in battle it grants its
-        // command points, and the turret still powered enough by the other generator stands.
+        // command points on top of those replenished meanwhile, and the turret still powered enough by the other generator stands.
         [Fact]
         public void DestroyedGeneratorGrantsPointsAndTurretKeepsOtherPower()
         {
@@ -358,11 +358,12 @@ namespace Game.Tests
             EngineLoop.RunFrames(2);
             Assert.True(PowerGeneratorManager.Get().IsConnected(cannon));
             var scene = CombatSceneController.Get();
+            float spentAt = Time.time;
             scene.DecreaseCommandPoints(5);
 
             left.TakeDamage(1000f);
             EngineLoop.RunUntil(() => !Our.CommandPointsEffect.IsAnyEffectInProgress, 120);
-            Assert.Equal(scene.MaximumCommandPoints - 4, scene.CurrentCommandPoints);
+            Assert.Equal(scene.MaximumCommandPoints - 4 + scene.CommandPointsReplenishRate * (Time.time - spentAt), scene.CurrentCommandPoints, 0.01);
             Assert.Equal(new List<PowerGeneratorBase> { right }, PowerGeneratorManager.Get().FindPowerGenerators(cannon));
             Assert.True(cannon.IsAlive());
         }

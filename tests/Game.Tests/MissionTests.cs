@@ -73,8 +73,9 @@ namespace Game.Tests
         }
 
         // A19: the battle scene starts with the camera's flythrough, whose end starts the mission (no selection screen):
-        // command points full, cloud-save writes paused; spent points replenish; the last soldier lost, with none left
-        // to deploy, the mission ends as lost, and two seconds later the gameplay screen gives way to the result screen.
+        // command points full, cloud-save writes paused; spent points replenish and are spent from what was replenished;
+        // the last soldier lost, with none left to deploy, the mission ends as lost, and two seconds later the gameplay
+        // screen gives way to the result screen.
         [Fact]
         public void MissionRunsFromFlythroughToResultScreen()
         {
@@ -98,6 +99,8 @@ namespace Game.Tests
             scene.DecreaseCommandPoints(4);
             EngineLoop.RunFrames(240);
             Assert.Equal(7f, scene.CurrentCommandPoints, 1);
+            scene.DecreaseCommandPoints(4);
+            Assert.Equal(3f, scene.CurrentCommandPoints, 1);
 
             soldier.TakeDamage(500f);
             Assert.True(EngineLoop.RunUntil(() => scene.CurrentMissionState == CombatSceneController.MissionState.Finished, 600));

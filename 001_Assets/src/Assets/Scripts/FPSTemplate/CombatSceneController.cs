@@ -266,14 +266,14 @@ namespace Our
                 Log.PrintAndLogWarning(TAG + "Decreasing Commnad Points to negative value!");
             }
             _CommandPointsSpent += ammount;
-            _CurrentCommandPoints = Mathf.Max(MaximumCommandPoints - _CommandPointsSpent, 0);
+            _CurrentCommandPoints = Mathf.Max(_CurrentCommandPoints - ammount, 0);
             OnCommandPointsChanged(this);
         }
 
         public virtual void IncreaseCommandPoints(int ammount)
         {
             _CommandPointsSpent = Mathf.Max(_CommandPointsSpent - ammount, 0);
-            _CurrentCommandPoints = Mathf.Max(MaximumCommandPoints - _CommandPointsSpent, 0);
+            _CurrentCommandPoints = Mathf.Min(_CurrentCommandPoints + ammount, MaximumCommandPoints);
             OnCommandPointsChanged(this);
         }
 
