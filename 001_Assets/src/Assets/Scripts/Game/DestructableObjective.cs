@@ -51,12 +51,15 @@ namespace Our
 					if( GameController.Get().CurrentMatchmakingPlayer == null )
 					{
 						Debug.LogError(TAG + "Matchmaking player is null while not evaluating defenses!");
+						MaxHealth = GameData.Get().GateDataHandler.CurrentPlayerGateProperties._Health;
 					}
+					else
+					{
+						int buildingLevel = GameController.Get().CurrentMatchmakingPlayer.WorkshopBuildingLevel;
+						GateDataHandler.GateLevelData gateProperties = GameData.Get().GateDataHandler.GetDataForLevel(buildingLevel);
 
-					int buildingLevel = GameController.Get().CurrentMatchmakingPlayer.WorkshopBuildingLevel;
-					GateDataHandler.GateLevelData gateProperties = GameData.Get().GateDataHandler.GetDataForLevel(buildingLevel);
-
-					MaxHealth = gateProperties._Health;
+						MaxHealth = gateProperties._Health;
+					}
 				}
 			}
 			else
