@@ -32,7 +32,8 @@ namespace Our
 
 		protected override IEnumerator HandleCompleted()
 		{
-			Destroy( gameObject );
+			foreach( Renderer r in GetComponentsInChildren<Renderer>() )
+				r.enabled = false;
 			yield return null;
 		}
 
