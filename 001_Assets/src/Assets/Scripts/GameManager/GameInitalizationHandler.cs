@@ -739,6 +739,8 @@ public class GameInitalizationHandler : MonoBehaviour
         GameDataHasher _Hasher;
         Thread _HashingThread;
 
+        volatile bool _ShowErrorDialog = false;
+
         bool _HasFinished = false;
         bool _HasSucceeded = false;
 
@@ -783,13 +785,21 @@ public class GameInitalizationHandler : MonoBehaviour
 
             if(!success)
             {
-                string errorStr = System.Convert.ToString((int)ErrorCode.ComputeGameDataHashes);
-			    Dialog.ShowFatalInitError(errorStr);
+                _ShowErrorDialog = true;
             }
 
             _HasFinished = true;
             _HasSucceeded = success;
             _GameDataHashes = hashTable;
+        }
+
+        public override void UpdateFailed()
+        {
+            if(_ShowErrorDialog)
+            {
+                string errorStr = System.Convert.ToString((int)ErrorCode.ComputeGameDataHashes);
+                _ShowErrorDialog = !Dialog.ShowFatalInitError(errorStr);
+            }
         }
 
         public override bool IsFinished()
@@ -1294,7 +1304,8 @@ public class GameInitalizationHandler : MonoBehaviour
 
         public override void Start()
         {
-            _CloudHashes.Clear();
+            if(!_HasHashTable)
+                _CloudHashes.Clear();
 
             _HasFinished = false;
             _ShouldRetry = false;
@@ -1429,9 +1440,13 @@ public class GameInitalizationHandler : MonoBehaviour
                         string errStr = System.Convert.ToString((int)ErrorCode.CloudSyncGameData);
                         Dialog.ShowCloudDataError(errStr);
                     }
+
+                    _ShowErrorDialog = !deserializeFail;
                 }
                 else
                 {
+                    _FailedRequests.Clear();
+                    _FailedRequests.AddRange(results.Keys);
                     _ShowErrorDialog = true;
                 }
             }
