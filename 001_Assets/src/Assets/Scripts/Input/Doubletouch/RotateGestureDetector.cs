@@ -22,7 +22,7 @@ namespace Our {
                 UpdateAngle();
 
                 //Store angle change for every frame
-                _EventData._DeltaAngle = _EventData._Angle - oldAngle;
+                _EventData._DeltaAngle = Mathf.DeltaAngle(oldAngle, _EventData._Angle);
                 //Store angle change from begin of gesture
                 _EventData._DeltaBeginAngle = _EventData._Angle - _EventData._BeginAngle;
                 _EventData._DeltaTime = SourceEvent.DeltaTime;
