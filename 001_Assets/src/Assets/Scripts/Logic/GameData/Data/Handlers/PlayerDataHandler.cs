@@ -478,7 +478,7 @@ namespace Our
     public void UpdateVictoryPoints( int delta )
     {
       var oldVictoryPoints = VictoryPoints;
-      var newVictoryPoints = VictoryPoints + delta;
+      var newVictoryPoints = Mathf.Clamp( VictoryPoints + delta, 0, 9999 );
 
       if( oldVictoryPoints != newVictoryPoints )
       {
