@@ -42,6 +42,8 @@ namespace Our
 			int currentRegionIndex = this._Plateaus.FindIndex(
 									delegate (Plateau p) { return (p._InputCurrency >= inputCurrencyValue); }
 				);
+			if (currentRegionIndex < 0)
+				currentRegionIndex = this._Plateaus.Count - 1;
 			Plateau nextPlateau, currentPlateau = this._Plateaus[currentRegionIndex];
 			if (currentRegionIndex == 0)
 				nextPlateau = new Plateau(0, 0);
