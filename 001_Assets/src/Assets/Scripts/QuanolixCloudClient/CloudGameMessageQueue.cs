@@ -102,6 +102,7 @@ namespace Our
 							message.Response(message.MsgType, DalviVex.GCRetCode.ERCODE_NO_NETWORK_CONNECTION, null);
 						}
 					}
+					_Queue.Clear();
 				}
 				return;
 			}
