@@ -135,6 +135,11 @@ namespace Our
 		private void HandleFirstAttackPhase()
 		{
 			Soldier targettedSoldier = _SoldierTargets.LastNoCheck();
+			if(targettedSoldier == null || !targettedSoldier.IsTargetable())
+			{
+				DestroyShell();
+				return;
+			}
 			DealDamage(targettedSoldier, _AttackData._TurretZapperProperties._Damage);
 			StartVisual(_AttackData._MuzzlePosition.transform, _AttackData._MainTarget.GetActionCentral().transform, _AttackData._ShockVisualDuration);
 
