@@ -7,9 +7,9 @@ namespace Our
 	{
 		private const string TAG = "TutorialActionAddPlayerResources: ";
 		 
-		protected int _SoftCurrency;
-		protected int _HardCurrency;
-		protected int _Resources;
+		[SerializeField] protected int _SoftCurrency;
+		[SerializeField] protected int _HardCurrency;
+		[SerializeField] protected int _Resources;
 
 		private void Start()
 		{
