@@ -13,7 +13,7 @@ namespace Our.UI
 
 	    public virtual bool IsRaycastLocationValid(Vector2 screenPoint, Camera eventCamera)
         {
-            Vector3 worldScreenPoint = eventCamera.ScreenToWorldPoint(screenPoint);
+            Vector3 worldScreenPoint = eventCamera != null ? eventCamera.ScreenToWorldPoint(screenPoint) : (Vector3)screenPoint;
             
             Transform closestTransform = null;
             if(transform.parent != null)
