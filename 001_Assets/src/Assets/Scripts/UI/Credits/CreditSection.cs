@@ -23,7 +23,7 @@ namespace Our
         {
             _LayoutElement.preferredWidth = width;
 
-            foreach(XmlElement child in xmlElement)
+            foreach(XmlElement child in System.Linq.Enumerable.OfType<XmlElement>(xmlElement))
             {
                 string childName = child.Name;
                 
