@@ -168,6 +168,10 @@ namespace Our.UI
         private void AddMessage(IWebMessage message)
         {
             MessageStyle style = FindMessageStyle(message.Style);
+            if(style == null)
+            {
+                return;
+            }
             InstantiateMessage(message, style);
 
             this._DisplayedMessages.AddWithoutDuplicate(message);
