@@ -180,13 +180,13 @@ namespace Our.UI
 
         private void RemoveSpawnButton(int index)
         {
-            Destroy( _SpawnButtons[index].gameObject );
+            Destroy( _SpawnButtons[index].GetComponentInParents<UIComponentRoot>().gameObject );
             _SpawnButtons.RemoveAt( index );
         }
 
         private void RemoveAbilityButton(int index)
         {
-            Destroy( _CommanderAbilityButtons[index].gameObject );
+            Destroy( _CommanderAbilityButtons[index].GetComponentInParents<UIComponentRoot>().gameObject );
             _CommanderAbilityButtons.RemoveAt( index );
         }
 
@@ -197,7 +197,7 @@ namespace Our.UI
                 RemoveSpawnButton( i );
             }
 
-            _CurrentlyUsedUnits.Clear();
+            _CurrentlyUsedUnits.RemoveAll( unit => unit._UnitType != (int)SelectedUnitTypeHelper.UnitType.eCommanderAbility );
         }
 
         private void RemoveAllAbilityButtons()
@@ -207,7 +207,7 @@ namespace Our.UI
                 RemoveAbilityButton( i );
             }
 
-            _CurrentlyUsedUnits.Clear();
+            _CurrentlyUsedUnits.RemoveAll( unit => unit._UnitType == (int)SelectedUnitTypeHelper.UnitType.eCommanderAbility );
         }
 
         public List<SelectedUnit> GetNamesOfUsedUnits()
