@@ -47,7 +47,7 @@ public class CloudDataRequest {
 
         // Create request
         CloudDataRequest request = new CloudDataRequest(key, callback);
-        _ActiveRequests.Add(request);
+        lock(_ActiveRequests) { _ActiveRequests.Add(request); }
 
         // Make sure we have a valid network connection before continuing
         if(Cloud.Get() != null) {
@@ -74,7 +74,7 @@ public class CloudDataRequest {
 
         // Create request
         CloudDataRequest request = new CloudDataRequest(key, callback);
-        _ActiveRequests.Add(request);
+        lock(_ActiveRequests) { _ActiveRequests.Add(request); }
 
         // Make sure we have a valid network connection before continuing
         if(Cloud.Get() != null) {
@@ -100,7 +100,7 @@ public class CloudDataRequest {
 
         // Create request
         CloudDataRequest request = new CloudDataRequest(key, callback);
-        _ActiveRequests.Add(request);
+        lock(_ActiveRequests) { _ActiveRequests.Add(request); }
 
         // Make sure we have a valid network connection before continuing
         if(Cloud.Get() != null) {
@@ -126,7 +126,7 @@ public class CloudDataRequest {
 
         // Create request
         CloudDataRequest request = new CloudDataRequest(key, callback);
-        _ActiveRequests.Add(request);
+        lock(_ActiveRequests) { _ActiveRequests.Add(request); }
 
         // Make sure we have a valid network connection before continuing
         if(Cloud.Get() != null) {
@@ -156,7 +156,7 @@ public class CloudDataRequest {
                 GetDataCallback(DalviVex.GCRetCode.Ok, key, data);
             }
         }        
-        _ActiveRequests.Remove(this);
+        lock(_ActiveRequests) { _ActiveRequests.Remove(this); }
     }
 
     private void GetEventCallback(DalviVex.GCRetCode code, string message) {
@@ -176,7 +176,7 @@ public class CloudDataRequest {
                     GetDataCallback(code, _Key, null);
                 }
             }
-            _ActiveRequests.Remove(this);
+            lock(_ActiveRequests) { _ActiveRequests.Remove(this); }
         }
     }
 
@@ -196,7 +196,7 @@ public class CloudDataRequest {
                 SetDataCallback(_Key, code);
             }
         }
-        _ActiveRequests.Remove(this);
+        lock(_ActiveRequests) { _ActiveRequests.Remove(this); }
     }
 
     // -------------------------------------------------------------
