@@ -307,7 +307,7 @@ public class ScrapyardScoutMissionDataGui : GuiDataComponentBase
 	
 	private void OnScoutMissionCleared(int ongoingMissionSlotIndex)
 	{
-		if (CurrentMissionData._OngoingMissionIndex == ongoingMissionSlotIndex)
+		if (Data != null && CurrentMissionData._OngoingMissionIndex == ongoingMissionSlotIndex)
 		{
 			_AnimatorConfiguration._IsCleared.SetValue(true);
 		}
