@@ -27,6 +27,7 @@ namespace Our
         protected float _PowerLineConnectionPointDistance;
 
         protected ActionCentral _ActionCentral;
+        private bool _ActionListenerAdded = false;
         protected float _IdleTimer = 0.0f;
         protected float _ToCombatTimer = 0.0f;
         protected float _IdleBeforeShootTimer = 0.0f;
@@ -379,7 +380,11 @@ namespace Our
         protected virtual void OnEnable()
         {
             _ActionCentral = GetComponent<ActionCentral>();
-            _ActionCentral.AddListener(new ActionCentral.OnActionDelegate(OnAction));
+            if (!_ActionListenerAdded)
+            {
+                _ActionCentral.AddListener(new ActionCentral.OnActionDelegate(OnAction));
+                _ActionListenerAdded = true;
+            }
 
             TurretManager.Get().Register(this);
         }
