@@ -52,6 +52,7 @@ namespace Our {
         /// The time (in seconds) for completing this mission to gain 2nd star.<para/>
         /// (TIP: Find out how much time it took you to complete this mission in NON debug mode. Set this amount and go for 3rd star!)
         /// </summary>
+        [JsonProperty]
         [SerializeField]
         [TimeAttribute(TimeAttribute.ValueType.Seconds, TimeAttribute.ValueType.Seconds, TimeAttribute.ValueType.Minutes)]
         [Tooltip("Time in which mission must be finished for first objective (second star). [s]")]
