@@ -174,7 +174,7 @@ namespace Our
 			
 		private void UpdateDestinationValues( bool force )
 		{
-			if( force || (_Destination != null && _Destination.hasChanged) )
+			if( _Destination != null && (force || _Destination.hasChanged) )
 			{
 				_DstAnchorMin = Vector2Extensions.half;
 				_DstAnchorMax = Vector2Extensions.half;
