@@ -164,7 +164,7 @@ namespace Our.UI
 			{
 				ApplySprite();
 				_CurrentPhase = Phase.Display;
-				_CurrentCountdown = 0;
+				_CurrentCountdown = _TimeToShow;
 			}
 			else
 			{
