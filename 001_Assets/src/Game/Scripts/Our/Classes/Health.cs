@@ -60,7 +60,7 @@ namespace Our
         public void SetHealth(float value)
         {
             // can be damaged check
-            if (value > 0.0f || _CanBeDamaged == null || _CanBeDamaged.Invoke())
+            if (value >= Value || _CanBeDamaged == null || _CanBeDamaged.Invoke())
             {
                 Value = UnityEngine.Mathf.Clamp(value, 0, MaxValue);
                 Update();
