@@ -260,6 +260,7 @@ namespace Our
             _MaxHealthModFactor = percentage / 100.0f;
 
             Health = new Health(MaxHealth, OnDie);
+            Health._CanBeDamaged = IsTargetable;
         }
 
         protected void HandleDeathActions()
