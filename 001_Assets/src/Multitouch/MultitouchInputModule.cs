@@ -134,7 +134,7 @@ namespace Our
                 EndMultitouch();
                 return;
             }
-            for (int i = 0; i < touchCount; i++)
+            for (int i = 0; i < touchCount && i < _CurrentDoubletouch.Touches.Length; i++)
             {
                 OurTouch touch = _Input.GetTouch(i);
                 ref DoubletouchEventData.TouchData mtData = ref _CurrentDoubletouch.Touches[i];
