@@ -23,6 +23,12 @@ namespace Our
 		{
 			SoldierSpecialAbilityHandler ability = FindSpecialAbility();
 
+			if (ability == null)
+			{
+				SetState(ActionState.Failed);
+				return;
+			}
+
 			if (_Operation == Operation.Disable)
 			{
 				ability.enabled = false;
