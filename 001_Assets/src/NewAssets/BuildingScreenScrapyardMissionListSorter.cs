@@ -45,6 +45,8 @@ namespace Our.UI
 		{
 			Canvas.ForceUpdateCanvases();
 			GameObject lastVisibleIndicator = _Indicators.FindLast(go => go.activeSelf);
+			if(lastVisibleIndicator == null)
+				return Vector3.zero;
 			RectTransform lastVisibleRectTransform = lastVisibleIndicator.transform.GetRectTransform();
 
 			Vector3 startPos = lastVisibleRectTransform.localPosition;
