@@ -55,6 +55,7 @@ namespace Our.UI
 
 			if (_Initialized)
 			{
+				screenBase.CanvasGroup.alpha = _OriginalAlphaValue;
 				return;
 			}
 
