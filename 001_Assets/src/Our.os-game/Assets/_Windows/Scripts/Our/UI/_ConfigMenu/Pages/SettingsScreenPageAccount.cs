@@ -145,6 +145,7 @@ namespace Our.UI
 
 			SocialController soc = SocialController.Get();
 			FacebookController facebook = soc.GetFacebook();
+			soc.OnServiceLoggedIn -= OnAccountLoggedIn;
 			soc.OnServiceLoggedIn += OnAccountLoggedIn;
 
 			if(soc.IsFacebookAvailable())
@@ -154,6 +155,7 @@ namespace Our.UI
 			else
 			{
 				Debug.LogError("SettingsScreenPageAccount: Facebook is not available yet");
+				SettingsScreen.SetInputEnabled(true);
 			}
 		}
 
@@ -171,11 +173,16 @@ namespace Our.UI
 
 			SocialController soc = SocialController.Get();
 			FacebookController facebook = soc.GetFacebook();
+			soc.OnServiceLoggedOut -= OnServiceLoggedOut;
 			soc.OnServiceLoggedOut += OnServiceLoggedOut;
 
 			if(soc.IsFacebookAvailable())
 			{
 				facebook.Logout();
+			}
+			else
+			{
+				SettingsScreen.SetInputEnabled(true);
 			}
 		}
 
