@@ -109,7 +109,7 @@ namespace Our.UI
 
 		protected void Update()
 		{
-			this._RemainingTimeSecs = Mathf.Max(0, this._RemainingTimeSecs - Time.fixedDeltaTime);
+			this._RemainingTimeSecs = Mathf.Max(0, this._RemainingTimeSecs - Time.deltaTime);
 			this._TimerText.text = this._TimeFormatter.Format(this._RemainingTimeSecs);
 		}
 
