@@ -110,7 +110,7 @@ namespace Our
 		public void PlayForward(OnFinishedDelegate callback)
 		{
 			this._OnFinishCallback = callback;
-			PlayForward();
+			this.Direction = AnimationDirection.Forward;
 		}
 
 		public void PlayForward()
@@ -122,7 +122,7 @@ namespace Our
 		public void PlayReverse(OnFinishedDelegate callback)
 		{
 			this._OnFinishCallback = callback;
-			PlayReverse();
+			this.Direction = AnimationDirection.Reverse;
 		}
 
 		public void PlayReverse()
