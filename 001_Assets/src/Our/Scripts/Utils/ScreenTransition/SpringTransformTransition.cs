@@ -133,7 +133,7 @@ namespace Our
 			if (this.TransitionLocalPosition == true)
 			{
 				// Convert from world position to current local position
-				modifiedDestinationPosition = this.transform.InverseTransformPoint(worldPosition) + this.transform.localPosition;
+				modifiedDestinationPosition = this.transform.parent != null ? this.transform.parent.InverseTransformPoint(worldPosition) : worldPosition;
 			}
 			else
 			{
@@ -173,9 +173,13 @@ namespace Our
 
 		protected void Update()
 		{
-			CurrentPosition = Vector3.Lerp(CurrentPosition, DestinationPosition, MathUtils.SpringLerp(SpringStrength, DeltaTime));
+			float springLerp = MathUtils.SpringLerp(SpringStrength, DeltaTime);
+			float lastSqrDistance = Vector3.SqrMagnitude(CurrentPosition - DestinationPosition);
+			CurrentPosition = Vector3.Lerp(CurrentPosition, DestinationPosition, springLerp);
+			float sqrDistance = Vector3.SqrMagnitude(CurrentPosition - DestinationPosition);
 
-			if (Vector3.SqrMagnitude(CurrentPosition - DestinationPosition) <= this._FinishedTransitionDelta)
+			// A lerp that no longer comes closer has stalled a few floats away from the destination.
+			if (sqrDistance <= this._FinishedTransitionDelta || (springLerp > 0f && sqrDistance >= lastSqrDistance))
 			{
 				this.CurrentPosition = this.DestinationPosition;
 
