@@ -256,7 +256,7 @@ namespace Our.UI
         {
             var indicators = new List<GainedCurrencyAnimIndicator>();
             _IndicatorsBursts.ForEach(b => indicators.AddRange(b._Indicators));
-            indicators.Sort((a, b) => Mathf.RoundToInt(Mathf.Sign(a.TimeToApproachEndTarget - b.TimeToApproachEndTarget)));
+            indicators.Sort((a, b) => a.TimeToApproachEndTarget.CompareTo(b.TimeToApproachEndTarget));
             for (Int32 i = 0; i < indicators.Count; ++i)
             {
                 indicators[i].transform.SetSiblingIndex(i);
@@ -405,7 +405,8 @@ namespace Our.UI
                 _Indicators.ForEach(i => i.gameObject.SetActive(false));
                 while (_Indicators.Count < _MaxIndicators)
                 {
-                    GetIndicator();
+                    var instance = OurPrefabUtils.Instatiate(_IndicatorPrefab.gameObject) as GameObject;
+                    _Indicators.Add(instance.GetComponent<GainedCurrencyAnimIndicator>());
                 }
                 while (_Indicators.Count > _MaxIndicators)
                 {
