@@ -73,7 +73,10 @@ namespace Our.UI
 
             _AnimatorController.Initialize(_Animator);
 
-            _CloseButton.onClick.AddListener(OnCloseButtonClicked);
+            if (_CloseButton != null)
+            {
+                _CloseButton.onClick.AddListener(OnCloseButtonClicked);
+            }
         }
 
         protected void Start()
