@@ -392,7 +392,7 @@ public class PagingScrollRect : ScrollRectBase
 			for(int i = 0; i < Content.childCount; i++)
 			{
 				RectTransform rectTransform = Content.GetChild(i).GetRectTransform();
-				if(rectTransform != null)
+				if(IsSuitableRectToFocus(rectTransform))
 				{
 					Bounds rectBounds = rectTransform.CalculateBoundsRelativeToParent(ViewTransform, _Corners);
 					Vector3 rectCenter = rectBounds.center;
