@@ -239,7 +239,10 @@ namespace Our
         private DateTime GetRateLaterDateTime()
         {
             string dateTime = GameSaveController.Get().GetString(_SaveKeyRateLaterDateTime, ConvertDateTimeToString(Cloud.Get().ApproximateServerTime));
-            return DateTime.Parse(dateTime);
+            DateTime result;
+            if (!DateTime.TryParse(dateTime, out result))
+                DateTime.TryParse(dateTime, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out result);
+            return result;
         }
 
         private bool CanAskUserToRateApplication ()
