@@ -254,15 +254,20 @@ namespace Game.Tests
             Assert.Contains("\"_Valid\":true", (string)Send(CloudGameMessage.Type.ProcessPurchaseGoogle, receipt.ToJson(), out code));
         }
 
-        // C50: values set through the save controller go to the cloud when the app goes to the background; read back
-        // and resolved, they are the save a fresh start plays with.
+        // C50: values set through the save controller go to the cloud when the app goes to the background (a save tried
+        // before signing in is refused at once and holds up none after it); read back and resolved, they are the save a
+        // fresh start plays with.
         [Fact]
         public void CloudSaveWritesOnBackgroundAndReadsBack()
         {
-            SignIn("device-8");
             GameSaveController saves = CloudSave();
-            saves.SetInt("CommanderLevel", 6);
             saves.SetWriteToCloudStorageEnabled(true);
+            GCRetCode refused = None;
+            saves.SerializeToCloudStorage(code => refused = code);
+            Assert.Equal(GCRetCode.GC_AUTHENTICATION_ERROR, refused);
+
+            SignIn("device-8");
+            saves.SetInt("CommanderLevel", 6);
             EngineLoop.Step();
             EngineLoop.SetApplicationPaused(true);
             Assert.True(CloudBusyPopupScreen.Get().IsOpenedOrOpening);

@@ -162,7 +162,10 @@ namespace Our
             _ActiveRequest = new QuanolixCloudSaveReadRequest(callback);
             DalviVex.GCRetCode result = _ActiveRequest.Dispatch();
             if (result != DalviVex.GCRetCode.GC_OK)
+            {
                 Cloud.Get().GlobalEventHandler(result, false);
+                callback(result, null);
+            }
         }
 
         public void SerializeToCloudStorage(OnSerializeSaveDataDelegate callback)
@@ -191,6 +194,7 @@ namespace Our
             if (result != DalviVex.GCRetCode.GC_OK)
             {
                 Cloud.Get().GlobalEventHandler(result, false);
+                callback(result);
                 return;
             }
 
