@@ -161,7 +161,7 @@ namespace Our
 			try
 			{
 				// directory path
-				string dir_path = Path.GetDirectoryName( path );
+				string dir_path = Path.GetDirectoryName( Path.GetFullPath( path ) );
 				
 				// check if directory exists
 				if ( !Directory.Exists( dir_path ) )
@@ -220,7 +220,7 @@ namespace Our
 			try
 			{
 				// directory path
-				string dir_path = Path.GetDirectoryName( path );
+				string dir_path = Path.GetDirectoryName( Path.GetFullPath( path ) );
 				
 				// check if directory exists
 				if ( !Directory.Exists( dir_path ) )
