@@ -270,6 +270,19 @@ namespace Our.UI
 				}
 				_AvailableItemIndicators.RemoveLast();
 			}
+
+			while (_SelectedItemIndicators.Count > spawnableUnitIndex)
+			{
+				if (Application.isPlaying)
+				{
+					Destroy(_SelectedItemIndicators.Last().gameObject);
+				}
+				else
+				{
+					DestroyImmediate(_SelectedItemIndicators.Last().gameObject);
+				}
+				_SelectedItemIndicators.RemoveLast();
+			}
             
 			_EmptyItemSlots.RemoveAll(item => item == null);
 			int slotItemPlaceholderCount = Mathf.Max(0, _ItemSlotCount - _AvailableItemIndicators.Count);
@@ -423,7 +436,7 @@ namespace Our.UI
 			for (int unitForBattleIndex = 0; unitForBattleIndex < _SelectedItemIndicators.Count; unitForBattleIndex ++)
 			{
 				ItemSelectionScreenBaseSelectedItemIndicator selectedItemIndicator = _SelectedItemIndicators[unitForBattleIndex];
-				if (selectedItemIndicator.IsSelected)
+				if (selectedItemIndicator.IsSelected && activeItemIndex < _SelectedItemSlots.Count)
 				{
 					selectedItemIndicator.SetSlot(_SelectedItemSlots[activeItemIndex++]);
 				}
