@@ -158,9 +158,9 @@ namespace Our
 			{
 				Vector2 soldierGridIndex = soldier.GetGridIndex();
 
-				if((soldierGridIndex.x < minGridIndex) || (soldierGridIndex.x > maxGridIndex))
+				if((team != Team.None && soldier.Team != team) || (soldierGridIndex.x < minGridIndex) || (soldierGridIndex.x > maxGridIndex))
 				{
-					break;
+					continue;
 				}
 
 				list.Add(soldier);
