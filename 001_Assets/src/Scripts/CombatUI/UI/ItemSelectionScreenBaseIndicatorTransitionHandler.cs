@@ -197,6 +197,8 @@ namespace Our.UI
 
         protected void OnDestroy()
         {
+            if (_SelectableIndicator != null && SelectedIndicator != null)
+                SelectedIndicator.SlotTransitionAnimation._OnSpringTransformTransitionUpdate -= OnSlotTransitionAnimationUpdate;
             DestroyAnimatedDuplica();
         }
 
