@@ -15,9 +15,11 @@ namespace Game.Tests
             return go.AddComponent<T>();
         }
 
-        // C67, A55, B28: the tutorial opens its overlay, stops cloud saving, runs its steps in order (a wait, then showing a hidden object) and ends at its End step.
-        [Fact]
-        public void TutorialRunsItsStepsInOrder()
+        // C67, A55, B28: the tutorial opens its overlay, stops cloud saving, runs its steps in order (a wait, then showing a hidden object) and ends at its End step; switched off midway, it lets cloud saving go on.
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void TutorialRunsItsStepsInOrder(bool stoppedMidway)
         {
             var root = BuildMetaScene(0, out _);
             var overlay = AddScreen<TutorialScreen>(root, new string[0]);
@@ -39,6 +41,13 @@ namespace Game.Tests
             Assert.True(overlay.IsOpenedOrOpening);
             Assert.False((bool)Get(GameSaveController.Get(), "_WriteToCloudEnabled"));
             Assert.False(hidden.activeSelf);
+            if (stoppedMidway)
+            {
+                // Switched off midway (a scene change), the tutorial lets cloud saving go on.
+                flowObject.SetActive(false);
+                Assert.True((bool)Get(GameSaveController.Get(), "_WriteToCloudEnabled"));
+                return;
+            }
 
             EngineLoop.RunFrames(90);
             Assert.True(hidden.activeSelf);

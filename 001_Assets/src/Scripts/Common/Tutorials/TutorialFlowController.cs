@@ -85,7 +85,16 @@ namespace Our
         {
 			_Initialized = false;   //Needed for tools
 
+			bool wasInProgress = _TutorialInProgress;
+
 			FinishTutorial();
+
+			if (wasInProgress) {
+
+				//Enable processing of tutorial specific data as we are finished
+				GameSaveController.Get ().SetWriteToCloudStorageEnabled (true);
+				GameSaveController.Get ().StartSaveTimer ();
+			}
         }
 
         
