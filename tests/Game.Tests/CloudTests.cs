@@ -344,9 +344,12 @@ namespace Game.Tests
         }
 
         // C52: the session expires while playing on the base: the next save's error brings up the reload dialog,
-        // which pauses the game; pressing reload goes back to the splash screen, which signs in again.
-        [Fact]
-        public void ExpiredSessionOnBaseReloadsToSplashScreen()
+        // which pauses the game; pressing reload (or a reload the game asks for itself, after a long time in the
+        // background) goes back to the splash screen, which signs in again; back on the base, the dialog comes up again.
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void ExpiredSessionOnBaseReloadsToSplashScreen(bool pressReload)
         {
             SignIn("device-10");
             EngineLoop.RegisterScene(0, "splash_screen", () => { });
@@ -367,10 +370,20 @@ namespace Game.Tests
             Assert.True(Wait(() => dialogs.OpenDialogs.Count == 1));
             Assert.True(GameController.GamePaused);
 
-            dialogs.Press(dialogs.OpenDialogs[0].Id, true);
+            if (pressReload)
+                dialogs.Press(dialogs.OpenDialogs[0].Id, true);
+            else
+                CloudGameController.Get().RequestAppReload();
             Assert.True(Wait(() => App.ActiveSceneName == "splash_screen"));
             Assert.False(GameController.GamePaused);
             Assert.Equal(SplashScreen.Mode.OnlyLogo, SplashScreen._Mode);
+
+            // Back on the base, the next expired session's error brings the dialog up again.
+            SceneManager.LoadScene(1);
+            EngineLoop.Step();
+            saves.SetWriteToCloudStorageEnabled(true);
+            saves.SerializeToCloudStorage(code => { });
+            Assert.True(Wait(() => dialogs.OpenDialogs.Count == 1));
         }
 
         // Error path: a match that was never started cannot be ended.

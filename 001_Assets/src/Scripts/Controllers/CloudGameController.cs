@@ -308,6 +308,10 @@ namespace Our
             if (IsShowingReloadDialog())
             {
                 DialogManager.Instance.DissmissDialog(_ActiveDialogID);
+                _ActiveDialogID = -1;
+
+                // UnPause Game.
+                GameController.Get().SetPauseGame(false);
             }
         }
 
