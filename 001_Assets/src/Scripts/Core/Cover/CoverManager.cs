@@ -286,7 +286,7 @@ namespace Our
 					Vector2 coverGridIndex = coverPoint.GetGridIndex();
 
 					if( coverGridIndex.x < minGridIndex || coverGridIndex.x > maxGridIndex )
-						break;
+						continue;
 
 					float distanceSqr = (coverPoint.transform.position - position).sqrMagnitude;
 
