@@ -22,14 +22,14 @@ namespace Our
 
         private CloudUserRequest(CloudUserRequest.UserRequestResponseDelegate callback)
         {
-            UserRequestResponse = callback;
+            UserRequestResponse = callback ?? delegate { };
             _ApplicationIsPlaying = (Cloud.Get() != null);
         }
 
         private CloudUserRequest(GCLogInType loginType, CloudUserRequest.UserRequestResponseDelegate callback)
         {
             _LoginType = loginType;
-            UserRequestResponse = callback;
+            UserRequestResponse = callback ?? delegate { };
             _ApplicationIsPlaying = (Cloud.Get() != null);
         }
 
@@ -52,8 +52,8 @@ namespace Our
             }
 
             // Active requests should keep a reference to the created object.
-            CloudUserRequest request = new CloudUserRequest(callback);
-            _ActiveRequests.Add(request);
+            CloudUserRequest request = new CloudUserRequest(loginType, callback);
+            lock (_ActiveRequests) _ActiveRequests.Add(request);
 
             // If we are in the engine, log through the Cloud and check the connection.
             if (Cloud.Get())
@@ -93,8 +93,8 @@ namespace Our
             }
 
             // Active requests should keep a reference to the created object.
-            CloudUserRequest request = new CloudUserRequest(callback);
-            _ActiveRequests.Add(request);
+            CloudUserRequest request = new CloudUserRequest(loginType, callback);
+            lock (_ActiveRequests) _ActiveRequests.Add(request);
 
             // If we are in the engine, log through the Cloud and check the connection.
             if (Cloud.Get())
@@ -120,7 +120,7 @@ namespace Our
         {
             // Active requests should keep a reference to the created object.
             CloudUserRequest request = new CloudUserRequest(callback);
-            _ActiveRequests.Add(request);
+            lock (_ActiveRequests) _ActiveRequests.Add(request);
 
             QuanolixCloud.GetUserModule().LogOut(request.LogOutEventHandler);
         }
@@ -212,7 +212,7 @@ namespace Our
             }
 
             // Finish and dispose object.
-            _ActiveRequests.Remove(this);
+            lock (_ActiveRequests) _ActiveRequests.Remove(this);
         }
 
 
@@ -254,7 +254,7 @@ namespace Our
             }
 
             // Finish and dispose object.
-            _ActiveRequests.Remove(this);
+            lock (_ActiveRequests) _ActiveRequests.Remove(this);
         }
 
 
@@ -287,7 +287,7 @@ namespace Our
             }
 
             // Finish and dispose object.
-            _ActiveRequests.Remove(this);
+            lock (_ActiveRequests) _ActiveRequests.Remove(this);
         }
 
 
@@ -318,7 +318,7 @@ namespace Our
                 }
 
                 // Finish and dispose object.
-                _ActiveRequests.Remove(this);
+                lock (_ActiveRequests) _ActiveRequests.Remove(this);
             }
         }
 
@@ -350,7 +350,7 @@ namespace Our
                 }
 
                 // Finish and dispose object.
-                _ActiveRequests.Remove(this);
+                lock (_ActiveRequests) _ActiveRequests.Remove(this);
             }
         }
 
@@ -405,7 +405,7 @@ namespace Our
             }
 
             // Finish and dispose object.
-            _ActiveRequests.Remove(this);
+            lock (_ActiveRequests) _ActiveRequests.Remove(this);
         }
         
         
