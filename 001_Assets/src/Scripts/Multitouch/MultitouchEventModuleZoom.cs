@@ -27,6 +27,7 @@ namespace Our
         protected override void Awake()
         {
             base.Awake();
+            _Instance = this;
             _CachedZoomData = new ZoomEventData(EventSystem.current);
         }
 
