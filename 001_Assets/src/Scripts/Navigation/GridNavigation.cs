@@ -44,7 +44,10 @@ namespace Our
 
             public bool GetNextDestination(ref Vector3 destination, out bool triggerJump)
             {
-                PeekNextDestination(ref destination, out triggerJump);
+                if (!PeekNextDestination(ref destination, out triggerJump))
+                {
+                    return false;
+                }
 
                 _Node = _Node.Parent;
 
