@@ -46,8 +46,8 @@ namespace Game.Tests
             return repair;
         }
 
-        // D13, C30: the engineer repairs a friendly cover in range: it pays the ability's CP, plays the ability animation,
-        // whose event makes the cover whole, and the ability then cools down.
+        // D13, C30: the engineer repairs a friendly cover in range: it pays the ability's CP, goes into its ability state and
+        // plays the ability animation, whose event makes the cover whole, and the ability then cools down.
         [Fact]
         public void EngineerRepairsFriendlyCoverForCommandPoints()
         {
@@ -55,6 +55,8 @@ namespace Game.Tests
 
             repair.UseSpecialAbility(cover);
             Assert.Equal(8f, CombatSceneController.Get().CurrentCommandPoints, 1);
+            Assert.True(EngineLoop.RunUntil(() => repair.Soldier.Body.IsDoingSpecialAbility(), 10));
+            Assert.Equal(20f, cover.Health, 3);
             Assert.True(EngineLoop.RunUntil(() => cover.Health == 50f, 60));
             Assert.True(repair.CurrentCooldown > 4f);
             Assert.False(repair.IsReady());

@@ -243,7 +243,7 @@ namespace Our
 
         protected bool ToSpecialAbility()
         {
-            return SpecialAbilityAction != null && SpecialAbilityAction.Finished;
+            return SpecialAbilityAction != null && !SpecialAbilityAction.Finished;
         }
 
         protected bool FromSpecialAbility()
