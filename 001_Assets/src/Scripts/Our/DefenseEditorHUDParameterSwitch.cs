@@ -23,7 +23,7 @@ namespace Our
 
 
 		void OnEnable() {
-			if (MilitaryBaseController.Get().BaseMode == MilitaryBaseController.MilitaryBaseMode.BaseDefense) {
+			if (MilitaryBaseController.Get().BaseMode != MilitaryBaseController.MilitaryBaseMode.BaseDefense) {
 				CopyParametersFromComponents();
 			}
 			MilitaryBaseController.Get().OnBaseModeChanged += OnBaseModeChanged;
