@@ -238,6 +238,7 @@ public class OutlineMeshBuilder : MonoBehaviour
             normals[currentVertexStartId + 3] = Vector3.up;
         }
 
+        _RangeMesh.Clear();
         _RangeMesh.vertices = vertices;
         _RangeMesh.colors = vertexColors;
         _RangeMesh.uv = uvs;
