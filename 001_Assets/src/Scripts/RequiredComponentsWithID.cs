@@ -46,10 +46,11 @@ namespace Our {
 		}
 
 		public void RecheckComponents() {
-			_Initialized = true;
+			_Initialized = false;
 
 			_ComponentsWithID.Clear();
 			RegisterComponents(this);
+			_Initialized = true;
 
 			foreach (ComponentIDInfo info in _ComponentsWithID) {
 				Component c = UnityGuiUtils.GetComponentWithID<Component>(gameObject, info._ID);
@@ -72,6 +73,7 @@ namespace Our {
 
 			if (s == null) { 
 				Debug.LogError(TAG + "Component with ID: " + ID + " not found!"); 
+				return null;
 			}
 
 			return (T)s._Component;
