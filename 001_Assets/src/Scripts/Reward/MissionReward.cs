@@ -113,7 +113,7 @@ namespace Our
 
 		private float GetCompletitionFraction(float limit, float value)
 		{
-			return limit / value;
+			return limit / Mathf.Max(value, 1f);
 		}
 
 		private float GetRewardFraction(float fraction)
