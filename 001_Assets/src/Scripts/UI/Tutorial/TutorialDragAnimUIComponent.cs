@@ -89,7 +89,8 @@ namespace Our.UI
             else if(!_StartPosition._SoldierName.IsEmptyOrNull())
             {
                 Soldier soldier = FindSoldier(_StartPosition._SoldierName);
-                _AnchoredStartPosition = UnityGuiUtils.TransformWorldPosToCanvas(Camera.main, soldier.transform.position);
+                if(soldier != null)
+                    _AnchoredStartPosition = UnityGuiUtils.TransformWorldPosToCanvas(Camera.main, soldier.transform.position);
             }
             else
             {
@@ -103,7 +104,8 @@ namespace Our.UI
             else if (!_EndPosition._SoldierName.IsEmptyOrNull())
             {
                 Soldier soldier = FindSoldier(_EndPosition._SoldierName);
-                _AnchoredEndPosition = UnityGuiUtils.TransformWorldPosToCanvas(Camera.main, soldier.transform.position);
+                if(soldier != null)
+                    _AnchoredEndPosition = UnityGuiUtils.TransformWorldPosToCanvas(Camera.main, soldier.transform.position);
             }
             else
             {
