@@ -13,7 +13,7 @@ namespace Our
 			JObject rootObject = new JObject();
 			foreach (JObject parameters in objects) {
 				foreach (KeyValuePair<string, JToken> parameter in parameters) {
-					rootObject.Add(parameter.Key, parameter.Value);
+					rootObject[parameter.Key] = parameter.Value;
 				}
 			}
 
