@@ -65,7 +65,7 @@ public void RescheduleAction(ActionDelegate action, float delay)
 {
 	ScheduledAction scheduledAction = _ScheduledActions.Find
 		(
-		p => (object)p._Action == action
+		p => p._Action == action
 		);
 	if (scheduledAction != null)
 	{
