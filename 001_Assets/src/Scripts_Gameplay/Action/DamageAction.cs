@@ -198,7 +198,7 @@ namespace Our
             {
                 damageAction.DamageInfoTarget = new DamageAction.ReceiverDamageInfo(instigator, targetMono, damageToTarget);
             }
-            if(targetCover != null) 
+            if(targetCover != null && targetCover != targetMono) 
             {
                 damageAction.DamageInfoCover = new DamageAction.ReceiverDamageInfo(instigator, targetCover, damageToTarget);
             }
