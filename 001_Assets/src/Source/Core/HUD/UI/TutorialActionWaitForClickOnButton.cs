@@ -273,8 +273,11 @@ namespace Our
 				}
 			}
 
-			_CachedInputModule._OnValidateClick -= OnValidateClick;
-			_CachedInputModule._OnValidatePressureTouchBegin -= OnValidatePressureTouch;
+			if (_CachedInputModule != null)
+			{
+				_CachedInputModule._OnValidateClick -= OnValidateClick;
+				_CachedInputModule._OnValidatePressureTouchBegin -= OnValidatePressureTouch;
+			}
 
 			UIRoot.Get().AllowEventScreenBlocker = true;
 
