@@ -116,7 +116,10 @@ namespace Our.UI
 
 		void RemoveButton(int index)
 		{
-			Destroy(_SpawnedButtons[index].gameObject);
+			Transform root = _SpawnedButtons[index].transform;
+			while (root.parent != null && root.parent != transform)
+				root = root.parent;
+			Destroy(root.gameObject);
 			_SpawnedButtons.RemoveAt(index);
 		}
 
