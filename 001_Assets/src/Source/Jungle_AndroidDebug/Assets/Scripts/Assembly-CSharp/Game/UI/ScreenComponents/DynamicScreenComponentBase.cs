@@ -29,16 +29,23 @@ namespace Our.UI
         public UiClosedDelegate _OnScreenClosed;
         public UiBecameVisible _OnScreenBecameVisible;
         public UiBecameInvisible _OnScreenBecameInvisible;
+
+        private bool _ScreenOpenedBeforeStart;
         /***************** Begin Initialization and De-Initialization **********************/
 
         protected void Awake()
         {
             UpdateParentScreenReference(false);
+            // A screen already open sends no more events: Start calls them, unless a parent component passes its own on.
+            _ScreenOpenedBeforeStart = ParentScreen != null && ParentComponent == null && ParentScreen.CurrentScreenState == ScreenState.Opened;
         }
 
         protected void Start()
         {
-            UpdateParentScreenReference(true);
+            if (_ScreenOpenedBeforeStart && ParentScreen.CurrentScreenState == ScreenState.Opened)
+                CallScreenEventsByCurrentScreenState();
+            else
+                UpdateParentScreenReference(true);
         }
 
         protected void OnDestroy()
