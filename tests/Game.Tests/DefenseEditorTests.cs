@@ -61,7 +61,8 @@ namespace Game.Tests
         }
 
         // D21: a trap dragged from its spawn button onto a cell stands there and takes its command points; the
-        // points left no longer pay for another, so the button is disabled and a press warns instead of spawning.
+        // points left no longer pay for another, so the button is disabled and a press warns instead of spawning; a tap
+        // with points enough places one on the tapped cell.
         [Fact]
         public void TrapDraggedFromItsButtonIsPlacedUntilPointsRunOut()
         {
@@ -87,6 +88,14 @@ namespace Game.Tests
             EngineLoop.RunFrames(1);
             Assert.True(popup.IsOpenedOrOpening);
             Assert.Single(TrapManager.Get().AllTraps);
+
+            // With points again, a tap on the button's cell, with no drag, places the trap where it was pressed.
+            DefenseEditorController.Get().IncreaseCommandPoints(6);
+            button.OnPointerDown(Pointer(grid.Cells[1, 2].GetWorldPos()));
+            EngineLoop.RunFrames(1);
+            button.OnPointerUp(Pointer(grid.Cells[1, 2].GetWorldPos()));
+            EngineLoop.RunFrames(2);
+            Assert.True(grid.Cells[1, 2].HasTrap());
         }
 
         // An emplacement prefab's arsenal button: the world anchor of the HUD button (its warnings and delete

@@ -92,11 +92,10 @@ namespace Our.UI
 			_Pressed = true;
 			base.OnPointerDown(data);
 
-			Vector2 pos = UnityGuiUtils.AbsoluteToRelative(data.position);
-			pos.y = 1.0f - pos.y;
+			_LastTouchPos = data.position;
 
 			LastSpawnedObject = InstantiateObject(_ButtonData);
-			MoveObjectToProjectedCursorPosition(pos, LastSpawnedObject);
+			MoveObjectToProjectedCursorPosition(_LastTouchPos, LastSpawnedObject);
 			_ShouldUpdateGridPositioning = true;
 		}
 		#endregion
