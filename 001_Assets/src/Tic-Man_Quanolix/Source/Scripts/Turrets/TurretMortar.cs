@@ -104,6 +104,10 @@ public class TurretMortar : TurretBase, TurretTurnAction.ITurnActionInstigator
 	public override void Animator_Fire()
 	{
 		TurretShootAction shootingAction = this.ActionCentral.GetActiveAction<TurretShootAction>();
+		if (shootingAction == null)
+		{
+			return;
+		}
 		MonoBehaviour target = shootingAction.Target;
 		Soldier soldier = shootingAction.Target as Soldier;
 		
