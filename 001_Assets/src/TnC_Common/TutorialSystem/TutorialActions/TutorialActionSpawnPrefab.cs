@@ -59,6 +59,7 @@ namespace Our
 			}
 			else if (_PrefabType == SpawnPrefabType.Cover)
 			{
+				spawnedObject = Instantiate(_PrefabToSpawn);
 
 			}
 			else if (_PrefabType == SpawnPrefabType.Other)
