@@ -72,12 +72,11 @@ namespace Our.UI
 			dir = dir - new Vector2(0.5f, 0.5f);
 			dir.Normalize();
 
-			//Calculate the cosine, so that we can get the angle
-			//Project the vector onto the right vector (1.0f, 0.0f), add 1.0f to make sure the range is not clipped at zero,
-			//multiply by 0.5 to make the range [0,1], then subtract from 1.0 to flip the range - this is the scale factor of the vector [0,1]
-			//Finally, multiply by 180 to get degress from the scale factor.
+			//Calculate the signed angle between the right vector (1.0f, 0.0f) and the direction,
+			//using both components so that directions below the center get negative angles.
+			//Finally, convert from radians to degrees.
 
-			float zAngle = (1.0f - (Vector2.Dot(dir, new Vector2(1.0f, 0.0f)) + 1.0f) * 0.5f) * 180.0f;
+			float zAngle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
 
 			_CachedImage.transform.localEulerAngles = new Vector3(0, 0, zAngle);
 		}
