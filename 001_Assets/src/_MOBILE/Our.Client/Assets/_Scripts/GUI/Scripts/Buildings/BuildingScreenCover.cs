@@ -76,7 +76,10 @@ namespace Our.UI
         protected override void RebuildGUI()
         {
             base.RebuildGUI();
-            _CapacityText.text = CoverBuildingData.GetCurrentPlayerCreatingCoverSlotsCount().ToString();
+            if (_CapacityText != null)
+            {
+                _CapacityText.text = CoverBuildingData.GetCurrentPlayerCreatingCoverSlotsCount().ToString();
+            }
         }
 
         #endregion
