@@ -68,7 +68,7 @@ namespace Our.UI
 			if (IsRestrictingScreen(screen))
 			{
 				ChangeNumRestrictiveScreens(+1);
-				_OnStateChanged(IsRestrictiveScreenOpened);
+				if (_OnStateChanged != null) _OnStateChanged(IsRestrictiveScreenOpened);
 			}
 		}
 
@@ -78,7 +78,7 @@ namespace Our.UI
 			if (IsRestrictingScreen(screen))
 			{
 				ChangeNumRestrictiveScreens(-1);
-				_OnStateChanged(IsRestrictiveScreenOpened);
+				if (_OnStateChanged != null) _OnStateChanged(IsRestrictiveScreenOpened);
 			}
 		}
 
