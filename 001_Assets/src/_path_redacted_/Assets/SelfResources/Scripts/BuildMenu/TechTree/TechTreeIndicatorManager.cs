@@ -92,6 +92,8 @@ namespace Our.UI
 		[ContextMenu("Build Tech Tree")]
 		public void BuildTechTree()
 		{
+			UpdateComponentsWithID();
+			
 			ClearTechTree();
 			
 			BuildTechTree_BuildLevelIndicators();
