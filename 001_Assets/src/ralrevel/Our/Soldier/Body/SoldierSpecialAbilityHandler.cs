@@ -158,6 +158,7 @@ namespace Our
 			Soldier = GetComponent<Soldier>();
 			
 			_CombatSceneController = CombatSceneController.Get();
+			_SpecialAbility = Instantiate(_SpecialAbility);
 			_SpecialAbility.Initialize(this);
 		}
 		
