@@ -16,7 +16,7 @@ namespace Our
 		public override bool ExecuteSpecialAblity(SoldierSpecialAbilityHandler owner)
 		{
 			var targetSoldier = owner.CurrentSpecialAbilityAction.Target as IDamageReceiver;
-			ActionCentral targetActionCentral = owner.CurrentSpecialAbilityAction.Target.ActionCentral;
+			ActionCentral targetActionCentral = owner.CurrentSpecialAbilityAction.Target?.ActionCentral;
 			if (targetSoldier != null && targetActionCentral != null)
 			{
 				float specialAbilityDmg = BurstFireData._Damage;
