@@ -147,7 +147,7 @@ namespace Our.UI
                     }
 
                     // Mirror the source highlight text's shadow, if present (enable state and properties).
-                    Shadow currentHighlightShadow = infoPopupData._HighlightText.GetComponent<Shadow>();
+                    Shadow currentHighlightShadow = FindExactShadow(infoPopupData._HighlightText.gameObject);
                     _HighlightedLabelShadow.enabled = (currentHighlightShadow != null) && currentHighlightShadow.enabled;
                     if (_HighlightedLabelShadow.enabled)
                     {
@@ -176,8 +176,27 @@ namespace Our.UI
             if (_HighlightedLabel != null)
             {
                 _HighlightedLabelOutline = _HighlightedLabel.gameObject.GetOrAddComponent<Outline>();
-                _HighlightedLabelShadow = _HighlightedLabel.gameObject.GetOrAddComponent<Shadow>();
+                _HighlightedLabelShadow = FindExactShadow(_HighlightedLabel.gameObject);
+                if (_HighlightedLabelShadow == null)
+                {
+                    _HighlightedLabelShadow = _HighlightedLabel.gameObject.AddComponent<Shadow>();
+                }
             }
+        }
+
+        /// <summary>
+        /// Returns the game object's plain Shadow component (not a subclass such as Outline), or null if it has none.
+        /// </summary>
+        private static Shadow FindExactShadow(GameObject target)
+        {
+            foreach (Shadow shadow in target.GetComponents<Shadow>())
+            {
+                if (shadow.GetType() == typeof(Shadow))
+                {
+                    return shadow;
+                }
+            }
+            return null;
         }
 
         #endregion MonoBehaviour
