@@ -74,7 +74,7 @@ namespace Our
                 _OnStartViewingAd();
             }
 
-            currentAdService.Show(adType);
+            currentAdService.Show(adType, RaiseOnAdViewingFinished);
         }
 
         public void Show(string adType, Action<DisplayAdResult> OnAdFinished)
