@@ -195,6 +195,11 @@ public static class QuanolixCloud
                     ReturnEvent(onError, GCRetCode.SERVER_UNAVAILABLE, e.Message);
                     return;
                 }
+                catch (Exception e)
+                {
+                    ReturnEvent(onError, GCRetCode.ERROR, e.Message);
+                    return;
+                }
 
                 if (status == HttpStatusCode.OK)
                 {
