@@ -130,6 +130,10 @@ namespace Our
         public override void Animator_Fire()
         {
             TurretShootAction shootAction = ActionCentral.GetActiveAction<TurretShootAction>();
+            if (shootAction == null)
+            {
+                return;
+            }
 
             Soldier soldier = shootAction.Target as Soldier;
 
