@@ -151,6 +151,8 @@ namespace Our {
 			if (request_code != DalviVex.GCRetCode.Ok)
 			{
 				Cloud.Get().GlobalEventHandler(request_code, false);
+				_ActiveRequest = null;
+				callback(request_code);
 			}
 		}
 
