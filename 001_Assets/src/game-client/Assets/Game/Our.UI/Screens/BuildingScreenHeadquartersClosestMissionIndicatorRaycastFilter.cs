@@ -34,7 +34,7 @@ namespace Our.UI
 
 		public virtual bool IsRaycastLocationValid(Vector2 screenPoint, Camera eventCamera)
 		{
-			Vector3 worldPoint = eventCamera.ScreenToWorldPoint(screenPoint);
+			Vector3 worldPoint = eventCamera != null ? eventCamera.ScreenToWorldPoint(screenPoint) : (Vector3)screenPoint;
 			return MissionIndicator.IsClosestIndicatorInSet(worldPoint);
 		}
 		#endregion
