@@ -34,7 +34,7 @@ namespace Our
 			}
 
 			CloudGetServerTimeRequest request = new CloudGetServerTimeRequest(onGetTime);
-			_ActiveRequests.Add(request);
+			lock (_ActiveRequests) _ActiveRequests.Add(request);
 			request._StartTime = RealTime.TimeSinceStartup;
 			QuanolixCloud.GetTime(request.TimeCallback, request.GetServerTimeResponse);
 		}
@@ -56,7 +56,7 @@ namespace Our
 
 		private void OnGetTimeInternal(System.DateTime dt)
 		{
-			_ActiveRequests.Remove(this);
+			lock (_ActiveRequests) _ActiveRequests.Remove(this);
 			
 			float time = RealTime.TimeSinceStartup;
 			float diff = time - _StartTime;
@@ -71,7 +71,7 @@ namespace Our
 		{
 			if (code != GCRetCode.ERCODE_OK)
 			{
-				_ActiveRequests.Remove(this);
+				lock (_ActiveRequests) _ActiveRequests.Remove(this);
 				if (OnGetTime != null)
 				{
 					ThreadingHelper.Get().QueueOnMainThread(() =>
