@@ -254,15 +254,20 @@ namespace Game.Tests
             Assert.Contains("\"_Valid\":true", (string)Send(CloudGameMessage.Type.ProcessPurchaseGoogle, receipt.ToJson(), out code));
         }
 
-        // C50: values set through the save controller go to the cloud when the app goes to the background; read back
-        // and resolved, they are the save a fresh start plays with.
+        // C50: values set through the save controller go to the cloud when the app goes to the background (a save tried
+        // before signing in is refused at once and holds up none after it); read back and resolved, they are the save a
+        // fresh start plays with.
         [Fact]
         public void CloudSaveWritesOnBackgroundAndReadsBack()
         {
-            SignIn("device-8");
             GameSaveController saves = CloudSave();
-            saves.SetInt("CommanderLevel", 6);
             saves.SetWriteToCloudStorageEnabled(true);
+            GCRetCode refused = None;
+            saves.SerializeToCloudStorage(code => refused = code);
+            Assert.Equal(GCRetCode.GC_AUTHENTICATION_ERROR, refused);
+
+            SignIn("device-8");
+            saves.SetInt("CommanderLevel", 6);
             EngineLoop.Step();
             EngineLoop.SetApplicationPaused(true);
             Assert.True(CloudBusyPopupScreen.Get().IsOpenedOrOpening);
@@ -339,9 +344,12 @@ namespace Game.Tests
         }
 
         // C52: the session expires while playing on the base: the next save's error brings up the reload dialog,
-        // which pauses the game; pressing reload goes back to the splash screen, which signs in again.
-        [Fact]
-        public void ExpiredSessionOnBaseReloadsToSplashScreen()
+        // which pauses the game; pressing reload (or a reload the game asks for itself, after a long time in the
+        // background) goes back to the splash screen, which signs in again; back on the base, the dialog comes up again.
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void ExpiredSessionOnBaseReloadsToSplashScreen(bool pressReload)
         {
             SignIn("device-10");
             EngineLoop.RegisterScene(0, "splash_screen", () => { });
@@ -362,10 +370,20 @@ namespace Game.Tests
             Assert.True(Wait(() => dialogs.OpenDialogs.Count == 1));
             Assert.True(GameController.GamePaused);
 
-            dialogs.Press(dialogs.OpenDialogs[0].Id, true);
+            if (pressReload)
+                dialogs.Press(dialogs.OpenDialogs[0].Id, true);
+            else
+                CloudGameController.Get().RequestAppReload();
             Assert.True(Wait(() => App.ActiveSceneName == "splash_screen"));
             Assert.False(GameController.GamePaused);
             Assert.Equal(SplashScreen.Mode.OnlyLogo, SplashScreen._Mode);
+
+            // Back on the base, the next expired session's error brings the dialog up again.
+            SceneManager.LoadScene(1);
+            EngineLoop.Step();
+            saves.SetWriteToCloudStorageEnabled(true);
+            saves.SerializeToCloudStorage(code => { });
+            Assert.True(Wait(() => dialogs.OpenDialogs.Count == 1));
         }
 
         // Error path: a match that was never started cannot be ended.
