@@ -8,7 +8,7 @@ namespace Our
     {
         private const string TAG = "SoldierOverrideMovementSpeedAction: ";
 
-        public enum MovementOverrideType { Default, Mud, SYROREN }
+        public enum MovementOverrideType { Default, Mud, Count }
 
         private Dictionary<MonoBehaviour, MovementSpeedOverrideInstigator> _Instigators = new Dictionary<MonoBehaviour, MovementSpeedOverrideInstigator>();
 
@@ -69,7 +69,7 @@ namespace Our
         private void UpdateGlobalSpeedModifier()
         {
             _GlobalSpeedModifier = 1.0f;
-            for (int i = 0; i < (int)MovementOverrideType.SYROREN; ++i)
+            for (int i = 0; i < (int)MovementOverrideType.Count; ++i)
             {
                 foreach (MovementSpeedOverrideInstigator data in _Instigators.Values)
                     if (data._Valid && (int)data._MovementType == i)
