@@ -186,13 +186,13 @@ namespace Our.UI
 		/// <summary>
 		/// Moves the LastSpawnedObject to the projected curror position.
 		/// </summary>
-		/// <param name="relCursorPos">In screen space</param>
-		protected void MoveObjectToProjectedCursorPosition(Vector2 relCursorPos, GameObject o)
+		/// <param name="cursorScreenPos">In screen space</param>
+		protected void MoveObjectToProjectedCursorPosition(Vector2 cursorScreenPos, GameObject o)
 		{
 			Vector3 worldPos = Vector3.zero;
 			Quaternion rotation = Quaternion.identity;
 			int planeLayer = 1 << LayerMask.NameToLayer("GroundPlane");
-			RaycastUtils.TranslateCursorPositionToWorld(Camera.main, planeLayer, relCursorPos, out worldPos, out rotation);
+			RaycastUtils.TranslateCursorPositionToWorld(Camera.main, planeLayer, cursorScreenPos, out worldPos, out rotation);
 
 			worldPos.y += LastSpawnedObjectYExtent;
 			
