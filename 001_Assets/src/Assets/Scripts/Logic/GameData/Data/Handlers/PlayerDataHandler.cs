@@ -482,7 +482,7 @@ namespace Our
 
       if( oldVictoryPoints != newVictoryPoints )
       {
-        VictoryPoints = Mathf.Clamp( newVictoryPoints, 0, 9999 );
+        VictoryPoints = newVictoryPoints;
 
         GameSaveController.Get().SetInt( _VictoryPointsSaveKey, VictoryPoints );
 
