@@ -28,10 +28,8 @@ namespace Our
 			get { return _Instance._Visible; }
 			private set
 			{
-				var existingInstance = _Instance;
-				var newVisibility = value;
-				_Instance._DebugMenu.enabled = newVisibility;
-				existingInstance._Visible = newVisibility;
+				_Instance._DebugMenu.enabled = value;
+				_Instance._Visible = value;
 			}
 		}
 
