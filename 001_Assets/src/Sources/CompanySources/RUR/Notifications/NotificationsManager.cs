@@ -107,6 +107,7 @@ namespace Our
 		public void CancelAllNotifications()
 		{
 			_UTNotificationsManager.CancelAllNotifications();
+			_IDAllocator = new NotificationIDAllocator(_MinLocalNotificationID, _MinPushNotificationID);
 		}
 
 		public void HideAllNotifications()
