@@ -216,6 +216,10 @@ namespace Our
 
                 Supersonic.Agent.showRewardedVideo();
             }
+            else if (OnAdFinished != null)
+            {
+                OnAdFinished(DisplayAdResult.Failed);
+            }
         }
 
         public bool IsShowing
